@@ -1,0 +1,7 @@
+namespace Lanterex.Platform.Net
+{
+    /// <summary>
+    /// Callback raised as a socket is being disposed.
+    /// </summary>
+    public delegate void WebSocketDisposedEventHandler(object sender, IWebSocketDisposedEventArgs e);
+}

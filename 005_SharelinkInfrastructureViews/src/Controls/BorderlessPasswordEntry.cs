@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace Sharelink.Infrastructure.Views.Controls {
+	/// <summary>
+	/// Has no members beyond BorderlessEntry.
+	/// </summary>
+	public class BorderlessPasswordEntry : BorderlessEntry {
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace Sharelink.Data.Abstractions.Enums
+{
+	/// <summary>
+	/// Bit flags; values combine, for example Open | RuntimeModerated = 9.
+	/// </summary>
+	[Flags]
+	public enum AccessMode
+	{
+		None = 0,
+		Open = 1,
+		Moderated = 2,
+		RuntimeOpen = 4,
+		RuntimeModerated = 8,
+	}
+
+	// for displaying strings in the UI
+	public enum AccessModeText
+	{
+		Unknown = 0,
+		Open__Session = 1,
+		Moderated__Session = 2
+	}
+}

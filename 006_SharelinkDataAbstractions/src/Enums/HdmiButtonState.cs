@@ -1,0 +1,13 @@
+namespace Sharelink.Data.Abstractions.Enums
+{
+	/// <summary>
+	/// Display states of the HDMI button.
+	/// </summary>
+	public enum HdmiButtonState
+	{
+		None,
+		Default,
+		On,
+		Active
+	}
+}

@@ -1,0 +1,13 @@
+namespace Sharelink.Data.Abstractions.Enums
+{
+	/// <summary>
+	/// None = 0 means no role has been picked yet.
+	/// </summary>
+	public enum Role
+	{
+		None,
+		Admin,
+		Participant,
+		Moderator
+	};
+}

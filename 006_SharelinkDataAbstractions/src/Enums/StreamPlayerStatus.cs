@@ -1,0 +1,68 @@
+namespace Sharelink.Data.Abstractions.Enums
+{
+    /// <summary>
+    /// Numbers are implicit, so ok is 0 and each item is one higher than the one before it.
+    /// </summary>
+    public enum StreamPlayerStatus
+    {
+        /// <summary>
+        /// A value of 0 means success.
+        /// </summary>
+        ok,
+        unknown_error,
+        fatal_error,
+        error,
+        recoverable_error,
+        bad_parameter,
+        end_of_stream,
+        timeout,
+        unavailable,
+        resource_not_found,
+        resource_read_error,
+        invalid_URI,
+        unsupported_URI,
+        invalid_URI_scheme,
+        unsupported_scheme,
+        reevaluate_URI,
+        invalid_URI_file,
+        URI_file_not_found,
+        invalid_channel_number,
+        channel_not_found,
+        invalid_favorite,
+        favorite_not_found,
+        invalid_clip_index,
+        clip_not_found,
+        clip_location_not_found,
+        SAP_session_not_found,
+        invalid_SDP_data,
+        no_URI,
+        empty_directory,
+        empty_playlist,
+        playlist_done,
+        no_supported_clips_in_directory,
+        no_playable_clip_found,
+        media_not_found,
+        cannot_access_media,
+        unsupported_media,
+        unknown_format,
+        unsupported_format,
+        unknown_media_codec,
+        unsupported_media_codec,
+        unsupported_colorspace,
+        cannot_decode_media,
+        cannot_parse_media,
+        media_corrupted,
+        media_not_seekable,
+        can_not_seek,
+        unsupported_size,
+        out_of_memory,
+        invalid_state_transition,
+        last_URI_failed,
+        busy_display_change,
+        discovery_incomplete,
+        recovery_error,
+        underflow,
+        OMX_error,
+        fatal_OMX_error_reboot,
+    }
+}

@@ -1,0 +1,23 @@
+namespace Sharelink.Data.Abstractions
+{
+	/// <summary>
+	/// Sharing and session-ending actions offered from the media menus.
+	/// </summary>
+	public enum ShareActionType
+	{
+		None = 0,
+		Screen,
+		Camera,
+		LocalFile,
+		CloudFile,
+		LocalOrCloudFile,
+		Website,
+		StopPresenting,
+		HdmiWindow,
+		HdmiFullscreen,
+		EndPresentationButKeepConnectionsAlive,
+		EndPresentationAndDisconnectEveryone,
+		DisconnectMyDeviceFromSession,
+		ApplicationWindow,
+	}
+}

@@ -1,0 +1,10 @@
+namespace Sharelink.Infrastructure.Model
+{
+    /// <summary>
+    /// Integer identity shared by connections, streams and ports.
+    /// </summary>
+    public interface ISessionIdentity
+    {
+        int Id { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Sharelink.Data.Abstractions.ViewModels
+{
+    /// <summary>
+    /// HDMI dialog kinds.
+    /// </summary>
+    public enum HDMIDialogType
+    {
+        UnSupportedSignal,
+    }
+}

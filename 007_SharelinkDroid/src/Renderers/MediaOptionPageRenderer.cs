@@ -1,0 +1,56 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+using static Sharelink.Infrastructure.Constant;
+
+
+using Plugin.CurrentActivity;
+
+using Android.Content;
+using Android.Support.V4;
+using Android.Support.V4.View;
+using Android.Views;
+using Android.App;
+using Android.Graphics;
+
+using Android.Content.PM;
+
+namespace Sharelink.Droid.Renderers
+{
+    public class MediaOptionPageRenderer : PageRenderer
+    {
+
+        public MediaOptionPageRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Page> e)
+        {
+            base.OnElementChanged(e);
+            // Applies only when the page is first attached, not when an element is swapped or
+            // removed.
+            if (e.OldElement != null || Element == null)
+            {
+                return;
+            }
+
+            try
+            {
+                var window = CrossCurrentActivity.Current.Activity.Window;
+                // Translucent status must be cleared and system bar backgrounds enabled, or the
+                // status bar color set below has no effect.
+                window.ClearFlags(Android.Views.WindowManagerFlags.TranslucentStatus);
+                window.AddFlags(Android.Views.WindowManagerFlags.DrawsSystemBarBackgrounds);
+                // Applies to the whole activity window, so it stays until something else sets the
+                // color.
+                window.SetStatusBarColor(Android.Graphics.Color.Navy);
+            }
+            catch (Exception ex)
+            {
+
+            }
+
+        }
+    }
+}
