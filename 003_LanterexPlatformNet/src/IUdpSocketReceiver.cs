@@ -2,6 +2,7 @@ namespace Lanterex.Platform.Net
 {
     using System;
     using System.Threading.Tasks;
+    using Sockets.Plugin.Abstractions;
 
     /// <summary>
     /// Listens for UDP datagrams and can also send them. Dispose when finished so the port is

@@ -7,7 +7,7 @@ using Lanterex.Platform.Abstractions;
 using Sharelink.Data.Abstractions.ViewModels;
 using Xamarin.Forms;
 using Sharelink.Data.Abstractions.Model;
-using Sharelink.Data.Abstractions.Icons;
+using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Infrastructure;
 using Rg.Plugins.Popup.Extensions;
 using Sharelink.Plugin;

@@ -2,7 +2,7 @@ using Lanterex;
 using Lanterex.Services;
 using Newtonsoft.Json;
 using Sharelink.Data.Abstractions.Collections;
-using Sharelink.Data.Abstractions.Models;
+using static Sharelink.Data.Abstractions.Models;
 using Sharelink.Infrastructure.Interfaces;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.Toolkit.Services;

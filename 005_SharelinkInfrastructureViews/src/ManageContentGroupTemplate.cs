@@ -7,7 +7,7 @@ using Sharelink.Infrastructure.Constants;
 using Sharelink.Infrastructure.Controllers;
 using Sharelink.Data.Abstractions.Collections;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Models;
+using static Sharelink.Data.Abstractions.Models;
 using Sharelink.Infrastructure.Views.Controls;
 
 namespace Sharelink.Infrastructure.Views

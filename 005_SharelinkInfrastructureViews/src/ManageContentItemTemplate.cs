@@ -9,7 +9,7 @@ using Lanterex.Platform;
 using Sharelink.Infrastructure.Constants;
 using Sharelink.Data.Abstractions.Collections;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Models;
+using static Sharelink.Data.Abstractions.Models;
 using Sharelink.Infrastructure.Views.Controls;
 
 namespace Sharelink.Infrastructure.Views

@@ -9,7 +9,7 @@ using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Pages;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Extensions;
-using Sharelink.Data.Abstractions.Icons;
+using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.Toolkit.Services;

@@ -6,7 +6,7 @@ using Sharelink.Infrastructure.Core;
 using Sharelink.Infrastructure.Views.Controls;
 
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Models;
+using static Sharelink.Data.Abstractions.Models;
 
 namespace Sharelink.Infrastructure.Views
 {

@@ -3,7 +3,7 @@ using Lanterex.Services;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Sharelink.Data.Abstractions.Models;
+using static Sharelink.Data.Abstractions.Models;
 using Sharelink.Infrastructure.Interfaces;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.ViewModels;

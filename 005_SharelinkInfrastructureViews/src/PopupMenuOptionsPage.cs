@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Rg.Plugins.Popup.Pages;
 using Sharelink.Data.Abstractions.Enums;
-using Sharelink.Data.Abstractions.Icons;
+using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.ViewModels.Services;
 using Sharelink.Infrastructure.ViewModels.Services.Abstractions;

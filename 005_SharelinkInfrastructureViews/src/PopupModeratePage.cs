@@ -6,7 +6,7 @@ using Xamarin.Forms;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Services;
-using Sharelink.Data.Abstractions.Models;
+using static Sharelink.Data.Abstractions.Models;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.Views.Controls;
 using Lanterex.Forms.Controls;

@@ -30,7 +30,7 @@ using System;
 using Sharelink.Plugin.Abstractions.Toolkit.Services;
 using System.Collections.Generic;
 using Sharelink.Data.Abstractions.Enums;
-using Sharelink.Data.Abstractions.Dialogs;
+using static Sharelink.Data.Abstractions.Dialogs;
 using System.Threading.Tasks;
 
 namespace Sharelink.Infrastructure.Views

@@ -16,7 +16,7 @@ namespace Lanterex.Data.Abstractions
         /// Until something records otherwise, any closed connection is treated as lost rather than
         /// ended by the user.
         /// </summary>
-        private ConnectionClosedIdentity _connectionClosedStatus = ConnectionClosedIdentity.Unexpectedly; // Indicates type of connection closure: expected (by user) or unexpected (AKA Lost Connection).
+        private ConnectionClosedIdentity _connectionClosedStatus = ConnectionClosedIdentity.LostConnection; // Indicates type of connection closure: expected (by user) or unexpected (AKA Lost Connection).
         /// <summary>
         /// Filled on first read of SupportedMediaTypes and held only in memory, never in the
         /// settings store.

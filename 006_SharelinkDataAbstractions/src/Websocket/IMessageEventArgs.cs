@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sharelink.Data.Abstractions.Helpers;
-using Sharelink.Data.Abstractions.Websocket.Messages;
 using Lanterex.Platform.Abstractions;
 
 namespace Sharelink.Data.Abstractions.Websocket

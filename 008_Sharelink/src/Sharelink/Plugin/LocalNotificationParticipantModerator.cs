@@ -6,7 +6,7 @@ using Android.Widget;
 using Newtonsoft.Json;
 using Plugin.CurrentActivity;
 using Sharelink.Data.Abstractions;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Infrastructure.ViewModels;
 
 namespace Sharelink.Plugin

@@ -7,7 +7,7 @@ using Android.Support.V4.App;
 using Newtonsoft.Json;
 using Plugin.CurrentActivity;
 using Sharelink.Data.Abstractions;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Infrastructure.Messages;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Plugin.Abstractions;

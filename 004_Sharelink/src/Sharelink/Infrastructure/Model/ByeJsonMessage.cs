@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 
 namespace Sharelink.Infrastructure.Model
 {

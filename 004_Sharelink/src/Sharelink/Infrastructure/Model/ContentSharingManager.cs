@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.Websocket;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using System.Text.RegularExpressions;
 
 namespace Sharelink.Infrastructure.Model

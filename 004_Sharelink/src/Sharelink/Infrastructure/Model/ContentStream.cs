@@ -3,7 +3,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.Websocket;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 
 namespace Sharelink.Infrastructure.Model
 {

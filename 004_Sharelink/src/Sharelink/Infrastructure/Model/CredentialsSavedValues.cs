@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows.Input;
 using Lanterex;
-using Sharelink.Data.Abstractions.Icons;
+using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Plugin.Abstractions;

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Sharelink.Data.Abstractions.Collections;
 using Sharelink.Data.Abstractions.Enums;
-using Sharelink.Data.Abstractions.Icons;
+using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Plugin.Abstractions;
 using Sharelink.Plugin.Utility;

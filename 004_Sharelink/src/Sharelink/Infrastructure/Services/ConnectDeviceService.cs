@@ -2,7 +2,7 @@ using Lanterex.Platform;
 using Lanterex.Platform.Abstractions;
 using Sharelink.App.Infrastructure;
 using Sharelink.Data.Abstractions;
-using Sharelink.Data.Abstractions.Dialogs;
+using static Sharelink.Data.Abstractions.Dialogs;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.Messaging;

@@ -3,7 +3,7 @@ using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.Services;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Abstractions;
 using Sharelink.Plugin.Utility;
 using System;

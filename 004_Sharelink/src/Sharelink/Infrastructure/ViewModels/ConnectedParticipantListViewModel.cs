@@ -7,7 +7,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
     using Sharelink.Data.Abstractions.Enums;
     using Sharelink.Data.Abstractions.ViewModels;
-    using Sharelink.Data.Abstractions.Websocket.MessageCenter;   
+    using static Sharelink.Data.Abstractions.Websocket.MessageCenter;   
     using Lanterex;
     using Lanterex.Abstractions;
     using Microsoft.Practices.ServiceLocation;

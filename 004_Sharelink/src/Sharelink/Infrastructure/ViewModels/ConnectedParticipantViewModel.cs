@@ -3,7 +3,7 @@ namespace Sharelink.Infrastructure.ViewModels
     using System.Windows.Input;
 
     using Sharelink.Data.Abstractions.ViewModels;
-    using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+    using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
     using Lanterex;
     using Microsoft.Practices.ServiceLocation;
     using Sharelink.Plugin.Abstractions;

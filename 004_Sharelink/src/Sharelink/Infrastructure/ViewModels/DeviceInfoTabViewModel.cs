@@ -4,7 +4,7 @@ using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

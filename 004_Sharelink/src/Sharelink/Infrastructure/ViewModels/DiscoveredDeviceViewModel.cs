@@ -6,7 +6,7 @@ using Sharelink.App.Infrastructure;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.Extensions;
-using Sharelink.Data.Abstractions.Icons;
+using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.Websocket;
 using Sharelink.Data.Abstractions.ViewModels;

@@ -1,7 +1,7 @@
 using System.Windows.Input;
 using Lanterex;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Abstractions;
 
 namespace Sharelink.Infrastructure.ViewModels

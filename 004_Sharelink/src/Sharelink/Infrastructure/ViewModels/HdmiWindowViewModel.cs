@@ -3,7 +3,7 @@ using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Utility;
 
 namespace Sharelink.Infrastructure.ViewModels

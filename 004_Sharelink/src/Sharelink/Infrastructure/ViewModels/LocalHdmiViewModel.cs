@@ -6,7 +6,7 @@ using Lanterex;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Utility;
 
 namespace Sharelink.Infrastructure.ViewModels

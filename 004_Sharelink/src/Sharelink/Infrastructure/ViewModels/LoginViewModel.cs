@@ -8,7 +8,7 @@ namespace Sharelink.Infrastructure.ViewModels
     using Sharelink.Data.Abstractions;
     using Sharelink.Plugin.Abstractions;
     using Sharelink.Data.Abstractions.ViewModels;
-    using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+    using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
     using System.Linq;
     using System;
     using Sharelink.Plugin.Utility;

@@ -7,7 +7,7 @@ using Sharelink.Data.Abstractions.Collections;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Plugin;
 using Sharelink.Plugin.Abstractions;

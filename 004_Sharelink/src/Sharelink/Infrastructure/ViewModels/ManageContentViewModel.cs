@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using Lanterex;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Abstractions;
 
 namespace Sharelink.Infrastructure.ViewModels

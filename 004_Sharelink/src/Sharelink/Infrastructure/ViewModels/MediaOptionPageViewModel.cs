@@ -18,7 +18,7 @@ namespace Sharelink.Infrastructure.ViewModels
     using Sharelink.Data.Abstractions.Model;
     using Sharelink.Data.Abstractions.ViewModels;
     using Sharelink.Data.Abstractions.Websocket;
-    using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+    using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
     using Sharelink.Infrastructure.Model;
     using Sharelink.Infrastructure.Services;
     using Sharelink.Plugin.Abstractions;

@@ -12,7 +12,7 @@ using Sharelink.Data.Abstractions.Helpers;
 using Sharelink.Data.Abstractions.Net;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Abstractions;
 using Sharelink.Plugin.Utility;
 

@@ -10,7 +10,7 @@ using Lanterex.Platform;
 using Lanterex.Platform.Abstractions;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.EventArgs;
-using Sharelink.Data.Abstractions.Icons;
+using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;

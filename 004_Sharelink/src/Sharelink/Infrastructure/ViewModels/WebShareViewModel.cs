@@ -1,9 +1,9 @@
 using Lanterex;
 using Sharelink.Data.Abstractions.Services;
-using Sharelink.Data.Abstractions.Supported;
+using static Sharelink.Data.Abstractions.Supported;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Plugin.Abstractions;
 using Sharelink.Plugin.Utility;

@@ -18,7 +18,7 @@ using Lanterex.Platform.Utility;
 using Lanterex.Platform.Abstractions;
 
 using Sharelink.Data.Abstractions.Enums;
-using Sharelink.Data.Abstractions.Models;
+using static Sharelink.Data.Abstractions.Models;
 using Sharelink.Data.Abstractions.Utility;
 
 namespace Sharelink.Plugin.Utility

@@ -10,7 +10,7 @@ using Android.Util;
 using Org.Webrtc;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
-using Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Utility;
 using Sharelink.Plugin.Abstractions.WebRTC;
 using Lanterex.Platform.Messaging;

@@ -1,6 +1,6 @@
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Plugin.Utility;
-using Sharelink.Data.Abstractions.Supported;
+using static Sharelink.Data.Abstractions.Supported;
 using Sockets.Plugin;
 using System;
 using System.Linq;

@@ -17,7 +17,7 @@ using Sockets.Plugin.Abstractions;
 using Sockets.Plugin;
 using Sharelink.Data.Abstractions.Services;
 using Sharelink.Plugin.Utility;
-using Sharelink.Data.Abstractions.Supported;
+using static Sharelink.Data.Abstractions.Supported;
 using Newtonsoft.Json;
 #pragma warning disable 693
 

@@ -16,7 +16,7 @@ using Sharelink.Data.Abstractions.Utility;
 using Sharelink.Data.Abstractions.Websocket;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.Extensions;
-using Sharelink.Data.Abstractions.Supported;
+using static Sharelink.Data.Abstractions.Supported;
 
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.Messages;

@@ -1,0 +1,9 @@
+namespace Lanterex.Platform.Abstractions
+{
+    /// <summary>
+    /// Name resolution.
+    /// </summary>
+    public interface IDns
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lanterex.Platform.Abstractions
+{
+    /// <summary>
+    /// IP address checks.
+    /// </summary>
+    public interface IIP
+    {
+        bool LooksLikeAnIPv4Address(string hostOrAddress);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanterex.Platform.Abstractions
+{
+    /// <summary>
+    /// Network interfaces.
+    /// </summary>
+    public interface INic
+    {
+    }
+}

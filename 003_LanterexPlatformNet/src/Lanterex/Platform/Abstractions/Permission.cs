@@ -1,0 +1,11 @@
+namespace Lanterex.Platform.Abstractions
+{
+    public enum Permission
+    {
+        Unknown,
+        Camera,
+        Microphone,
+        Photos,
+        Storage
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanterex.Platform.Abstractions
+{
+    public enum PermissionStatus
+    {
+        Unknown,
+        Denied,
+        Granted
+    }
+}
