@@ -118,7 +118,7 @@ namespace Lanterex.Forms.Controls
             typeof(DataTemplate),
             typeof(Carousel),
             default(DataTemplate),
-            BindingMode.TwoWay,
+            BindingMode.TwoWay, null,
             (bindable, oldValue, newValue) => ((Carousel)bindable).ItemTemplate = (DataTemplate)newValue,
             (bindable, oldValue, newValue) => { });
 
@@ -140,7 +140,7 @@ namespace Lanterex.Forms.Controls
             typeof(IEnumerable),
             typeof(Carousel),
             default(IEnumerable),
-            BindingMode.TwoWay,
+            BindingMode.TwoWay, null,
             (bindable, oldValue, newValue) =>
             {
                 var carousel = (Carousel) bindable;

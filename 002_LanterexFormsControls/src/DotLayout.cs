@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using Sharelink.Data.Abstractions;
 using Xamarin.Forms;
 
 namespace Lanterex.Forms.Controls
@@ -22,7 +23,7 @@ namespace Lanterex.Forms.Controls
             typeof(IEnumerable),
             typeof(DotLayout),
             default(IEnumerable),
-            BindingMode.OneWay,
+            BindingMode.OneWay, null,
             (bindable, oldValue, newValue) => ((DotLayout) bindable).ItemsSourceChanged(),
             (bindable, oldValue, newValue) => { });
 
@@ -37,7 +38,7 @@ namespace Lanterex.Forms.Controls
             typeof(int),
             typeof(DotLayout),
             default(int),
-            BindingMode.TwoWay,
+            BindingMode.TwoWay, null,
             (bindable, oldValue, newValue) =>
             {
                 if (newValue != null)

@@ -73,7 +73,7 @@ namespace Lanterex.Forms.Controls
             typeof(double),
             typeof(ExtendedButton),
             1.0,
-            BindingMode.TwoWay,
+            BindingMode.TwoWay, null,
             (bindable, oldValue, newValue) =>
             {
                 ExtendedButton button = bindable as ExtendedButton;
@@ -128,7 +128,7 @@ namespace Lanterex.Forms.Controls
             typeof(bool),
             typeof(ExtendedButton),
             false,
-            BindingMode.TwoWay,
+            BindingMode.TwoWay, null,
             OnIsActivelySelectedPropertyChanged
         );
 
