@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace Sharelink.Tests
+{
+    /// <summary>
+    /// The least of a Forms host the controls need: a runtime platform, a main thread with its
+    /// queue, and named font sizes. Only what the tests reach is served.
+    /// </summary>
+    internal class TestPlatformServices : IPlatformServices
+    {
+        public static readonly TestPlatformServices Current = new TestPlatformServices();
+
+        readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        readonly Thread mainThread;
+
+        TestPlatformServices()
+        {
+            mainThread = new Thread(() => { foreach (var action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            mainThread.Start();
+        }
+
+        /// <summary>
+        /// Makes this host the running one, as the given platform and idiom.
+        /// </summary>
+        public static void Use(string platform, TargetIdiom idiom)
+        {
+            Current.RuntimePlatform = platform;
+            Device.PlatformServices = Current;
+            Device.SetIdiom(idiom);
+        }
+
+        /// <summary>
+        /// Runs the test body on the main thread, as app code runs, and hands its failure back.
+        /// </summary>
+        public static void OnMainThread(Action body) => Device.InvokeOnMainThreadAsync(body).GetAwaiter().GetResult();
+
+        public string RuntimePlatform { get; set; }
+
+        public bool IsInvokeRequired => Thread.CurrentThread != mainThread;
+
+        public void BeginInvokeOnMainThread(Action action) => queue.Add(action);
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: return 12;
+                case NamedSize.Medium: return 16;
+                case NamedSize.Large: return 20;
+                default: return 14;
+            }
+        }
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
+
+        public Ticker CreateTicker() => throw new NotSupportedException();
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        public string GetHash(string input) => throw new NotSupportedException();
+        public string GetMD5Hash(string input) => throw new NotSupportedException();
+        public Color GetNamedColor(string name) => Color.Default;
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public void OpenUriAction(Uri uri) => throw new NotSupportedException();
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
+        public void QuitApplication() => throw new NotSupportedException();
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+    }
+
+    /// <summary>
+    /// Tests that set the Forms host run one at a time: the host is process-wide.
+    /// </summary>
+    [CollectionDefinition("Forms host", DisableParallelization = true)]
+    public class FormsHostCollection
+    {
+    }
+}
