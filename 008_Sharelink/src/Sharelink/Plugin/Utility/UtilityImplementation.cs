@@ -113,7 +113,7 @@ namespace Sharelink.Plugin.Utility
         {
             get
             {
-                return CrossUtility.Current.Version;
+                return Lanterex.Platform.Utility.CrossUtility.Current.Version;
             }
         }
 
