@@ -39,7 +39,7 @@ namespace Sharelink.Infrastructure.Views
                     ViewModel.SetDevice(ML);
 
                     // When the device needs no confirmation the remember checkbox is hidden.
-                    bool pushOnDevice = ML.Model.ConfirmationModeEnum == ConfirmationMode.NoConfirmation;
+                    bool pushOnDevice = ML.Model.ConfirmationModeEnum == ConfirmationMode.None;
                     this.CheckBox.IsVisible = !pushOnDevice;
 
                     // The keypad is cleared only while the device is not yet connected, so an
@@ -367,7 +367,7 @@ namespace Sharelink.Infrastructure.Views
             foreach (var kpk in ViewModel.Keypad.Where(k => k.Value >= 0 && k.Value <= 9))
                 keypadButtonDictionary.Add(kpk.Value, CreateNumberButton(kpk));
 
-            var backspaceVM = ViewModel.Keypad.Where(k => k.AccessKeyCode == AccessKeyCodeType.Backspace).FirstOrDefault();
+            var backspaceVM = ViewModel.Keypad.Where(k => k.AccessKeyCode == AccessKeyCodeType.Delete).FirstOrDefault();
             var cancelVM = ViewModel.Keypad.Where(k => k.AccessKeyCode == AccessKeyCodeType.Cancel).FirstOrDefault();
 
             // Add throws if the backspace or cancel value equals a digit or each other, and
@@ -419,7 +419,7 @@ namespace Sharelink.Infrastructure.Views
         {
             SharelinkApp.BusyPage = new PopupBusyIndicatorPage(ML as Plugin.Abstractions.ViewModelBase);
             await NavigationService.PushPopupAsync(SharelinkApp.BusyPage);
-            var b = await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.AuthenticateAccessCode, ML);
+            var b = await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.PAGE_ACCESSCODE, ML);
 
             // Returns with the busy popup still shown when the connect succeeded or the device
             // already reports Connected.

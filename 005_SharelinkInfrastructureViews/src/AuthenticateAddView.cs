@@ -197,7 +197,7 @@ namespace Sharelink.Infrastructure.Views
 
             // On failure the hostname is checked against IPv4, IPv6 and hostname formats; a
             // validator exception leaves the result as not valid.
-            if (!await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.AddHost, Vm.Device))
+            if (!await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.PAGE_ADD_DEVICE, Vm.Device))
             {
                 IValidationRule rule = new IPv4OrIPv6OrHostnameRule();
                 try

@@ -128,7 +128,7 @@ namespace Sharelink.Infrastructure.Views
 
             // The busy popup pushed above is only removed on the failure path here; on success it
             // is left for other code to dismiss.
-            if (!await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.EnterPassword, ML))
+            if (!await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.PAGE_PASSWORD, ML))
             {
                 //unblock multiple clicks on submit and cancel
                 IsSubmitButtonClicked = false;
@@ -221,7 +221,7 @@ namespace Sharelink.Infrastructure.Views
             ConnectAttempts = 0;
             // The wizard is ended only when the device neither logged in nor authenticated; a
             // successful connection leaves it to finish normally.
-            if (Locator.Current.ConnectDeviceService.Device.ConnectStatus != ConnectStatus.LoggedIn &&
+            if (Locator.Current.ConnectDeviceService.Device.ConnectStatus != ConnectStatus.Connected &&
                 Locator.Current.ConnectDeviceService.Device.ConnectStatus != ConnectStatus.Authenticated)
                 Locator.Current.ConnectDeviceService.ConnectWizardVM.DoneConnectWizard();
 

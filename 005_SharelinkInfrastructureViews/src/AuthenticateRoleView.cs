@@ -414,7 +414,7 @@ namespace Sharelink.Infrastructure.Views
 
 			// Connecting continues the wizard at the virtual keyboard step, carrying the current
 			// view model.
-			await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.AskVirtualKeyboard, ML);
+			await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.PAGE_ROLE, ML);
 		}
 
         internal override async Task OnDisappearing()

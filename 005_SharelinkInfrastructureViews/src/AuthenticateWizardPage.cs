@@ -75,14 +75,14 @@ namespace Sharelink.Infrastructure.Views
                     // available.
                     views = new Dictionary<int, AuthenticateView>(10)
                                     {
-                                        { (int) ConnectWizardViewType.BlankWizard, new AuthenticateBlankPage(this)},
-                                        { (int) ConnectWizardViewType.AddDevice, new AuthenticateAddView(this)},
-                                        { (int) ConnectWizardViewType.RoleQuestion, new AuthenticateRoleView(this)},
-                                        { (int) ConnectWizardViewType.PasswordInput, new AuthenticatePasswordView(this)},
-                                        { (int) ConnectWizardViewType.AccessCodeInput, new AuthenticateAccessCodeView(this)},
-                                        { (int) ConnectWizardViewType.DeviceAlreadyExists, new AuthenticateDeviceAlreadyExistsView(this)},
-                                        { (int) ConnectWizardViewType.ApprovalWait, new AuthenticateApprovalWaitView(this)},
-                                        { (int) ConnectWizardViewType.Error, new AuthenticateErrorView(this)}
+                                        { (int) ConnectWizardViewType.PAGE_BLANK, new AuthenticateBlankPage(this)},
+                                        { (int) ConnectWizardViewType.PAGE_ADD_DEVICE, new AuthenticateAddView(this)},
+                                        { (int) ConnectWizardViewType.PAGE_ROLE, new AuthenticateRoleView(this)},
+                                        { (int) ConnectWizardViewType.PAGE_PASSWORD, new AuthenticatePasswordView(this)},
+                                        { (int) ConnectWizardViewType.PAGE_ACCESSCODE, new AuthenticateAccessCodeView(this)},
+                                        { (int) ConnectWizardViewType.PAGE_DEVICE_ALREADY_EXISTS, new AuthenticateDeviceAlreadyExistsView(this)},
+                                        { (int) ConnectWizardViewType.PAGE_WAITING_FOR_APPROVAL, new AuthenticateApprovalWaitView(this)},
+                                        { (int) ConnectWizardViewType.PAGE_CONNECTION_ERROR, new AuthenticateErrorView(this)}
                                     };
                 }
 
@@ -284,8 +284,8 @@ namespace Sharelink.Infrastructure.Views
                 // resets state, but silently.
                 if ( (connectionClosedIdentity == ConnectionClosedIdentity.CloseDuringAuthWizard )
                     || (connectionClosedIdentity == ConnectionClosedIdentity.ExpoMode)
-                    || (connectionClosedIdentity == ConnectionClosedIdentity.PingTimeout)
-                    || (connectionClosedIdentity == ConnectionClosedIdentity.DeviceAdminDisconnect)
+                    || (connectionClosedIdentity == ConnectionClosedIdentity.LostConnection)
+                    || (connectionClosedIdentity == ConnectionClosedIdentity.ClosedByModerator)
                     || (connectionClosedIdentity == ConnectionClosedIdentity.CloseWhileConnecting) )
                 {
                     // The title must be fetched before DisplayAlert because
@@ -332,7 +332,7 @@ namespace Sharelink.Infrastructure.Views
                     title = "Session Ended";
                     _dialogMessage = "You have been disconnected from the ShareLink Pro device.";
                     break;
-                case ConnectionClosedIdentity.DeviceAdminDisconnect:
+                case ConnectionClosedIdentity.ClosedByModerator:
                     title = "Session Ended";
                     // A null or empty name falls back to the generic moderator text.
                     if ( string.IsNullOrEmpty(Mod_Username) )
@@ -345,7 +345,7 @@ namespace Sharelink.Infrastructure.Views
                     }
 
                     break;
-                case ConnectionClosedIdentity.PingTimeout:
+                case ConnectionClosedIdentity.LostConnection:
                     title = "Lost Connection";
                     break;
                 case ConnectionClosedIdentity.ExpoMode:

@@ -46,7 +46,7 @@ namespace Sharelink.Infrastructure.Views
                     title = "Session Ended";
                     _dialogMessage = "You have been disconnected from the ShareLink Pro device.";
                     break;
-                case ConnectionClosedIdentity.DeviceAdminDisconnect:
+                case ConnectionClosedIdentity.ClosedByModerator:
                     title = "Session Ended";
                     // "Unknown" counts as no name, the same as null or empty.
                     if ( string.IsNullOrEmpty(Mod_Username) || Mod_Username == "Unknown" )
@@ -59,14 +59,14 @@ namespace Sharelink.Infrastructure.Views
                     }
 
                     break;
-                case ConnectionClosedIdentity.PingTimeout:
+                case ConnectionClosedIdentity.LostConnection:
                     title = "Lost Connection";
                     break;
                 case ConnectionClosedIdentity.ExpoMode:
                     title = "Session Ended";
                     _dialogMessage = "The session has ended because an administrator has enabled Expo mode.";
                     break;
-                case ConnectionClosedIdentity.FactoryReset:
+                case ConnectionClosedIdentity.ClosedByServerForSystemReset:
                     title = "Session Ended";
                     _dialogMessage = "The system settings have been reset. Please try reconnecting or contact your administrator.";
                     break;
@@ -128,9 +128,9 @@ namespace Sharelink.Infrastructure.Views
 
             if ( (status == ConnectionClosedIdentity.CloseDuringAuthWizard)
                 || (status == ConnectionClosedIdentity.ExpoMode)
-                || (status == ConnectionClosedIdentity.PingTimeout)
-                || (status == ConnectionClosedIdentity.DeviceAdminDisconnect)
-                || (status == ConnectionClosedIdentity.FactoryReset)
+                || (status == ConnectionClosedIdentity.LostConnection)
+                || (status == ConnectionClosedIdentity.ClosedByModerator)
+                || (status == ConnectionClosedIdentity.ClosedByServerForSystemReset)
                 || (status == ConnectionClosedIdentity.CloseWhileConnecting) )
             {
                 var title = GetConnectionStatusDialogTitle(status);

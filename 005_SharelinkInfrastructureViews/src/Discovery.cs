@@ -103,7 +103,7 @@ namespace Sharelink.Infrastructure.Views
 
                 if (isConnectable)
                 {
-                    Connect(device, ConnectWizardViewType.Web);                           
+                    Connect(device, ConnectWizardViewType.NONE);                           
                 }
                 else
                 {
@@ -112,7 +112,7 @@ namespace Sharelink.Infrastructure.Views
             }
             else
             {
-                Connect(device, ConnectWizardViewType.API);
+                Connect(device, ConnectWizardViewType.CONNECT_WITHOUT_UDP_DATA);
             }
         }
 

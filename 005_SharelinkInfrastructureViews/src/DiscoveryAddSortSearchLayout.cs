@@ -326,7 +326,7 @@ namespace Sharelink.Infrastructure.Views
             await NavigationService.RemovePopupPageAsync(ds, true);
 
             if (ParentGrid.Container == null || ParentGrid.Container.Content == null) { return; }
-            await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.Addition, e.SelectedItem as IDiscoveredDeviceViewModel);
+            await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.NONE, e.SelectedItem as IDiscoveredDeviceViewModel);
         }
 
         Grid CombinedCell(Button b, Image i, bool visible = true)

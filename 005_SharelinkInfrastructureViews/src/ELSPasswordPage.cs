@@ -44,7 +44,7 @@ namespace Sharelink.Infrastructure.Views
             { 
                 // An assigned role names the field; otherwise it falls back to "PRESENTER" in
                 // upper case. The assigned role is not upper-cased.
-                if(ConnectService.GetActiveDevice().Credentials.Role != Role.UnAssigned)
+                if(ConnectService.GetActiveDevice().Credentials.Role != Role.None)
                 {
                         return ConnectService.GetActiveDevice().Credentials.Role.ToString();
                 }
@@ -57,7 +57,7 @@ namespace Sharelink.Infrastructure.Views
         {
             get
             { 
-                if (ConnectService.GetActiveDevice().Credentials.Role != Role.UnAssigned)
+                if (ConnectService.GetActiveDevice().Credentials.Role != Role.None)
                 {
                     return ConnectService.GetActiveDevice().Credentials.Role.ToString();
                 }

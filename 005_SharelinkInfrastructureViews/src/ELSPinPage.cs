@@ -611,7 +611,7 @@ namespace Sharelink.Infrastructure.Views
             // FirstOrDefault returns null if the view model has no such key, and the .Value read
             // below would then throw. Both keys' Values must differ from 0-9 and from each other,
             // or Dictionary.Add throws.
-            var arrowConnector = this.ViewModel.Keypad.FirstOrDefault(k => k.AccessKeyCode == AccessKeyCodeType.Backspace);
+            var arrowConnector = this.ViewModel.Keypad.FirstOrDefault(k => k.AccessKeyCode == AccessKeyCodeType.Delete);
             var cancel = this.ViewModel.Keypad.FirstOrDefault(k => k.AccessKeyCode == AccessKeyCodeType.Cancel);
 
             keypadButtonDictionary.Add(arrowConnector.Value, BackspaceButton);

@@ -213,7 +213,7 @@ public class ELSRolePage : ELSWizardPage
                     // The role is written straight into the active device's credentials, which the
                     // submit handler passes on to ConnectAsync; no separate page state holds the
                     // choice.
-                    credentials.Role = Role.ModeratorOnly;
+                    credentials.Role = Role.Moderator;
                     // Exactly one of the two buttons is marked selected; the other is cleared so
                     // the highlight matches the stored role.
                     _moderator.IsActivelySelected = true;
@@ -260,7 +260,7 @@ public class ELSRolePage : ELSWizardPage
 
                     SubmitButton2.IsEnabled = true;
                     var credentials = ConnectService.GetActiveDevice().Credentials;
-                    credentials.Role = Role.ParticipantOnly;
+                    credentials.Role = Role.Participant;
                     _participant.IsActivelySelected = true;
                     Moderator.IsActivelySelected = false;
                     await this.AnimateInstructionLayout ("Participants", "A participant can request to join a session\r\nbut must be approved by a moderator.");

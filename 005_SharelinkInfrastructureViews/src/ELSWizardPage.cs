@@ -536,13 +536,13 @@ namespace Sharelink.Infrastructure.Views
         /// </summary>
         protected virtual async void OnError(object sender, IErrorEventArgs e)
         {
-            if (e.ConnectStatus == ConnectStatus.MaxNumberOfConnectionsReached)
+            if (e.ConnectStatus == ConnectStatus.MaxCount)
             {
                 await NavigationService.PushPopupAsync(new PopupToastPage2("The maximum number of connections has been exceeded.",
                 "Maximum Connections".ToUpper(), false));
             }
 
-            if (e.ConnectStatus == ConnectStatus.ExpoInProgress)
+            if (e.ConnectStatus == ConnectStatus.InvalidPresentationMode)
             {
                 await NavigationService.PushPopupAsync(new PopupToastPage2("We are unable to connect to this device while it is locked in Expo Mode. Contact an administrator to disable this feature.",
                "Device Unavailable".ToUpper(), false));
@@ -561,12 +561,12 @@ namespace Sharelink.Infrastructure.Views
 
             switch (status)
             {
-                case ConnectionClosedIdentity.UserDisconnected:
+                case ConnectionClosedIdentity.ClosedBySelf:
                 case ConnectionClosedIdentity.DisconnectedByTimer:
                     title = "Session Ended";
                     _dialogMessage = "You have been disconnected from the ShareLink Pro device.";
                     break;
-                case ConnectionClosedIdentity.DisconnectedByModerator:
+                case ConnectionClosedIdentity.ClosedByModerator:
                     title = "Session Ended";
                     // An empty name and the literal "Unknown" both fall back to the generic
                     // moderator text instead of naming someone.
@@ -576,14 +576,14 @@ namespace Sharelink.Infrastructure.Views
                         _dialogMessage = Message.YouHaveBeenDisconnectedByModeratorFromActiveSession(Mod_Username);
                     break;
                 // This case sets only the title and leaves _dialogMessage as it is.
-                case ConnectionClosedIdentity.SocketError:
+                case ConnectionClosedIdentity.LostConnection:
                     title = "Lost Connection";
                     break;
-                case ConnectionClosedIdentity.ExpoInProgress:
+                case ConnectionClosedIdentity.ExpoMode:
                     title = "Session Ended";
                     _dialogMessage = "The session has ended because an administrator has enabled Expo mode.";
                     break;
-                case ConnectionClosedIdentity.FactoryReset:
+                case ConnectionClosedIdentity.ClosedByServerForSystemReset:
                     title = "Session Ended";
                     _dialogMessage = "The system settings have been reset. Please try reconnecting or contact your administrator.";
                     break;
@@ -611,11 +611,11 @@ namespace Sharelink.Infrastructure.Views
             var status = conInfo.ConnectStatus;
             switch (status)
             {
-                case ConnectionClosedIdentity.UserDisconnected:
-                case ConnectionClosedIdentity.ExpoInProgress:
-                case ConnectionClosedIdentity.SocketError:
-                case ConnectionClosedIdentity.DisconnectedByModerator:
-                case ConnectionClosedIdentity.FactoryReset:
+                case ConnectionClosedIdentity.ClosedBySelf:
+                case ConnectionClosedIdentity.ExpoMode:
+                case ConnectionClosedIdentity.LostConnection:
+                case ConnectionClosedIdentity.ClosedByModerator:
+                case ConnectionClosedIdentity.ClosedByServerForSystemReset:
                 case ConnectionClosedIdentity.DisconnectedByTimer:
                     // Besides returning the title, this call sets _dialogMessage, which
                     // DialogMessage returns. It has to run before the alert below reads

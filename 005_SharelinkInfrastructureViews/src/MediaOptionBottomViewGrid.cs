@@ -90,7 +90,7 @@ namespace Sharelink.Infrastructure.Views
                 btn.ImageButton.ButtonImage.Source = item.ImageSource as ImageSource;
 
                 // bind the glogal share count to the first tab only
-                if (item.MediaTabOptionId == MediaTabOptionType.Share_Content)
+                if (item.MediaTabOptionId == MediaTabOptionType.Share)
                 {
                     // The badge shows the view model's GlobalShareCount and updates one way as it
                     // changes.

@@ -164,7 +164,7 @@ namespace Sharelink.Infrastructure.Views
             {
                 try
                 {
-                    var shareContentViewModel = this.Vm.TabCollection.Where(s => s.MediaTabOptionId == MediaTabOptionType.Share_Content).FirstOrDefault() as IShareContentTabViewModel;
+                    var shareContentViewModel = this.Vm.TabCollection.Where(s => s.MediaTabOptionId == MediaTabOptionType.Share).FirstOrDefault() as IShareContentTabViewModel;
                     var image = shareContentViewModel.ShareOptions.Where(s => s.ShareableType == ShareActionType.Group_Image).FirstOrDefault() as IFilesViewModel;
                     var video = shareContentViewModel.ShareOptions.Where(s => s.ShareableType == ShareActionType.Group_Video).FirstOrDefault() as IFilesViewModel;
                     var album = shareContentViewModel.ShareOptions.Where(s => s.ShareableType == ShareActionType.Group_Album).FirstOrDefault() as IFilesViewModel;

@@ -51,7 +51,7 @@ namespace Sharelink.Infrastructure.Views
                 {
                     // May be null when no share option of this type exists; the button is still
                     // built and wired, just without bindings.
-                    IShareableViewModel s = Vm.ShareOptions.Where(a => a.ShareableType == ShareActionType.CloudMedia).FirstOrDefault();
+                    IShareableViewModel s = Vm.ShareOptions.Where(a => a.ShareableType == ShareActionType.CloudFile).FirstOrDefault();
 
                     _shareCloudButton2 = TabShareView.GetStandardShareButton(badgeSize: TabShareView.defaultBadgeSize, largeImage: true, viewModel: s);
                     if (s != null)
@@ -74,7 +74,7 @@ namespace Sharelink.Infrastructure.Views
             {
                 if (_photosButton2 == null)
                 {
-                    IShareableViewModel s = Vm.ShareOptions.Where(a => a.ShareableType == ShareActionType.Photo).FirstOrDefault();
+                    IShareableViewModel s = Vm.ShareOptions.Where(a => a.ShareableType == ShareActionType.LocalFile).FirstOrDefault();
 
                     _photosButton2 = TabShareView.GetStandardShareButton(badgeSize: TabShareView.defaultBadgeSize, largeImage: true, viewModel: s);
 

@@ -223,7 +223,7 @@ namespace Sharelink.Infrastructure.Views
                     // The label reflects the current state, so the same command reads as set or
                     // clear.
                     grid.Children.Add(GetRowGrid(Row.FavoriteDevice, MaylakeDevice.Relationship.Has(DiscoveryRelationshipFlags.Favorite) ? "Clear Favorite" : "Set as Favorite", MaylakeDevice.SetFavoriteCommand), 0, r++);
-                    grid.Children.Add(GetRowGrid(Row.DefaultDevice, MaylakeDevice.Relationship.Has(DiscoveryRelationshipFlags.Preferred) ? "Undo Default" : "Make as Default", MaylakeDevice.SetDefaultCommand), 0, r++);
+                    grid.Children.Add(GetRowGrid(Row.DefaultDevice, MaylakeDevice.Relationship.Has(DiscoveryRelationshipFlags.Default) ? "Undo Default" : "Make as Default", MaylakeDevice.SetDefaultCommand), 0, r++);
 
                     if (_hasRemoveOption)
                     {

@@ -70,7 +70,7 @@ namespace Sharelink.Infrastructure.Views
                     // The option may be missing or of another type; then the button keeps its
                     // default text and no command, but the click handler still runs.
                     var dsfSource = Vm.ShareOptions
-                        .Where(s => s.ShareableType == ShareActionType.DisconnectFromSession)
+                        .Where(s => s.ShareableType == ShareActionType.DisconnectMyDeviceFromSession)
                         .FirstOrDefault() as IDisconnectMyDeviceFromSession;
 
                     _disconnectFromDeviceButton = new ImageButton()
@@ -114,7 +114,7 @@ namespace Sharelink.Infrastructure.Views
                     // Same lookup as the leave button; with no matching option the button gets no
                     // bound title.
                     var source = Vm.ShareOptions
-                        .Where(s => s.ShareableType == ShareActionType.EndSessionAndDisconnectEveryone)
+                        .Where(s => s.ShareableType == ShareActionType.EndPresentationAndDisconnectEveryone)
                         .FirstOrDefault() as IEndPresentationAndDisconnectEveryone;
 
                     _disconnectEveryoneEndSessionButton = new ImageButton()

@@ -69,11 +69,11 @@ namespace Sharelink.Infrastructure.Views
             // and the switch throw.
             switch ((item as MediaOptionTabViewModel).MediaTabOptionId)
             {
-                case MediaTabOptionType.ShareContent:
+                case MediaTabOptionType.Share:
                     return ShareContentTemplate;
-                case MediaTabOptionType.ViewPresentation:
+                case MediaTabOptionType.View:
                     return ViewPresentationTemplate;
-                case MediaTabOptionType.DeviceInfo:
+                case MediaTabOptionType.Device:
                     return DeviceInfoTemplate;
             }
             // Any tab id without a template, including the manage tab, ends here.

@@ -524,7 +524,7 @@ namespace Sharelink.Infrastructure.Views
                     // IEndPresentationButKeepConnectionsAlive, command is null and the button has
                     // no text or command.
                     var command = Vm.ShareOptions
-                       .Where(s => s.ShareableType == ShareActionType.StopPresentingButKeepConnectionsAlive)
+                       .Where(s => s.ShareableType == ShareActionType.EndPresentationButKeepConnectionsAlive)
                        .FirstOrDefault() as IEndPresentationButKeepConnectionsAlive;
 
                     // The button is built lazily on first access and cached.

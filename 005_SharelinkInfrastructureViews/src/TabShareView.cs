@@ -237,7 +237,7 @@ namespace Sharelink.Infrastructure.Views
                 // later access searches again. The HDMI section members read HdmiVM without
                 // checking for null.
                 return hdmiVm ?? (hdmiVm = Vm.ShareOptions
-                    .Where(s => s.ShareableType == ShareActionType.Hdmi).FirstOrDefault() as IHdmiViewModel);
+                    .Where(s => s.ShareableType == ShareActionType.HdmiWindow).FirstOrDefault() as IHdmiViewModel);
             }
         }
 
@@ -322,7 +322,7 @@ namespace Sharelink.Infrastructure.Views
                     _hdmiInstructionsLabel = new SharelinkLabel
                     {
                         BindingContext = Vm.ShareOptions
-                                .Where(s => s.ShareableType == ShareActionType.Hdmi).FirstOrDefault() as IHdmiViewModel,
+                                .Where(s => s.ShareableType == ShareActionType.HdmiWindow).FirstOrDefault() as IHdmiViewModel,
 
                         FontAttributes = FontAttributes.Italic,
                         FontSize = SharelinkApp.Font.GetNamedSize(typeof(SharelinkLabel), new List<NamedSize> { NamedSize.Medium, NamedSize.Medium, NamedSize.Micro, NamedSize.Micro }),
@@ -406,7 +406,7 @@ namespace Sharelink.Infrastructure.Views
                         Padding = new Thickness(0),
                         Margin = 0,
                         BindingContext = Vm.ShareOptions
-                                .Where(s => s.ShareableType == ShareActionType.Hdmi).FirstOrDefault() as IHdmiViewModel,
+                                .Where(s => s.ShareableType == ShareActionType.HdmiWindow).FirstOrDefault() as IHdmiViewModel,
                         BackgroundColor = Color.Transparent,
                         VerticalOptions = LayoutOptions.CenterAndExpand,
                         HorizontalOptions = LayoutOptions.CenterAndExpand,
@@ -494,7 +494,7 @@ namespace Sharelink.Infrastructure.Views
             {
                 if (_shareImageButton2 == null)
                 {
-                    var filesVM = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.File).FirstOrDefault() as IFilesViewModel;
+                    var filesVM = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.LocalFile).FirstOrDefault() as IFilesViewModel;
 
                     _shareImageButton2 = GetStandardShareButton(filesVM, defaultBadgeSize, BadgeShape.Circular, true);
 
@@ -541,7 +541,7 @@ namespace Sharelink.Infrastructure.Views
             {
                 if (_stopPresentingButton2 == null)
                 {
-                    var spvm = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.Stop).FirstOrDefault() as IStopPresenting;
+                    var spvm = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.StopPresenting).FirstOrDefault() as IStopPresenting;
 
                     _stopPresentingButton2 = new ImageButton
                     {
@@ -584,7 +584,7 @@ namespace Sharelink.Infrastructure.Views
                 if (_shareWebsiteButton2 == null)
                 {
                     var websiteViewModel = Vm.ShareOptions
-                        .Where(s => s.ShareableType == ShareActionType.Websites).FirstOrDefault() as IWebsiteViewModel;
+                        .Where(s => s.ShareableType == ShareActionType.Website).FirstOrDefault() as IWebsiteViewModel;
                     _shareWebsiteButton2 = GetStandardShareButton(websiteViewModel, defaultBadgeSize, BadgeShape.Circular, true);
 
                     if (websiteViewModel != null)
@@ -605,7 +605,7 @@ namespace Sharelink.Infrastructure.Views
             {
                 if (_hdmiOnButton2 == null)
                 {
-                    var hdmiVm = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.Hdmi).FirstOrDefault() as IHdmiViewModel;
+                    var hdmiVm = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.HdmiWindow).FirstOrDefault() as IHdmiViewModel;
 
                     _hdmiOnButton2 = new ImageButton
                     {
@@ -669,7 +669,7 @@ namespace Sharelink.Infrastructure.Views
             {
                 if (_hdmiOffButton2 == null)
                 {
-                    var hdmiVm = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.Hdmi).FirstOrDefault() as IHdmiViewModel;
+                    var hdmiVm = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.HdmiWindow).FirstOrDefault() as IHdmiViewModel;
 
                     _hdmiOffButton2 = new ImageButton
                     {

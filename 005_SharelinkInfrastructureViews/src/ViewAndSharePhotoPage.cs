@@ -238,7 +238,7 @@ namespace Sharelink.Infrastructure.Views
         {
             if (Vm.LastImageFile == null)
             {
-                CrossUtility.Current.DebugLogger.Trace(Data.Abstractions.Enums.LogLevel.Message, "LastImageFile is null!!");
+                CrossUtility.Current.DebugLogger.Trace(Data.Abstractions.Enums.LogLevel.Info, "LastImageFile is null!!");
                 await this.Navigation.PopAsync(true);
                 return;
             }
@@ -255,7 +255,7 @@ namespace Sharelink.Infrastructure.Views
 
             zoomImage.Source = source;
 
-            CrossUtility.Current.DebugLogger.Trace(Data.Abstractions.Enums.LogLevel.Message, $"LastImageFile {Vm.LastImageFile.Path} {Vm.LastImageFile.Size}");
+            CrossUtility.Current.DebugLogger.Trace(Data.Abstractions.Enums.LogLevel.Info, $"LastImageFile {Vm.LastImageFile.Path} {Vm.LastImageFile.Size}");
 
             // Only keeps the method asynchronous when the image path succeeds.
             await Task.Delay(1);

@@ -30,6 +30,16 @@ namespace Sharelink.Data.Abstractions
 		/// <summary>
 		/// All sets the eight bits 1 to 128; a flag of 256 or higher would fall outside it.
 		/// </summary>
-		All = 255
+		All = 255,
+		Reachable = 256,
+		TemporaryReachable = 512,
+		Timeout = 1024,
+		CreatedManuallyNotAdded = 2048,
+		Ignored = 4096,
+		SameLan = 8192,
+		SameSubnet = 16384,
+		Elements = 32768,
+		Child = 65536,
+		MinimalController = 131072
 	}
 }

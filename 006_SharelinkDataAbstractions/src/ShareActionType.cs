@@ -19,5 +19,11 @@ namespace Sharelink.Data.Abstractions
 		EndPresentationAndDisconnectEveryone,
 		DisconnectMyDeviceFromSession,
 		ApplicationWindow,
+		Full_Screen_Webshare,
+		LocalClientAirplay,
+		MUTE_ALL_AUDIO,
+		Group_Image,
+		Group_Video,
+		Group_Album,
 	}
 }

@@ -16,7 +16,7 @@ namespace Sharelink.Infrastructure.Views.Converters {
 			AccessModeText _accessModeText = AccessModeText.View_Only;
 			// Admin mode shows the same label as view and remote. Every other mode shows view
 			// only.
-			if (_accessMode == AccessMode.View_and_Remote || _accessMode == AccessMode.Admin_Mode)
+			if (_accessMode == AccessMode.View_and_Remote || _accessMode == AccessMode.Admin)
 				_accessModeText = AccessModeText.View_and_Remote;
 
 			return base.Convert(_accessModeText, targetType, parameter, culture);

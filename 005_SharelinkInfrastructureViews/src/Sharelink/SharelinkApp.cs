@@ -249,7 +249,7 @@ namespace Sharelink
                     else
                     {
 
-                        connected = await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.RebuildRouteToDevice, defaultDevice);
+                        connected = await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.DEFAULT, defaultDevice);
                     }
 
                     // This branch also runs after the lockout message, because connected stays
@@ -329,7 +329,7 @@ namespace Sharelink
 
 		/// <summary>
 		/// Returns true only when the device reports a standby screen whose mode equals
-		/// PresentationMode.AlwaysOn, compared case-insensitively. A missing settings object or
+		/// PresentationMode.Continuous, compared case-insensitively. A missing settings object or
 		/// standby section counts as not locked out, so unreachable devices fall through to the
 		/// normal connect path.
 		/// </summary>
@@ -338,7 +338,7 @@ namespace Sharelink
 			if (fwSettings != null && fwSettings.StandbyScreen != null)
 			{
 				return String.Compare(fwSettings.StandbyScreen.Mode,
-									  PresentationMode.AlwaysOn.ToString(), true) == 0;
+									  PresentationMode.Continuous.ToString(), true) == 0;
 			}
 			return false;
 		}
@@ -368,7 +368,7 @@ namespace Sharelink
 
         void ConnectWizardVM_DialogChangeRequest(object sender, DialogChangeType e)
         {
-            if (e == DialogChangeType.OpenAuthenticationDialog)
+            if (e == DialogChangeType.Open)
             {
                 // show login dialog
                 Device.BeginInvokeOnMainThread(async () =>

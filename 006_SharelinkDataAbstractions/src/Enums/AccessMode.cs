@@ -13,6 +13,18 @@ namespace Sharelink.Data.Abstractions.Enums
 		Moderated = 2,
 		RuntimeOpen = 4,
 		RuntimeModerated = 8,
+		// operational modes read from the UDP reply (UdpResponse.AccessMode)
+		Factory = 16,
+		User = 32,
+		AuthenticatedAdmin = 64,
+		UnauthenticatedUser = 128,
+		Admin = 256,
+		Network = 512,
+		View = 1024,
+		DisplayPowerOnly = 2048,
+		Presenter = 4096,
+		View_and_Remote = 8192,
+		Moderated_minus_No_Access = 16384,
 	}
 
 	// for displaying strings in the UI
@@ -20,6 +32,8 @@ namespace Sharelink.Data.Abstractions.Enums
 	{
 		Unknown = 0,
 		Open__Session = 1,
-		Moderated__Session = 2
+		Moderated__Session = 2,
+		View_Only = 3,
+		View_and_Remote = 4
 	}
 }

@@ -26,5 +26,23 @@ namespace Sharelink.Data.Abstractions.Enums
 		MaxCount,
 
 		InvalidPresentationMode,
+		UpdateStatus,
+		AccessCodeRequired,
+		Forbidden,
+		HardwareTimeout,
+		Busy,
+		Unauthorized,
+		NotFound,
+		DeviceClosingConnection,
+		InvalidParameter,
+		BadRequest,
+		ForceModerateapproval,
+		InvalidCode,
+		IPTableError,
+		InvalidPort,
+		DeviceNotFound,
+		UnknownError,
+		Authenticated,
+		ModeratorApprovalInProgress,
 	};
 }

@@ -9,6 +9,8 @@ namespace Sharelink.Data.Abstractions.Enums
 		webrtc_player,
 		hdmi_player,
 		airplay_player,
-		media_player
+		media_player,
+		NONE,
+		Participant
 	}
 }

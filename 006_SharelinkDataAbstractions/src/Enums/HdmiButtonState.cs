@@ -8,6 +8,11 @@ namespace Sharelink.Data.Abstractions.Enums
 		None,
 		Default,
 		On,
-		Active
+		Active,
+		Off,
+		// shared in a window
+		OnAndCool,
+		// shared full screen
+		OnAndHot
 	}
 }

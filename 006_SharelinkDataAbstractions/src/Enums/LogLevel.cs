@@ -10,6 +10,9 @@ namespace Sharelink.Data.Abstractions.Enums
 		Info = 2,
 		Warning = 3,
 		Error = 4,
-		Fatal = 4
+		Fatal = 4,
+		// apart from Fatal, which equals Error: the Droid logger drops Critical and keeps Error
+		Critical = 5,
+		Content = 6
 	}
 }

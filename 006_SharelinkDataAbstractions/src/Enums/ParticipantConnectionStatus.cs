@@ -10,6 +10,10 @@ namespace Sharelink.Data.Abstractions.Enums
         Pending,
         Approved,
         UnApproved,
-        ParticipantNameChanged
+        ParticipantNameChanged,
+        Disconnected,
+        Connected,
+        Logged,
+        JOIN_SESSION_ROOM
     }
 }

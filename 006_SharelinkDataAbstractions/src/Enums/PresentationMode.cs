@@ -8,5 +8,10 @@ namespace Sharelink.Data.Abstractions.Enums
         Disabled,
         Continuous,
         Temporary,
+        ALL,
+        SPECIFIC,
+        NONE,
+        Recording,
+        UnknownMode,
     }
 }

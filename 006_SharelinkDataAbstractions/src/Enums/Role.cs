@@ -8,6 +8,13 @@ namespace Sharelink.Data.Abstractions.Enums
 		None,
 		Admin,
 		Participant,
-		Moderator
+		Moderator,
+		Attendee,
+		Presenter,
+		STPUser,
+		Basic,
+		MobileMirroring,
+		Sharee,
+		Tablet
 	};
 }

@@ -16,5 +16,6 @@ namespace Sharelink.Data.Abstractions.ViewModels
         PAGE_DEVICE_ALREADY_EXISTS = 8,
         PAGE_WAITING_FOR_APPROVAL = 9,
         PAGE_CONNECTION_ERROR = 10,
+        SlaveDevice = 11,
     }
 }

@@ -6,5 +6,6 @@ namespace Sharelink.Data.Abstractions.ViewModels
     public enum HDMIDialogType
     {
         UnSupportedSignal,
+        Active,
     }
 }

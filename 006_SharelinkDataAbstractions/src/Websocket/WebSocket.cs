@@ -29,6 +29,22 @@ namespace Sharelink.Data.Abstractions.Websocket
     /// <summary>
     /// The connection dropped without a close from either side.
     /// </summary>
-    LostConnection
+    LostConnection,
+    // bye reason "Start of presentation."; the session ends for Expo mode
+    ExpoMode,
+    CloseDuringAuthWizard,
+    CloseWhileConnecting,
+    DisconnectedByTimer,
+    UserLogout,
+    InActive,
+    CurrentConnectionBumped,
+    UserDeclined,
+    Initiated,
+    Received,
+    NormalClosure,
+    // disconnect event naming this connection
+    disconnected_by_ow,
+    // disconnect event naming another connection while not moderated
+    disconnected_by_mode_ow
   }
 }

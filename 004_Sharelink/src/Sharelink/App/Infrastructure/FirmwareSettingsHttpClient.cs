@@ -206,7 +206,7 @@ namespace Sharelink.App.Infrastructure
         /// </summary>
         Lanterex.Data.Net.AccessMode getAccessMode(IDiscoveredDeviceViewModel device, FWAccessModeSettings fWAccessModeSettings)
         {
-            Lanterex.Data.Net.AccessMode result = Lanterex.Data.Net.AccessMode.READ_ONLY;
+            Lanterex.Data.Net.AccessMode result = Lanterex.Data.Net.AccessMode.None;
 
             device.IsModerated = false;
             // fWAccessModeSettings.mode => [current, full_control, moderated, runtime]
@@ -214,10 +214,10 @@ namespace Sharelink.App.Infrastructure
             switch (fWAccessModeSettings.Mode.ToLower())
             {
                 case "full_control":
-                    result = Lanterex.Data.Net.AccessMode.COLLABORATIVE;
+                    result = Lanterex.Data.Net.AccessMode.Open;
                     break;
                 case "moderated":
-                    result = Lanterex.Data.Net.AccessMode.MODERATOR_CONTROL;
+                    result = Lanterex.Data.Net.AccessMode.Moderated;
                     device.IsModerated = true;
                     break;
                 // In runtime mode the active mode comes from CurrentMode; any value but
@@ -226,12 +226,12 @@ namespace Sharelink.App.Infrastructure
                     // the zero client is configured with runtime mode, current mode is either full_control or moderated
                     if (fWAccessModeSettings.CurrentMode.ToLower() == "moderated")
                     {
-                        result = Lanterex.Data.Net.AccessMode.MODERATED_RUNTIME;
+                        result = Lanterex.Data.Net.AccessMode.RuntimeModerated;
                         device.IsModerated = true;
                     }
                     else
                     {
-                        result = Lanterex.Data.Net.AccessMode.FULL_CONTROL_RUNTIME;
+                        result = Lanterex.Data.Net.AccessMode.RuntimeOpen;
                     }
                     break;
                 default: // ==corrupt==
@@ -293,7 +293,7 @@ namespace Sharelink.App.Infrastructure
                     retValue = result.ToString();
                     break;
                 case "temporary":
-                    result = Data.Abstractions.Enums.PresentationMode.Manual;
+                    result = Data.Abstractions.Enums.PresentationMode.Temporary;
                     retValue = result.ToString();
                     break;
                 default: // ==corrupt==

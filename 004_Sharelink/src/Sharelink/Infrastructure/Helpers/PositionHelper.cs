@@ -16,21 +16,21 @@ namespace Sharelink.Infrastructure.Helpers
         /// </summary>
         public static QuadrantPosition GetPosition(int index, int count)
         {
-            var result = QuadrantPosition.BottomSplit;
+            var result = QuadrantPosition.Bottom;
             switch (count)
             {
                 case 1:
-                    result = QuadrantPosition.All;
+                    result = QuadrantPosition.FullScreen;
                     break;
 
                 case 2:
                     if (index == 0)
                     {
-                        result = QuadrantPosition.LeftSplit;
+                        result = QuadrantPosition.Left;
                     }
                     else
                     {
-                        result = QuadrantPosition.RightSplit;
+                        result = QuadrantPosition.Right;
                     }
                     break;
 
@@ -47,7 +47,7 @@ namespace Sharelink.Infrastructure.Helpers
                     {
                         // With three streams, every index from 2 up shares the full-width bottom
                         // area.
-                        result = QuadrantPosition.BottomSplit;
+                        result = QuadrantPosition.Bottom;
                     }
                     break;
 
@@ -84,7 +84,7 @@ namespace Sharelink.Infrastructure.Helpers
                 // A lone stream at the top left takes the whole display.
                 if (count == 1)
                 {
-                    return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.All);
+                    return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.FullScreen);
                 }
                 return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.TopLeft);
             }
@@ -101,7 +101,7 @@ namespace Sharelink.Infrastructure.Helpers
                 // With three streams, the bottom-left stream spans the whole bottom row.
                 if (count == 3)
                 {
-                    return new KeyValuePair<int, QuadrantPosition>(index, QuadrantPosition.BottomSplit);
+                    return new KeyValuePair<int, QuadrantPosition>(index, QuadrantPosition.Bottom);
                 }
                 return new KeyValuePair<int, QuadrantPosition>(index, QuadrantPosition.BottomLeft);
             }
@@ -112,7 +112,7 @@ namespace Sharelink.Infrastructure.Helpers
                 return new KeyValuePair<int, QuadrantPosition>(index, QuadrantPosition.BottomRight);
             }
             // Reached only if a coordinate is zero or below while the other is 5000 or more.
-            return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.All);
+            return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.FullScreen);
         }
         /// <summary>
         /// Returns one pair per port, pairing stream_id with a region, in input order; null or a
@@ -127,7 +127,7 @@ namespace Sharelink.Infrastructure.Helpers
                 switch (count)
                 {
                     case 1:
-                        result.Add(new KeyValuePair<int, QuadrantPosition>(videoPorts.FirstOrDefault().stream_id, QuadrantPosition.All));
+                        result.Add(new KeyValuePair<int, QuadrantPosition>(videoPorts.FirstOrDefault().stream_id, QuadrantPosition.FullScreen));
                         return result;
                     case 2:
                         // The port with the largest x goes right; on equal x, OrderBy keeps input
@@ -138,11 +138,11 @@ namespace Sharelink.Infrastructure.Helpers
                             var port = videoPorts.ElementAt(i);
                             if (port.stream_id == rightTopPort.stream_id)
                             {
-                                result.Add(new KeyValuePair<int, QuadrantPosition>(port.stream_id, QuadrantPosition.RightSplit));
+                                result.Add(new KeyValuePair<int, QuadrantPosition>(port.stream_id, QuadrantPosition.Right));
                             }
                             else
                             {
-                                result.Add(new KeyValuePair<int, QuadrantPosition>(port.stream_id, QuadrantPosition.LeftSplit));
+                                result.Add(new KeyValuePair<int, QuadrantPosition>(port.stream_id, QuadrantPosition.Left));
                             }
                         }
                         return result;
@@ -160,7 +160,7 @@ namespace Sharelink.Infrastructure.Helpers
                             }
                             else if (port.stream_id == rightBottomPort.stream_id)
                             {
-                                result.Add(new KeyValuePair<int, QuadrantPosition>(port.stream_id, QuadrantPosition.BottomSplit));
+                                result.Add(new KeyValuePair<int, QuadrantPosition>(port.stream_id, QuadrantPosition.Bottom));
                             }
                             else
                             {

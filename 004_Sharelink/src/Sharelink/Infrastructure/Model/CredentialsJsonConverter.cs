@@ -48,7 +48,7 @@ namespace Sharelink.Infrastructure.Model
                 }
                 if (!creds.RememberRole)
                 {
-                    creds.Role = Role.User;
+                    creds.Role = Role.None;
                 }
                 var json = JToken.FromObject(x);
                 if (json.Type == JTokenType.Object)
@@ -79,7 +79,7 @@ namespace Sharelink.Infrastructure.Model
             if (reader.TokenType != JsonToken.Null)
             {
                 var jo = JObject.Load(reader);
-                creds = new NetworkCredentials(string.Empty, string.Empty, string.Empty, string.Empty, Role.User);
+                creds = new NetworkCredentials(string.Empty, string.Empty, string.Empty, string.Empty, Role.None);
                 serializer.Populate(jo.CreateReader(), creds);
                 var mac = jo.SelectToken(creds.MacAddressProperty).ToString();
                 var user = jo.SelectToken(creds.UsernameProperty).ToString();

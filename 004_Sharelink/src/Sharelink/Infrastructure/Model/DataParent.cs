@@ -240,7 +240,7 @@ namespace Sharelink.Infrastructure.Model
             }
             catch (Exception ex)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, ex.Message);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, ex.Message);
                 return new List<SessionConnection>();
             }
         }
@@ -258,8 +258,8 @@ namespace Sharelink.Infrastructure.Model
             {
                 // This filter already removes PORTABLE_HDMI_IN, so hdmiInConn below is always null
                 // and the rename never runs.
-                var participants = sessionInfo.GetItems().OfType<SessionConnection>().Where(x => x.IsApproved && x.Type != ConnectionOriginType.PORTABLE_HDMI_IN);
-                var hdmiInConn = participants.Where(c=> c.Type == ConnectionOriginType.PORTABLE_HDMI_IN).FirstOrDefault();
+                var participants = sessionInfo.GetItems().OfType<SessionConnection>().Where(x => x.IsApproved && x.Type != ConnectionOriginType.hdmi_player);
+                var hdmiInConn = participants.Where(c=> c.Type == ConnectionOriginType.hdmi_player).FirstOrDefault();
                 if (hdmiInConn != null && hdmiInConn.Profile != null)
                 {
                     hdmiInConn.Profile.UserName = "HDMI Window";
@@ -268,7 +268,7 @@ namespace Sharelink.Infrastructure.Model
             }
             catch (Exception ex)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, ex.Message);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, ex.Message);
                 return new List<SessionConnection>();
             }
         }
@@ -283,7 +283,7 @@ namespace Sharelink.Infrastructure.Model
             {
                 return new List<SessionConnection>();
             }
-            var participants = sessionInfo.GetItems().OfType<SessionConnection>().Where(x => x.IsModerator && x.Type != ConnectionOriginType.PORTABLE_HDMI_IN);
+            var participants = sessionInfo.GetItems().OfType<SessionConnection>().Where(x => x.IsModerator && x.Type != ConnectionOriginType.hdmi_player);
             return participants;
         }
 
@@ -359,7 +359,7 @@ namespace Sharelink.Infrastructure.Model
             }
             catch (Exception ex)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, "Exception caught in DataParent.GetContents(): " + ex.Message);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, "Exception caught in DataParent.GetContents(): " + ex.Message);
                 return new List<Tuple<string, QuadrantPosition, ISessionStream>>();
             }
         }
@@ -374,7 +374,7 @@ namespace Sharelink.Infrastructure.Model
             var stream = sessionconnection.GetItems().OfType<ISessionStream>().Where(s => s.Id == streamId).FirstOrDefault();
             if (stream == null)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, "Error in GetStreamById(): could not find stream.");
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, "Error in GetStreamById(): could not find stream.");
                 return new KeyValuePair<string, ISessionStream>();
             }
             var connections = GetConnectedParticipantList();
@@ -399,7 +399,7 @@ namespace Sharelink.Infrastructure.Model
             }
             catch (Exception ex)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, ex.Message);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, ex.Message);
                 return string.Empty;
             }
         }
@@ -417,7 +417,7 @@ namespace Sharelink.Infrastructure.Model
             }
             catch (Exception ex)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, ex.Message);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, ex.Message);
                 return ConnectionOriginType.NONE;
             }
         }
@@ -428,11 +428,11 @@ namespace Sharelink.Infrastructure.Model
         /// A moderator gets any stream's URI. Any other role gets the URI only when the stream
         /// belongs to connectionId, and an empty string otherwise.
         /// </summary>
-        public string GetSelectedStreamURI(int tappedQuadrantIndex, int connectionId, Role role = Role.MODERATOR)
+        public string GetSelectedStreamURI(int tappedQuadrantIndex, int connectionId, Role role = Role.Moderator)
         {
             if (sessionstream != null && sessionstream.GetItems().OfType<ISessionVideoPorts>().Count() > 0)
             {
-                if (role == Role.MODERATOR)
+                if (role == Role.Moderator)
                 {
                     var stream = sessionconnection.GetItems().OfType<ISessionStream>().ElementAt(tappedQuadrantIndex - 1);
                     return stream?.AsyncUriTemplate;
@@ -457,13 +457,13 @@ namespace Sharelink.Infrastructure.Model
             {
                 switch (m)
                 {
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.ConnectionCreated:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.session_connections_details:
                         ISessionConnection connection = JsonConvert.DeserializeObject<SessionConnection>(valueToken);
                         if (connection.Id > 0)
                         {
                             // HDMI-in connections are always shown under the fixed name "HDMI
                             // Window", whatever name the server sends.
-                            if (connection.Type == ConnectionOriginType.PORTABLE_HDMI_IN)
+                            if (connection.Type == ConnectionOriginType.hdmi_player)
                             {
                                 var hdmiProfile = (connection as SessionConnection)?.Profile;
                                 if (hdmiProfile != null)
@@ -477,16 +477,16 @@ namespace Sharelink.Infrastructure.Model
                             sessionInfo.Add(connection);
                             OnConnectionUpdate(this, new ConnectionUpdateEventArgs
                             {
-                                ConnectionStatus = ParticipantConnectionStatus.PARTICIPANT_ADDED,
+                                ConnectionStatus = ParticipantConnectionStatus.ConnectionDataInitiated,
                             });
                         }
                         break;
 
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.ConnectionChanged:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.connection_changed:
                         SessionConnection sessionChangedConn = JsonConvert.DeserializeObject<SessionConnection>(valueToken);
                         if (sessionChangedConn.Id > 0)
                         {
-                            if (sessionChangedConn.Type == ConnectionOriginType.PORTABLE_HDMI_IN)
+                            if (sessionChangedConn.Type == ConnectionOriginType.hdmi_player)
                             {
                                 var changedProfile = sessionChangedConn?.Profile;
                                 if (changedProfile != null)
@@ -512,13 +512,13 @@ namespace Sharelink.Infrastructure.Model
                                 var participant = string.IsNullOrEmpty(sessionChangedConn.Profile.UserName)? "unknown": sessionChangedConn.Profile.UserName;
                                 OnConnectionUpdate(this, new ConnectionUpdateEventArgs
                                 {
-                                    ConnectionStatus = ParticipantConnectionStatus.PARTICIPANT_APPROVED,
+                                    ConnectionStatus = ParticipantConnectionStatus.Pending,
                                     ConnectionID = sessionChangedConn.Id,
                                     ConnectionAge = sessionChangedConn.Age,
                                     ParticipantName = participant
                                 });
 
-                                if(Locator.Current.ConnectDeviceService.Device.Credentials.Role == Role.MODERATOR)
+                                if(Locator.Current.ConnectDeviceService.Device.Credentials.Role == Role.Moderator)
                                 {
                                     // The moderator is notified of a participant joining
                                     var notification = new LocalNotification()
@@ -534,8 +534,8 @@ namespace Sharelink.Infrastructure.Model
                         }
                         break;
 
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.StreamConnectionCreated:
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.StreamConnectionChanged:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.session_streams_details:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.stream_changed:
                         ISessionStream sessionCurrentStream = JsonConvert.DeserializeObject<SessionStream>(valueToken);
                         if (sessionCurrentStream.Id > 0)
                         {
@@ -544,7 +544,7 @@ namespace Sharelink.Infrastructure.Model
                             // view refresh comes from the StreamVideoCreated batch. A changed
                             // stream raises StreamAdded only when it is approved and its video
                             // port exists and is unmuted.
-                            if (m != MessageType.StreamConnectionCreated && sessionCurrentStream.IsApproved)
+                            if (m != MessageType.session_streams_details && sessionCurrentStream.IsApproved)
                             {
                                 var videoPort = sessionstream.GetItems()
                                         .OfType<ISessionVideoPorts>().ToList().Where(v => v.stream_id == sessionCurrentStream.Id).FirstOrDefault();
@@ -555,8 +555,8 @@ namespace Sharelink.Infrastructure.Model
                         }
                         break;
 
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.StreamAudioCreated:
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.StreamAudioChanged:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.session_audio_port_details:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.audio_port_changed:
                         ISessionPort audiosessionCurrentStream = JsonConvert.DeserializeObject<SessionAudioPorts>(valueToken);
                         if (audiosessionCurrentStream.Id > 0)
                         {
@@ -564,8 +564,8 @@ namespace Sharelink.Infrastructure.Model
                         }
                         break;
 
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.StreamVideoCreated:
-                    case Sharelink.Data.Abstractions.Websocket.MessageType.StreamVideoChanged:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.session_video_port_details:
+                    case Sharelink.Data.Abstractions.Websocket.MessageType.video_port_changed:
                         ISessionPort sessionCurrentStreamvideo = JsonConvert.DeserializeObject<SessionVideoPorts>(valueToken);
                         if (sessionCurrentStreamvideo.Id > 0)
                         {
@@ -574,14 +574,14 @@ namespace Sharelink.Infrastructure.Model
                         break;
 
                     default:
-                        CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, "Deserialization Class does not exist.Please add a new case");
+                        CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, "Deserialization Class does not exist.Please add a new case");
                         break;
 
                 }
             }
             catch (Exception ex)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.Verbose, ex.Message);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Trace, ex.Message);
             }
         }
 
@@ -637,17 +637,17 @@ namespace Sharelink.Infrastructure.Model
             MessageType m = e.MessageType;
             switch (m)
             {
-                case MessageType.WebshareSession:
+                case MessageType.web_share_auth_mode:
                     WebShareAuthMode mode = WebShareAuthMode.None;
                     // When parsing fails, mode ends up as the enum's zero value, and that value is
                     // still assigned.
                     Enum.TryParse(e.GetValue<string>("id"), out mode);
                     WebShareAuthMode = mode;
                     break;
-                case MessageType.Webshare:
+                case MessageType.web_share_disabled:
                     IsWebShareDisabled = e.GetValue<bool>("id");
                     break;
-                case MessageType.ConnectionCreated:
+                case MessageType.session_connections_details:
                     if (this.sessionInfo == null)
                     {
                         this.sessionInfo = new SessionInfo();
@@ -669,7 +669,7 @@ namespace Sharelink.Infrastructure.Model
                         OnFullScreenUpdate(this, valueToken.Value<bool>());
                     }
                     break;
-                case MessageType.StreamConnectionCreated:
+                case MessageType.session_streams_details:
                     if (this.sessionconnection == null)
                     {
                         this.sessionconnection = new SessionConnection();
@@ -682,7 +682,7 @@ namespace Sharelink.Infrastructure.Model
                         }
                     }
                     break;
-                case MessageType.StreamAudioCreated:
+                case MessageType.session_audio_port_details:
                     if (this.sessionstream == null)
                     {
                         this.sessionstream = new SessionStream();
@@ -695,7 +695,7 @@ namespace Sharelink.Infrastructure.Model
                         }
                     }
                     break;
-                case MessageType.StreamVideoCreated:
+                case MessageType.session_video_port_details:
                     if (this.sessionstream == null)
                     {
                         this.sessionstream = new SessionStream();
@@ -711,7 +711,7 @@ namespace Sharelink.Infrastructure.Model
                         OnStreamChanged(this, new StreamChangedEventArgs(null, StreamChangedStatus.NONE));
                     }
                     break;
-                case MessageType.ConnectionChanged:
+                case MessageType.connection_changed:
                     if (this.sessionInfo == null)
                     {
                         this.sessionInfo = new SessionInfo();
@@ -729,7 +729,7 @@ namespace Sharelink.Infrastructure.Model
                                 // Returns from the handler for an unknown id, so no removal event
                                 // is raised.
                                 if (conn == null) return;
-                                if (conn.Type == ConnectionOriginType.PORTABLE_HDMI_IN)
+                                if (conn.Type == ConnectionOriginType.hdmi_player)
                                 {
                                     OnHdmiWindowUpdate(this, false);
                                 }
@@ -737,7 +737,7 @@ namespace Sharelink.Infrastructure.Model
                                 OnConnectionUpdate(this, new ConnectionUpdateEventArgs
                                 {
                                     ConnectionID = conn.Id,
-                                    ConnectionStatus = ParticipantConnectionStatus.PARTICIPANT_REMOVED,
+                                    ConnectionStatus = ParticipantConnectionStatus.Disconnected,
                                     ParticipantName = string.Empty
                                 });
                             }
@@ -748,7 +748,7 @@ namespace Sharelink.Infrastructure.Model
                         }
                     }
                     break;
-                case MessageType.ConnectionApproved:
+                case MessageType.connection_approved_notification:
                     {
                         if (message.TryGetValue("value", out valueToken))
                         {
@@ -767,14 +767,14 @@ namespace Sharelink.Infrastructure.Model
                             // the name falls back to "unknown".
                             OnConnectionUpdate(this, new ConnectionUpdateEventArgs
                             {
-                                ConnectionStatus = ParticipantConnectionStatus.PARTICIPANT_ACCEPTED,
+                                ConnectionStatus = ParticipantConnectionStatus.Approved,
                                 ConnectionID = cID,
                                 ParticipantName = !string.IsNullOrEmpty(connection?.Profile.UserName) ? connection?.Profile.UserName : "unknown"
                             });
                         }
                     }
                     break;
-                case MessageType.StreamConnectionChanged:
+                case MessageType.stream_changed:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         // An empty value marks a stream removal. Listeners get a placeholder
@@ -794,7 +794,7 @@ namespace Sharelink.Infrastructure.Model
                         }
                     }
                     break;
-                case MessageType.ConnectionNameChanged:
+                case MessageType.user_name_changed_notification:
                     {
                         if (message.TryGetValue("value", out valueToken) && message.TryGetValue("uri", out JToken uri)
                             && int.TryParse(uri?.Value<string>()?.Split('/')[3], out int cId))
@@ -806,7 +806,7 @@ namespace Sharelink.Infrastructure.Model
                             sessionConnection.Profile.UserName = name;
                             IConnectionUpdateEventArgs connectionUpdateEventArgs = new ConnectionUpdateEventArgs
                             {
-                                ConnectionStatus = ParticipantConnectionStatus.PARTICIPANT_NAME_CHANGED,
+                                ConnectionStatus = ParticipantConnectionStatus.ParticipantNameChanged,
                                 ConnectionID = cId,
                                 ParticipantName = name
                             };
@@ -815,7 +815,7 @@ namespace Sharelink.Infrastructure.Model
                     }
                     break;
 
-                case MessageType.HdmiName:
+                case MessageType.hdmi_details:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         // A fresh details object is created on every HdmiName message. The
@@ -833,7 +833,7 @@ namespace Sharelink.Infrastructure.Model
                         this.OnHdmiInDetailsUpdated(this, this.HdmiInDetails);
                     }
                     break;
-                case MessageType.HdmiStatus:
+                case MessageType.hdmi_status_notification:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         HDMI_In_Status status = default(HDMI_In_Status);
@@ -848,7 +848,7 @@ namespace Sharelink.Infrastructure.Model
                         this.OnHdmiInDetailsUpdated(this, this.HdmiInDetails);
                     }
                     break;
-                case MessageType.HdmiClientAppControl:
+                case MessageType.share_hdmi_enable_notification:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         Boolean en = valueToken.Value<Boolean>();
@@ -860,7 +860,7 @@ namespace Sharelink.Infrastructure.Model
                         this.OnHdmiInDetailsUpdated(this, this.HdmiInDetails);
                     }
                     break;
-                case MessageType.HdmiRename:
+                case MessageType.hdmi_name_notification:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         String name = valueToken.Value<String>();
@@ -896,7 +896,7 @@ namespace Sharelink.Infrastructure.Model
                     // from the socket, so no further messages are processed.
                     Dispose();
                     break;
-                case MessageType.StreamVideoChanged:
+                case MessageType.video_port_changed:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         // An empty value removes the video port. The id is taken from the last
@@ -916,7 +916,7 @@ namespace Sharelink.Infrastructure.Model
                     }
                     break;
 
-                case MessageType.StreamConnectionRouteToVideo:
+                case MessageType.stream_player_status_changed:
                     {
                         if (!message.TryGetValue("value", out valueToken))
                         {
@@ -950,7 +950,7 @@ namespace Sharelink.Infrastructure.Model
                         break;
                     }
 
-                case MessageType.StreamCount:
+                case MessageType.stream_count:
                 case MessageType.StreamCountIfFullScreenActive:
                     Int32 stream_update;
                     // A non-numeric count is ignored without raising anything.
@@ -960,7 +960,7 @@ namespace Sharelink.Infrastructure.Model
                     }
                     break;
                 
-                case MessageType.StreamCountPerConnectionModerator:
+                case MessageType.local_streams_count:
                     Int32 local_stream_update;
                     if (Int32.TryParse(message.Value<string>("value"), out local_stream_update))
                     {
@@ -968,7 +968,7 @@ namespace Sharelink.Infrastructure.Model
                     }
                     break;
 
-                case MessageType.StreamAudioChanged:
+                case MessageType.audio_port_changed:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         if (!valueToken.HasValues)
@@ -986,7 +986,7 @@ namespace Sharelink.Infrastructure.Model
                     }
                     break;
 
-                case MessageType.CurrentModeChanged:
+                case MessageType.access_mode_changed_notification:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         // Any mode string is forwarded to listeners, but only "moderated" also
@@ -994,7 +994,7 @@ namespace Sharelink.Infrastructure.Model
                         string modeChanged = message.GetValue("value").ToString();
                         if (modeChanged == "moderated")
                         {
-                            Locator.Current.ConnectDeviceService.Device.Model.AccessMode = AccessMode.MODERATED.ToString();
+                            Locator.Current.ConnectDeviceService.Device.Model.AccessMode = AccessMode.Moderated.ToString();
                         }
 
                         OnCurrentModeChanged(this, modeChanged);
@@ -1005,7 +1005,7 @@ namespace Sharelink.Infrastructure.Model
                         IDiscoveredDeviceViewModel device = Locator.Current.ConnectDeviceService.Device;
                         // Requests are ignored unless the device is in MODERATE_ON mode. The
                         // handler returns before anything is read from the message.
-                        if (device.Model.AccessMode != AccessMode.MODERATE_ON.ToString())
+                        if (device.Model.AccessMode != AccessMode.Moderated.ToString())
                         {
                             return;
                         }
@@ -1020,7 +1020,7 @@ namespace Sharelink.Infrastructure.Model
                                 // local user
                                 if (conectionId == device.ConnectionID)
                                 {
-                                    device.Credentials.Role = Role.MODERATOR;
+                                    device.Credentials.Role = Role.Moderator;
                                 }
                                 var connection = sessionInfo.GetItems().OfType<SessionConnection>().Where(x => x.Id == conectionId).FirstOrDefault();
                                 if (connection == null)
@@ -1032,7 +1032,7 @@ namespace Sharelink.Infrastructure.Model
                         }
                     }
                     break;
-                case MessageType.MemberVideoMute:
+                case MessageType.video_port_mute_notification:
                     {
                         if (message.TryGetValue("value", out valueToken) && message.TryGetValue("uri", out JToken uri)
                             && int.TryParse(uri?.Value<string>()?.Split('/').ElementAt(4), out int vId))
@@ -1061,7 +1061,7 @@ namespace Sharelink.Infrastructure.Model
                         }
                     }
                     break;
-                case MessageType.MemberVideoNewPosition:
+                case MessageType.coordinate_Changed_Notification:
                     {
                         if (message.TryGetValue("value", out valueToken) && message.TryGetValue("uri", out JToken uri)
                             && Int32.TryParse(uri?.Value<string>()?.Split('/').ElementAt(4), out int vId))

@@ -338,15 +338,15 @@ namespace Sharelink.Infrastructure.Model
                 switch (confirmMode)
                 {
                     case 0:
-                        return ConfirmationMode.CONFIRM_MODE_NONE;
+                        return ConfirmationMode.None;
                     case 1:
-                        return ConfirmationMode.CONFIRM_MODE_SET;
+                        return ConfirmationMode.Fixed;
                     case 2:
-                        return ConfirmationMode.CONFIRM_MODE_REQUIRED;
+                        return ConfirmationMode.Random;
                     case 3:
-                        return ConfirmationMode.CONFIRM_MODE_MODERATED;
+                        return ConfirmationMode.ELSPin;
                     default:
-                        return ConfirmationMode.CONFIRM_MODE_NONE;
+                        return ConfirmationMode.None;
                 }
             }
         }
@@ -365,8 +365,8 @@ namespace Sharelink.Infrastructure.Model
         /// Indicates whther the device is in an Access Mode that will require moderation to present.
         /// </summary>
         [JsonIgnore]
-        public bool IsModerated => AccessModeEnum.Has(Sharelink.Data.Abstractions.Enums.AccessMode.ACCESS_MODE_REQUIRED) ||
-                                   AccessModeEnum.Has(Sharelink.Data.Abstractions.Enums.AccessMode.ACCESS_MODE_MODERATED);
+        public bool IsModerated => AccessModeEnum.Has(Sharelink.Data.Abstractions.Enums.AccessMode.RuntimeModerated) ||
+                                   AccessModeEnum.Has(Sharelink.Data.Abstractions.Enums.AccessMode.Moderated);
 
         /// <summary>
         /// Returns an appropriate display value for string. 
@@ -462,7 +462,7 @@ namespace Sharelink.Infrastructure.Model
         /// <summary>
         /// PresentationMode
         /// </summary>
-        private string _presentationMode = Sharelink.Data.Abstractions.Enums.PresentationMode.PRESENTATION_MODE_CLOSED.ToString();
+        private string _presentationMode = Sharelink.Data.Abstractions.Enums.PresentationMode.Disabled.ToString();
 
         /// <inheritdoc />
         [JsonIgnore]
@@ -479,7 +479,7 @@ namespace Sharelink.Infrastructure.Model
         /// <summary>
         /// AccessMode
         /// </summary>
-        private string _accessMode = Sharelink.Data.Abstractions.Enums.AccessMode.ACCESS_MODE_OPEN.ToString();
+        private string _accessMode = Sharelink.Data.Abstractions.Enums.AccessMode.Open.ToString();
 
         /// <inheritdoc />
         public string AccessMode
@@ -501,7 +501,7 @@ namespace Sharelink.Infrastructure.Model
         {
             get
             {
-                AccessMode accessMode = Sharelink.Data.Abstractions.Enums.AccessMode.ACCESS_MODE_OPEN;
+                AccessMode accessMode = Sharelink.Data.Abstractions.Enums.AccessMode.Open;
 
                 // On a failed parse TryParse sets the out value to the enum default, not the OPEN
                 // value assigned above, so unknown text gives default(AccessMode).
@@ -709,7 +709,7 @@ namespace Sharelink.Infrastructure.Model
                 // following tick.
                 StopTimer();
                 string msg = $"Device at '{IPAddress}' has EXPIRED!. The elapsed time at expiration is '{GetElapsedTime()}'";
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.WARN, msg);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Warning, msg);
 
                 OnDeviceTimeout(this, this);
             }

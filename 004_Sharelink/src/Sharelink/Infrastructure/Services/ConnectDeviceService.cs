@@ -151,7 +151,7 @@ namespace Sharelink.Infrastructure.Services
         /// <param name="e">E.</param>
         private void _connectWizardVM_DialogChangeRequest(object sender, DialogChangeType e)
         {
-            if (e == DialogChangeType.Closing)
+            if (e == DialogChangeType.Close)
             {
                 if (_isConnectableCancellationTokenSource != null)
                 {
@@ -190,11 +190,11 @@ namespace Sharelink.Infrastructure.Services
                 Device.Model.ConnectionCount = "0";
                 Device.Model.AccessMode = "Moderated";
                 Device.Model.Firmware = "1.00";
-                ConnectWizardVM.SetView(ConnectWizardViewType.Roles);
+                ConnectWizardVM.SetView(ConnectWizardViewType.PAGE_ROLE);
                 return await Task.FromResult(true);
             }
             Device.Model.Firmware = "1.00";
-            return await Connect(ConnectWizardViewType.Tap, Device);
+            return await Connect(ConnectWizardViewType.NONE, Device);
         }
        
 
@@ -240,21 +240,21 @@ namespace Sharelink.Infrastructure.Services
             Device = device;
             switch (connectWizardViewType)
             {
-                case ConnectWizardViewType.Tap:
+                case ConnectWizardViewType.NONE:
                     await _getFWSettingsHttpClient.RefreshAsync(Device);
                     return await ConnectFromTaps();
-                case ConnectWizardViewType.None:
+                case ConnectWizardViewType.CONNECT_WITHOUT_UDP_DATA:
                     return await ConnectWithoutUDPData();
-                case ConnectWizardViewType.Default:
+                case ConnectWizardViewType.DEFAULT:
                     await _getFWSettingsHttpClient.RefreshAsync(Device);
                     return await ConnectFromDefault();
-                case ConnectWizardViewType.Roles:
+                case ConnectWizardViewType.PAGE_ROLE:
                     return await ConnectFromRoleView();
-                case ConnectWizardViewType.Password:
+                case ConnectWizardViewType.PAGE_PASSWORD:
                     return await ConnectFromPasswordView();
-                case ConnectWizardViewType.AccessCode:
+                case ConnectWizardViewType.PAGE_ACCESSCODE:
                     return await ConnectFromAccessCodeView();
-                case ConnectWizardViewType.AddDevice:
+                case ConnectWizardViewType.PAGE_ADD_DEVICE:
                     return await ConnectFromAddDeviceView();
             }
             return connected;
@@ -267,7 +267,7 @@ namespace Sharelink.Infrastructure.Services
         public async Task AddManualDevice()
         {
             Device = CreateManulDevice();
-            ConnectWizardVM.SetView(ConnectWizardViewType.AddDevice);
+            ConnectWizardVM.SetView(ConnectWizardViewType.PAGE_ADD_DEVICE);
 
             await Task.Delay(1);
         }
@@ -279,7 +279,7 @@ namespace Sharelink.Infrastructure.Services
         /// <returns>The manul device.</returns>
         public IDiscoveredDeviceViewModel CreateManulDevice()
         {
-            var connectProperty = ConnectProperty.IpAddress;
+            var connectProperty = ConnectProperty.IPAddress;
             var discoveredDvice = CrossUtility.Current.CreateDiscoveredDevice(null);
             discoveredDvice.MacAddress = CrossUtility.Current.Network.CreateMacAddress();
             var device = CrossUtility.Current.CreateDiscoveredDeviceViewModel(discoveredDvice);
@@ -347,14 +347,14 @@ namespace Sharelink.Infrastructure.Services
         /// <param name="device">Device.</param>
         private ConnectWizardViewType GetPageId(IDiscoveredDeviceViewModel device)
         {
-            var nextPage = ConnectWizardViewType.Tap;
-            var currentPage = ConnectWizardVM?.CurrentView ?? ConnectWizardViewType.Tap;
+            var nextPage = ConnectWizardViewType.NONE;
+            var currentPage = ConnectWizardVM?.CurrentView ?? ConnectWizardViewType.NONE;
             switch (device.ConnectStatus)
             {
                 case ConnectStatus.InvalidPassword:
                 case ConnectStatus.ForceModerateapproval:
                     ConnectWizardVM.SetErrorMessage("Invalid Password. Try Again.");
-                    nextPage = ConnectWizardViewType.Password;
+                    nextPage = ConnectWizardViewType.PAGE_PASSWORD;
                     break;
                 case ConnectStatus.InvalidAccessCode:
                 case ConnectStatus.InvalidCode:
@@ -366,28 +366,28 @@ namespace Sharelink.Infrastructure.Services
                     else
                     {
                         ConnectWizardVM.SetErrorMessage("Invalid Access Code. Try Again.");
-                        nextPage = ConnectWizardViewType.AccessCode;
+                        nextPage = ConnectWizardViewType.PAGE_ACCESSCODE;
                     }
                     break;
                 case ConnectStatus.IncompatibleHardware:
-                    if (currentPage == ConnectWizardViewType.AccessCode || currentPage == ConnectWizardViewType.Roles)
+                    if (currentPage == ConnectWizardViewType.PAGE_ACCESSCODE || currentPage == ConnectWizardViewType.PAGE_ROLE)
                     {
-                        nextPage = ConnectWizardViewType.IncompatibleHardware;
+                        nextPage = ConnectWizardViewType.PAGE_CONNECTION_ERROR;
                     }
                     else
                     {
                         nextPage = currentPage;
                     }
                     break;
-                case ConnectStatus.MaximumConnectionsExceeded:
+                case ConnectStatus.MaxCount:
                     ConnectWizardVM.SetErrorMessage("The maximum number of connections has been exceeded.");
-                    nextPage = ConnectWizardViewType.IncompatibleHardware;
+                    nextPage = ConnectWizardViewType.PAGE_CONNECTION_ERROR;
                     break;
-                case ConnectStatus.ConnectionFailed:
+                case ConnectStatus.Error:
                 case ConnectStatus.IPTableError:
-                case ConnectStatus.UnknownFailure:
+                case ConnectStatus.UnknownError:
                 case ConnectStatus.None:
-                    nextPage = ConnectWizardViewType.IncompatibleHardware;
+                    nextPage = ConnectWizardViewType.PAGE_CONNECTION_ERROR;
                     break;
                 case ConnectStatus.InvalidPort:
                     nextPage = ConnectWizardViewType.SlaveDevice;
@@ -431,7 +431,7 @@ namespace Sharelink.Infrastructure.Services
         {
             get
             {
-                return string.Compare(Device?.PresentationMode, PresentationMode.LockedOut.ToString(), true) == 0;
+                return string.Compare(Device?.PresentationMode, PresentationMode.Continuous.ToString(), true) == 0;
             }
         }
         #endregion
@@ -472,9 +472,9 @@ namespace Sharelink.Infrastructure.Services
 			if (!Device.Credentials.ShouldRemember)
             {
                 CheckShoudRemeberBeforeConnecting();
-                if (Device.Model.IsModerated && Device.Credentials.Role == Role.Unknown) 
+                if (Device.Model.IsModerated && Device.Credentials.Role == Role.None) 
                 {
-                    ConnectWizardVM.SetView(ConnectWizardViewType.Roles);
+                    ConnectWizardVM.SetView(ConnectWizardViewType.PAGE_ROLE);
                 }
                 else
                 {
@@ -496,9 +496,9 @@ namespace Sharelink.Infrastructure.Services
             }
             else
             {
-                if (Device.Model.IsModerated && Device.Credentials.Role == Role.Unknown)
+                if (Device.Model.IsModerated && Device.Credentials.Role == Role.None)
                 {
-                    ConnectWizardVM.SetView(ConnectWizardViewType.Roles);
+                    ConnectWizardVM.SetView(ConnectWizardViewType.PAGE_ROLE);
                 }
                 else
                 {
@@ -513,17 +513,17 @@ namespace Sharelink.Infrastructure.Services
                         SuggestedDestinationPageIndex = GetPageId(Device);
                         ConnectWizardVM.SetView(SuggestedDestinationPageIndex);
 
-                        if (SuggestedDestinationPageIndex == ConnectWizardViewType.Password && Device.Credentials.RememberPassword && !string.IsNullOrEmpty(Device.Credentials.Password))
+                        if (SuggestedDestinationPageIndex == ConnectWizardViewType.PAGE_PASSWORD && Device.Credentials.RememberPassword && !string.IsNullOrEmpty(Device.Credentials.Password))
                         {
                             ConnectWizardVM.SetErrorMessage("Configuration has changed. Please re-enter credentials.");
                             ConnectWizardVM.SetCheckBoxText("Update Password");
                         }
-                        else if (SuggestedDestinationPageIndex == ConnectWizardViewType.Password && Device.Credentials.RememberPassword && string.IsNullOrEmpty(Device.Credentials.Password))
+                        else if (SuggestedDestinationPageIndex == ConnectWizardViewType.PAGE_PASSWORD && Device.Credentials.RememberPassword && string.IsNullOrEmpty(Device.Credentials.Password))
                         {
                             Device.Credentials.RememberPassword = false;
     
                         }
-                        else if (SuggestedDestinationPageIndex == ConnectWizardViewType.AccessCode && Device.Credentials.RememberAccesscode && !string.IsNullOrEmpty(Device.Credentials.AccessCode) && oldConnectWizardViewType != ConnectWizardViewType.AccessCode)
+                        else if (SuggestedDestinationPageIndex == ConnectWizardViewType.PAGE_ACCESSCODE && Device.Credentials.RememberAccesscode && !string.IsNullOrEmpty(Device.Credentials.AccessCode) && oldConnectWizardViewType != ConnectWizardViewType.PAGE_ACCESSCODE)
                         {
                             if (CrossDeviceInfo.Current.Platform == Platform.Android || CrossDeviceInfo.Current.Platform == Platform.iOS)
                             {
@@ -540,9 +540,9 @@ namespace Sharelink.Infrastructure.Services
                                 ConnectWizardVM.SetCheckBoxText("Update Code");
                             }
                         }
-                        else if (SuggestedDestinationPageIndex == ConnectWizardViewType.IncompatibleHardware)
+                        else if (SuggestedDestinationPageIndex == ConnectWizardViewType.PAGE_CONNECTION_ERROR)
                         {
-                            ConnectWizardVM.SetView(ConnectWizardViewType.IncompatibleHardware);
+                            ConnectWizardVM.SetView(ConnectWizardViewType.PAGE_CONNECTION_ERROR);
                         }
                     }
                     else
@@ -597,9 +597,9 @@ namespace Sharelink.Infrastructure.Services
         private void CheckShoudRemeberBeforeConnecting()
         {
 			ConnectWizardViewType oldConnectWizardViewType = ConnectWizardVM.CurrentView;
-            if (!Device.Credentials.ShouldRemember && oldConnectWizardViewType == ConnectWizardViewType.Tap)
+            if (!Device.Credentials.ShouldRemember && oldConnectWizardViewType == ConnectWizardViewType.NONE)
             {
-                Device.Credentials.Role = Role.Unknown;
+                Device.Credentials.Role = Role.None;
                 Device.Credentials.AccessCode = string.Empty;
                 Device.Credentials.Password = string.Empty;
             }
@@ -735,13 +735,13 @@ namespace Sharelink.Infrastructure.Services
                         }
                         else
                         {
-                            ConnectWizardVM.SetView(ConnectWizardViewType.AccessCode);
+                            ConnectWizardVM.SetView(ConnectWizardViewType.PAGE_ACCESSCODE);
                         }
                         break;
                     case ConnectStatus.None:
-                    case ConnectStatus.ConnectionFailed:
+                    case ConnectStatus.Error:
                     case ConnectStatus.IPTableError:
-                    case ConnectStatus.UnknownFailure:
+                    case ConnectStatus.UnknownError:
                         ConnectWizardVM.SetErrorMessage("Connection Unsuccessful");
                         break;
                 }
@@ -802,7 +802,7 @@ namespace Sharelink.Infrastructure.Services
                     Device.Credentials.HostName = string.Empty;
                     return await Task.FromResult(false);
                 }
-                var newConnectProperty = ConnectProperty.IpAddress;
+                var newConnectProperty = ConnectProperty.IPAddress;
                 var isIpV4Address = CrossUtility.Current.Network.IP.LooksLikeAnIPv4Address(Device.Credentials.HostName);
                 if (isIpV4Address)
                 {
@@ -900,7 +900,7 @@ namespace Sharelink.Infrastructure.Services
             {
                 NoConnectionButDeviceAdded(); 
             }
-            if(Device.ConnectProperty == ConnectProperty.IpAddress && e.Model.IPAddress != Device.Credentials.HostName)
+            if(Device.ConnectProperty == ConnectProperty.IPAddress && e.Model.IPAddress != Device.Credentials.HostName)
                 return;
             if (Device.ConnectProperty == ConnectProperty.Hostname && e.Model.HostName != Device.Credentials.HostName)
                 return;
@@ -934,9 +934,9 @@ namespace Sharelink.Infrastructure.Services
                     NoConnectionButDeviceAdded();
                 }
                 else if (Device.ConnectStatus == ConnectStatus.None ||
-                         Device.ConnectStatus == ConnectStatus.ConnectionFailed ||
+                         Device.ConnectStatus == ConnectStatus.Error ||
                          Device.ConnectStatus == ConnectStatus.IPTableError ||
-                         Device.ConnectStatus == ConnectStatus.UnknownFailure)
+                         Device.ConnectStatus == ConnectStatus.UnknownError)
                 {
                     NoConnectionButDeviceAdded();
                 }

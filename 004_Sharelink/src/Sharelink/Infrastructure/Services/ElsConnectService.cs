@@ -461,7 +461,7 @@ namespace Sharelink.Infrastructure.Services
         {
             var newSocket = sender as IWebSocketWrapper;
 
-            if (newSocket.ConnectStatus != ConnectStatus.Success)
+            if (newSocket.ConnectStatus != ConnectStatus.Connected)
             {
                 return;
             }
@@ -623,10 +623,10 @@ namespace Sharelink.Infrastructure.Services
             //  Username, e.g. moderator or participant is set by switch statement below
             switch (c.Role)
             {
-                case Role.Guest:
+                case Role.Participant:
                     {
                         c.Username = "participant";
-                        this.activeDevice.Credentials.Role = Role.Guest;
+                        this.activeDevice.Credentials.Role = Role.Participant;
                     }
                     break;
 
@@ -636,7 +636,7 @@ namespace Sharelink.Infrastructure.Services
                         {
                             //  This is to mitigate 'Moderator Enabled' = False scenarios
                             c.Username = "participant";
-                            this.activeDevice.Credentials.Role = Role.Guest;
+                            this.activeDevice.Credentials.Role = Role.Participant;
                         }
                         else
                         {
@@ -652,7 +652,7 @@ namespace Sharelink.Infrastructure.Services
                         {
                             //  We've quit using this username, but keep a consistency with websocket/guest = 'participant'
                             c.Username = "participant";
-                            this.activeDevice.Credentials.Role = Role.Guest;
+                            this.activeDevice.Credentials.Role = Role.Participant;
                         }
                         else if (string.IsNullOrEmpty(c.Password))
                         {
@@ -666,7 +666,7 @@ namespace Sharelink.Infrastructure.Services
                 default:
                     {
                         c.Username = "participant";
-                        this.activeDevice.Credentials.Role = Role.Guest;
+                        this.activeDevice.Credentials.Role = Role.Participant;
                     }
                     break;
             }
@@ -674,7 +674,7 @@ namespace Sharelink.Infrastructure.Services
             this.init();
             // Records whether the winning endpoint was an IPv4 address or a name, for the active
             // device.
-            this.ConnectIdentity = Sharelink.Plugin.Utility.CrossUtility.Current.Network.IP.LooksLikeAnIPv4Address(host) ? ConnectProperty.IpAddress : ConnectProperty.Hostname;
+            this.ConnectIdentity = Sharelink.Plugin.Utility.CrossUtility.Current.Network.IP.LooksLikeAnIPv4Address(host) ? ConnectProperty.IPAddress : ConnectProperty.Hostname;
             this.activeDevice.ConnectProperty = this.ConnectIdentity;
             // Counted before the open, so failed opens count toward the limit too.
             this.ConnectAttemptCount++;

@@ -13,7 +13,7 @@ namespace Sharelink.Infrastructure.ViewModels
         public abstract int Value { get; set; }
 
         string _text = string.Empty;
-        AccessKeyCodeType _accessKeyCode = AccessKeyCodeType.NOCODE;
+        AccessKeyCodeType _accessKeyCode = AccessKeyCodeType.None;
 
         #region Constructors
         public AccessCodeKeyButtonViewModel(int v, ICommand cmd)
@@ -75,40 +75,40 @@ namespace Sharelink.Infrastructure.ViewModels
             switch (value)
             {
                 case 0:
-                    AccessKeyCode = AccessKeyCodeType.ZERO;
+                    AccessKeyCode = AccessKeyCodeType.Zero;
                     break;
                 case 1:
-                    AccessKeyCode = AccessKeyCodeType.ONE;
+                    AccessKeyCode = AccessKeyCodeType.One;
                     break;
                 case 2:
-                    AccessKeyCode = AccessKeyCodeType.TWO;
+                    AccessKeyCode = AccessKeyCodeType.Two;
                     break;
                 case 3:
-                    AccessKeyCode = AccessKeyCodeType.THREE;
+                    AccessKeyCode = AccessKeyCodeType.Three;
                     break;
                 case 4:
-                    AccessKeyCode = AccessKeyCodeType.FOUR;
+                    AccessKeyCode = AccessKeyCodeType.Four;
                     break;
                 case 5:
-                    AccessKeyCode = AccessKeyCodeType.FIVE;
+                    AccessKeyCode = AccessKeyCodeType.Five;
                     break;
                 case 6:
-                    AccessKeyCode = AccessKeyCodeType.SIX;
+                    AccessKeyCode = AccessKeyCodeType.Six;
                     break;
                 case 7:
-                    AccessKeyCode = AccessKeyCodeType.SEVEN;
+                    AccessKeyCode = AccessKeyCodeType.Seven;
                     break;
                 case 8:
-                    AccessKeyCode = AccessKeyCodeType.EIGHT;
+                    AccessKeyCode = AccessKeyCodeType.Eight;
                     break;
                 case 9:
-                    AccessKeyCode = AccessKeyCodeType.NINE;
+                    AccessKeyCode = AccessKeyCodeType.Nine;
                     break;
                 case 10:
-                    AccessKeyCode = AccessKeyCodeType.DELETE;
+                    AccessKeyCode = AccessKeyCodeType.Delete;
                     break;
                 case 11:
-                    AccessKeyCode = AccessKeyCodeType.DONE;
+                    AccessKeyCode = AccessKeyCodeType.Cancel;
                     break;
                 default:
                     throw new System.InvalidOperationException("No AccessKeyCodeType defined in the 'IAccessCodeButton' interface");

@@ -36,7 +36,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     // was current when the attempt started.
                     var connResponse = Response;
                     SubscribeToEvents();
-                    var success = await Device.Connect(password, Password, AccessCode, Role.User, 7500);
+                    var success = await Device.Connect(password, Password, AccessCode, Role.None, 7500);
                     connResponse.Success = success;
                     await CanVerifyManualAddDeviceStatus();
                     if (Response.Success)
@@ -68,7 +68,7 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         IDiscoveredDeviceViewModel CreateManulDevice()
         {
-            var connectProperty = ConnectProperty.IpAddress;
+            var connectProperty = ConnectProperty.IPAddress;
             var model = new DiscoveredDevice { MacAddress = CrossUtility.Current.Network.CreateMacAddress() };
 
             if (CrossUtility.Current.Network.IP.LooksLikeAnIPv4Address(HostName))

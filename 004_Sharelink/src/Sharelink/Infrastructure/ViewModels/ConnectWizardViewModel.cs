@@ -217,7 +217,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 {
                     _isConnectWizardVisible = value;
                     RaisePropertyChanged(() => IsConnectWizardVisible);
-                    OnShowDialogRequired(this, value ? DialogChangeType.ShowModal : DialogChangeType.DismissModal);
+                    OnShowDialogRequired(this, value ? DialogChangeType.Open : DialogChangeType.Close);
                 }
             }
         }
@@ -315,15 +315,15 @@ namespace Sharelink.Infrastructure.ViewModels
             // current view is Role, Password or AccessCode.
             switch(CurrentView)
             {
-                case ConnectWizardViewType.Role:
+                case ConnectWizardViewType.PAGE_ROLE:
                     Device.Credentials.Role = Role.None;
                     Device.Credentials.RememberRole = false;
                     break;
-                case ConnectWizardViewType.Password:
+                case ConnectWizardViewType.PAGE_PASSWORD:
                     Device.Credentials.Password = "";
                     Device.Credentials.RememberPassword = false;
                     break;
-                case ConnectWizardViewType.AccessCode:
+                case ConnectWizardViewType.PAGE_ACCESSCODE:
                     Device.Credentials.AccessCode = "";
                     Device.Credentials.RememberAccesscode = false;
                     break;
@@ -332,12 +332,12 @@ namespace Sharelink.Infrastructure.ViewModels
             // In the Waiting view the device has already been asked for access. The connection is
             // deleted on the device, and the flag stops OnConnectionStatus from showing the
             // resulting logout or decline as an unexpected end.
-            if (CurrentView == ConnectWizardViewType.Waiting && Device != null && Device.Socket != null)
+            if (CurrentView == ConnectWizardViewType.PAGE_WAITING_FOR_APPROVAL && Device != null && Device.Socket != null)
             {
                 _connectionClosedByUser = true;
                 Device.Socket.SendMessage(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.DeleteConnection(Device.Socket.ConnectionID), true);
             }
-            if (CurrentView == ConnectWizardViewType.ManualConnect)
+            if (CurrentView == ConnectWizardViewType.PAGE_ADD_DEVICE)
             {
                 // Stops the manual device search that the ManualConnect view started.
                 Locator.Current.ConnectDeviceService.StopWaitingManuallyDevice(false);
@@ -360,7 +360,7 @@ namespace Sharelink.Infrastructure.ViewModels
             // Resetting the attempts makes the next wizard session start counting from zero.
             ConnectAttempts = 0;
             IsConnectWizardVisible = false;
-            CurrentView = ConnectWizardViewType.None;
+            CurrentView = ConnectWizardViewType.NONE;
         }
 
         public void SetViewTitle(string title)
@@ -372,7 +372,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             // Opening the manual connect view marks the session as adding a new device. This stays
             // set until DoneConnectWizard resets it.
-            if (connectWizardViewType == ConnectWizardViewType.ManualConnect)
+            if (connectWizardViewType == ConnectWizardViewType.PAGE_ADD_DEVICE)
             {
                 IsUserTryingToAddDevice = true; 
             }
@@ -386,12 +386,12 @@ namespace Sharelink.Infrastructure.ViewModels
                 ConnectAttempts = 0;
                 switch (connectWizardViewType)
                 {
-                    case ConnectWizardViewType.Role:
+                    case ConnectWizardViewType.PAGE_ROLE:
                         SetErrorMessage("");
                         ConnectWizardTitle = "SELECT ROLE";
                         SetCheckBoxText("Remember Role");
                         break;
-                    case ConnectWizardViewType.Password:
+                    case ConnectWizardViewType.PAGE_PASSWORD:
                         SetErrorMessage("");
                         SetCheckBoxText("Remember Password");
 
@@ -411,21 +411,21 @@ namespace Sharelink.Infrastructure.ViewModels
                         }
 
                         break;
-                    case ConnectWizardViewType.AccessCode:
+                    case ConnectWizardViewType.PAGE_ACCESSCODE:
                         SetErrorMessage("");
                         SetCheckBoxText("Remember Code");
                         ConnectWizardTitle = "ENTER CODE";
                         break;
-                    case ConnectWizardViewType.ManualConnect:
+                    case ConnectWizardViewType.PAGE_ADD_DEVICE:
                         SetErrorMessage("");
                         ConnectWizardTitle = "ADD A SHARELINK PRO";
                         break;
                     // The Error view keeps the current message, because SwitchViewWithErrorMessage
                     // sets it after SetView.
-                    case ConnectWizardViewType.Error:
+                    case ConnectWizardViewType.PAGE_CONNECTION_ERROR:
                         ConnectWizardTitle = "CONNECTION ERROR";
                         break;
-                    case ConnectWizardViewType.Waiting:
+                    case ConnectWizardViewType.PAGE_WAITING_FOR_APPROVAL:
                         SetErrorMessage("");
                         // Credentials are saved when the user reaches Waiting, because by then
                         // they have been submitted to the device.

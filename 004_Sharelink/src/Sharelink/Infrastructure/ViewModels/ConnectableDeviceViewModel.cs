@@ -84,7 +84,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     // the call update Response.ConnectStatus and Error.
                     SubscribeToEvents();
                     var connResponse = Response;
-                    var success = await Device.Connect(role, Password, Device.Credentials.RememberAccesscode ? Device.Credentials.AccessCode : string.Empty, Role.User, 7500);
+                    var success = await Device.Connect(role, Password, Device.Credentials.RememberAccesscode ? Device.Credentials.AccessCode : string.Empty, Role.None, 7500);
                     connResponse.Success = success;
                     // Runs after the connect result is stored, because it reads Response.Success
                     // and the status set by the event handlers.
@@ -167,8 +167,8 @@ namespace Sharelink.Infrastructure.ViewModels
                 // Every failed attempt disconnects before the status is inspected.
                 await Device.Disconnect(false);
 
-                if (Response.ConnectStatus == ConnectStatus.MissingCredentials ||
-                    Response.ConnectStatus == ConnectStatus.ForbiddenPassword ||
+                if (Response.ConnectStatus == ConnectStatus.PasswordRequired ||
+                    Response.ConnectStatus == ConnectStatus.InvalidPassword ||
                     Response.ConnectStatus == ConnectStatus.DeviceClosingConnection ||
                     Response.ConnectStatus == ConnectStatus.Unauthorized)
                 {
@@ -188,7 +188,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     return await Task.FromResult(false);
                 }
                 else if (Response.ConnectStatus == ConnectStatus.Timeout ||
-                    Response.ConnectStatus == ConnectStatus.HostNotFound ||
+                    Response.ConnectStatus == ConnectStatus.DNSLookupFailure ||
                     Response.ConnectStatus == ConnectStatus.InvalidParameter ||
                     Response.ConnectStatus == ConnectStatus.BadRequest)
                 {
@@ -346,10 +346,10 @@ namespace Sharelink.Infrastructure.ViewModels
 
             switch (e.ConnectStatus)
             {
-                case ConnectStatus.MissingCredentials:
+                case ConnectStatus.PasswordRequired:
                     Message = "Password required. Try again.";
                     break;
-                case ConnectStatus.ForbiddenPassword:
+                case ConnectStatus.InvalidPassword:
                     Message = "Invalid Password. Try Again.";
                     break;
             }

@@ -80,7 +80,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    CrossUtility.Current.DebugLogger.Trace(LogLevel.Exception, ex.Message, "InitConnectedParticipantsList");
+                    CrossUtility.Current.DebugLogger.Trace(LogLevel.Error, ex.Message, "InitConnectedParticipantsList");
                 }
                 
             }
@@ -115,7 +115,7 @@ namespace Sharelink.Infrastructure.ViewModels
                         }
                     }
                 }
-                else if (e.ConnectionStatus == ParticipantConnectionStatus.Name_Change)
+                else if (e.ConnectionStatus == ParticipantConnectionStatus.ParticipantNameChanged)
                 {
                     // A name change for an unlisted connection is ignored.
                     if (participant != null)

@@ -55,7 +55,7 @@ namespace Sharelink.Infrastructure.ViewModels
             // leaving. Role falls back to Observer.
             if (this.DiscoveredDevice?.Credentials.RememberRole == false)
             {
-                DiscoveredDevice.Credentials.Role = Role.Observer;
+                DiscoveredDevice.Credentials.Role = Role.None;
             }
 
             if (DiscoveredDevice?.Credentials.RememberPassword == false)
@@ -126,7 +126,7 @@ namespace Sharelink.Infrastructure.ViewModels
             }
         }
 
-        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.Disconnect;
+        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.Device;
 
         public override async Task StopSharing(ShareContentType c)
         {

@@ -19,7 +19,7 @@ namespace Sharelink.Infrastructure.ViewModels
             this.Title = "DISCONNECT FROM DEVICE";
         }
 
-        public override ShareActionType ShareableType => ShareActionType.DisconnectFromDevice;
+        public override ShareActionType ShareableType => ShareActionType.DisconnectMyDeviceFromSession;
 
         public async Task Stop(ShareContentType t)
         {

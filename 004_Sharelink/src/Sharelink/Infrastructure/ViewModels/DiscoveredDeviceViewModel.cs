@@ -90,8 +90,8 @@ namespace Sharelink.Infrastructure.ViewModels
             {
                 // Acts as a toggle on the default flag. The change is saved right away.
                 Parent.SetAsDefault(this,
-                    Relationship.Has(DiscoveryRelationshipFlags.DefaultDevice) ? 
-                    DiscoveryRelationshipAction.RemoveDefault : DiscoveryRelationshipAction.SetDefault);
+                    Relationship.Has(DiscoveryRelationshipFlags.Default) ? 
+                    DiscoveryRelationshipAction.Remove : DiscoveryRelationshipAction.Add);
 
                 Parent.SaveSettings();
             });
@@ -353,7 +353,7 @@ namespace Sharelink.Infrastructure.ViewModels
             
             // A device flagged reachable or unreachable always shows the password-protected
             // profile and no badge, whatever its connection count.
-            if (Relationship.Has(DiscoveryRelationshipFlags.Unreachable) || Relationship.Has(DiscoveryRelationshipFlags.Reachable))
+            if (Relationship.Has(DiscoveryRelationshipFlags.NotReachable) || Relationship.Has(DiscoveryRelationshipFlags.Reachable))
             {
                 ConnectionCountBadgeIcon = Row.DefaultNoImage;
                 ProfileGroupIcon = Row.CC_ReachablePasswordProtected;
@@ -458,7 +458,7 @@ namespace Sharelink.Infrastructure.ViewModels
         public bool IsLastConnected => Relationship.Has(DiscoveryRelationshipFlags.LastConnected);
 
         [JsonIgnore]
-        public bool IsDefaultDevice => Relationship.Has(DiscoveryRelationshipFlags.DefaultDevice);
+        public bool IsDefaultDevice => Relationship.Has(DiscoveryRelationshipFlags.Default);
 
         /// <summary>
         /// Setting this also rewrites the reachability flags. That step runs on every set, even
@@ -483,7 +483,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 // A device that can connect is never marked unreachable.
                 if (value == true)
                 {
-                    Relationship = Relationship.Remove(DiscoveryRelationshipFlags.Unreachable);
+                    Relationship = Relationship.Remove(DiscoveryRelationshipFlags.NotReachable);
                 }
                 else
                 {
@@ -491,28 +491,28 @@ namespace Sharelink.Infrastructure.ViewModels
                     {
                         // The device asked for a password or access code, so it answered and
                         // counts as Reachable.
-                        if (ConnectStatus == ConnectStatus.UserAuthenticationRequired || ConnectStatus == ConnectStatus.AccessCodeRequired)
+                        if (ConnectStatus == ConnectStatus.PasswordRequired || ConnectStatus == ConnectStatus.AccessCodeRequired)
                         {
-                            Relationship = Relationship.Remove(DiscoveryRelationshipFlags.Unreachable);
+                            Relationship = Relationship.Remove(DiscoveryRelationshipFlags.NotReachable);
                             Relationship = Relationship.Remove(DiscoveryRelationshipFlags.TemporaryReachable);
                             Relationship = Relationship.Add(DiscoveryRelationshipFlags.Reachable);
                         }
                         else if (ConnectStatus == ConnectStatus.ModeratorApprovalRequired || ConnectStatus == ConnectStatus.ModeratorApprovalInProgress)
                         {
-                            Relationship = Relationship.Remove(DiscoveryRelationshipFlags.Unreachable);
+                            Relationship = Relationship.Remove(DiscoveryRelationshipFlags.NotReachable);
                             Relationship = Relationship.Remove(DiscoveryRelationshipFlags.Reachable);
                             Relationship = Relationship.Add(DiscoveryRelationshipFlags.TemporaryReachable);
                         }
                         else
                         {
-                            Relationship = Relationship.Add(DiscoveryRelationshipFlags.Unreachable);
+                            Relationship = Relationship.Add(DiscoveryRelationshipFlags.NotReachable);
                             Relationship = Relationship.Remove(DiscoveryRelationshipFlags.Reachable);
                             Relationship = Relationship.Remove(DiscoveryRelationshipFlags.TemporaryReachable);
                         }
                     }
                     else
                     {
-                        Relationship = Relationship.Add(DiscoveryRelationshipFlags.Unreachable);
+                        Relationship = Relationship.Add(DiscoveryRelationshipFlags.NotReachable);
                         Relationship = Relationship.Remove(DiscoveryRelationshipFlags.Reachable);
                         Relationship = Relationship.Remove(DiscoveryRelationshipFlags.TemporaryReachable);
                     }
@@ -555,7 +555,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     FavoritesIcon = Row.DefaultNoImage;
                 }
 
-                if (value.Has(DiscoveryRelationshipFlags.DefaultDevice))
+                if (value.Has(DiscoveryRelationshipFlags.Default))
                 {                    
                     DefaultIcon = Row.DefaultDevice;
                 }
@@ -919,9 +919,9 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         public async void Delete()
         {
-            if (Relationship.Has(DiscoveryRelationshipFlags.DefaultDevice))
+            if (Relationship.Has(DiscoveryRelationshipFlags.Default))
             {
-                Parent.SetAsDefault(this, DiscoveryRelationshipAction.RemoveDefault);
+                Parent.SetAsDefault(this, DiscoveryRelationshipAction.Remove);
             }
 
             Parent.Remove(this);
@@ -980,7 +980,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             // Each device message type is handled in its own branch. Types with no branch are
             // ignored.
-            if (e.MessageType == MessageType.inf_CONR_STAT)
+            if (e.MessageType == MessageType.register)
             {
                 try
                 {
@@ -991,7 +991,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     CrossUtility.Current.DebugLogger.Error(ex);
                 }
             }
-            else if (e.MessageType == MessageType.inf_SWTB_CTRL)
+            else if (e.MessageType == MessageType.unified_thumbnail_path)
             {
                 JToken marker;
                 if (((Sharelink.Toolkit.Wrapper.MessageEventArgs)e).ParsedJobject.TryGetValue("value", out marker))
@@ -999,7 +999,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     UnifiedThumbnailPath = marker.Value<string>("path_sm");
                 }
             }
-            else if (e.MessageType == MessageType.inf_CONR_COUNT)
+            else if (e.MessageType == MessageType.connection_count)
             {
                 // The count replaces the model's string on the UI thread. For example, an id of 2
                 // becomes "2".
@@ -1008,7 +1008,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     this.Model.ConnectionCount = e.GetValue<int>("id").ToString();
                 });
             }
-            else if (e.MessageType == MessageType.inf_CONR_CONFIRM_MODE)
+            else if (e.MessageType == MessageType.confirm_mode)
             {
                 string mode = e.GetValue<string>("id");
 
@@ -1032,7 +1032,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     }
                 }
             }
-            else if (e.MessageType == MessageType.cmd_CTRL_SRNM)
+            else if (e.MessageType == MessageType.model)
             {
                 // The payload is parsed here, off the UI thread, and only the assignments are
                 // marshalled.
@@ -1043,14 +1043,14 @@ namespace Sharelink.Infrastructure.ViewModels
                     this.Model.PartNumber = jobj.Value<string>("number");
                 });
             }
-            else if (e.MessageType == MessageType.get_DEVC_NAME)
+            else if (e.MessageType == MessageType.name)
             {
                 CrossUtility.Current.ExecuteOnUIThread(() =>
                 {
                     this.Model.HostName = e.GetValue<string>("id");
                 });
             }
-            else if (e.MessageType == MessageType.cmd_DEVC_SMTL)
+            else if (e.MessageType == MessageType.file_extensions)
             {
                 var media = JToken.Parse(e.GetValue<object>("id").ToString()).Values();
 
@@ -1072,7 +1072,7 @@ namespace Sharelink.Infrastructure.ViewModels
                         Settings.SupportedMediaTypes.Add(file.Parent.Path, types);
                 }
             }
-            else if (e.MessageType == MessageType.inf_DEVC_FRMV)
+            else if (e.MessageType == MessageType.DidRetrieveFirmware)
             {
                 string[] versions = null;
                 var id = e.GetValue<string>("id");
@@ -1101,7 +1101,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     }
                 }
             }
-            else if (e.MessageType == MessageType.get_DEVC_MODE)
+            else if (e.MessageType == MessageType.access_mode)
             {
                 var value = e.GetValue<object>("id").ToString();
                 var jobj = JToken.Parse(value);
@@ -1111,18 +1111,18 @@ namespace Sharelink.Infrastructure.ViewModels
                    
                 // Defaults to runtime full control, so any unknown mode or current_mode ends up as
                 // RTFullControl.
-                var accessMode = AccessMode.RTFullControl;
+                var accessMode = AccessMode.RuntimeOpen;
 
                 if (mode == "full_control")
-                    accessMode = AccessMode.FullControl;
+                    accessMode = AccessMode.Open;
                 else if (mode == "moderated")
                     accessMode = AccessMode.Moderated;
                 else if (mode == "runtime")
                 {
                     if (currentMode == "full_control")
-                        accessMode = AccessMode.RTFullControl;
+                        accessMode = AccessMode.RuntimeOpen;
                     else if (currentMode == "moderated")
-                        accessMode = AccessMode.RTModerated;
+                        accessMode = AccessMode.RuntimeModerated;
                 }
 
                 Model.AccessMode = accessMode.ToString();

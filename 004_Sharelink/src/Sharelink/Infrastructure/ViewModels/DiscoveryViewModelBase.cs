@@ -872,7 +872,7 @@ namespace Sharelink.Infrastructure.ViewModels
             ObservableGroup<string, IDiscoveredDeviceViewModel> group = null;
             if (string.Compare(key, "Discovered") == 0)
             {
-                device.Relationship = device.Relationship.Add(DiscoveryRelationshipFlags.Normal);
+                device.Relationship = device.Relationship.Add(DiscoveryRelationshipFlags.Discovered);
                 if (this.MyFavoriteDevices.Exists(device.Model.MacAddress))
                 {
                     device.Relationship = device.Relationship.Add(DiscoveryRelationshipFlags.Favorite);
@@ -942,7 +942,7 @@ namespace Sharelink.Infrastructure.ViewModels
             }
             else if (string.Compare(key, "ManuallyAdded") == 0)
             {
-                device.Relationship = device.Relationship.Add(DiscoveryRelationshipFlags.ManuallyAdded);
+                device.Relationship = device.Relationship.Add(DiscoveryRelationshipFlags.Manual);
                 group = MyManuallyAddedDevices;
             }
             else if (string.Compare(key, "Last Connected Device") == 0)
@@ -1344,7 +1344,7 @@ namespace Sharelink.Infrastructure.ViewModels
             if (!device.CanConnect)
             {
                 var recent = this.MyRecentlyUsedDevices.FindMatch(mac);
-                if (recent == null && !device.Relationship.Has(DiscoveryRelationshipFlags.ManuallyAdded))
+                if (recent == null && !device.Relationship.Has(DiscoveryRelationshipFlags.Manual))
                 {
                     this.Remove(device, true);
                     return;
@@ -1755,9 +1755,9 @@ namespace Sharelink.Infrastructure.ViewModels
             string search = this.SearchFilterText.ToLower();
             if (String.IsNullOrWhiteSpace(search))
             {
-                disco_results = this.DeviceCollection.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Normal)).AsEnumerable();
+                disco_results = this.DeviceCollection.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Discovered)).AsEnumerable();
                 fav_results = this.DeviceCollection.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Favorite)).AsEnumerable();
-                man_results = this.DeviceCollection.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.ManuallyAdded)).AsEnumerable();
+                man_results = this.DeviceCollection.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Manual)).AsEnumerable();
                 // The returned task is dropped by the SearchFilterText setter, so exceptions here
                 // go unobserved.
                 await this.ManageDiscoveryGroups(disco_results, fav_results, man_results);
@@ -1765,9 +1765,9 @@ namespace Sharelink.Infrastructure.ViewModels
             else
             {
                 var list = this.DeviceCollection.Where(t => t.Model.IPAddress.ToLower().Contains(search) || t.Model.HostName.ToLower().Contains(search));
-                disco_results = list.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Normal));
+                disco_results = list.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Discovered));
                 fav_results = list.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Favorite));
-                man_results = list.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.ManuallyAdded));
+                man_results = list.Where(d => d.Relationship.Has(DiscoveryRelationshipFlags.Manual));
                 await this.ManageDiscoveryGroups(disco_results.AsEnumerable(), fav_results.AsEnumerable(), man_results.AsEnumerable());
             }
 

@@ -19,7 +19,7 @@ namespace Sharelink.Infrastructure.ViewModels
             this.Title = "DISCONNECT EVERYONE &\r\nEND SESSION";
         }
 
-        public override ShareActionType ShareableType => ShareActionType.DisconnectEveryoneAndEndSession;
+        public override ShareActionType ShareableType => ShareActionType.EndPresentationAndDisconnectEveryone;
 
         public override bool IsSharing
         {

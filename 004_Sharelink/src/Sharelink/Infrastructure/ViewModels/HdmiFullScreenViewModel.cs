@@ -66,7 +66,7 @@ namespace Sharelink.Infrastructure.ViewModels
             await Task.FromResult(IsSharing);
         }
 
-        public override ShareActionType ShareableType => ShareActionType.HDMI_FullScreen;
+        public override ShareActionType ShareableType => ShareActionType.HdmiFullscreen;
 
         public override void Dispose()
         {

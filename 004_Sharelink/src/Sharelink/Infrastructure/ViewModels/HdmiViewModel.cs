@@ -98,7 +98,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
             // With no signal, a dialog is raised instead of sending the request, and no busy flag
             // is set.
-            if (SignalStatus == HDMI_In_Status.No_Signal)
+            if (SignalStatus == HDMI_In_Status.no_signal)
             {
                 HdmiDialogRequired(this, HDMIDialogType.Active);
                 return false;
@@ -220,7 +220,7 @@ namespace Sharelink.Infrastructure.ViewModels
             }
         }
 
-        public override ShareActionType ShareableType => ShareActionType.HDMI_PictureInPicture;
+        public override ShareActionType ShareableType => ShareActionType.HdmiWindow;
 
         public bool IsHdmiOnActive
         {

@@ -13,7 +13,7 @@ namespace Sharelink.Infrastructure.ViewModels
     /// </summary>
     public class HdmiWindowViewModel : LocalHdmiViewModel
     {
-        public override ShareActionType ShareableType { get { return ShareActionType.HDMI_PictureInPicture; } }
+        public override ShareActionType ShareableType { get { return ShareActionType.HdmiWindow; } }
 
         public HdmiWindowViewModel(IDiscoveredDeviceViewModel d, IShareContentTabViewModel p) : base(d, p)
         {
@@ -64,7 +64,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
             // On SayHello, the session event handlers are removed, so later window and full-screen
             // updates no longer reach this instance.
-            if (e.MessageType == Data.Abstractions.Websocket.MessageType.SayHello)
+            if (e.MessageType == Data.Abstractions.Websocket.MessageType.register)
             {
                 Locator.Current.SessionParent.HdmiWindowUpdated -= SessionParent_HdmiUpdated;
                 Locator.Current.SessionParent.FullScreenUpdated -= Data_OnFullScreenUpdate;

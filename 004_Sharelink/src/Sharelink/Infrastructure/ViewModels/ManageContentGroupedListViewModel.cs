@@ -352,7 +352,7 @@ namespace Sharelink.Infrastructure.ViewModels
             // group is keyed by its UserName, which is never set here.
             var hdmiContent = new ManageContentViewModel(this)
             {
-                Position = QuadrantPosition.FULL_SCREEN
+                Position = QuadrantPosition.FullScreen
             };
             CrossUtility.Current.ExecuteOnUIThread(() => AddHdmiContent(hdmiContent));
         }

@@ -58,7 +58,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             switch (value)
             {
-                case QuadrantPosition.Fullscreen:
+                case QuadrantPosition.FullScreen:
                     PositionString = "Fullscreen";
                     TopLeftActive = true;
                     TopRightActive = true;

@@ -42,7 +42,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 // see 0.
                 switch (DiscoveredDevice.Credentials.Role)
                 {
-                    case Role.Leader:
+                    case Role.Moderator:
                         {
                             return _waitingListLength;
                         }

@@ -540,7 +540,7 @@ namespace Sharelink.Infrastructure.ViewModels
             {
                 case ConnectionClosedIdentity.Initiated:
                 case ConnectionClosedIdentity.Received:
-                case ConnectionClosedIdentity.Timeout:
+                case ConnectionClosedIdentity.LostConnection:
                     this.Dispose(true);
                     break;
                 default:
@@ -563,7 +563,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 this.ContentSharingManager.AddSharedWebRtcStream(e.ParsedJson);
                 this.CheckIsAllAudioMutedState();
             }
-            else if (e.MessageType == MessageType.GetMuteAudioStream)
+            else if (e.MessageType == MessageType.audio_port_mute_notification)
             {
                 // The mute flag is read from the "id" key. The stream is identified by the first
                 // entry in Params.
@@ -590,7 +590,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 {
                     // The lookup result is cached only once it is non-null. Later reads reuse it
                     // even if TabCollection changes.
-                    this.shareTab = this.TabCollection.Where(i => i.MediaTabOptionId == MediaTabOptionType.ShareContentTab).FirstOrDefault() as IShareContentTabViewModel;
+                    this.shareTab = this.TabCollection.Where(i => i.MediaTabOptionId == MediaTabOptionType.Share).FirstOrDefault() as IShareContentTabViewModel;
                 }
                 return this.shareTab;
             }

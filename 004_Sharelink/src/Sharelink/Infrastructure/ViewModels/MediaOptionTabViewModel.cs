@@ -61,7 +61,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 // STOP and MUTE_ALL_AUDIO entries are actions, not content, so they never count as
                 // sharing.
                 return ShareOptions
-                    .Where(i => i.ShareableType != ShareActionType.STOP && i.ShareableType != ShareActionType.MUTE_ALL_AUDIO)
+                    .Where(i => i.ShareableType != ShareActionType.StopPresenting && i.ShareableType != ShareActionType.MUTE_ALL_AUDIO)
                     .Any(o => o.IsSharing);
             }
         }

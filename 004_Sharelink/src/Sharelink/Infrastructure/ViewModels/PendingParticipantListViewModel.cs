@@ -106,7 +106,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 }
                 catch (Exception e)
                 {
-                    CrossUtility.Current.DebugLogger.Trace(LogLevel.ERROR, e.Message);
+                    CrossUtility.Current.DebugLogger.Trace(LogLevel.Error, e.Message);
                 }
             }
         }
@@ -147,13 +147,13 @@ namespace Sharelink.Infrastructure.ViewModels
 
             CrossUtility.Current.ExecuteOnUIThread(() =>
             {
-                if (e.ConnectionStatus == ParticipantConnectionStatus.Active)
+                if (e.ConnectionStatus == ParticipantConnectionStatus.Approved)
                 {
                     // A connection that became active has left the waiting state, but it is not
                     // removed here. The list is reloaded, and that only adds new entries.
                     InitPendingParticipantsList();
                 }
-                else if (e.ConnectionStatus == ParticipantConnectionStatus.Declined || e.ConnectionStatus == ParticipantConnectionStatus.Ended)
+                else if (e.ConnectionStatus == ParticipantConnectionStatus.UnApproved || e.ConnectionStatus == ParticipantConnectionStatus.Disconnected)
                 {
                     // The participant may be null if the connection was never listed.
                     // Collection.Remove then returns false and the count is simply recomputed.
@@ -174,7 +174,7 @@ namespace Sharelink.Infrastructure.ViewModels
                         });
                     }
                 }
-                else if (e.ConnectionStatus == ParticipantConnectionStatus.NameChanged)
+                else if (e.ConnectionStatus == ParticipantConnectionStatus.ParticipantNameChanged)
                 {
                     if (participant != null)
                         participant.ParticipantName = e.ParticipantName;

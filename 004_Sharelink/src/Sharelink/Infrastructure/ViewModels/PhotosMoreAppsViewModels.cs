@@ -38,7 +38,7 @@ namespace Sharelink.Infrastructure.ViewModels
             SubTitle = string.Empty;
         }
 
-        public override ShareActionType ShareableType => ShareActionType.APPLICATIONS;
+        public override ShareActionType ShareableType => ShareActionType.ApplicationWindow;
 
         async Task<bool> AddApplication(IntPtr windowHandle)
         {
@@ -195,7 +195,7 @@ namespace Sharelink.Infrastructure.ViewModels
             SubTitle = string.Empty;
         }
 
-        public override ShareActionType ShareableType => ShareActionType.SCREEN;
+        public override ShareActionType ShareableType => ShareActionType.Screen;
 
         /// <summary>
         /// async void: Dispose returns before UnInitialize finishes, and any exception cannot be
@@ -358,7 +358,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
         }
 
-        public override ShareActionType ShareableType => ShareActionType.CAMERA;
+        public override ShareActionType ShareableType => ShareActionType.Camera;
 
         public async override Task<bool> Start()
         {
@@ -414,7 +414,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 RaisePropertyChanged(() => IsSharing);
             }
         }
-        public override ShareActionType ShareableType => ShareActionType.FILES;
+        public override ShareActionType ShareableType => ShareActionType.LocalOrCloudFile;
 
         public async override Task<bool> Start()
         {
@@ -450,7 +450,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
         public override ShareActionType ShareableType
         {
-            get { return ShareActionType.ICLOUD; }
+            get { return ShareActionType.CloudFile; }
         }
         public override string RowHeaderIcon => "icn_home_iCloud.png";
     }
@@ -464,7 +464,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
         public override ShareActionType ShareableType
         {
-            get { return ShareActionType.PHOTOS; }
+            get { return ShareActionType.LocalFile; }
         }
         public override string RowHeaderIcon => "icn_home_photos.png";
     }

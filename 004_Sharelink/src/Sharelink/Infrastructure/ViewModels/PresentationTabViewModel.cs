@@ -65,10 +65,10 @@ namespace Sharelink.Infrastructure.ViewModels
             // with it fails when the Uri is built.
             switch (DiscoveredDevice.ConnectProperty)
             {
-                case ConnectProperty.IP:
+                case ConnectProperty.IPAddress:
                     UnifiedUri = "https://" + DiscoveredDevice.Model.IPAddress + DiscoveredDevice.UnifiedThumbnailPath;
                     break;
-                case ConnectProperty.HostName:
+                case ConnectProperty.Hostname:
                     UnifiedUri = "https://" + DiscoveredDevice.Model.HostName + DiscoveredDevice.UnifiedThumbnailPath;
                     break;
             }
@@ -151,7 +151,7 @@ namespace Sharelink.Infrastructure.ViewModels
             };
         }
 
-        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.PRESENTATION_VIEW;
+        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.View;
 
         public byte[] UnifiedThumbnailData
         {

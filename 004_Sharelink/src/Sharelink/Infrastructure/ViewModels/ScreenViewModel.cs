@@ -42,7 +42,7 @@ namespace Sharelink.Infrastructure.ViewModels
             Title = "MIRROR SCREEN";
         }
 
-        public override ShareActionType ShareableType => ShareActionType.ScreenShare;
+        public override ShareActionType ShareableType => ShareActionType.Screen;
 
         /// <summary>
         /// async void: Dispose returns before teardown finishes, and exceptions are not seen by the

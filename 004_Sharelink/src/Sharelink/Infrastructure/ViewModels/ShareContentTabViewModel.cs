@@ -98,7 +98,7 @@ namespace Sharelink.Infrastructure.ViewModels
             return new List<IShareableViewModel>(0);
         }
 
-        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.ShareContent;
+        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.Share;
 
         /// <summary>
         /// Passes the stop scope up to the parent page.

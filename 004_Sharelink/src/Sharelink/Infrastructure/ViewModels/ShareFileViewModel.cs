@@ -67,7 +67,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
         public override string RowHeaderIcon => "icn_home_image_or_video.png";
 
-        public override ShareActionType ShareableType => ShareActionType.Files;
+        public override ShareActionType ShareableType => ShareActionType.LocalFile;
 
         public override void Dispose()
         {

@@ -113,12 +113,12 @@ namespace Sharelink.Toolkit.Wrapper
             }
             if (tokenValue.IndexOf("ping") >= 0)
             {
-                return MessageType.DidSendPing;
+                return MessageType.ping;
             }
 
             if (tokenValue.IndexOf("write_file") >= 0)
             {
-                return MessageType.DidUploadFile;
+                return MessageType.write_file;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.Register) >= 0)
@@ -131,63 +131,63 @@ namespace Sharelink.Toolkit.Wrapper
                 if ((returnCode?.ToLower().Contains("E".ToLower()) ?? false)
                     && tokenValueByName?.ToLower().Contains("Max connection count reached.".ToLower()) == true)
                 {
-                    return MessageType.DidRegisterForMaxReached;
+                    return MessageType.max_count;
                 }
 
-                return MessageType.DidRegister;
+                return MessageType.register;
             }
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.UserName(ConnectionID)) >= 0)
             {
-                return MessageType.DidAuthenticate;
+                return MessageType.user_name;
             }
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.UserNameChangedNotification) && method == "pub")
             {
-                return MessageType.DidAutheticateBecomeModerator;
+                return MessageType.user_name_changed_notification;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ConnectionDetails) >= 0)
             {
-                return MessageType.DidGetConnectionDetails;
+                return MessageType.connection_detail;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StreamsDetail) >= 0)
             {
-                return MessageType.DidGetStreamsDetails;
+                return MessageType.streams_detail;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ConnectionChanged) >= 0)
             {
-                return MessageType.DidReceiveConnectionChanged;
+                return MessageType.connection_changed;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StreamChanged) >= 0)
             {
-                return MessageType.DidReceiveStreamChanged;
+                return MessageType.stream_changed;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.AudioPortChanged) >= 0)
             {
-                return MessageType.DidReceiveAudioPortChanged;
+                return MessageType.audio_port_changed;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.VideoPortChanged) >= 0)
             {
-                return MessageType.DidReceiveVideoPortChanged;
+                return MessageType.video_port_changed;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SubscribeToPasswordChanged) >= 0)
             {
-                return MessageType.PasswordChanged;
+                return MessageType.password_changed;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ModeratorPassword) >= 0)
             {
-                return MessageType.DidReceiveModeratorPassword;
+                return MessageType.read_moderator_password;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ParticipantPassword) >= 0)
             {
-                return MessageType.DidReceiveParticipantPassword;
+                return MessageType.read_participant_password;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.PlayFullScreenHdmi) >= 0 || tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SubscribeToFullScreenHDMIUpdate) >= 0)
@@ -196,98 +196,98 @@ namespace Sharelink.Toolkit.Wrapper
                 // instead of being treated as a play reply.
                 if (!tokenValue.ToLower().Contains("error"))
                 {
-                    return MessageType.PlayFullScreenHdmi;
+                    return MessageType.play_full_screen_hdmi;
                 }
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.FullScreenHdmiDetails) >= 0)
             {
-                return MessageType.FullScreenHdmiDetails;
+                return MessageType.full_screen_hdmi_details;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StopFullScreenHdmi) >= 0)
             {
-                return MessageType.StopFullScreenHdmi;
+                return MessageType.stop_full_screen_hdmi;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SetCurrentModeToModerator) >= 0)
             {
-                return MessageType.SetCurrentModeToModerator;
+                return MessageType.set_current_mode_to_moderator;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SessionConnectionsDetails) >= 0)
             {
-                return MessageType.SessionConnectionDetails;
+                return MessageType.session_connections_details;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SessionStreamsDetails) >= 0)
             {
-                return MessageType.SessionStreamsDetails;
+                return MessageType.session_streams_details;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SessionAudioPortDetails) >= 0)
             {
-                return MessageType.SessionAudioPortsDetails;
+                return MessageType.session_audio_port_details;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SessionVideoPortDetails) >= 0)
             {
-                return MessageType.SessionVideoPortsDetails;
+                return MessageType.session_video_port_details;
             }
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ConnectionCount) >= 0)
             {
-                return MessageType.SubscribeToConnectionCountUpdate;
+                return MessageType.connection_count;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.GlobalStreamsCount) >= 0)
             {
-                return MessageType.SubscribeToGlobalSceenCountUpdate;
+                return MessageType.global_streams_count;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.XCoordinateChangedNotification) || this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.YCoordinateChangedNotification))
             {
-                return MessageType.DidRecieveVideoPortCordChanged;
+                return MessageType.coordinate_Changed_Notification;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.UnmutedVideoPortsCount) >= 0)
             {
-                return MessageType.SubscribeToUnmutedVideoPortsCountUpdate;
+                return MessageType.unmuted_video_ports_count;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.LocalConnectionStreamsCount(ConnectionID)) >= 0)
             {
-                return MessageType.SubscribeToConnectionStreamsCountUpdate;
+                return MessageType.local_streams_count;
             }
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StreamsCountSub))
             {
-                return MessageType.SubscribeToStreamCountUpdate;
+                return MessageType.stream_count;
             }
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ConfirmationMode) >= 0)
             {
-                return MessageType.DidSubscribeToConfirmationMode;
+                return MessageType.confirm_mode;
             }
 
             // PlayHdmi and StopHdmi are tested before the plain Hdmi pattern because a plain
             // substring check for Hdmi would also hit them.
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.PlayHdmi) >= 0)
             {
-                return MessageType.DidPlayLocalHDMI;
+                return MessageType.play_hdmi;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StopHdmi) >= 0)
             {
-                return MessageType.DidStopLocalHDMI;
+                return MessageType.stop_hdmi;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.Hdmi) >= 0)
             {
 
-                return MessageType.DidLocalHDMI;
+                return MessageType.get_hdmi;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.MacAddressPortA) >= 0 || tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.MacAddressPortB) >= 0)
             {
-                return MessageType.DidGetMacAddress;
+                return MessageType.mac_address;
             }
 
 
@@ -300,18 +300,18 @@ namespace Sharelink.Toolkit.Wrapper
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.PlayStream) >= 0)
             {
 
-                return MessageType.DidPlayStream;
+                return MessageType.play_stream;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.FileExtensions) >= 0)
             {
 
-                return MessageType.DidRetrieveFileExtensions;
+                return MessageType.file_extensions;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ListFiles) >= 0)
             {
-                return MessageType.DidRetrieveFileList;
+                return MessageType.list_files;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.Firmware) >= 0)
@@ -323,45 +323,45 @@ namespace Sharelink.Toolkit.Wrapper
             // caught here first.
             if (tokenValue.IndexOf("join") >= 0)
             {
-                return MessageType.DidInitiateWebRTC;
+                return MessageType.join;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.UploadPath))
             {
-                return MessageType.DidRecieveUploadInformation;
+                return MessageType.uf_upload_path;
             }
 
             if (tokenValue.IndexOf("sdp_offer") >= 0)
             {
-                return MessageType.DidReceiveSDPOffer;
+                return MessageType.sdp_offer;
             }
 
             if (tokenValue.IndexOf("ice_candidate") >= 0)
             {
-                return MessageType.DidReceiveICECandidate;
+                return MessageType.ice_candidate;
             }
 
             if (tokenValue.IndexOf("sdp_answer") >= 0)
             {
-                return MessageType.DidReceiveSDPAnswer;
+                return MessageType.sdp_answer;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.Model) >= 0)
             {
-                return MessageType.DidRetrieveModelName;
+                return MessageType.model;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.HostName) >= 0)
             {
 
-                return MessageType.DidRetrieveDeviceName;
+                return MessageType.name;
             }
 
             // StreamBye and ConnectionBye count only on a "del" method; the same paths with other
             // methods fall through.
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StreamBye) && this.GetTokenValue(this.ParsedJobject, "method") == "del")
             {
-                return MessageType.RemoteStreamDropped;
+                return MessageType.stream_bye;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ConnectionBye) && this.GetTokenValue(this.ParsedJobject, "method") == "del")
@@ -370,9 +370,9 @@ namespace Sharelink.Toolkit.Wrapper
                 // other text is a plain local drop.
                 if ((string)((JToken)this.ParsedJobject.SelectToken("value"))?.SelectToken("value") == "Deleted by moderator")
                 {
-                    return MessageType.KickedForAuthenticatingAsModerator;
+                    return MessageType.deleted_by_moderator_bye;
                 }
-                return MessageType.LocalStreamDropped;
+                return MessageType.deleted_by_system_bye;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SubscribeToUnifiedThumbnailUpdate) >= 0)
@@ -381,36 +381,36 @@ namespace Sharelink.Toolkit.Wrapper
             }
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SubscribeToConnectionApproved) >= 0)
             {
-                return MessageType.SubscribeToConnectionApproved;
+                return MessageType.subscribe_connection_approved;
             }
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.SubscribeToAccessModeChanged) >= 0)
             {
-                return MessageType.SubscribeToAccessModeChanged;
+                return MessageType.access_mode_changed;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ConnectionModeratorNotificationRegx) && method == "pub")
             {
-                return MessageType.AccessGranted;
+                return MessageType.connection_changed_to_moderator;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.AccessModeChangedNotification) && method == "pub")
             {
-                return MessageType.AccessModeChanged;
+                return MessageType.access_mode_changed_notification;
             }
 
             if (tokenValue.IndexOf("video_thmbnail_update") >= 0)
             {
-                return MessageType.DidUpdateVideoThumbnail;
+                return MessageType.video_thmbnail_update;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.NotificationToUnifiedThumbnailUpdate) >= 0)
             {
-                return MessageType.DidUpdateUnifiedThumbnail;
+                return MessageType.unified_thumbnail_update;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.DeleteFile) >= 0)
             {
-                return MessageType.DidDeleteFile;
+                return MessageType.delete_file;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.AudioPortMuteNotification))
@@ -420,22 +420,22 @@ namespace Sharelink.Toolkit.Wrapper
                 // ToString call throws. Example: ".../audio_ports/12/mute" gives "12".
                 string text3 = Regex.Split(((JToken)this.ParsedJobject.SelectTokens("uri").FirstOrDefault()).ToString(), "[^0-9\\.]+").Where((string c) => c != "." && c.Trim() != "").FirstOrDefault().ToString();
                 this.Params.Add(text3);
-                return MessageType.DidReceiveParticipant;
+                return MessageType.audio_port_mute_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.AdminPasswordChangedNotification))
             {
-                return MessageType.AdminPasswordChanged;
+                return MessageType.admin_password_changed_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.UserPasswordChangedNotification))
             {
-                return MessageType.UserPasswordChanged;
+                return MessageType.user_password_changed_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ModeratorPasswordChangedNotification))
             {
-                return MessageType.ModeratorPasswordChanged;
+                return MessageType.moderator_password_changed_notification;
             }
 
             // The value must be the exact string "True"; any other casing or a false value skips
@@ -455,7 +455,7 @@ namespace Sharelink.Toolkit.Wrapper
                     }
                     else
                     {
-                        return MessageType.DidParticipantApproved;
+                        return MessageType.connection_approved_notification;
 
                     }
                 }
@@ -467,107 +467,107 @@ namespace Sharelink.Toolkit.Wrapper
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ParticipantConnectionApproved))
             {
-                return MessageType.ConnectionApprovedChange;
+                return MessageType.participant_connection_approved;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.VideoPortMuteNotification))
             {
-                return MessageType.DidRecieveVideoMuteChange;
+                return MessageType.video_port_mute_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StreamChangedNotification))
             {
-                return MessageType.DidStreamInformationChange;
+                return MessageType.stream_changed_notification;
             }
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.ConnectionChangedNotification))
             {
-                return MessageType.DidConnectionInformationChange;
+                return MessageType.connection_changed_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.AudioPortChangedNotification))
             {
-                return MessageType.DidRecieveVideoAudioPortDetailsChange;
+                return MessageType.audio_port_changed_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.VideoPortChangedNotification))
             {
-                return MessageType.DidRecieveVideoPortDetailsChange;
+                return MessageType.video_port_changed_notification;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.UnifiedThumbnailPath) >= 0)
             {
-                return MessageType.DidGetUnifiedThumbnail;
+                return MessageType.unified_thumbnail_path;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.AvailableSpace) >= 0)
             {
-                return MessageType.DidGetAvailableSpace;
+                return MessageType.available_space;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.StreamPlayerStatusChanged) && method == "pub")
             {
-                return MessageType.StreamPlayerStatusChanged;
+                return MessageType.stream_player_status_changed;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.HdmiSignalStatusNotification))
             {
-                return MessageType.DidReceiveHdmiSignalStatusChangeNotification;
+                return MessageType.hdmi_status_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.HdmiSignalStatusChanged))
             {
-                return MessageType.DdidSubscribeToHdmiSignalStatusChanged;
+                return MessageType.hdmi_status_changed;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.GetHdmiDetails))
             {
-                return MessageType.DidGetHdmiDetailsAndSubscribeToStatus;
+                return MessageType.hdmi_details;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.HdmiNameChanged))
             {
-                return MessageType.DidReceiveHdmiNameChangeNotification;
+                return MessageType.hdmi_name_changed;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.HdmiNameNotification))
             {
-                return MessageType.DidReceiveRegisterForHdmiNameChangesNotification;
+                return MessageType.hdmi_name_notification;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.EnableHDMIButtonsChanged))
             {
-                return MessageType.DidChangePlayStopButtons;
+                return MessageType.share_hdmi_enable_changed;
             }
 
             if (this.HasMatch(tokenValue, Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.EnableHDMIButtonsNotification))
             {
-                return MessageType.DidReceiveEnableHDMIButtonsChanged;
+                return MessageType.share_hdmi_enable_notification;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.Path_AccessMode) >= 0)
             {
-                return MessageType.DidGetWebShareAccessMode;
+                return MessageType.access_mode;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.WebShareDisabled) >= 0)
             {
-                return MessageType.DidGetWebShareEnabled;
+                return MessageType.web_share_disabled;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.WebShareDisabled_replyto) >= 0)
             {
-                return MessageType.DidGetWebShareEnabled;
+                return MessageType.web_share_disabled;
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.WebShareAuthMode) >= 0)
             {
-                return MessageType.DidGetWebShareAuthMode;
+                return MessageType.web_share_auth_mode;
 
             }
 
             if (tokenValue.IndexOf(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ReplyTo.WebShareAuthMode_replyto) >= 0)
             {
-                return MessageType.DidGetWebShareAuthMode;
+                return MessageType.web_share_auth_mode;
             }
             return MessageType.None;
         }
@@ -598,12 +598,12 @@ namespace Sharelink.Toolkit.Wrapper
 
         private static bool CarriesSecret(MessageType type)
         {
-            return type == MessageType.DidReceiveModeratorPassword
-                || type == MessageType.DidReceiveParticipantPassword
-                || type == MessageType.PasswordChanged
-                || type == MessageType.AdminPasswordChanged
-                || type == MessageType.UserPasswordChanged
-                || type == MessageType.ModeratorPasswordChanged;
+            return type == MessageType.read_moderator_password
+                || type == MessageType.read_participant_password
+                || type == MessageType.password_changed
+                || type == MessageType.admin_password_changed_notification
+                || type == MessageType.user_password_changed_notification
+                || type == MessageType.moderator_password_changed_notification;
         }
 
         public MessageType MessageType { get; private set; }

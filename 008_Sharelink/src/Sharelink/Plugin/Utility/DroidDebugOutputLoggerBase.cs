@@ -125,7 +125,7 @@ namespace Sharelink.Plugin.Utility
             if (Data.Abstractions.Enums.LogLevel.Critical == lvl ||
                 Data.Abstractions.Enums.LogLevel.Debug == lvl ||
                 Data.Abstractions.Enums.LogLevel.Info == lvl ||
-                Data.Abstractions.Enums.LogLevel.Warn == lvl)
+                Data.Abstractions.Enums.LogLevel.Warning == lvl)
                 return;
 
             // Before logging starts the handler thread may not exist, so records go straight to

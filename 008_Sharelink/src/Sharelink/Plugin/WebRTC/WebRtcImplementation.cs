@@ -394,11 +394,11 @@ namespace Sharelink.Plugin.WebRTC
 
             if (lineIndex == -1)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.debug, "Could not find the m line for " + media);
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Debug, "Could not find the m line for " + media);
                 return sdp;
             }
 
-            CrossUtility.Current.DebugLogger.Trace(LogLevel.debug, $"Found the m line for {media} at line {lineIndex}");
+            CrossUtility.Current.DebugLogger.Trace(LogLevel.Debug, $"Found the m line for {media} at line {lineIndex}");
 
             // Pass the m line
             lineIndex++;
@@ -412,13 +412,13 @@ namespace Sharelink.Plugin.WebRTC
             // If we're on a b line, replace it
             if (lines[lineIndex].IndexOf("b") == 0)
             {
-                CrossUtility.Current.DebugLogger.Trace(LogLevel.debug, $"Replaced b line at line{lineIndex} ");
+                CrossUtility.Current.DebugLogger.Trace(LogLevel.Debug, $"Replaced b line at line{lineIndex} ");
                 lines[lineIndex] = "b=AS:" + bitrate;
                 return string.Join("\n", lines);
             }
 
             // Add a new b line
-            CrossUtility.Current.DebugLogger.Trace(LogLevel.debug, $"Adding new b line before line{lineIndex} ");
+            CrossUtility.Current.DebugLogger.Trace(LogLevel.Debug, $"Adding new b line before line{lineIndex} ");
 
             // With no existing b= line, the new one goes right after the m=, i= and c= lines, for
             // example at index 3 after m= at 1 and c= at 2.

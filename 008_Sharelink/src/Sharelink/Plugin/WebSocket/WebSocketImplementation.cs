@@ -216,7 +216,7 @@ namespace Sharelink.Plugin.WebSocket
         /// <param name="message">Message.</param>
         public override void RaiseError(string message)
         {
-            this.OnError(this,new WebSocketMessage(MessageDirection.ClientToServer,message,GetMessageTypeFromMessageTypeID(message)));
+            this.OnError(this,new WebSocketMessage(MessageDirection.DataReceived,message,GetMessageTypeFromMessageTypeID(message)));
             base.RaiseError(message);
         }
         /// <summary>
@@ -234,7 +234,7 @@ namespace Sharelink.Plugin.WebSocket
         /// <param name="message">Message.</param>
         public override void RaiseMessage(string message)
         {
-            this.OnMessageReceived(this,new WebSocketMessage(MessageDirection.ClientToServer,message,ConnectStatus.None));
+            this.OnMessageReceived(this,new WebSocketMessage(MessageDirection.DataReceived,message,ConnectStatus.None));
             base.RaiseMessage(message);
         }
         /// <summary>
@@ -285,25 +285,25 @@ namespace Sharelink.Plugin.WebSocket
                     return ConnectStatus.Unauthorized;
 
                 case MessageTypeID.RequireCredential:
-                    return ConnectStatus.RequireCredential;
+                    return ConnectStatus.PasswordRequired;
 
                 case MessageTypeID.None:
                     if(message.IndexOf("Unable to resolve host") == 0)
                     {
-                        return ConnectStatus.NetworkFailed;
+                        return ConnectStatus.DNSLookupFailure;
                     }
                     if (message.EndsWith("'401 Unauthorized'"))
                     {
-                        return ConnectStatus.RequireCredential;
+                        return ConnectStatus.PasswordRequired;
                     }
                     if (message.EndsWith("'404 Not Found'"))
                     {
                         return ConnectStatus.NotFound;
                     }
-                    return ConnectStatus.Failed;
+                    return ConnectStatus.Error;
 
                 default:
-                    return ConnectStatus.Failed;
+                    return ConnectStatus.Error;
             }
         }
         #endregion

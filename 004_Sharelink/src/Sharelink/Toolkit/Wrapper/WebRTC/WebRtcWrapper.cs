@@ -125,7 +125,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
             {
                 // Only an error on a Share message marks the join as failed; an error without
                 // message details leaves JoinFailed as it was.
-                JoinFailed = receivedError.HasError == true && receivedError.MessageType == MessageType.Share;
+                JoinFailed = receivedError.HasError == true && receivedError.MessageType == MessageType.join;
             }
 
         }

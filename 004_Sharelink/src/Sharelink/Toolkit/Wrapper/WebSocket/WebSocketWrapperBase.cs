@@ -117,7 +117,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 		protected int ConnectTimeout { get; set; }
 
-        private bool IsModerated => AccessMode.Has(AccessMode.ModeratedAccessCode) || AccessMode.Has(AccessMode.RunningModerated);
+        private bool IsModerated => AccessMode.Has(AccessMode.Moderated) || AccessMode.Has(AccessMode.RuntimeModerated);
 
 		public bool IsOpened { get; protected set; }
 
@@ -299,7 +299,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 				var args = new MessageEventArgs(json, ConnectionID);
 
-				if (args.MessageType == MessageType.ByeRequest)
+				if (args.MessageType == MessageType.deleted_by_system_bye)
 				{
 					args.ParsedJobject.TryGetValue("value", out JToken jToken);
 
@@ -319,20 +319,20 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 						{
 							if (byeReason.reason.StartsWith("Start of presentation."))
 							{
-								NotifyLosingConnection(ConnectionClosedIdentity.access_mode);
+								NotifyLosingConnection(ConnectionClosedIdentity.ExpoMode);
 							}
 							else if (byeReason.reason.StartsWith("System configuration reset."))
 							{
-								NotifyLosingConnection(ConnectionClosedIdentity.reason_reset);
+								NotifyLosingConnection(ConnectionClosedIdentity.ClosedByServerForSystemReset);
 							}
 							else
 							{
-								NotifyLosingConnection(ConnectionClosedIdentity.peers_bye);
+								NotifyLosingConnection(ConnectionClosedIdentity.ClosedByServer);
 							}
 						}
 						else
 						{
-							NotifyLosingConnection(ConnectionClosedIdentity.peers_bye);
+							NotifyLosingConnection(ConnectionClosedIdentity.ClosedByServer);
 						}
 						await Close(false);
 					}
@@ -345,7 +345,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 						return;
 
 					ByeJsonMessage disconnectedInfo = JsonConvert.DeserializeObject<ByeJsonMessage>(jToken.ToString());
-					ConnectionClosedIdentity closedIdentity = ConnectionClosedIdentity.unknown;
+					ConnectionClosedIdentity closedIdentity = ConnectionClosedIdentity.UnKnown;
 					String username = "";
 					// The server reports disconnects of any connection. The id comparison decides
 					// whether this client was the one removed.
@@ -357,7 +357,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 					else if (IsModerated)
 					{
 						username = Locator.Current.SessionParent.GetUsernameByConnectionId(disconnectedInfo.connection_id);
-						closedIdentity = IsMyself ? ConnectionClosedIdentity.disconnected_by_mode_ow : ConnectionClosedIdentity.disconnected_by_mode;
+						closedIdentity = IsMyself ? ConnectionClosedIdentity.disconnected_by_mode_ow : ConnectionClosedIdentity.ClosedByModerator;
 					}
 					else
 					{
@@ -370,7 +370,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 				}
 				else if (args.MessageType == MessageType.CloseConnection || args.MessageType == MessageType.CloseConnectionFirmwareUpdate || args.MessageType == MessageType.CloseConnectionOpRecall)
 				{
-					NotifyLosingConnection(ConnectionClosedIdentity.peers_bye);
+					NotifyLosingConnection(ConnectionClosedIdentity.ClosedByServer);
 					await Close(false);
 					return;
 				}
@@ -387,7 +387,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 					// down and the outcome is reported as AccessCodeRequired if a password was
 					// supplied, or Forbidden otherwise. The return skips the normal dispatch
 					// below.
-					if (args.MessageType == MessageType.Hello)
+					if (args.MessageType == MessageType.register)
 					{
 						await Close(true);
 						StopTimer();
@@ -419,11 +419,11 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 				switch (args.MessageType)
 				{
-					case MessageType.Ping:
+					case MessageType.ping:
 						await SendMessage(MessageCenter.Message.Ping(json), true);
 						break;
 
-					case MessageType.SetChunkResponse:
+					case MessageType.write_file:
 
 						// This releases a pending chunk sender that waits for each chunk to be
 						// acknowledged before sending the next.
@@ -433,7 +433,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 						}
 						break;
 
-					case MessageType.CreateFile:
+					case MessageType.uf_upload_path:
 						UploadPath = args.GetValue<string>("id");
 						break;
 
@@ -447,7 +447,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 						SetWebSocketStatus(ConnectStatus.Busy, false, true, true, true);
 						break;
 
-					case MessageType.Hello:
+					case MessageType.register:
 						{
 							ConnectionID = args.GetValue<int>("id");
 
@@ -468,7 +468,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 								if (isProcessStartup)
 								{
-									SetWebSocketStatus(ConnectStatus.Opened, true, true, true, true);
+									SetWebSocketStatus(ConnectStatus.Connected, true, true, true, true);
 								}
 								else
 								{
@@ -483,12 +483,12 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 							}
 							else
 							{
-								SetWebSocketStatus(ConnectStatus.Opened, true, true, true, true);
+								SetWebSocketStatus(ConnectStatus.Connected, true, true, true, true);
 							}
 						}
 						break;
 
-					case MessageType.ModelRetrieved:
+					case MessageType.model:
 						string json_device = args.GetValue<object>("id").ToString();
 						string model = JToken.Parse(json_device).Value<string>("number");
 
@@ -524,11 +524,11 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 						break;
 
 					case MessageType.SetAddrConfirm:
-						SetWebSocketStatus(ConnectStatus.Opened, true, true, true, true);
+						SetWebSocketStatus(ConnectStatus.Connected, true, true, true, true);
 						OnModeratorApproved(this, new CredentialEventArgs() { ConnectStatus = ConnectStatus });
 						break;
 
-					case MessageType.GetAccessmodeResponse:
+					case MessageType.access_mode:
 						{
 							var accessMode = JToken.Parse(args.GetValue<object>("id").ToString());
 
@@ -540,27 +540,27 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 							// same applies to a "runtime" mode whose current_mode is not listed.
 							if (mode == "full_control")
 							{
-								this.AccessMode = AccessMode.FullControl;
+								this.AccessMode = AccessMode.Open;
 							}
 							else if (mode == "moderated")
 							{
-								this.AccessMode = AccessMode.ModeratedAccessCode;
+								this.AccessMode = AccessMode.Moderated;
 							}
 							else if (mode == "runtime")
 							{
 								if (runningMode == "full_control")
 								{
-									this.AccessMode = AccessMode.RunningFullControl;
+									this.AccessMode = AccessMode.RuntimeOpen;
 								}
 								else if (runningMode == "moderated")
 								{
-									this.AccessMode = AccessMode.RunningModerated;
+									this.AccessMode = AccessMode.RuntimeModerated;
 								}
 							}
 						}
 						break;
 
-					case MessageType.SetUnifiedThumbnailPathResponse:
+					case MessageType.unified_thumbnail_path:
 						this.UnifiedThumbnailPath = args.GetValue<string>("path_sm");
 						break;
 				}
@@ -598,7 +598,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 			// Each transition to Opened starts a new watchdog on the current _eventCts token.
 			// UnInit cancels that token, which stops the watchdog.
-			if (status == ConnectStatus.Opened)
+			if (status == ConnectStatus.Connected)
 			{
 				Task.Factory.StartNew(() =>
 				{
@@ -630,7 +630,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 					if (DateTime.UtcNow.Subtract(lastReceivedTime).TotalMilliseconds > m_send_ka_interval)
 					{
-						NotifyLosingConnection(ConnectionClosedIdentity.keep_alive);
+						NotifyLosingConnection(ConnectionClosedIdentity.LostConnection);
 						break;
 					}
 				}
@@ -679,11 +679,11 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 			// AccessCode is empty.
 			if (!string.IsNullOrEmpty(Password) && string.IsNullOrEmpty(AccessCode))
 			{
-				ConnectStatus = string.IsNullOrEmpty(AccessCode) ? ConnectStatus.Requesting : ConnectStatus.AccessCodeRequired;
+				ConnectStatus = string.IsNullOrEmpty(AccessCode) ? ConnectStatus.Connecting : ConnectStatus.AccessCodeRequired;
 			}
 			else
 			{
-				ConnectStatus = ConnectStatus.Requesting;
+				ConnectStatus = ConnectStatus.Connecting;
 			}
 
 			await SendMessage(MessageCenter.Message.GetModel(), true);
@@ -696,7 +696,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 			// another thread.
 			Interlocked.Exchange(ref _lastIncomingMessageTimestamp, DateTime.UtcNow.Ticks);
 
-			QueueMessage(MessageDirection.Received, e);
+			QueueMessage(MessageDirection.DataReceived, e);
 		}
 
 		private void WebSocket_Error(object sender, WebSocketMessage e)
@@ -711,17 +711,17 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 			// RequirePassword, AuthenticationError and any message containing "401" all go to
 			// PasswordRequired. Every other failure is reported through Error.
-			if (e.SocketStatus == ConnectStatus.RequirePassword)
+			if (e.SocketStatus == ConnectStatus.PasswordRequired)
 			{
 				OnPasswordRequired(this, new CredentialEventArgs() { ConnectStatus = e.SocketStatus });
 			}
-			else if (e.SocketStatus == ConnectStatus.AuthenticationError)
+			else if (e.SocketStatus == ConnectStatus.Unauthorized)
 			{
 				OnPasswordRequired(this, new CredentialEventArgs() { ConnectStatus = e.SocketStatus });
 			}
 			else if (e.Message != null && e.Message.Contains("401"))
 			{
-				OnPasswordRequired(this, new CredentialEventArgs() { ConnectStatus = ConnectStatus.RequirePassword });
+				OnPasswordRequired(this, new CredentialEventArgs() { ConnectStatus = ConnectStatus.PasswordRequired });
 			}
 			else
 			{
@@ -1057,7 +1057,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 		{
 			// Sending only queues the message. The actual socket write happens on the messaging
 			// worker thread.
-			QueueMessage(MessageDirection.Sent, json);
+			QueueMessage(MessageDirection.DataSent, json);
 		}
 
 		public async Task UploadFileAsync(Stream mediaStream, string fileName, long size, CancellationToken cancellationToken)
@@ -1086,8 +1086,8 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 					while (queueCount > 0)
 					{
-						WebSocketMessage e = new WebSocketMessage(MessageDirection.Received, string.Empty);
-						MessageDirection direction = MessageDirection.Received;
+						WebSocketMessage e = new WebSocketMessage(MessageDirection.DataReceived, string.Empty);
+						MessageDirection direction = MessageDirection.DataReceived;
 
 						lock (_eventQueue)
 						{
@@ -1102,14 +1102,14 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 							}
 						}
 
-						if (direction == MessageDirection.Received)
+						if (direction == MessageDirection.DataReceived)
 						{
 							// ProcessDataReceived is async void, so this call returns at its first
 							// await. Handling of the next message may start before this one
 							// finishes.
 							ProcessDataReceived(e);
 						}
-						else if (direction == MessageDirection.Sent)
+						else if (direction == MessageDirection.DataSent)
 						{
 							ProcessDataSent(e);
 						}

@@ -108,7 +108,7 @@ namespace Sharelink.Infrastructure.Toolkit.Services
             // Each field is cleared independently; a field whose Remember flag is set keeps its
             // value.
             if (!device?.Credentials.RememberRole ?? false)
-                device.Credentials.Role = Data.Abstractions.Enums.Role.Anonymous;
+                device.Credentials.Role = Data.Abstractions.Enums.Role.None;
 
             if (!device?.Credentials.RememberPassword ?? false)
                 device.Credentials.Password = "";
