@@ -26,5 +26,12 @@ namespace Lanterex.Platform.Net
         ExceededMaxConnectionCount = 16,
         InvalidPresentationMode = 17,
         Unknown = 18,
+        AuthenticationFailed = 19,
+        AuthorizationRequired = 20,
+        AuthenticationRequired = 21,
+        WSC_OPEN_NET_ERROR = 22,
+        NEEDS_LOGIN = 23,
+        RequestAccess = 24,
+        ServiceAccessinDenied = 25,
     }
 }

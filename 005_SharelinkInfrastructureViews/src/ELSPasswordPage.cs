@@ -183,8 +183,8 @@ namespace Sharelink.Infrastructure.Views
                     }
                     break;
                 // Still opening or timed out: nothing is shown from here.
-                case WebSocketStatus.WSC_OPENING:
-                case WebSocketStatus.WSC_TIMED_OUT:
+                case WebSocketStatus.Connecting:
+                case WebSocketStatus.Timeout:
                     break;
                 // Needs moderator approval, so the wait page is pushed on the main thread.
                 case WebSocketStatus.NEEDS_LOGIN:

@@ -691,7 +691,7 @@ namespace Sharelink.Infrastructure.Views
             switch (e.ConnectStatus)
             {
 
-                case WebSocketStatus.AuthFail:
+                case WebSocketStatus.InvalidAccessCode:
                 case WebSocketStatus.AuthenticationFailed:
                     MainThread.BeginInvokeOnMainThread(async () =>
                     {
@@ -705,7 +705,7 @@ namespace Sharelink.Infrastructure.Views
 
                     break;
 
-                case WebSocketStatus.AdminApprovalRequired:
+                case WebSocketStatus.ModeratorApprovalRequired:
 
                     MainThread.BeginInvokeOnMainThread(async () => { await Navigation.PushAsync(new ELSApprovalWaitPage()); });
                     break;

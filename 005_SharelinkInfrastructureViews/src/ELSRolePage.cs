@@ -397,7 +397,7 @@ public class ELSRolePage : ELSWizardPage
                 await this.Navigation.PushAsync(new ELSApprovalWaitPage());
             });
         }
-        else if (e.ConnectStatus is WebSocketStatus.BadPassword or WebSocketStatus.PasswordRequired)
+        else if (e.ConnectStatus is WebSocketStatus.InvalidPassword or WebSocketStatus.PasswordRequired)
         {
             MainThread.BeginInvokeOnMainThread(async () =>
             {

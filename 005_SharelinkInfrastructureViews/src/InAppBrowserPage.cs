@@ -209,7 +209,7 @@ namespace Sharelink.Infrastructure.Views
         {
             // Every terminal status except SharingScreen detaches this handler. All of them clear
             // IsBusy, which allows the next tap.
-            if (e == SharingStatus.NotSharingScreen)
+            if (e == SharingStatus.Stopped)
             {
                 site.SharingStatusChanged -= Site_SharingStatusChanged;
                 Site_ShareTimeout(sender, EventArgs.Empty);
@@ -217,14 +217,14 @@ namespace Sharelink.Infrastructure.Views
                 return;
             }
             
-            if (e == SharingStatus.SharingScreen)
+            if (e == SharingStatus.Started)
             {
                 Site_ScreenShareStarted(sender, EventArgs.Empty);
                 site.IsBusy = false;
                 return;
             }
 
-            if (e == SharingStatus.SharingNotAuthorized)
+            if (e == SharingStatus.Prohibited)
             {
                 Site_ShareTimeout(sender, EventArgs.Empty);
                 site.SharingStatusChanged -= Site_SharingStatusChanged;
@@ -232,7 +232,7 @@ namespace Sharelink.Infrastructure.Views
                 return;
             }
 
-            if(e == SharingStatus.ErrorSharing)
+            if(e == SharingStatus.Failed)
             {
                 site.SharingStatusChanged -= Site_SharingStatusChanged;
                 site.IsBusy = false;

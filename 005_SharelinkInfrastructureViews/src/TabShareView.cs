@@ -1072,7 +1072,7 @@ namespace Sharelink.Infrastructure.Views
             
             switch (e)
             {
-                case SharingStatus.Connecting:
+                case SharingStatus.Starting:
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
@@ -1086,7 +1086,7 @@ namespace Sharelink.Infrastructure.Views
                     }
                     break;
 
-                case SharingStatus.Streaming:
+                case SharingStatus.Started:
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
@@ -1110,7 +1110,7 @@ namespace Sharelink.Infrastructure.Views
                     }
                     break;
 
-                case SharingStatus.ConnectionFailed:
+                case SharingStatus.Failed:
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
@@ -1125,7 +1125,7 @@ namespace Sharelink.Infrastructure.Views
                     }
                     break;
                     
-                case SharingStatus.ConnectingTimeoutReached:
+                case SharingStatus.Timeout:
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
@@ -1141,8 +1141,8 @@ namespace Sharelink.Infrastructure.Views
                     break;
                     
                 // No UI change on these statuses beyond the reset above.
-                case SharingStatus.StopCompleted:
-                case SharingStatus.CompleteCancellation:
+                case SharingStatus.Stopped:
+                case SharingStatus.Cancelled:
                     break;
 
                 default:

@@ -103,7 +103,7 @@ namespace Sharelink.Infrastructure.Views
                     await NAV.PopAsync(true);
                 });
             }
-            else if (e.Action == Data.Abstractions.Enums.StreamAction.StreamClosedNoSpace)
+            else if (e.Action == Data.Abstractions.Enums.StreamAction.NotEnoughSpace)
             {
                 CrossUtility.Current.ExecuteOnUIThread(() =>
                 {

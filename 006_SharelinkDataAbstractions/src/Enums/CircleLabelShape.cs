@@ -6,6 +6,7 @@ namespace Sharelink.Data.Abstractions.Enums
 	public enum CircleLabelShape
 	{
 		Circle,
-		Squircle
+		Squircle,
+		Lower
 	}
 }

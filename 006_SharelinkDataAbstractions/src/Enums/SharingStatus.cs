@@ -12,6 +12,7 @@ namespace Sharelink.Data.Abstractions.Enums
 		Stopped,
 		Timeout,
 		Failed,
-		Cancelled
+		Cancelled,
+		Prohibited
 	}
 }

@@ -12,5 +12,7 @@ namespace Sharelink.Data.Abstractions.Enums
         Resume = 4,
         NotEnoughSpace = 5,
         WritingFileFailed = 6,
+        StreamConnected = 7,
+        StreamDisconnected = 8,
     }
 }

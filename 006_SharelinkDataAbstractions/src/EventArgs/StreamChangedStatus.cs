@@ -10,6 +10,8 @@ namespace Sharelink.Data.Abstractions.EventArgs
         Remove,
         CoordinateChanged,
         Muted,
-        UnMuted
+        UnMuted,
+        STARTED,
+        STOPPED
     }
 }

@@ -26,7 +26,7 @@ namespace Sharelink.Data.Abstractions.ViewModels
   /// <summary>
   /// Lower-case member names stay as they are so they match the device's text values when parsed.
   /// </summary>
-  public enum WebShareAuthMode { Unknown, confirm_code, disabled, none, password }
+  public enum WebShareAuthMode { Unknown, confirm_code, disabled, none, password, Private_minus_Requires_Login }
 
 
 }

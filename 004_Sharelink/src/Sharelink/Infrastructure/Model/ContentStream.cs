@@ -109,10 +109,10 @@ namespace Sharelink.Infrastructure.Model
 
         public static StreamType ConvertStringToStreamType(string type)
         {
-            StreamType t = StreamType.AudioVideo;
+            StreamType t = StreamType.audio_video;
             if (type.Equals("audio_video"))
             {
-                t = StreamType.AudioVideo;
+                t = StreamType.audio_video;
             }
             return t;
         }

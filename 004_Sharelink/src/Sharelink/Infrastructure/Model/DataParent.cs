@@ -152,7 +152,7 @@ namespace Sharelink.Infrastructure.Model
         private EventHandler _webShareConfigChangedEventHandler;
         private IWebSocketWrapper _webSocket = null;
         private bool _isWebShareDisabled = true;
-        private WebShareAuthMode _webShareAuthMode = WebShareAuthMode.None;
+        private WebShareAuthMode _webShareAuthMode = WebShareAuthMode.none;
         /// <summary>
         /// Setting the same mode again raises nothing; only a real change fires the web share
         /// config event.
@@ -199,11 +199,11 @@ namespace Sharelink.Infrastructure.Model
         }
 
         /// <summary>
-        /// Always yields WebShareAuthMode.None. The awaited task returns nothing that is used.
+        /// Always yields WebShareAuthMode.none. The awaited task returns nothing that is used.
         /// </summary>
         private async Task<WebShareAuthMode> GetWebShareAuthMode()
         {
-            WebShareAuthMode res = WebShareAuthMode.None;
+            WebShareAuthMode res = WebShareAuthMode.none;
             await Task.Run(() =>
             {
                 return string.Empty;
@@ -549,7 +549,7 @@ namespace Sharelink.Infrastructure.Model
                                 var videoPort = sessionstream.GetItems()
                                         .OfType<ISessionVideoPorts>().ToList().Where(v => v.stream_id == sessionCurrentStream.Id).FirstOrDefault();
                                if(videoPort !=null && !videoPort.MuteFlag)
-                               OnStreamChanged(this, new StreamChangedEventArgs(sessionCurrentStream, StreamChangedStatus.StreamAdded));
+                               OnStreamChanged(this, new StreamChangedEventArgs(sessionCurrentStream, StreamChangedStatus.Add));
                             }
                            
                         }
@@ -638,7 +638,7 @@ namespace Sharelink.Infrastructure.Model
             switch (m)
             {
                 case MessageType.web_share_auth_mode:
-                    WebShareAuthMode mode = WebShareAuthMode.None;
+                    WebShareAuthMode mode = WebShareAuthMode.none;
                     // When parsing fails, mode ends up as the enum's zero value, and that value is
                     // still assigned.
                     Enum.TryParse(e.GetValue<string>("id"), out mode);
@@ -708,7 +708,7 @@ namespace Sharelink.Infrastructure.Model
                         }
                         // Fires once per batch, with no stream attached and status NONE, so
                         // listeners rebuild the whole view rather than applying a single change.
-                        OnStreamChanged(this, new StreamChangedEventArgs(null, StreamChangedStatus.NONE));
+                        OnStreamChanged(this, new StreamChangedEventArgs(null, StreamChangedStatus.Init));
                     }
                     break;
                 case MessageType.connection_changed:
@@ -785,7 +785,7 @@ namespace Sharelink.Infrastructure.Model
                             if (Int32.TryParse(message.Value<string>("uri").Split('/').Last(), out stream_id))
                             {
                                 sessionconnection.Remove(stream_id);
-                                OnStreamChanged(this, new StreamChangedEventArgs(new SessionStream { Id = stream_id }, StreamChangedStatus.StreamRemoved));
+                                OnStreamChanged(this, new StreamChangedEventArgs(new SessionStream { Id = stream_id }, StreamChangedStatus.Remove));
                             }
                         }
                         else
@@ -1049,11 +1049,11 @@ namespace Sharelink.Infrastructure.Model
                                 // event, with a null stream.
                                 if (videoPort.MuteFlag)
                                 {
-                                    OnStreamChanged(this, new StreamChangedEventArgs(stream, StreamChangedStatus.StreamMuted));
+                                    OnStreamChanged(this, new StreamChangedEventArgs(stream, StreamChangedStatus.Muted));
                                 }
                                 else if (!videoPort.MuteFlag)
                                 {
-                                    OnStreamChanged(this, new StreamChangedEventArgs(stream, StreamChangedStatus.StreamUnMuted));
+                                    OnStreamChanged(this, new StreamChangedEventArgs(stream, StreamChangedStatus.UnMuted));
 
                                 }
 
@@ -1078,7 +1078,7 @@ namespace Sharelink.Infrastructure.Model
                                     videoPort.xCordinates = valueToken.Value<int>();
                                     var stream2 = sessionconnection.GetItems().OfType<ISessionStream>().Where(x => x.Id == videoPort.stream_id).FirstOrDefault();
 
-                                    OnStreamChanged(this, new StreamChangedEventArgs(stream2, StreamChangedStatus.StreamMoved));
+                                    OnStreamChanged(this, new StreamChangedEventArgs(stream2, StreamChangedStatus.CoordinateChanged));
 
                                 }
                                 else if ((uri?.Value<string>()?.Split('/').ElementAt(5) == "y"))
@@ -1086,7 +1086,7 @@ namespace Sharelink.Infrastructure.Model
                                     videoPort.yCordinates = valueToken.Value<int>();
                                     var stream2 = sessionconnection.GetItems().OfType<ISessionStream>().Where(x => x.Id == videoPort.stream_id).FirstOrDefault();
 
-                                    OnStreamChanged(this, new StreamChangedEventArgs(stream2, StreamChangedStatus.StreamMoved));
+                                    OnStreamChanged(this, new StreamChangedEventArgs(stream2, StreamChangedStatus.CoordinateChanged));
                                 }
                             }
                         }

@@ -26,7 +26,7 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         public ICommand DisconnectCommand => _disconnectCommand ?? (_disconnectCommand = new RelayCommand(async () =>
         {
-            await Disconnect(ShareContentType.Group);
+            await Disconnect(ShareContentType.My);
             CrossMessaging.Current.Send(new NotificationMessage("DeviceDisconnected"));
         }));
 
@@ -40,11 +40,11 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             IsBusy = true;
 
-            if (c == ShareContentType.Group)
+            if (c == ShareContentType.My)
                 await Parent.Disconnect();
-            else if (c == ShareContentType.User)
+            else if (c == ShareContentType.All)
             {
-                await Parent.StopSharing(ShareContentType.Group); // stop local share
+                await Parent.StopSharing(ShareContentType.My); // stop local share
 
                 await Parent.SendMessage(Message.DisconnectAllAttendees());
 

@@ -55,7 +55,7 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         public override async Task Stop()
         {
-            await this.Parent.StopSharing(ShareContentType.ContentOnly);
+            await this.Parent.StopSharing(ShareContentType.My);
         }
     }
 }

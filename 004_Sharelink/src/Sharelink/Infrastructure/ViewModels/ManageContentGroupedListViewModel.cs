@@ -140,8 +140,8 @@ namespace Sharelink.Infrastructure.ViewModels
             IManageContentViewModel content = null;
             switch (e.Status)
             {
-                case StreamChangedStatus.CHANGED:
-                case StreamChangedStatus.POSITION_CHANGED:
+                case StreamChangedStatus.Init:
+                case StreamChangedStatus.CoordinateChanged:
                     // With no groups yet, a change rebuilds the whole list from the session.
                     // Otherwise only the positions are refreshed.
                     if (ContentsGrouped.Count == 0)
@@ -153,7 +153,7 @@ namespace Sharelink.Infrastructure.ViewModels
                         RefreshPositionsForAllContents();
                     }
                     break;
-                case StreamChangedStatus.ADDED:
+                case StreamChangedStatus.Add:
                 case StreamChangedStatus.STARTED:
                     content = AllContents.Find(c => c.StreamId == e.Stream.Id);
                     if (content == null)
@@ -186,7 +186,7 @@ namespace Sharelink.Infrastructure.ViewModels
                         #endregion
                     }
                     break;
-                case StreamChangedStatus.REMOVED:
+                case StreamChangedStatus.Remove:
                 case StreamChangedStatus.STOPPED:
                     content = AllContents.Find(c => c.StreamId == e.Stream.Id);
                     if (content != null)

@@ -39,7 +39,7 @@ namespace Sharelink.Infrastructure.ViewModels
             // Deleted event for an unknown stream does nothing.
             content = AllContents.Find(c => c.StreamId == e.Stream.Id);
 
-            if (e.Status == StreamChangedStatus.Added)
+            if (e.Status == StreamChangedStatus.Add)
             {
                 if(content == null)
                 {
@@ -55,7 +55,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     AddContent(newContent);
                 }
             }
-            else if (e.Status == StreamChangedStatus.Deleted)
+            else if (e.Status == StreamChangedStatus.Remove)
             {
                 if (content != null)
                 {

@@ -678,7 +678,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
             // Global_Items asks the device to delete every stream, including other users' streams.
             // Any other value stops only this client's local streams.
-            if (c == ShareContentType.Global_Items)
+            if (c == ShareContentType.All)
             {
                 await this.MayLakeDevice.SendMessage(Message.DeleteAllStreams());
             }
@@ -727,7 +727,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 // still runs.
                 if (this.Socket != null)
                 {
-                    await this.StopSharing(ShareContentType.Local_Items);
+                    await this.StopSharing(ShareContentType.My);
                     await this.MayLakeDevice.Disconnect(false);
                 }
             }

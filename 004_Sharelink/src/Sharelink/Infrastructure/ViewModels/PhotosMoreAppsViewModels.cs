@@ -233,7 +233,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             // Only STREAMING sets sharing here; other statuses are passed on to the parent without
             // changing it.
-            if (e == Data.Abstractions.Enums.SharingStatus.STREAMING)
+            if (e == Data.Abstractions.Enums.SharingStatus.Started)
             {
                 IsSharing = true;
                 ShareableParent.CheckCount();

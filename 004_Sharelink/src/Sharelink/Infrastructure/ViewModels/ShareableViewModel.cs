@@ -47,7 +47,7 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         private async void SessionParent_StreamChanged(object sender, IStreamChangedEventArgs e)
         {
-            if (e.Status == Data.Abstractions.EventArgs.StreamChangedStatus.Deleted)
+            if (e.Status == Data.Abstractions.EventArgs.StreamChangedStatus.Remove)
             {
                 int streamId = 0;
 

@@ -56,7 +56,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
         public override async Task Stop()
         {
-            await this.Parent.StopSharing(ShareContentType.ContentOnly);
+            await this.Parent.StopSharing(ShareContentType.My);
         }
     }
 }

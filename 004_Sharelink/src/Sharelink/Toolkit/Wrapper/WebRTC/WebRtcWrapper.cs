@@ -107,12 +107,12 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
         {
             // Only the deletion of this share's own stream counts, and only while the share timer
             // is still running, so a deletion after success or timeout raises no event.
-            if (((ISessionIdentity)e.Stream).Id == SID && e.Status == StreamChangedStatus.Deleted)
+            if (((ISessionIdentity)e.Stream).Id == SID && e.Status == StreamChangedStatus.Remove)
             {
                 if (Timer?.Enabled == true)
                 {
                     StopTimer();
-                    OnSharingStatusChanged(this, SharingStatus.SourceNotAcquired);
+                    OnSharingStatusChanged(this, SharingStatus.Failed);
                 }
             }
         }
@@ -153,7 +153,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
                 if (messageArgs.HasError)
                 {
                     SetAndNullAre();
-                    OnSharingStatusChanged(this, SharingStatus.SourceNotAcquired);
+                    OnSharingStatusChanged(this, SharingStatus.Failed);
                     Unsubscribe();
                     CrossUtility.Current.DebugLogger.Error("Error RECEIVED: " + json);
                     return;
@@ -211,7 +211,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
                 IsSharing = true;
                 StopTimer();
                 SetAndNullAre();
-                OnSharingStatusChanged(this, SharingStatus.SourceAcquired);
+                OnSharingStatusChanged(this, SharingStatus.Started);
                 Websocket.MessageReceived -= Websocket_MessageReceived;
             }
 
@@ -242,8 +242,8 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
             IsSharing = false;
             Unsubscribe();
             Client?.Send(Message.DeleteStream(Client.ConnectionID, Client.SID));
-            OnSharingStatusChanged(this, SharingStatus.DisconnectInProgress);
-            OnSharingStatusChanged(this, SharingStatus.Disconnected);
+            OnSharingStatusChanged(this, SharingStatus.Stopping);
+            OnSharingStatusChanged(this, SharingStatus.Stopped);
             SetAndNullAre();
         }
         private bool _isSharing;
@@ -309,7 +309,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
             }
             ShareTimeoutInMilliseconds = shareTimeout;
 
-            OnSharingStatusChanged(this, SharingStatus.ConnectInProgress);
+            OnSharingStatusChanged(this, SharingStatus.Starting);
             try
             {
                 var result = await Client.Connect(streamType, windowHandle);
@@ -325,7 +325,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
                     // reports failure without waiting.
                     if (ScreenShareTimeoutWaitHandle == null)
                     {
-                        OnSharingStatusChanged(this, SharingStatus.SourceNotAcquired);
+                        OnSharingStatusChanged(this, SharingStatus.Failed);
                         Unsubscribe();
                         return false;
                     }
@@ -349,7 +349,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
                     }
                     else
                     {
-                        OnSharingStatusChanged(this, SharingStatus.SourceNotAcquired);
+                        OnSharingStatusChanged(this, SharingStatus.Failed);
                     }
 
                 }
@@ -358,7 +358,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
             {
                 CrossUtility.Current.DebugLogger.Error(ex);
                 this.IsSharing = false;
-                OnSharingStatusChanged(this, SharingStatus.SourceNotAcquired);
+                OnSharingStatusChanged(this, SharingStatus.Failed);
             }
 
 
@@ -371,7 +371,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
             {
                 // Disconnected is raised before the client is torn down, even if the teardown then
                 // throws.
-                OnSharingStatusChanged(this, SharingStatus.Disconnected);
+                OnSharingStatusChanged(this, SharingStatus.Stopped);
                 Unsubscribe();
                 await Client?.Disconnect();
                 this.IsSharing = false;
