@@ -26,7 +26,7 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         public ICommand DisconnectCommand => _disconnectCommand ?? (_disconnectCommand = new RelayCommand(async () =>
         {
-            await Disconnect(ShareContentType.Group);
+            await Disconnect(ShareContentType.My);
             CrossMessaging.Current.Send(new NotificationMessage("DeviceDisconnected"));
         }));
 
@@ -40,11 +40,11 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             IsBusy = true;
 
-            if (c == ShareContentType.Group)
+            if (c == ShareContentType.My)
                 await Parent.Disconnect();
-            else if (c == ShareContentType.User)
+            else if (c == ShareContentType.All)
             {
-                await Parent.StopSharing(ShareContentType.Group); // stop local share
+                await Parent.StopSharing(ShareContentType.My); // stop local share
 
                 await Parent.SendMessage(Message.DisconnectAllAttendees());
 
@@ -55,7 +55,7 @@ namespace Sharelink.Infrastructure.ViewModels
             // leaving. Role falls back to Observer.
             if (this.DiscoveredDevice?.Credentials.RememberRole == false)
             {
-                DiscoveredDevice.Credentials.Role = Role.Observer;
+                DiscoveredDevice.Credentials.Role = Role.None;
             }
 
             if (DiscoveredDevice?.Credentials.RememberPassword == false)
@@ -126,7 +126,7 @@ namespace Sharelink.Infrastructure.ViewModels
             }
         }
 
-        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.Disconnect;
+        public override MediaTabOptionType MediaTabOptionId => MediaTabOptionType.Device;
 
         public override async Task StopSharing(ShareContentType c)
         {

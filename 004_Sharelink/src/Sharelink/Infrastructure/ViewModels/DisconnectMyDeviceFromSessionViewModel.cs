@@ -19,7 +19,7 @@ namespace Sharelink.Infrastructure.ViewModels
             this.Title = "DISCONNECT FROM DEVICE";
         }
 
-        public override ShareActionType ShareableType => ShareActionType.DisconnectFromDevice;
+        public override ShareActionType ShareableType => ShareActionType.DisconnectMyDeviceFromSession;
 
         public async Task Stop(ShareContentType t)
         {
@@ -55,7 +55,7 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         public override async Task Stop()
         {
-            await this.Parent.StopSharing(ShareContentType.ContentOnly);
+            await this.Parent.StopSharing(ShareContentType.My);
         }
     }
 }
