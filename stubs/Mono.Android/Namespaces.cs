@@ -1,0 +1,79 @@
+// Stand-in for Mono.Android and its support bindings: namespaces that 007_SharelinkDroid and
+// 008_Sharelink import without using a type from them. Each holds one empty type of the real
+// namespace so that the using directives resolve.
+namespace Android
+{
+    public static class Manifest
+    {
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    public abstract class Drawable : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Provider
+{
+    public static class MediaStore
+    {
+    }
+}
+
+namespace Android.Renderscripts
+{
+    public class RenderScript : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Support.Design.Internal
+{
+    public class BottomNavigationItemView : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Support.V4.View
+{
+    public static class ViewCompat
+    {
+    }
+}
+
+namespace Android.Telephony
+{
+    public class TelephonyManager : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Text
+{
+    public static class TextUtils
+    {
+    }
+}
+
+namespace Android.Views.Animations
+{
+    public abstract class Animation : Java.Lang.Object
+    {
+    }
+}
+
+namespace Java.Util.Concurrent
+{
+    public static class TimeUnit
+    {
+    }
+}
+
+namespace Java.Util.Concurrent.Locks
+{
+    public class ReentrantLock : Java.Lang.Object
+    {
+    }
+}
