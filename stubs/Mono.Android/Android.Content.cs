@@ -289,7 +289,14 @@ namespace Android.Content.Res
     /// </summary>
     public class Resources : Java.Lang.Object
     {
-        static readonly Android.Util.DisplayMetrics displayMetrics = new Android.Util.DisplayMetrics();
+        static readonly Android.Util.DisplayMetrics displayMetrics = DefaultDisplayMetrics();
+
+        static Android.Util.DisplayMetrics DefaultDisplayMetrics()
+        {
+            var metrics = new Android.Util.DisplayMetrics();
+            new Android.Views.Display().GetMetrics(metrics);
+            return metrics;
+        }
 
         public Android.Util.DisplayMetrics DisplayMetrics
         {

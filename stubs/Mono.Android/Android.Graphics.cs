@@ -129,19 +129,13 @@ namespace Android.Graphics
 
     public sealed class Bitmap : Java.Lang.Object
     {
-        Bitmap(int width, int height)
+        Bitmap()
         {
-            Width = width;
-            Height = height;
         }
-
-        public int Width { get; }
-
-        public int Height { get; }
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
-            return new Bitmap(width, height);
+            return new Bitmap();
         }
 
         public enum Config
