@@ -69,10 +69,3 @@ namespace Android.Net
         }
     }
 }
-
-namespace Android.OS
-{
-    public interface IParcelable : Android.Runtime.IJavaObject
-    {
-    }
-}

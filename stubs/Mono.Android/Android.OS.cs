@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android: Android.OS (Bundle, Build, and Looper/Handler/HandlerThread/Message
-// with a real message queue run on a real thread).
+// Stand-in for Mono.Android: Android.OS (Bundle, Build, IParcelable, and
+// Looper/Handler/HandlerThread/Message with a real message queue run on a real thread).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -39,6 +39,10 @@ namespace Android.OS
                 values[pair.Key] = pair.Value;
             }
         }
+    }
+
+    public interface IParcelable : Android.Runtime.IJavaObject
+    {
     }
 
     public enum BuildVersionCodes
