@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Lanterex.Forms;
 using Rg.Plugins.Popup.Animations;
+using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Pages;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.Toolkit.Services;
