@@ -5,7 +5,6 @@ using Sharelink.Data.Abstractions;
 using static Sharelink.Data.Abstractions.Dialogs;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.EventArgs;
-using Sharelink.Data.Abstractions.Messaging;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.Services;
 using Sharelink.Data.Abstractions.Utility;

@@ -21,6 +21,7 @@ namespace Sharelink.Infrastructure.Services
     using System.Linq;
     using System.Text;
     using System.Threading.Tasks;
+    using ICredentialEventArg = Sharelink.Data.Abstractions.Websocket.ICredentialEventArg;
 
     /// <summary>
     /// Opens a session to one room device at a time: resolves an access code through the server,

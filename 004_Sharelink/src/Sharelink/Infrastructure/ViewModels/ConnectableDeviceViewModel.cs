@@ -1,10 +1,8 @@
 namespace Sharelink.Infrastructure.ViewModels
 {
     using Data.Abstractions;
-    using Data.Abstractions.Converters;
     using Data.Abstractions.Enums;
     using Data.Abstractions.Extensions;
-    using Data.Abstractions.Plugin;
     using Data.Abstractions.ViewModels;
     using Data.Abstractions.Websocket;
     using Lanterex;

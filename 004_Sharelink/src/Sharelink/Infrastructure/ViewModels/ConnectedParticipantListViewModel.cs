@@ -9,13 +9,10 @@ namespace Sharelink.Infrastructure.ViewModels
     using Sharelink.Data.Abstractions.ViewModels;
     using static Sharelink.Data.Abstractions.Websocket.MessageCenter;   
     using Lanterex;
-    using Lanterex.Abstractions;
-    using Microsoft.Practices.ServiceLocation;
     using Sharelink.Data.Abstractions.Websocket;
     using Sharelink.Plugin.Abstractions;
     using Sharelink.Plugin.Utility;
     using System.Linq;
-    using ShareLink.PortableModel.Abstractions;
     using Sharelink.Infrastructure.Model;
 
     /// <summary>

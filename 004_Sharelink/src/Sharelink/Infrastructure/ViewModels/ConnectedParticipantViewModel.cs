@@ -3,9 +3,9 @@ namespace Sharelink.Infrastructure.ViewModels
     using System.Windows.Input;
 
     using Sharelink.Data.Abstractions.ViewModels;
+    using Sharelink.Data.Abstractions.Websocket;
     using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
     using Lanterex;
-    using Microsoft.Practices.ServiceLocation;
     using Sharelink.Plugin.Abstractions;
 
     /// <summary>

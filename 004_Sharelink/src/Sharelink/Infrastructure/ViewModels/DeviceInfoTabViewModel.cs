@@ -5,6 +5,7 @@ using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
 using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

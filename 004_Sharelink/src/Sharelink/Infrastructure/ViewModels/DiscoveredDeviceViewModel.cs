@@ -766,7 +766,7 @@ namespace Sharelink.Infrastructure.ViewModels
             {
                 _isConnected = value;
                 RaisePropertyChanged(() => this.IsConnected);
-                Settings.IsConnectedToDevice = value;
+                Settings.Current.IsConnectedToDevice = value;
             }
         }
 
@@ -1068,8 +1068,8 @@ namespace Sharelink.Infrastructure.ViewModels
                     }
                     
                     // The first list stored for a path wins, and later messages never replace it.
-                    if (!Settings.SupportedMediaTypes.ContainsKey(file.Parent.Path))
-                        Settings.SupportedMediaTypes.Add(file.Parent.Path, types);
+                    if (!Settings.Current.SupportedMediaTypes.ContainsKey(file.Parent.Path))
+                        Settings.Current.SupportedMediaTypes.Add(file.Parent.Path, types);
                 }
             }
             else if (e.MessageType == MessageType.DidRetrieveFirmware)
@@ -1136,10 +1136,10 @@ namespace Sharelink.Infrastructure.ViewModels
         /// </summary>
         private void Socket_Opened(object sender, EventArgs e)
         {
-            Settings.IsConnectedToDevice = true;
-            Settings.HasSessionEndedEventHandledByUI = false;
+            Settings.Current.IsConnectedToDevice = true;
+            Settings.Current.HasSessionEndedEventHandledByUI = false;
             LastConnected = DateTime.Now.ToString();
-            Settings.LastConnected = LastConnected;
+            Settings.Current.LastConnected = LastConnected;
             OnConnected(this, e);
 
         }

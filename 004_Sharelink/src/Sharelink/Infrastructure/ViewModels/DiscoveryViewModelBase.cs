@@ -445,7 +445,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
             // One entry per MAC address. The order of the AddRange calls decides which instance is
             // kept: the default device first, then manual, recent and favourite devices.
-            return devices.DistinctBy(d => d.Model.MacAddress).ToList();
+            return ObservableGroupExtensions.DistinctBy(devices, d => d.Model.MacAddress).ToList();
         }
 
         #endregion privateMethods

@@ -1,7 +1,6 @@
 using Lanterex;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.EventArgs;
-using Sharelink.Data.Abstractions.Hardware;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.ViewModels;

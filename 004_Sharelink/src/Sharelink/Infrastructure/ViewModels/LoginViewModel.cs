@@ -4,10 +4,10 @@ namespace Sharelink.Infrastructure.ViewModels
     using System.Threading.Tasks;
     using System.Windows.Input;
     using Lanterex;
-    using Microsoft.Practices.ServiceLocation;
     using Sharelink.Data.Abstractions;
     using Sharelink.Plugin.Abstractions;
     using Sharelink.Data.Abstractions.ViewModels;
+    using Sharelink.Data.Abstractions.Websocket;
     using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
     using System.Linq;
     using System;

@@ -1,6 +1,5 @@
 using Lanterex;
 using Lanterex.Platform.Abstractions;
-using Lanterex.Platform.Abstractions.Navigation;
 using Newtonsoft.Json;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Collections;
@@ -8,6 +7,7 @@ using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.ViewModels;
 using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Plugin;
 using Sharelink.Plugin.Abstractions;

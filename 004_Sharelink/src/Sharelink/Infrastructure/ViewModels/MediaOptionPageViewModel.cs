@@ -19,6 +19,7 @@ namespace Sharelink.Infrastructure.ViewModels
     using Sharelink.Data.Abstractions.ViewModels;
     using Sharelink.Data.Abstractions.Websocket;
     using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
+    using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
     using Sharelink.Infrastructure.Model;
     using Sharelink.Infrastructure.Services;
     using Sharelink.Plugin.Abstractions;
@@ -223,7 +224,7 @@ namespace Sharelink.Infrastructure.ViewModels
             // Only a connected STPUser is warned. Moderators and other roles never see the dialog.
             if (this.MayLakeDevice.IsConnected && this.MayLakeDevice.Credentials.Role == Role.STPUser)
             {
-                if (this.MayLakeDevice.Model.AccessModeEnum == Enums.AccessMode.Moderated_minus_No_Access)
+                if (this.MayLakeDevice.Model.AccessModeEnum == Data.Abstractions.Enums.AccessMode.Moderated_minus_No_Access)
                 {
                     string moderatorName = Get1stModerator();
 

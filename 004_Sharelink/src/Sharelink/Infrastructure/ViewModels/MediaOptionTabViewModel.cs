@@ -9,7 +9,6 @@ using Lanterex.Platform;
 
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Collections;
-using Sharelink.Data.Abstractions.Connections;
 using Sharelink.Data.Abstractions.Helpers;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;

@@ -6,6 +6,7 @@ using Sharelink.Data.Abstractions.Utility;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
 using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Plugin.Abstractions;
 using Sharelink.Plugin.Utility;

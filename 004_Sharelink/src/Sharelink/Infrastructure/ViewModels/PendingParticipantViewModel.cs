@@ -3,6 +3,7 @@ using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
 using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
 using Sharelink.Plugin.Abstractions;
 using System;
 using System.Windows.Input;

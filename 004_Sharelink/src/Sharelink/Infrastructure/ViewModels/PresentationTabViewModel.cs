@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.Helpers;
-using Sharelink.Data.Abstractions.Net;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
 using static Sharelink.Data.Abstractions.Websocket.MessageCenter;

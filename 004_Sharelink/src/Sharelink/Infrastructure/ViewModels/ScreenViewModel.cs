@@ -107,14 +107,14 @@ namespace Sharelink.Infrastructure.ViewModels
 
             if (await Initialize())
             {
-                // iOS gets a 60 s SSL timeout, other platforms 7 s.
+                // iOS gets a 60 s share timeout, other platforms 7 s.
                 if(CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
                 {
-                    IsSharing = await Webrtc?.StartShareScreen(sslTimeout:60000);
+                    IsSharing = await Webrtc?.StartShareScreen(shareTimeout:60000);
                 }
                 else
                 {
-                    IsSharing = await Webrtc?.StartShareScreen(sslTimeout: 7000);
+                    IsSharing = await Webrtc?.StartShareScreen(shareTimeout: 7000);
                 }
                 // A failed start frees the wrapper right away, so the next Start begins clean.
                 if (IsSharing == false)

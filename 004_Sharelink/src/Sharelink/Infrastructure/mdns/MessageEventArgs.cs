@@ -21,9 +21,10 @@ namespace Sharelink.Infrastructure.mdns
 		public IPEndPoint RemoteEndPoint { get; set; }
 
 		/// <summary>
-		/// True if is a legacy unicast (Unicast Response).
+		/// True if is a legacy unicast (Unicast Response): sent from a port other than the mDNS
+		/// port 5353 (Makaretu's MulticastClient.MulticastPort, internal to its package).
 		/// </summary>
 		/// <seealso href="https://tools.ietf.org/html/rfc6762#section-6.7"/>
-		public bool IsLegacyUnicast => RemoteEndPoint.Port != MulticastClient.MulticastPort;
+		public bool IsLegacyUnicast => RemoteEndPoint.Port != 5353;
 	}
 }

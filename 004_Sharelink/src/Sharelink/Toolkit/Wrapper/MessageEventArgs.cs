@@ -591,7 +591,7 @@ namespace Sharelink.Toolkit.Wrapper
         /// Treats the pattern as a regex, case-insensitive, and reports whether it matches anywhere
         /// in the input.
         /// </summary>
-        private static bool HasMatch(string json, string regx)
+        private bool HasMatch(string json, string regx)
         {
             return Regex.Matches(json, regx, RegexOptions.IgnoreCase | RegexOptions.Singleline).Count > 0;
         }

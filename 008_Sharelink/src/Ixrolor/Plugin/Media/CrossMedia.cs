@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-namespace Ixrolor.Plugin.Media
+namespace Sharelink.Plugin.Media
 {
     using Plugin.Abstractions.Media;
     using Plugin.Utility;

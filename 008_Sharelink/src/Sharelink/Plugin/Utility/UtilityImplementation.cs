@@ -20,7 +20,6 @@ using Sharelink.Infrastructure.Model;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.Services;
-using Sharelink.Infrastructure.Forms.Utility;
 using Sharelink.Data.Abstractions.Model;
 using Plugin.DeviceInfo;
 using Plugin.CurrentActivity;

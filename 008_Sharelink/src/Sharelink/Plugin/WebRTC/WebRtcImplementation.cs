@@ -10,7 +10,7 @@ using Android.Util;
 using Org.Webrtc;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
-using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
 using Sharelink.Plugin.Utility;
 using Sharelink.Plugin.Abstractions.WebRTC;
 using Lanterex.Platform.Messaging;

@@ -1,9 +1,9 @@
 using System;
-using Ixrolor.Data.Abstractions;
-using Ixrolor.Data.Abstractions.Enums;
-using Ixrolor.Data.Abstractions.Websocket;
+using Sharelink.Data.Abstractions;
+using Sharelink.Data.Abstractions.Enums;
+using Sharelink.Data.Abstractions.Websocket;
 
-namespace Ixrolor.Toolkit.Wrapper.WebSocket
+namespace Sharelink.Toolkit.Wrapper.WebSocket
 {
     /// <summary>
     /// Event data for a stream that was added or changed. Both values are set once in the

@@ -1,4 +1,4 @@
-namespace Ixrolor.Toolkit.Wrapper.WebSocket
+namespace Sharelink.Toolkit.Wrapper.WebSocket
 {
     public class WebSocketWrapper : WebSocketWrapperBase
     {

@@ -7,7 +7,7 @@ using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.Utility;
 using Sharelink.Data.Abstractions.Websocket;
-using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
+using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Plugin.Abstractions.WebRTC;

@@ -29,7 +29,9 @@ using Sharelink.Plugin.Utility;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using static Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.Action;
+using AuthenticationRequiredEventHandler = Sharelink.Data.Abstractions.Websocket.AuthenticationRequiredEventHandler;
+using ICredentialEventArg = Sharelink.Data.Abstractions.Websocket.ICredentialEventArg;
+using ConnectionClosedIdentity = Sharelink.Data.Abstractions.Websocket.ConnectionClosedIdentity;
 
 namespace Sharelink.Toolkit.Wrapper.WebSocket
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Sharelink.Data.Abstractions.Model;
 
 namespace Sharelink.Plugin.Abstractions.WebRTC
 {
@@ -8,7 +7,7 @@ namespace Sharelink.Plugin.Abstractions.WebRTC
     /// Shares the screen over WebRTC. Signalling goes through Send and comes back through
     /// AddSdpAnswer and AddIceCandidate.
     /// </summary>
-    public interface IWebrtcClient
+    public interface IWebrtcClient : IDisposable
     {
         int ConnectionID { get; set; }
 
