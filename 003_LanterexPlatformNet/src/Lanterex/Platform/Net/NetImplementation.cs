@@ -10,7 +10,7 @@ namespace Lanterex.Platform.Net
     /// </summary>
     public class NetImplementation : INet, IDns, INic
     {
-        private readonly IIP ip = new IPImplementation();
+        private readonly IIP ip = new Sharelink.Plugin.Utility.IP();
 
         public IDns Dns => this;
 
