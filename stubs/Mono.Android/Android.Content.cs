@@ -284,8 +284,9 @@ namespace Android.Content.PM
 namespace Android.Content.Res
 {
     /// <summary>
-    /// Raw resources are the files of a Resources/raw folder next to the app's assembly
-    /// (AppContext.BaseDirectory), found by the name that the app's Resource class gives the id.
+    /// Raw resources are the files of the Resources/raw and Resources/drawable folders next to the
+    /// app's assembly (AppContext.BaseDirectory), found by the name and kind that the app's
+    /// Resource class gives the id.
     /// </summary>
     public class Resources : Java.Lang.Object
     {
@@ -305,12 +306,13 @@ namespace Android.Content.Res
 
         public Stream OpenRawResource(int id)
         {
-            var name = FindResourceName(id);
+            string kind;
+            var name = FindResourceName(id, out kind);
             if (name == null)
             {
                 throw new FileNotFoundException("No resource has the id 0x" + id.ToString("x8") + ".");
             }
-            var folder = Path.Combine(AppContext.BaseDirectory, "Resources", "raw");
+            var folder = Path.Combine(AppContext.BaseDirectory, "Resources", kind.ToLowerInvariant());
             if (Directory.Exists(folder))
             {
                 foreach (var file in Directory.GetFiles(folder))
@@ -328,8 +330,9 @@ namespace Android.Content.Res
         /// Looks in the nested Raw and Drawable classes of the app's Resource class (in the app's
         /// assembly, then the entry assembly) for the int field whose value is the id.
         /// </summary>
-        static string FindResourceName(int id)
+        static string FindResourceName(int id, out string kind)
         {
+            kind = null;
             var assemblies = new[] { PackageManager.AppAssembly, System.Reflection.Assembly.GetEntryAssembly() };
             foreach (var assembly in assemblies)
             {
@@ -343,9 +346,9 @@ namespace Android.Content.Res
                     {
                         continue;
                     }
-                    foreach (var kind in new[] { "Raw", "Drawable" })
+                    foreach (var nestedName in new[] { "Raw", "Drawable" })
                     {
-                        var nested = type.GetNestedType(kind);
+                        var nested = type.GetNestedType(nestedName);
                         if (nested == null)
                         {
                             continue;
@@ -354,6 +357,7 @@ namespace Android.Content.Res
                         {
                             if (field.FieldType == typeof(int) && (int)field.GetValue(null) == id)
                             {
+                                kind = nestedName;
                                 return field.Name;
                             }
                         }
