@@ -3,21 +3,16 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using System.Threading.Tasks;
-using Sharelink.Business.Managers;
-using Sharelink.Droid.Implementations;
 using Sharelink.Data.Abstractions;
 using Xamarin.Forms;
 using Sharelink.Infrastructure.ViewModels;
-using Sharelink.Helpers;
+using Sharelink.Plugin;
 using Sharelink.Plugin.Utility;
 using Rg.Plugins.Popup;
 using Android.Widget;
 using Android.Content;
-using Sharelink.Business.NotificationCenter;
-using Sharelink.App.Infrastructure.Views.MenuViews;
 using Android.Views;
 using System;
-using Sharelink.App.Infrastructure.Views.Helpers;
 using Lanterex.Platform;
 using Lanterex.Platform.Abstractions;
 using Lanterex.Platform.Messaging;
@@ -121,7 +116,7 @@ namespace Sharelink.Droid
             CrossMessaging.Current.Send<Tuple<Intent, Result, int>>(new Tuple<Intent, Result, int>(data, resultCode, requestCode));
         }
 
-        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {
             // The permissions implementation gets the result before the base activity.
             PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);

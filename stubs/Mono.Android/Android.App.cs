@@ -166,6 +166,16 @@ namespace Android.App
         public void StartActivityForResult(Intent intent, int requestCode)
         {
         }
+
+        /// <summary>No activity is started by the stand-in itself.</summary>
+        public void StartActivity(Type activityType)
+        {
+        }
+
+        /// <summary>No activity is closed by the stand-in itself.</summary>
+        public virtual void Finish()
+        {
+        }
     }
 
     public class Notification : Java.Lang.Object

@@ -8,6 +8,8 @@ using Sharelink.Infrastructure.Views.Controls;
 using System;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.CircleLabel), typeof(Sharelink.Droid.Renderers.CircleLabelRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     /// <summary>

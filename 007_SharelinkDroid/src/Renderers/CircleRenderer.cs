@@ -7,6 +7,8 @@ using Sharelink.Infrastructure.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.Circle), typeof(Sharelink.Droid.Renderers.CircleRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     class CircleRenderer : BoxRenderer
@@ -41,7 +43,7 @@ namespace Sharelink.Droid.Renderers
         public override void Draw(Canvas canvas)
         {
             Circle circle = this.Element as Circle;
-            Rect rect = new Rect();
+            Android.Graphics.Rect rect = new Android.Graphics.Rect();
             Paint paint = new Paint
             {
                 Color = circle.BackgroundColor.ToAndroid(),

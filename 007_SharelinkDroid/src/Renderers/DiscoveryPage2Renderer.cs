@@ -10,6 +10,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.DiscoveryPage2), typeof(Sharelink.Droid.Renderers.DiscoveryPage2Renderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     public class DiscoveryPage2Renderer : Xamarin.Forms.Platform.Android.PageRenderer

@@ -6,6 +6,8 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Onboarding.Dot), typeof(Sharelink.Droid.Renderers.DotRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     /// <summary>

@@ -8,6 +8,8 @@ using System.Linq;
 using Sharelink.Infrastructure.Views.Controls;
 
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.GradientBoxView), typeof(Sharelink.Droid.Renderers.GradientBoxRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     /// <summary>
@@ -16,9 +18,9 @@ namespace Sharelink.Droid.Renderers
     /// </summary>
     public class GradientBoxRenderer : BoxRenderer
     {
-        protected Color StartColor { get; set; }
-        protected Color EndColor { get; set; }
-        protected Color BorderColor { get; set; }
+        protected Xamarin.Forms.Color StartColor { get; set; }
+        protected Xamarin.Forms.Color EndColor { get; set; }
+        protected Xamarin.Forms.Color BorderColor { get; set; }
 
         public GradientBoxRenderer(Context context) : base(context)
         {

@@ -7,6 +7,8 @@ using System.Linq;
 using Sharelink.Infrastructure.Views.Controls;
 using Android.Util;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.HighlightBoxView), typeof(Sharelink.Droid.Renderers.HightlightBoxRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     /// <summary>

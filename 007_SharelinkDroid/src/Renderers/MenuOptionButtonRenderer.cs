@@ -7,6 +7,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.MenuOptionButton), typeof(Sharelink.Droid.Renderers.MenuOptionButtonRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     /// <summary>

@@ -12,6 +12,8 @@ using System.Threading.Tasks;
 using Android.Graphics.Drawables;
 
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.NoFlickerImageView), typeof(Sharelink.Droid.Renderers.NoFlickerImageViewRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     /// <summary>

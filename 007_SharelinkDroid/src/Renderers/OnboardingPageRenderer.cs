@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-using static Sharelink.Infrastructure.Constant;
 
 
 using Plugin.CurrentActivity;
@@ -15,6 +14,8 @@ using Android.App;
 using Android.Graphics;
 
 using Android.Content.PM;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Onboarding.OnboardingPage), typeof(Sharelink.Droid.Renderers.OnboardingPageRenderer))]
 
 namespace Sharelink.Droid.Renderers
 {

@@ -6,6 +6,8 @@ using Sharelink.Infrastructure.Views.Controls;
 
 using System.ComponentModel;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.RoundedBox), typeof(Sharelink.Droid.Renderers.RoundedBoxRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     public class RoundedBoxRenderer : BoxRenderer

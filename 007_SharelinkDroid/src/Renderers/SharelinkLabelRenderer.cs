@@ -12,6 +12,8 @@ using Android.Text;
 
 using Android.Graphics;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Sharelink.Infrastructure.Views.Controls.SharelinkLabel), typeof(Sharelink.Droid.Renderers.SharelinkLabelRenderer))]
+
 namespace Sharelink.Droid.Renderers
 {
     /// <summary>
