@@ -32,7 +32,8 @@ namespace Websockets.DroidBridge
 
         public void Open(string url, string protocol, string username, string password, IDictionary<string, string> headers, int timeoutMillisec)
         {
-            var uri = new Uri(url);
+            // The app gives the websocket's http(s) address; ClientWebSocket takes only ws(s).
+            var uri = new Uri(url.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? "ws" + url.Substring(4) : url);
             var s = new ClientWebSocket();
             s.Options.CollectHttpResponseDetails = true;
             s.Options.RemoteCertificateValidationCallback = (sender, certificate, chain, errors) => true;
