@@ -61,9 +61,9 @@ namespace Sharelink.Infrastructure.Views
             // spacer.
             gd.RowDefinitions.Add(new RowDefinition { Height = 2 });
             gd.RowDefinitions.Add(new RowDefinition { Height = SharelinkApp.Size.GetSize<double>(new List<double> { 70, 70, 50, 50 }) });
-            _ = gd.Children.Add(ErrorFrame, 0, 1);
-            _ = gd.Children.Add(EntryLayout, 0, 2);
-            _ = gd.Children.Add(ButtonsLayout, 0, 4);
+            gd.Children.Add(ErrorFrame, 0, 1);
+            gd.Children.Add(EntryLayout, 0, 2);
+            gd.Children.Add(ButtonsLayout, 0, 4);
             ScrollWrapper.Content = gd;
             return ScrollWrapper;
         }
@@ -135,9 +135,9 @@ namespace Sharelink.Infrastructure.Views
                     entryLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
                     entryLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = SharelinkApp.Size.GetSize<double>(new List<double> { 32, 32, 24, 24 }) });
 
-                    _ = entryLayout.Children.Add(TextView, 0, 0);
-                    _ = entryLayout.Children.Add(ClearTextButton, 1, 0);
-                    _ = entryLayout.Children.Add(Underline, 0, 2, 1, 2);
+                    entryLayout.Children.Add(TextView, 0, 0);
+                    entryLayout.Children.Add(ClearTextButton, 1, 0);
+                    entryLayout.Children.Add(Underline, 0, 2, 1, 2);
 
                     // The clear button takes its height from the entry each time the entry
                     // resizes, so both share a row height on any font size.

@@ -8,8 +8,9 @@ using ML = Sharelink.Infrastructure.ViewModels.Locator;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Lanterex.Forms.Controls;
+using ImageButton = Lanterex.Forms.Controls.ImageButton;
 using Sharelink.Infrastructure.Views.Controls;
-using Sharelink.App.Infrastructure.Views;
+using CheckedChangedEventArgs = Sharelink.Infrastructure.Views.Controls.CheckedChangedEventArgs;
 
 namespace Sharelink.Infrastructure.Views
 {
@@ -73,10 +74,10 @@ namespace Sharelink.Infrastructure.Views
 
                     // Row 0 stays empty as a spacer. Each divider goes in its own 2-unit row,
                     // either side of the instructions.
-                    _view.Children.Add(Lines[0], 0, 1);
-                    _view.Children.Add(RoleInstructionsLayout, 0, 2);
-                    _view.Children.Add(Lines[1], 0, 3);
-                    _view.Children.Add(ButtonsLayout, 0, 4);
+                    (_view as Grid).Children.Add(Lines[0], 0, 1);
+                    (_view as Grid).Children.Add(RoleInstructionsLayout, 0, 2);
+                    (_view as Grid).Children.Add(Lines[1], 0, 3);
+                    (_view as Grid).Children.Add(ButtonsLayout, 0, 4);
 
                 }
 

@@ -9,10 +9,11 @@ using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
 using Lanterex.Forms.Controls;
+using ImageButton = Lanterex.Forms.Controls.ImageButton;
 using Rg.Plugins.Popup.Extensions;
 using Sharelink.Infrastructure.Views.Controls;
+using CheckedChangedEventArgs = Sharelink.Infrastructure.Views.Controls.CheckedChangedEventArgs;
 using Sharelink.Infrastructure.Views.Converters;
-using Sharelink.App.Infrastructure.Views;
 
 namespace Sharelink.Infrastructure.Views
 {
@@ -68,8 +69,8 @@ namespace Sharelink.Infrastructure.Views
                     // here.
                     SubmitButton2.IsEnabled = true;
 
-                    _view.Children.Add(RoleInstructionsLayout, 0, 2);
-                    _view.Children.Add(ButtonsLayout, 0, 4);
+                    (_view as Grid).Children.Add(RoleInstructionsLayout, 0, 2);
+                    (_view as Grid).Children.Add(ButtonsLayout, 0, 4);
                 }
 
                 return _view;

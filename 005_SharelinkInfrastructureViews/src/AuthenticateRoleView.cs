@@ -409,7 +409,7 @@ namespace Sharelink.Infrastructure.Views
 
 			// The busy popup is pushed before connecting so it is already showing while Connect
 			// runs.
-			SharelinkApp.BusyPage = new PopupBusyIndicatorPage(ML as Plugin.Abstractions.ViewModelBase, title: "");
+			SharelinkApp.BusyPage = new PopupBusyIndicatorPage(ML as Plugin.Abstractions.ViewModelBase);
 			await PushPopupAsync(SharelinkApp.BusyPage);
 
 			// Connecting continues the wizard at the virtual keyboard step, carrying the current

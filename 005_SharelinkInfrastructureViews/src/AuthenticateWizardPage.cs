@@ -8,7 +8,6 @@ using Sharelink.Data.Abstractions.Websocket;
 using Sharelink.Infrastructure.Messages;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views.Controls;
-using Sharelink.Infrastructure.Views.WorkflowConnect;
 using Sharelink.Plugin.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -7,11 +7,9 @@ using Sharelink.Data.Abstractions.Extensions;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Data.Abstractions.Utility;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Device;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views.Controls;
-using Sharelink.Infrastructure.Views.Controls.MorePopupMenu;
 using Sharelink.Plugin.Utility;
 using System;
 using System.Collections.Generic;
@@ -56,7 +54,7 @@ namespace Sharelink.Infrastructure.Views
                     _card.Clicked += OnCardClicked;
                     // Long-press and press feedback handlers are attached only on macOS; mobile
                     // platforms get context actions from OnBindingContextChanged instead.
-                    if (CrossDeviceInfo.Current.Platform == Platform.MacOS)
+                    if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.MacOS)
                     {
                         _card.LongPressed += OnLongPressed;
                         _card.Down += OnDown;
@@ -139,7 +137,7 @@ namespace Sharelink.Infrastructure.Views
 
         private void OnDown(object sender, EventArgs e)
         {
-            if (CrossDeviceInfo.Current.Platform == Platform.MacOS)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.MacOS)
             {
                 Card.Padding = 3;
                 Card.CardGrid.BackgroundColor = Color.LightGray;
@@ -148,7 +146,7 @@ namespace Sharelink.Infrastructure.Views
 
         private void OnUp(object sender, EventArgs e)
         {
-            if (CrossDeviceInfo.Current.Platform == Platform.MacOS)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.MacOS)
             {
                 Card.Padding = 0;
                 Card.CardGrid.BackgroundColor = Color.White;
@@ -157,7 +155,7 @@ namespace Sharelink.Infrastructure.Views
 
         private async void OnLongPressed(object sender, EventArgs e)
         {
-            if (CrossDeviceInfo.Current.Platform == Platform.MacOS)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.MacOS)
             {
                 if (!MoreContextMenuPopupPage.IsOpen && _device != null)
                 {
@@ -208,7 +206,7 @@ namespace Sharelink.Infrastructure.Views
             base.OnBindingContextChanged();
 
             // macOS uses the long-press popup, so no context actions are built there.
-            if (CrossDeviceInfo.Current.Platform == Platform.MacOS)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.MacOS)
             {
                 return;
             }

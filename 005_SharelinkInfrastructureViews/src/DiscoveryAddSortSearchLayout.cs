@@ -369,7 +369,7 @@ namespace Sharelink.Infrastructure.Views
             // on both paths.
             if (Device.Idiom == TargetIdiom.Desktop)
             {
-                if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+                if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
                 {
                     return 32;
                 }
@@ -377,7 +377,7 @@ namespace Sharelink.Infrastructure.Views
                 return 32;
             }
 
-            if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
             {
                 return 24;
             }

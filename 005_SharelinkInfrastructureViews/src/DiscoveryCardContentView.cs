@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lanterex.Forms.Controls;
-using Lanterex.Forms.Xaml;
 using Lanterex.Platform;
 using Lanterex.Platform.Abstractions;
 using Sharelink.Data.Abstractions.ViewModels;
@@ -252,7 +251,7 @@ namespace Sharelink.Infrastructure.Views
 
                     // Long-press, press and release are wired only on iOS. On other platforms the
                     // LongPressed, Down and Up events of this card never fire; only Clicked does.
-                    if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+                    if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
                     {
                         actionButton.LongPressed += OnLongPressed;
                         actionButton.Pressed += OnDown;

@@ -26,8 +26,8 @@ namespace Sharelink.Infrastructure.Views
 			DiscoveryListView.RowHeight = SharelinkApp.ViewCells.DefaultHeight;
 			DiscoveryListView.IsGroupingEnabled = false;
 			DiscoveryListView.SetBinding(ListView.ItemsSourceProperty, nameof(IDiscoveryViewModel.MyFavoriteDevices));
-			NoDevicesLayout.SetBinding(StackLayout.IsVisibleProperty, nameof(IDiscoveryViewModel.NoDevicesFoundForFav));
-			NoDevicesLabel.SetBinding(Label.TextProperty, nameof(IDiscoveryViewModel.NoDevicesFoundMessageForFav));
+			NoDevicesLayout.SetBinding(StackLayout.IsVisibleProperty, nameof(IDiscoveryNoDevicesFoundViewModel.NoDevicesFoundForFav));
+			NoDevicesLabel.SetBinding(Label.TextProperty, nameof(IDiscoveryNoDevicesFoundViewModel.NoDevicesFoundMessageForFav));
 
 			// Base call comes last so the refresh bindings are added to the list configured above.
 			base.InitializeListView();

@@ -26,8 +26,8 @@ namespace Sharelink.Infrastructure.Views
 			DiscoveryListView.RowHeight = SharelinkApp.ViewCells.DefaultHeight;
 			DiscoveryListView.IsGroupingEnabled = false;
 			DiscoveryListView.SetBinding(ListView.ItemsSourceProperty, nameof(IDiscoveryViewModel.MyManuallyAddedDevices));
-			NoDevicesLayout.SetBinding(StackLayout.IsVisibleProperty, nameof(IDiscoveryViewModel.NoDevicesFoundForMan));
-			NoDevicesLabel.SetBinding(Label.TextProperty, nameof(IDiscoveryViewModel.NoDevicesFoundMessageForMan));
+			NoDevicesLayout.SetBinding(StackLayout.IsVisibleProperty, nameof(IDiscoveryNoDevicesFoundViewModel.NoDevicesFoundForMan));
+			NoDevicesLabel.SetBinding(Label.TextProperty, nameof(IDiscoveryNoDevicesFoundViewModel.NoDevicesFoundMessageForMan));
 
 			// Base call comes last so the refresh bindings are added to the list configured above.
 			base.InitializeListView();

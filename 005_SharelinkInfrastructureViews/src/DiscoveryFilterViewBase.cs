@@ -169,7 +169,7 @@ namespace Sharelink.Infrastructure.Views
 		{
 			DiscoveryListView.SetBinding(ListView.RefreshCommandProperty, nameof(IDiscoveryViewModel.RefreshCommand));
 			// Two-way so the list's pull gesture and the view model's busy flag stay in step.
-			DiscoveryListView.SetBinding(ListView.IsRefreshingProperty, new Binding(nameof(IDiscoveryViewModel.IsBusy), BindingMode.TwoWay));
+			DiscoveryListView.SetBinding(ListView.IsRefreshingProperty, new Binding(nameof(IViewModelBase.IsBusy), BindingMode.TwoWay));
 		}
 	}
 }

@@ -3,6 +3,7 @@ using Lanterex.Platform.Messaging;
 using Sharelink.Data.Abstractions.Collections;
 using Sharelink.Data.Abstractions.ViewModels;
 using Xamarin.Forms;
+using Sharelink.Infrastructure.Views.Controls;
 
 namespace Sharelink.Infrastructure.Views
 {

@@ -22,7 +22,7 @@ namespace Sharelink.Infrastructure.Views
 			NavigationPage.SetHasBackButton(this, false);
 			NavigationPage.SetHasNavigationBar(this, false);
 
-			if (CrossDevice.Current.Info.Platform == Platform.iOS)
+			if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
 			{
 				// This exact model string selects the safe-area handling and dark background.
 				if (CrossDevice.Current.Info.Model.Equals("iPhone X/Xs/Xsm/Xr"))
@@ -44,7 +44,7 @@ namespace Sharelink.Infrastructure.Views
 		{
 			// On iOS any open popups are dismissed before the context menu opens; a failure there
 			// is ignored so the menu still opens.
-			if (CrossDevice.Current.Info.Platform == Platform.iOS)
+			if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
 				{ 
 				try
 				{
@@ -74,7 +74,7 @@ namespace Sharelink.Infrastructure.Views
 
 			CrossMessaging.Current.Register<MoreContextMenuPopupPage>(this, ShowRowCardContextMenu);
 			((Sharelink.Plugin.Abstractions.ViewModelBase)Vm).OnAppearing();
-			if (CrossDevice.Current.Info.Platform == Platform.iOS &&
+			if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS &&
 				CrossDevice.Current.Info.Model.Equals("iPhone X/Xs/Xsm/Xr"))
 			{
 				var infoView = this.On<iOS>().SafeAreaInsets();

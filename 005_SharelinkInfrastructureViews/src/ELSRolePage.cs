@@ -375,7 +375,7 @@ public class ELSRolePage : ELSWizardPage
     protected override async void OnSubmitButtonClicked (object? sender, EventArgs e)
     {
         SharelinkApp.BusyPage = new PopupBusyIndicatorPage (new MainViewModel ());
-        await Services.NavigationService.PushPopupAsync (SharelinkApp.BusyPage, true);
+        await Toolkit.Services.NavigationService.PushPopupAsync (SharelinkApp.BusyPage, true);
         await ConnectService.ConnectAsync (ConnectService.GetActiveDevice().Credentials);
     }
 
@@ -408,7 +408,7 @@ public class ELSRolePage : ELSWizardPage
                 // dismissed by tapping.
                 if (ConnectService.GetActiveDevice().Credentials.RememberPassword)
                 {
-                    await Services.NavigationService.PushPopupAsync(new PopupToastPage2(
+                    await Toolkit.Services.NavigationService.PushPopupAsync(new PopupToastPage2(
                         text: "Configuration has changed. Please re-enter credentials.",
                         title: "Configuration Changed".ToUpper(),
                         dismissOnTap: false), true);

@@ -13,18 +13,14 @@ using Sharelink.Infrastructure.Messages;
 using Sharelink.Infrastructure.Toolkit.Helpers;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views.Controls;
-using Sharelink.Infrastructure.Views.Toolkit;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Lanterex.Forms.Controls;
-using Sharelink.Infrastructure.Views.Interfaces;
 using Sharelink.Plugin.Utility;
 using System.Timers;
-using Sharelink.Data.Abstractions.Services.TelemetryModels;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Plugin;
-using Sharelink.Plugin.Utility.Validators.SettingsValidator;
 
 namespace Sharelink.Infrastructure.Views
 {

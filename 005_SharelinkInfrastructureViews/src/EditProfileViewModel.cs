@@ -1,9 +1,7 @@
 using Lanterex;
-using Lanterex.Services;
 using Newtonsoft.Json;
 using Sharelink.Data.Abstractions.Collections;
 using static Sharelink.Data.Abstractions.Models;
-using Sharelink.Infrastructure.Interfaces;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.ViewModels;

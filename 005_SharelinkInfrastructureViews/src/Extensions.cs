@@ -15,5 +15,20 @@ namespace Sharelink.Infrastructure.Views {
 
             return hex;
         }
+
+        /// <summary>
+        /// Runs action on element and returns element, so setup can follow an initializer.
+        /// </summary>
+        public static T Action<T>(this T element, System.Action<T> action) where T : Element {
+            action(element);
+            return element;
+        }
+
+        /// <summary>
+        /// Sets the label's font size from four named sizes in SharelinkApp.Font.GetNamedSize order.
+        /// </summary>
+        public static void SetFontSize(this Label label, NamedSize iOSTablet, NamedSize androidTablet, NamedSize iOSPhone, NamedSize androidPhone) {
+            label.FontSize = SharelinkApp.Font.GetNamedSize(typeof(Label), iOSTablet, androidTablet, iOSPhone, androidPhone);
+        }
     }
 }

@@ -1,6 +1,5 @@
 using Sharelink.Plugin.Utility;
 using Xamarin.Forms;
-using SharelinkApp.ViewModels;
 
 namespace Sharelink.Infrastructure.Views
 {

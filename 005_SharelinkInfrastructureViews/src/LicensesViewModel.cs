@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 
 using Sharelink.Infrastructure.Toolkit.Services;
-using Sharelink.Infrastructure.Toolkit.Utilities;
 
 using Sharelink.Plugin.Abstractions;
 using Sharelink.Plugin;

@@ -4,15 +4,11 @@ using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Plugin;
 using Xamarin.Forms;
 using System.Linq;
-using Lanterex.Infrastructure.Views.Converters;
-using SharelinkApp;
 using Sharelink.Plugin.Utility;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
-using Lanterex.Platform.Plugin;
 using Sharelink.Data.Abstractions;
 using Sharelink.Plugin.Abstractions;
-using SharelinkApp.ViewModels;
 
 namespace Sharelink.Infrastructure.Views
 {

@@ -3,8 +3,6 @@ using Xamarin.Essentials;
 
 using Lanterex.Platform;
 
-using Sharelink.Infrastructure.Constants;
-using Sharelink.Infrastructure.Controllers;
 using Sharelink.Data.Abstractions.Collections;
 using Sharelink.Data.Abstractions.ViewModels;
 using static Sharelink.Data.Abstractions.Models;

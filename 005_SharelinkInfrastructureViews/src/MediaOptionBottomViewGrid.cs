@@ -87,7 +87,7 @@ namespace Sharelink.Infrastructure.Views
 
                 // the image
 
-                btn.ImageButton.ButtonImage.Source = item.ImageSource as ImageSource;
+                btn.ImageButton.ButtonImage.Source = (ImageSource)item.ImageSource;
 
                 // bind the glogal share count to the first tab only
                 if (item.MediaTabOptionId == MediaTabOptionType.Share)

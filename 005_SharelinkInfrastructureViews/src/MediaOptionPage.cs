@@ -1,6 +1,7 @@
 using Lanterex.Platform;
 using Lanterex.Platform.Abstractions;
 using Rg.Plugins.Popup.Pages;
+using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
@@ -11,6 +12,7 @@ using System;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace Sharelink.Infrastructure.Views
 {
@@ -28,7 +30,7 @@ namespace Sharelink.Infrastructure.Views
             NavigationPage.SetHasNavigationBar(this, false);
             NavigationPage.SetBackButtonTitle(this, "");
 
-            if (CrossDevice.Current.Info.Platform == Platform.iPhone)
+            if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iPhone)
             {
                 // The model must match this exact string; only that model gets the header color
                 // and safe-area handling.
@@ -112,7 +114,7 @@ namespace Sharelink.Infrastructure.Views
             Vm.OnAppearing();
             base.OnAppearing();// this loads the external commands for this page (see lifecycle).
           
-            if (CrossDevice.Current.Info.Platform == Platform.iPhone && CrossDevice.Current.Info.Model.Equals("iPhone X/Xs/Xsm/Xr"))
+            if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iPhone && CrossDevice.Current.Info.Model.Equals("iPhone X/Xs/Xsm/Xr"))
             {
                 var borders = this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
                 // Only Top and Bottom are replaced; the left and right safe-area insets are kept.
@@ -142,7 +144,7 @@ namespace Sharelink.Infrastructure.Views
 
             // Android gets a 0.25 s delay before the toast popup is pushed; the timer returns
             // false so it fires only once.
-            var delay = CrossDeviceInfo.Current.Platform == Platform.iPhone ? 0 : 0.25;
+            var delay = CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iPhone ? 0 : 0.25;
             Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(delay), () =>
             {
                 // this is where we need to recover from  wake up if in sleep mode or transition to this page from another page
@@ -160,7 +162,7 @@ namespace Sharelink.Infrastructure.Views
         {
             // On iPhone the image option's count is set to video plus album. Any missing option
             // throws, and the exception is only logged.
-            if (CrossDeviceInfo.Current.Platform == Platform.iPhone)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iPhone)
             {
                 try
                 {

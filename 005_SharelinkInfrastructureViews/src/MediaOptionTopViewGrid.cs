@@ -188,8 +188,8 @@ namespace Sharelink.Infrastructure.Views
             var img = new Image
             {
                 Source = source,
-                WidthRequest = new Func<int>(() => Device.Idiom != TargetIdiom.Tablet ? (CrossDeviceInfo.Current.Platform == Platform.iOS ? t.Item2 : t.Item2) : CrossDeviceInfo.Current.Platform == Platform.iOS ? t.Item1 : t.Item1)(),
-                HeightRequest = new Func<int>(() => Device.Idiom != TargetIdiom.Tablet ? (CrossDeviceInfo.Current.Platform == Platform.iOS ? t.Item2 : t.Item2) : CrossDeviceInfo.Current.Platform == Platform.iOS ? t.Item1 : t.Item1)(),
+                WidthRequest = new Func<int>(() => Device.Idiom != TargetIdiom.Tablet ? (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? t.Item2 : t.Item2) : CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? t.Item1 : t.Item1)(),
+                HeightRequest = new Func<int>(() => Device.Idiom != TargetIdiom.Tablet ? (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? t.Item2 : t.Item2) : CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? t.Item1 : t.Item1)(),
                 Aspect = Aspect.AspectFit
             };
 

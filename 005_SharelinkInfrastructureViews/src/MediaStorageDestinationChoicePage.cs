@@ -1,4 +1,5 @@
 using Lanterex.Forms.Controls;
+using ImageButton = Lanterex.Forms.Controls.ImageButton;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,9 +7,9 @@ using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Pages;
-using Lanterex.Forms.PopUp.Abstractions;
 using Sharelink.Data.Abstractions;
 using Sharelink.Plugin.Media;
+using Sharelink.Plugin.Abstractions.Media;
 using Sharelink.Plugin;
 
 namespace Sharelink.Infrastructure.Views
@@ -53,7 +54,7 @@ namespace Sharelink.Infrastructure.Views
                     // built and wired, just without bindings.
                     IShareableViewModel s = Vm.ShareOptions.Where(a => a.ShareableType == ShareActionType.CloudFile).FirstOrDefault();
 
-                    _shareCloudButton2 = TabShareView.GetStandardShareButton(badgeSize: TabShareView.defaultBadgeSize, largeImage: true, viewModel: s);
+                    _shareCloudButton2 = TabShareView.GetStandardShareButton(s, TabShareView.defaultBadgeSize);
                     if (s != null)
                     {
                         // Bindings resolve against the button's own BindingContext, so these paths
@@ -76,7 +77,7 @@ namespace Sharelink.Infrastructure.Views
                 {
                     IShareableViewModel s = Vm.ShareOptions.Where(a => a.ShareableType == ShareActionType.LocalFile).FirstOrDefault();
 
-                    _photosButton2 = TabShareView.GetStandardShareButton(badgeSize: TabShareView.defaultBadgeSize, largeImage: true, viewModel: s);
+                    _photosButton2 = TabShareView.GetStandardShareButton(s, TabShareView.defaultBadgeSize);
 
                     if (s != null)
                     {
@@ -175,7 +176,7 @@ namespace Sharelink.Infrastructure.Views
             var status = await TabShareView.CheckPermissions();
 
             // Any status other than Granted ends the handler silently.
-            if (status == Plugin.Abstractions.PermissionStatus.Granted)
+            if (status == Lanterex.Platform.Abstractions.PermissionStatus.Granted)
             {
                 // Picks through SharelinkApp.Media with false where the cloud path uses CrossMedia
                 // with true; the flag is also passed to the view page.

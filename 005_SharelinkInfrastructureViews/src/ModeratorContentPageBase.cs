@@ -13,7 +13,7 @@ namespace Sharelink.Infrastructure.Views
         {
             // Only an exact model string match gets the safe-area layout; other iOS devices keep
             // the default.
-            if (CrossDevice.Current.Info.Platform == Platform.iOS)
+            if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
             {
                 if (CrossDevice.Current.Info.Model.Equals("iPhone X/Xs/Xsm/Xr"))
                 {
@@ -26,7 +26,7 @@ namespace Sharelink.Infrastructure.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            if (CrossDevice.Current.Info.Platform == Platform.iOS)
+            if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
             {
                 if (CrossDevice.Current.Info.Model.Equals("iPhone X/Xs/Xsm/Xr"))
                 {

@@ -14,7 +14,6 @@ using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.ViewModels;
-using Sharelink.Infrastructure.ViewModels.Base;
 using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Plugin.Abstractions;
 using Xamarin.Essentials;

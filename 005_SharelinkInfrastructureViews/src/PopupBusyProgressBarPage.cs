@@ -23,7 +23,7 @@ namespace Sharelink.Infrastructure.Views
     {
         #region Constructors
 
-        public PopupBusyProgressBarPage(IViewModelBase viewModel, ProgressBusyMessage busyMessage = null, string isRunningProperty = "", string isEnabledProperty = "", IDictionary<string, BindableProperty> properties = null) : base(viewModel, busyMessage, isRunningProperty, isEnabledProperty, properties)
+        public PopupBusyProgressBarPage(IViewModelBase vm, ProgressBusyMessage busyMessage = null, string isRunningProperty = "", string isEnabledProperty = "", IDictionary<string, BindableProperty> otherBindings = null) : base(vm, busyMessage, isRunningProperty, isEnabledProperty, otherBindings)
         {
         }
         public PopupBusyProgressBarPage(IViewModelBase viewModel, ProgressBusyMessage busyMessage = null) : base(viewModel, busyMessage)

@@ -6,7 +6,6 @@ using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Pages;
 
-using Sharelink.Infrastructure.Constants;
 using Sharelink.Infrastructure.Toolkit.Helpers;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.Views.Controls;

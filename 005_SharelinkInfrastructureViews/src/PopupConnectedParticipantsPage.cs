@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 
-using Sharelink.Infrastructure.Core;
 using Sharelink.Infrastructure.Views.Controls;
 
 using Sharelink.Data.Abstractions.ViewModels;

@@ -1,10 +1,8 @@
 using Lanterex.Forms.Controls;
-using Lanterex.Services;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using static Sharelink.Data.Abstractions.Models;
-using Sharelink.Infrastructure.Interfaces;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.ViewModels;
 using Xamarin.Forms;
@@ -58,7 +56,7 @@ namespace Sharelink.Infrastructure.Views
                         BackgroundColor = Color.White,
 
                         SeparatorColor = SharelinkApp.GetColor("ListSeparator"),
-                        ItemTemplate = new DataTemplate(typeof(Controls.NameSubTitleCell)),
+                        ItemTemplate = new DataTemplate(typeof(NameSubTitleCell)),
                     };
 
                     // Every row is a MenuItem, so a tap runs that item's Command with its

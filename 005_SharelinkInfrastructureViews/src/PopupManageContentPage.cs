@@ -5,9 +5,6 @@ using Xamarin.Forms;
 
 using Sharelink.Plugin;
 using Sharelink.Plugin.Abstractions;
-using Sharelink.Plugin.Models.MediaEntries;
-using Sharelink.Plugin.Models.Popups;
-using Sharelink.Plugin.Models.ResponseMessages;
 
 using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Infrastructure.ViewModels;
@@ -17,9 +14,6 @@ using Lanterex.Platform;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 
-using Sharelink.Extensions;
-using static Sharelink.Extensions.DiscoveryContentExtension;
-using Sharelink.Infrastructure.Views.Controls.Cells;
 
 namespace Sharelink.Infrastructure.Views 
 {

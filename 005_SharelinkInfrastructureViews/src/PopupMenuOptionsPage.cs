@@ -4,8 +4,6 @@ using Rg.Plugins.Popup.Pages;
 using Sharelink.Data.Abstractions.Enums;
 using static Sharelink.Data.Abstractions.Icons;
 using Sharelink.Infrastructure.ViewModels;
-using Sharelink.Infrastructure.ViewModels.Services;
-using Sharelink.Infrastructure.ViewModels.Services.Abstractions;
 using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Infrastructure.Views.Onboarding;
 using Xamarin.Essentials;

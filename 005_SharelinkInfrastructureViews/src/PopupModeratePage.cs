@@ -1,4 +1,3 @@
-using Sharelink.Infrastructure.Interfaces;
 using Sharelink.Infrastructure.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Lanterex.Platform;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using SharelinkApp=Sharelink.App.Infrastructure.App;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Lanterex.Platform.Abstractions;
 using Lanterex.Forms.Controls;

@@ -19,26 +19,27 @@ namespace Sharelink.Infrastructure.Views
     {
         bool shouldAutoRemove = false;
         /// <summary>
-        /// h holds four height values matching the four size entries used elsewhere; when null, the
-        /// default is (90, 90, 75, 90).
+        /// size holds four height values matching the four size entries used elsewhere; when null, the
+        /// default is (90, 90, 75, 90). dismissOnTap false keeps the banner when the background is
+        /// tapped.
         /// </summary>
-        public PopupToastPage2(string msg, string title, bool autoRemove = false, Tuple<double, double, double, double> h = null)
+        public PopupToastPage2(string text, string title, bool autoRemove = false, Tuple<double, double, double, double> size = null, bool dismissOnTap = true)
         {
-            if (h == null)
+            if (size == null)
             {
                 height = new Tuple<double, double, double, double>(90, 90, 75, 90);
             }
             else
             {
-                height = h;
+                height = size;
             }
             shouldAutoRemove = autoRemove;
-            Message = msg;
+            Message = text;
             TitleText = title;
 
 
             BackgroundColor = Color.Transparent;
-            CloseWhenBackgroundIsClicked = true;
+            CloseWhenBackgroundIsClicked = dismissOnTap;
             Animation = new MoveAnimation(MoveAnimationOptions.Top, MoveAnimationOptions.Top);
 
             // ContentFrame reads height, Message and TitleText, so they must all be assigned

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.Views.Controls;
+using CheckedChangedEventArgs = Sharelink.Infrastructure.Views.Controls.CheckedChangedEventArgs;
 using Xamarin.Forms;
 using Sharelink.Infrastructure.ViewModels;
 

@@ -1,4 +1,3 @@
-using Sharelink.Infrastructure.Converters;
 using Sharelink.Infrastructure.Views.Controls;
 using Xamarin.Forms;
 using Sharelink.Infrastructure.Model;

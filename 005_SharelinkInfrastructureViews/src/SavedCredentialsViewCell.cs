@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using SharelinkApp.ViewModels;
 using Sharelink.Data.Abstractions.ViewModels;
 
 namespace Sharelink.Infrastructure.Views

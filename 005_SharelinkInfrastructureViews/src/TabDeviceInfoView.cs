@@ -4,17 +4,14 @@ using System.Linq;
 using Xamarin.Forms;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.InfrViews;
 using Sharelink.Infrastructure;
 using Sharelink.Infrastructure.ViewModels;
-using Sharelink.Internal.Abstractions;
 using Sharelink.Plugin;
 using Sharelink.Plugin.Abstractions;
 using Lanterex.Forms.Controls;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.Views.Controls;
 using Lanterex.Platform;
-using Sharelink.Plugin.Abstractions.Helpers;
 using ImageButton = Lanterex.Forms.Controls.ImageButton;
 
 namespace Sharelink.Infrastructure.Views

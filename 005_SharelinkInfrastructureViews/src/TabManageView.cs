@@ -3,7 +3,6 @@ using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Plugin;
-using Sharelink.Plugin.Helpers;
 using Sharelink.Plugin.Utility;
 using System;
 using Xamarin.Forms;

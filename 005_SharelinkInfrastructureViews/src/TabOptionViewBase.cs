@@ -1,6 +1,7 @@
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.ViewModels;
+using Sharelink.Plugin;
 using Sharelink.Plugin.Media;
 using System;
 using System.Collections.Generic;
@@ -24,6 +25,16 @@ namespace Sharelink.Infrastructure.Views
         protected PopupBusyIndicatorPage BusyPage;
 
         public abstract void InitializeView();
+
+        /// <summary>
+        /// Handlers of the share buttons and of the screen share status; the share tab overrides
+        /// them, the other tabs have no share buttons.
+        /// </summary>
+        protected virtual void OnShareScreenClick(object sender, EventArgs e) { }
+        protected virtual void OnShareImageOrVideoClick(object sender, EventArgs e) { }
+        protected virtual void OnShareCameraClick(object sender, EventArgs e) { }
+        protected virtual void OnShareWebsiteClick(object sender, EventArgs e) { }
+        protected virtual void OnSharingStatusChanged(object sender, SharingStatus e) { }
 
         public TabOptionViewBase()
         {

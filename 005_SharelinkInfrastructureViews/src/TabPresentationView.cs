@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Lanterex.Apps.Sharelink.Infrastructure.ViewModels;
 using Lanterex.Forms.Controls;
 using Lanterex.Platform;
 using Lanterex.Forms;
-using Sharelink.Lanterex.Data.ViewModels;
 using Sharelink.Infrastructure.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -555,7 +553,7 @@ namespace Sharelink.Infrastructure.Views
                     _EndPresentationButton.SetBinding(IsEnabledProperty, new Binding
                     {
                         Source = Vm.Parent,
-                        Path = nameof(ISharelinkClient.GlobalShareCount),
+                        Path = nameof(IMediaOptionPageViewModel.GlobalShareCount),
                         Converter = new ShareCountVisibleConverter()
                     });
                 }

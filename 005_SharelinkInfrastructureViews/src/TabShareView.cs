@@ -1,6 +1,5 @@
 using Sharelink.Data.Abstractions.Websocket;
 using Sharelink.Infrastructure.ViewModels;
-using Sharelink.Infrastructure.ViewModels.MediaOptions;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.Views.Controls;
 using Xamarin.Forms;
@@ -17,17 +16,13 @@ using Lanterex.Platform;
 using Lanterex.Platform.Messaging;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.ViewModels;
-using Sharelink.Infrastructure.Toolkit.Controls;
 using Sharelink.Plugin;
 using Sharelink.Plugin.Abstractions.Media;
-using Sharelink.Plugin.Utility.Abstractions;
 using Sharelink.Plugin.Abstractions;
-using Sharelink.Plugin.Abstractions.Toolkit.Controls;
 using Sharelink.Plugin.Media;
 using Sharelink.Plugin.Utility;
 using System.Linq;
 using System;
-using Sharelink.Plugin.Abstractions.Toolkit.Services;
 using System.Collections.Generic;
 using Sharelink.Data.Abstractions.Enums;
 using static Sharelink.Data.Abstractions.Dialogs;
@@ -92,7 +87,7 @@ namespace Sharelink.Infrastructure.Views
 
         async void SessionParent_OnStreamPlayerStatusChanged(object sender, IStreamPlayerStatusChangedEventArg e)
         {
-            if (e.Status != PlayerStatus.Ok)
+            if (e.Status != (long)StreamPlayerStatus.ok)
             {
                 // A stream id of 0 is treated as no stream, so a delete request is sent only for a
                 // real stream id. The alert below is shown either way.
@@ -191,7 +186,7 @@ namespace Sharelink.Infrastructure.Views
                     // The website button is added on every platform except Android, so row 2
                     // column 1 stays empty there. OnShareWebsiteClick opens its browser only on
                     // iOS.
-                    if (CrossDeviceInfo.Current.Platform != Platform.Android)
+                    if (CrossDeviceInfo.Current.Platform != Lanterex.Platform.Abstractions.Platform.Android)
                     {
                         _mainContents.Children.Add(ShareWebsiteButton2, 1, 2);
                     }
@@ -470,7 +465,7 @@ namespace Sharelink.Infrastructure.Views
 
                     // The square badge is wider (85 against the default 44 on large tiers) to fit
                     // the "ACTIVE" text that OnSharingStatusChanged puts in it.
-                    _mirrorScreenButton2 = GetStandardShareButton(screenViewModel, ViewExtensions.ResolveSize(85.0, 85, 60, 60), BadgeShape.Square, true);
+                    _mirrorScreenButton2 = GetStandardShareButton(screenViewModel, ViewExtensions.ResolveSize(85.0, 85, 60, 60), BadgeShape.Squircle, true);
                     _mirrorScreenButton2.BadgeFontSize = Device.GetNamedSize(ViewExtensions.ResolveSize<NamedSize>(NamedSize.Medium, NamedSize.Medium, NamedSize.Micro, NamedSize.Micro), typeof(Label));
 
                     if (screenViewModel != null)
@@ -496,7 +491,7 @@ namespace Sharelink.Infrastructure.Views
                 {
                     var filesVM = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.LocalFile).FirstOrDefault() as IFilesViewModel;
 
-                    _shareImageButton2 = GetStandardShareButton(filesVM, defaultBadgeSize, BadgeShape.Circular, true);
+                    _shareImageButton2 = GetStandardShareButton(filesVM, defaultBadgeSize, BadgeShape.Circle, true);
 
                     if (filesVM != null)
                     {
@@ -519,7 +514,7 @@ namespace Sharelink.Infrastructure.Views
                 if (_shareCameraButton2 == null)
                 {
                     var cameraVM = Vm.ShareOptions.Where(s => s.ShareableType == ShareActionType.Camera).FirstOrDefault() as ICameraViewModel;
-                    _shareCameraButton2 = GetStandardShareButton(cameraVM, defaultBadgeSize, BadgeShape.Circular, true);
+                    _shareCameraButton2 = GetStandardShareButton(cameraVM, defaultBadgeSize, BadgeShape.Circle, true);
 
                     if (cameraVM != null)
                     {
@@ -585,7 +580,7 @@ namespace Sharelink.Infrastructure.Views
                 {
                     var websiteViewModel = Vm.ShareOptions
                         .Where(s => s.ShareableType == ShareActionType.Website).FirstOrDefault() as IWebsiteViewModel;
-                    _shareWebsiteButton2 = GetStandardShareButton(websiteViewModel, defaultBadgeSize, BadgeShape.Circular, true);
+                    _shareWebsiteButton2 = GetStandardShareButton(websiteViewModel, defaultBadgeSize, BadgeShape.Circle, true);
 
                     if (websiteViewModel != null)
                     {
@@ -754,7 +749,7 @@ namespace Sharelink.Infrastructure.Views
             }
         }
 
-        internal static ImageButton GetStandardShareButton(IShareableViewModel binding, double badgeWidth, BadgeShape shape = BadgeShape.Circular, bool useBadge = false)
+        internal static ImageButton GetStandardShareButton(IShareableViewModel binding, double badgeWidth, BadgeShape shape = BadgeShape.Circle, bool useBadge = false)
         {
             var button = new ImageButton
             {
@@ -781,7 +776,7 @@ namespace Sharelink.Infrastructure.Views
             // BadgeLocationX/Y are used as fractions of the button. Circular badges go at the top
             // right corner (0.97 or 1 across); square badges go slightly further in (0.97 or
             // 0.98).
-            if (shape == BadgeShape.Circular)
+            if (shape == BadgeShape.Circle)
             {
                 button.BadgeLocationY = ViewExtensions.ResolveSize<double>(0, 0, 0, 0);
                 button.BadgeLocationX = ViewExtensions.ResolveSize<double>(0.97, 0.97, 1, 1);
@@ -819,13 +814,13 @@ namespace Sharelink.Infrastructure.Views
 
             // On iOS the app cannot start mirroring itself, so it only tells the user to use
             // Control Center. Only Android starts the stream directly.
-            if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
             {
                 MessagingUtils.SendAlert(
                         "Mirror Screen",
                         "Launch the Control Center to share your screen with an iOS device. From Control Center, tap 'Screen Mirroring' and select the ShareLink Pro device you would like to share to.");
             }
-            else if (CrossDeviceInfo.Current.Platform == Platform.Android)
+            else if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android)
             {
                 await screenViewModel.Start();
             }
@@ -850,7 +845,7 @@ namespace Sharelink.Infrastructure.Views
 
             // iOS asks for Photos and other platforms ask for Storage. Any status other than
             // Granted offers to open Settings.
-            PermissionStatus status = await CheckPermissions(CrossDevice.Current.Info.Platform == Platform.iOS
+            PermissionStatus status = await CheckPermissions(CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                                     ? Permission.Photos : Permission.Storage);
 
             if (status != PermissionStatus.Granted)
@@ -860,7 +855,7 @@ namespace Sharelink.Infrastructure.Views
             }
             else if (status == PermissionStatus.Granted)
             {
-                if (CrossDevice.Current.Info.Platform == Platform.iOS)
+                if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
                 {
                     // On iOS the user first picks a destination page. Elsewhere a photo is picked
                     // straight away, and a cancelled pick (null) is ignored by ViewAndShareMedia.
@@ -910,9 +905,9 @@ namespace Sharelink.Infrastructure.Views
                 Permission.Microphone
             };
 
-            if (CrossDevice.Current.Info.Platform == Platform.iOS)
+            if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
                 arNeededPermissions.Add(Permission.Photos);
-            else if (CrossDevice.Current.Info.Platform == Platform.Android)
+            else if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.Android)
                 arNeededPermissions.Add(Permission.Storage);
 
             var missingPermissions = await GetMissingPermissions(arNeededPermissions.ToArray());
@@ -1025,7 +1020,7 @@ namespace Sharelink.Infrastructure.Views
             if (!await websiteViewModel.CanShareStream())
                 return;
 
-            if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+            if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
                 await Navigation.PushAsync(new InAppBrowserPage(websiteViewModel));
         }
 
@@ -1153,9 +1148,9 @@ namespace Sharelink.Infrastructure.Views
             }
         }
 
-        internal static async Task<Plugin.Abstractions.PermissionStatus> CheckPermissions()
+        internal static async Task<PermissionStatus> CheckPermissions()
         {
-            var status = Plugin.Abstractions.PermissionStatus.Unknown;
+            var status = PermissionStatus.Unknown;
 
             if (!CrossMedia.Current.IsPickPhotoSupported)
             {
@@ -1163,19 +1158,19 @@ namespace Sharelink.Infrastructure.Views
                     "Photos Not Supported",
                     ":( Permission not granted to photos.");
 
-                status = Plugin.Abstractions.PermissionStatus.Denied;
+                status = PermissionStatus.Denied;
                 return status;
             }
 
             // Always checks Storage, whatever the platform. The alert and Denied result only apply
             // when photo picking is unsupported.
-            status = await CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Abstractions.Permission.Storage);
+            status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
 
-            if (status   != Plugin.Abstractions.PermissionStatus.Granted)
+            if (status   != PermissionStatus.Granted)
             {
                 // RequestPermissionsAsync returns a map, and the result for Storage is read from
                 // it.
-                status = (await CrossPermissions.Current.RequestPermissionsAsync(Plugin.Abstractions.Permission.Storage))[Plugin.Abstractions.Permission.Storage];
+                status = (await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage))[Permission.Storage];
             }
 
             return status;

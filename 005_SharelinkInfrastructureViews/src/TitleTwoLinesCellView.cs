@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Sharelink.Infrastructure.Views.Controls;
 
 namespace Sharelink.Infrastructure.Views
 {

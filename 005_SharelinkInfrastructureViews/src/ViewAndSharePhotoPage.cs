@@ -9,7 +9,6 @@ using Sharelink.Plugin.Media;
 using Sharelink.Plugin.Abstractions.Media;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Infrastructure.ViewModels;
-using Sharelink.Infrastructure.ViewModels.MediaOptions;
 using Rg.Plugins.Popup.Extensions;
 using Sharelink.Infrastructure.Views.Controls;
 using System.ComponentModel;
@@ -34,7 +33,7 @@ namespace Sharelink.Infrastructure.Views
         readonly IDiscoveredDeviceViewModel EvratecDevice;
         Boolean useCloud;
 
-        public ViewAndSharePhotoPage(MediaActionType mat, MediaFile media, IShareableViewModel shareable, Boolean fromCloud = false) : base(enableExitConfirm: false)
+        public ViewAndSharePhotoPage(MediaActionType mat, MediaFile media, IShareableViewModel shareable, Boolean fromCloud = false) : base(false)
         {
             NavigationPage.SetHasBackButton(this, true);
             NavigationPage.SetBackButtonTitle(this, "");

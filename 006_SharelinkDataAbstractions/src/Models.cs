@@ -12,5 +12,13 @@ namespace Sharelink.Data.Abstractions
 			public const string iPhone8or7or6sOr6 = "iPhone 8/7/6s/6";
 			public const string iPhone8or7or6sOr6or6Plus = "iPhone 8/7/6s/6 Plus";
 		}
+
+		/// <summary>
+		/// Image file names of menu rows.
+		/// </summary>
+		public static class ImageSources
+		{
+			public const string Forward = "icn_menu_caret_1F282E.png";
+		}
 	}
 }

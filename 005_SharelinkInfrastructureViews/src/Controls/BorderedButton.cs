@@ -15,8 +15,8 @@ namespace Sharelink.Infrastructure.Views.Controls
             HeightRequest = SharelinkApp.Size.GetSize(new List<double> { 80, 80, 50, 50 });
             // Android gets a larger corner radius and border width than other platforms, 8 against
             // 4 and 8 against 3.
-            CornerRadius = CrossDeviceInfo.Current.Platform == Platform.Android ? 8 : 4;
-            BorderWidth = CrossDeviceInfo.Current.Platform == Platform.Android ? 8 : 3;
+            CornerRadius = CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? 8 : 4;
+            BorderWidth = CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? 8 : 3;
             BorderColor = Color.Transparent;
             // The eight-digit hex carries an alpha byte first, so the fill is semi-transparent
             // over whatever lies behind.

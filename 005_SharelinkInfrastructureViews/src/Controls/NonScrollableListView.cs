@@ -13,7 +13,7 @@ namespace Sharelink.Infrastructure.Views.Controls
             base(ListViewCachingStrategy.RecycleElement)
         {
             // UWP and Android get a white background; iOS keeps the default.
-            if(CrossDeviceInfo.Current.Platform == Platform.UWP || CrossDeviceInfo.Current.Platform == Platform.Android)
+            if(CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.UWP || CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android)
             {
                 BackgroundColor = Color.White;
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lanterex.Forms.Controls;
-using Lanterex.Forms.Extensions;
 using Sharelink.Data.Abstractions;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views.Converters;
@@ -92,7 +91,7 @@ namespace Sharelink.Infrastructure.Views.Onboarding
                         BorderWidth = 2,
                         TextColor = Color.White,
                         WidthRequest = Lanterex.Forms.ViewExtensions.ResolveSize<double>(ios: 240, ipad: 240, droidPhone: 175, droidTablet: 175),
-                        BackgroundGradient = App.Infrastructure.App.GetBackground(),
+                        BackgroundGradient = SharelinkApp.GetBackground(),
                         Image = null
                     };
 
@@ -224,7 +223,7 @@ namespace Sharelink.Infrastructure.Views.Onboarding
                 }
                 // The background comes from a string property on the item, turned into a Color by
                 // the converter.
-                grid.SetBinding(BackgroundColorProperty, new Binding("BackgroundColor", converter: new StringToColorValueConverter()));
+                grid.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BackgroundColor", converter: new StringToColorValueConverter()));
                 return grid;
             });
         }

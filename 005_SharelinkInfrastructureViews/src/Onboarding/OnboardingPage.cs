@@ -5,6 +5,8 @@ using Sharelink.Infrastructure.Views.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Page = Xamarin.Forms.Page;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using iOS = Xamarin.Forms.PlatformConfiguration.iOS;
 
 namespace Sharelink.Infrastructure.Views.Onboarding
 {
@@ -22,7 +24,7 @@ namespace Sharelink.Infrastructure.Views.Onboarding
             // the first-run layout is left edge to edge.
             if (Data.Abstractions.Settings.Current.FirstRun == false)
             {
-                if (CrossDevice.Current.Info.Platform == Platform.iOS) {
+                if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS) {
                     var Model = CrossDevice.Current.Info.Model;
                     if (Model.Equals("iPhone X/Xs/Xsm/Xr"))
                     {
@@ -47,7 +49,7 @@ namespace Sharelink.Infrastructure.Views.Onboarding
 
             if (Data.Abstractions.Settings.Current.FirstRun == false)
             {
-                if (CrossDevice.Current.Info.Platform == Platform.iOS) {
+                if (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.iOS) {
                     var Model = CrossDevice.Current.Info.Model;
                     if (Model.Equals("iPhone X/Xs/Xsm/Xr"))
                     {

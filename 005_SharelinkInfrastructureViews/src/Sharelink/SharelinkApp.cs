@@ -34,6 +34,7 @@ using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Infrastructure.Views.Onboarding;
 
 using Platform = Lanterex.Platform.Abstractions.Platform;
+using PresentationMode = Sharelink.Data.Abstractions.Enums.PresentationMode;
 
 namespace Sharelink
 {
@@ -106,7 +107,7 @@ namespace Sharelink
 
             Resources.Add("MediaTabsBackgroundColor", Xamarin.Forms.Color.FromHex("#FF1F282E"));
             
-            Resources.Add("Divider", CrossDeviceInfo.Current.Platform == Platform.iOS
+            Resources.Add("Divider", CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                             ? Xamarin.Forms.Color.FromHex("#C8C7CC")
                             : Xamarin.Forms.Color.FromHex("#ECECEC"));
 
@@ -122,19 +123,19 @@ namespace Sharelink
             Resources.Add("MediumSpacing", 8.0);
             Resources.Add("StandardSpacing", 16.0);
             
-            Resources.Add("CardPadding", CrossDeviceInfo.Current.Platform == Platform.iOS
+            Resources.Add("CardPadding", CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                             ? new Thickness(0.0, 0.0, 0.0, 16.0)
                             : new Thickness(8.0, 16.0));
 
-            Resources.Add("CardSpacing", CrossDeviceInfo.Current.Platform == Platform.iOS
+            Resources.Add("CardSpacing", CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                             ? 0
                             : 16);
             #endregion
 
             #region StyleSheets
-            Resources.Add("EvolveListItemTextStyleSize", (CrossDeviceInfo.Current.Platform == Platform.iOS ? 16.0 : 16.0));
-            Resources.Add("EvolveListItemDetailTextStyleSize", (CrossDeviceInfo.Current.Platform == Platform.iOS ? 13.0 : 13.0));
-            Resources.Add("LabelSectionFontSize", (CrossDeviceInfo.Current.Platform == Platform.iOS ? 13.0 : 18.0));
+            Resources.Add("EvolveListItemTextStyleSize", (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 16.0 : 16.0));
+            Resources.Add("EvolveListItemDetailTextStyleSize", (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 13.0 : 13.0));
+            Resources.Add("LabelSectionFontSize", (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 13.0 : 18.0));
 
             Resources.Add("SectionLabelFontFamily", "sans-serif-light");
 
@@ -261,7 +262,7 @@ namespace Sharelink
 
                         devicePage = new DiscoveryPage2();
 
-                        if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+                        if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
                         {
                             // On iOS the discovery page is slipped in beneath the spinner, and the
                             // PopToRootAsync below then removes the spinner with a normal pop. On
@@ -406,7 +407,7 @@ namespace Sharelink
 		/// </summary>
 		void SubscribeToBackgroundMessages()
 		{
-			if (CrossDeviceInfo.Current.Platform == Platform.iOS)
+			if (CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS)
 			{
 				CrossMessaging.Current.Register<AppTerminatedMessage>(this, "AppWillTerminateMessage", (x) =>
 				{
@@ -649,11 +650,26 @@ namespace Sharelink
 
         public static class Labels
         {
+            static readonly System.Collections.Generic.Dictionary<string, string> Values = new System.Collections.Generic.Dictionary<string, string>
+            {
+                { "EditProfile", "Edit Profile" },
+                { "Username", "Username" },
+                { "LoginSettings", "Login Settings" },
+            };
+
+            /// <summary>
+            /// The display text of a label key.
+            /// </summary>
+            public static string GetValue(string key)
+            {
+                return Values[key];
+            }
+
             /// <summary>
             /// When sizes is omitted, the default list gives Small on tablets and Micro on phones.
             /// GetNamedSize reads indices 0 to 3, so a list passed in needs four entries.
             /// </summary>
-            public static SharelinkLabel GetLabel(string binding, Color textColor, FontAttributes attributes,
+            public static SharelinkLabel GetLabel(string binding, Color textColor = default(Color), FontAttributes attributes = FontAttributes.None,
                                                                  System.Collections.Generic.List<NamedSize> sizes = null)
             {
                 if (sizes == null)
@@ -770,16 +786,16 @@ namespace Sharelink
                     WidthRequest = new Func<int>(() =>
                 {
                     if (Device.Idiom != TargetIdiom.Tablet)
-                        return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item2 : t.Item2;
+                        return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item2 : t.Item2;
                     else // if (Device.Idiom == TargetIdiom.Tablet)
-                        return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item1 : t.Item1;
+                        return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item1 : t.Item1;
                 }).Invoke(),
                     HeightRequest = new Func<int>(() =>
                 {
                     if (Device.Idiom != TargetIdiom.Tablet)
-                        return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item2 : t.Item2;
+                        return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item2 : t.Item2;
                     else // if (Device.Idiom == TargetIdiom.Tablet)
-                        return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item1 : t.Item1;
+                        return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item1 : t.Item1;
                 }).Invoke(),
 
                     Aspect = Aspect.AspectFit
@@ -814,16 +830,16 @@ namespace Sharelink
                     WidthRequest = new Func<int>(() =>
                     {
                         if (Device.Idiom != TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item2 : t.Item2;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item2 : t.Item2;
                         else // if (Device.Idiom == TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item1 : t.Item1;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item1 : t.Item1;
                     }).Invoke(),
                     HeightRequest = new Func<int>(() =>
                     {
                         if (Device.Idiom != TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item2 : t.Item2;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item2 : t.Item2;
                         else // if (Device.Idiom == TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item1 : t.Item1;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item1 : t.Item1;
                     }).Invoke(),
 
                     Aspect = Aspect.AspectFit
@@ -853,7 +869,7 @@ namespace Sharelink
                 if(Device.Idiom != TargetIdiom.Tablet)
                     return Device.RuntimePlatform == Device.Android ? 45 : 45;
                 else // if (Device.Idiom == TargetIdiom.Tablet)
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS ? 50 : 45;
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 50 : 45;
             }).Invoke();
 
             public static int DefaultHeight = new Func<int>(() =>
@@ -861,23 +877,23 @@ namespace Sharelink
                 if (Device.Idiom != TargetIdiom.Tablet)
                     return Device.RuntimePlatform == Device.Android ? 45 : 45;
                 else // if (Device.Idiom == TargetIdiom.Tablet)
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS ? 50 : 45;
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 50 : 45;
             }).Invoke();
 
             public static int SmallWidth = new Func<int>(() =>
             {
                 if(Device.Idiom == TargetIdiom.Phone)
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS ? 24 : 20;
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 24 : 20;
                 else // if (Device.Idiom == TargetIdiom.Tablet)
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS ? 24 : 20;
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 24 : 20;
             }).Invoke();
 
             public static int SmallHeight = new Func<int>(() =>
             {
                 if (Device.Idiom == TargetIdiom.Phone)
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS ? 24 : 20;
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 24 : 20;
                 else // if (Device.Idiom == TargetIdiom.Tablet)
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS ? 24 : 20;
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS ? 24 : 20;
             }).Invoke();
         }
 
@@ -902,16 +918,16 @@ namespace Sharelink
                     WidthRequest = new Func<int>(() =>
                     {
                         if (Device.Idiom != TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item2 : t.Item2;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item2 : t.Item2;
                         else // if (Device.Idiom == TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item1 : t.Item1;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item1 : t.Item1;
                     }).Invoke(),
                     HeightRequest = new Func<int>(() =>
                     {
                         if (Device.Idiom != TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item2 : t.Item2;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item2 : t.Item2;
                         else // if (Device.Idiom == TargetIdiom.Tablet)
-                            return CrossDeviceInfo.Current.Platform == Platform.Android ? t.Item1 : t.Item1;
+                            return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.Android ? t.Item1 : t.Item1;
                     }).Invoke(),
 
                     Image = source
@@ -995,13 +1011,21 @@ namespace Sharelink
             public static double GetNamedSize(Type t, System.Collections.Generic.IList<NamedSize> sizes)
             {
                 if (Device.Idiom == TargetIdiom.Tablet)
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                                                        ?  Device.GetNamedSize(sizes[0], t) // a default label size for iOS tablets
                                                        :  Device.GetNamedSize(sizes[1], t); // a default label size for Android tablets
                 else
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                                                        ? Device.GetNamedSize(sizes[2], t) // a default label size for iOS phone
                                                        : Device.GetNamedSize(sizes[3], t); // a default label size for Android phone
+            }
+
+            /// <summary>
+            /// The four sizes in GetNamedSize(Type, IList) order.
+            /// </summary>
+            public static double GetNamedSize(Type t, NamedSize iOSTablet, NamedSize androidTablet, NamedSize iOSPhone, NamedSize androidPhone)
+            {
+                return GetNamedSize(t, new System.Collections.Generic.List<NamedSize> { iOSTablet, androidTablet, iOSPhone, androidPhone });
             }
 
             /// <summary>
@@ -1073,7 +1097,7 @@ namespace Sharelink
         /// </summary>
         public static class Media
         {
-            public static bool IsExternalMediaAppLaunched { get; private set; }
+            public static bool IsExternalMediaAppLaunched { get; set; }
 
             /// <summary>
             /// Only Android reports a lost connection. On iOS this always returns true. Calling it
@@ -1083,7 +1107,7 @@ namespace Sharelink
             {
                 IsExternalMediaAppLaunched = false;
                 if (!Settings.Current.IsConnectedToDevice
-                    && (CrossDevice.Current.Info.Platform == Platform.Android))
+                    && (CrossDevice.Current.Info.Platform == Lanterex.Platform.Abstractions.Platform.Android))
                 {
                     return false;
                 }
@@ -1140,16 +1164,25 @@ namespace Sharelink
             {
                 if (Device.Idiom == TargetIdiom.Tablet)
                 {
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                         ? (T)Convert.ChangeType(sizes[0], typeof(T))  // a default label size for iOS tablets
                         : (T)Convert.ChangeType(sizes[1], typeof(T)); // a default label size for Android tablets
                 }
                 else
                 {
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                         ? (T)Convert.ChangeType(sizes[2], typeof(T))   // a default label size for iOS phone
                         : (T)Convert.ChangeType(sizes[3], typeof(T)); // a default label size for Android phone
                 }
+            }
+
+            /// <summary>
+            /// The four sizes in GetSize(IList) order: iOS tablet, Android tablet, iOS phone,
+            /// Android phone.
+            /// </summary>
+            public static T GetSize<T>(T iOSTablet, T androidTablet, T iOSPhone, T androidPhone)
+            {
+                return GetSize<T>(new System.Collections.Generic.List<T> { iOSTablet, androidTablet, iOSPhone, androidPhone });
             }
 
             /// <summary>
@@ -1171,13 +1204,13 @@ namespace Sharelink
             {
                 if (Device.Idiom == TargetIdiom.Tablet)
                 {
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                         ? sizes[0]  // a default label size for iOS tablets
                         : sizes[1]; // a default label size for Android tablets
                 }
                 else
                 {
-                    return CrossDeviceInfo.Current.Platform == Platform.iOS
+                    return CrossDeviceInfo.Current.Platform == Lanterex.Platform.Abstractions.Platform.iOS
                         ? sizes[2]   // a default label size for iOS phone
                         : sizes[3]; // a default label size for Android phone
                 }

@@ -13,6 +13,10 @@ namespace Sharelink.Data.Abstractions.ViewModels
         bool IsModeratorInAModeratedSession { get; }
         bool IsParticipantInAModeratedSession { get; }
         string ModeratedSessionState { get; }
+        /// <summary>
+        /// Colour name of the session state text.
+        /// </summary>
+        string TextColor { get; }
         ObservableCollection<string> CurrentModerators { get; }
         ICommand EnableModeratedSessionCommand { get; }
     }

@@ -25,9 +25,9 @@ namespace Sharelink.App.Infrastructure
         /// to Create.
         /// </summary>
         int _timeout = 10000;
-        public FirmwareSettingsHttpClient(int timout = 10000)
+        public FirmwareSettingsHttpClient(int client_TIMEOUT = 10000)
         {
-            _timeout = timout;
+            _timeout = client_TIMEOUT;
         }
 
         /// <summary>

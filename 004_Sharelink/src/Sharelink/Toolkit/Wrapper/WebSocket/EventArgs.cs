@@ -72,7 +72,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
     /// Reading Result rethrows a stored error or cancellation instead of returning a result that
     /// may be unusable.
     /// </summary>
-    public class UploadFileCompletedEventArgs<T> : AsyncCompletedEventArgs, IUploadFileCompletedEventArgs<T>
+    public class UploadFileCompletedEventArgs<T> : AsyncCompletedEventArgs, IUploadFileCompletedEventArgs<T>, Lanterex.Platform.Net.IUploadFileCompletedEventArgs<T>
     {
         private T m_Result;
         public UploadFileCompletedEventArgs(T result, Exception exception, bool cancelled, object userToken)

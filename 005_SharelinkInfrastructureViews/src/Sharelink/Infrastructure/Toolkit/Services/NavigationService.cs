@@ -24,7 +24,7 @@ namespace Sharelink.Infrastructure.Toolkit.Services
         /// </summary>
         static bool navigating;
 
-        public static async Task PushAsync(INavigation navigation, Page page, bool animate = true)
+        public static async Task PushAsync(INavigation navigation, Page page, bool animated = true)
         {
             // A second push while one is in flight is silently dropped, not queued, so double taps
             // open only one page.
@@ -32,7 +32,7 @@ namespace Sharelink.Infrastructure.Toolkit.Services
                 return;
 
             navigating = true;
-            await navigation.PushAsync(page, animate);
+            await navigation.PushAsync(page, animated);
             navigating = false;
         }
 
