@@ -36,8 +36,9 @@ namespace CarouselView.FormsPlugin.Abstractions
         void ShowPosition()
         {
             var item = ItemsSource?.Cast<object>().ElementAtOrDefault(Position);
-            var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
-            var page = item == null || template == null ? null : template.CreateContent() as View;
+            // A selector is asked only for an item there is.
+            var template = item == null ? null : ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
+            var page = template == null ? null : template.CreateContent() as View;
             if (page != null)
                 page.BindingContext = item;
             Content = page;
