@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android: Android.App (Activity, Application with its lifecycle callbacks, the
-// manifest attributes, Result, notifications and PendingIntent).
+// manifest attributes, Result, notifications and PendingIntent, Instrumentation, the main thread's
+// SyncContext).
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -93,6 +94,25 @@ namespace Android.App
             }
         }
 
+        /// <summary>Android's Activity.onCreate/onStart/... (the base methods) report to the Application.</summary>
+        internal static void DispatchActivityLifecycle(Action<IActivityLifecycleCallbacks> call)
+        {
+            var app = context as Application;
+            if (app == null)
+            {
+                return;
+            }
+            IActivityLifecycleCallbacks[] registered;
+            lock (app.callbacks)
+            {
+                registered = app.callbacks.ToArray();
+            }
+            foreach (var callback in registered)
+            {
+                call(callback);
+            }
+        }
+
         public interface IActivityLifecycleCallbacks
         {
             void OnActivityCreated(Activity activity, Bundle savedInstanceState);
@@ -111,6 +131,10 @@ namespace Android.App
         }
     }
 
+    /// <summary>
+    /// The lifecycle methods are called by the system (a host, through Instrumentation); their base
+    /// implementations report to the Application's lifecycle callbacks as Android's do.
+    /// </summary>
     public class Activity : Context
     {
         readonly Android.Views.Window window = new Android.Views.Window();
@@ -120,12 +144,65 @@ namespace Android.App
             get { return window; }
         }
 
+        public bool IsFinishing { get; private set; }
+
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
+            Application.DispatchActivityLifecycle(c => c.OnActivityCreated(this, savedInstanceState));
+        }
+
+        protected virtual void OnStart()
+        {
+            Application.DispatchActivityLifecycle(c => c.OnActivityStarted(this));
+        }
+
+        protected virtual void OnRestart()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+            Application.DispatchActivityLifecycle(c => c.OnActivityResumed(this));
+        }
+
+        protected virtual void OnPause()
+        {
+            Application.DispatchActivityLifecycle(c => c.OnActivityPaused(this));
+        }
+
+        protected virtual void OnStop()
+        {
+            Application.DispatchActivityLifecycle(c => c.OnActivityStopped(this));
         }
 
         protected virtual void OnDestroy()
         {
+            Application.DispatchActivityLifecycle(c => c.OnActivityDestroyed(this));
+        }
+
+        internal void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
+
+        internal void PerformStart() => OnStart();
+
+        internal void PerformRestart() => OnRestart();
+
+        internal void PerformResume() => OnResume();
+
+        internal void PerformPause() => OnPause();
+
+        internal void PerformStop() => OnStop();
+
+        internal void PerformDestroy() => OnDestroy();
+
+        /// <summary>Asks the system (Instrumentation.ExecFinishActivity) to close this activity.</summary>
+        public virtual void Finish()
+        {
+            if (IsFinishing)
+            {
+                return;
+            }
+            IsFinishing = true;
+            Instrumentation.Current?.ExecFinishActivity(this);
         }
 
         public virtual void OnLowMemory()
@@ -136,8 +213,10 @@ namespace Android.App
         {
         }
 
+        /// <summary>Android's default: the activity finishes.</summary>
         public virtual void OnBackPressed()
         {
+            Finish();
         }
 
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
@@ -223,6 +302,80 @@ namespace Android.App
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
             return new PendingIntent(intent);
+        }
+    }
+
+    /// <summary>
+    /// The system's side of the app's components. A host calls the Call* methods as Android's
+    /// ActivityThread does; StartActivity and Finish reach the host through ExecStartActivity and
+    /// ExecFinishActivity of the first Instrumentation made (Android: the activity manager).
+    /// </summary>
+    public class Instrumentation : Java.Lang.Object
+    {
+        static Instrumentation current;
+
+        public Instrumentation()
+        {
+            System.Threading.Interlocked.CompareExchange(ref current, this, null);
+        }
+
+        internal static Instrumentation Current
+        {
+            get { return System.Threading.Volatile.Read(ref current); }
+        }
+
+        public void CallApplicationOnCreate(Application app) => app.OnCreate();
+
+        public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
+
+        public void CallActivityOnStart(Activity activity) => activity.PerformStart();
+
+        public void CallActivityOnRestart(Activity activity) => activity.PerformRestart();
+
+        public void CallActivityOnResume(Activity activity) => activity.PerformResume();
+
+        public void CallActivityOnPause(Activity activity) => activity.PerformPause();
+
+        public void CallActivityOnStop(Activity activity) => activity.PerformStop();
+
+        public void CallActivityOnDestroy(Activity activity) => activity.PerformDestroy();
+
+        /// <summary>Context.StartActivity: nothing is started unless a host handles it.</summary>
+        public virtual void ExecStartActivity(Context who, Intent intent)
+        {
+        }
+
+        /// <summary>Activity.Finish: nothing is closed unless a host handles it.</summary>
+        public virtual void ExecFinishActivity(Activity activity)
+        {
+        }
+    }
+
+    /// <summary>The main thread's SynchronizationContext (set by Looper.PrepareMainLooper): posts to the main looper.</summary>
+    sealed class SyncContext : System.Threading.SynchronizationContext
+    {
+        public override void Post(System.Threading.SendOrPostCallback d, object state)
+        {
+            new Handler(Looper.MainLooper).Post(() => d(state));
+        }
+
+        public override void Send(System.Threading.SendOrPostCallback d, object state)
+        {
+            if (Looper.MyLooper() == Looper.MainLooper)
+            {
+                d(state);
+                return;
+            }
+            using (var done = new System.Threading.ManualResetEventSlim())
+            {
+                Post(s => { try { d(s); } finally { done.Set(); } }, state);
+                done.Wait();
+            }
+        }
+
+        public override System.Threading.SynchronizationContext CreateCopy()
+        {
+            return this;
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android: Android.Content (Context, Intent, BroadcastReceiver, ActivityFlags,
-// TrimMemory).
+// Stand-in for Mono.Android: Android.Content (Context, Intent, ComponentName, BroadcastReceiver,
+// ActivityFlags, TrimMemory).
 using System;
 using System.IO;
 using Android.Content.PM;
@@ -83,10 +83,30 @@ namespace Android.Content
             }
         }
 
-        /// <summary>No activity is started by the stand-in itself.</summary>
+        /// <summary>Handed to the system (Instrumentation.ExecStartActivity): a host starts the activity.</summary>
         public void StartActivity(Intent intent)
         {
+            Android.App.Instrumentation.Current?.ExecStartActivity(this, intent);
         }
+
+        public void StartActivity(Type type)
+        {
+            StartActivity(new Intent(this, type));
+        }
+    }
+
+    /// <summary>A package and a class name (the .NET full name, as Java.Lang.Class.Name gives it here).</summary>
+    public sealed class ComponentName : Java.Lang.Object
+    {
+        public ComponentName(string pkg, string cls)
+        {
+            PackageName = pkg;
+            ClassName = cls;
+        }
+
+        public string PackageName { get; }
+
+        public string ClassName { get; }
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
@@ -130,6 +150,7 @@ namespace Android.Content
         string action;
         string type;
         ActivityFlags flags;
+        ComponentName component;
 
         public Intent(string action)
         {
@@ -138,6 +159,13 @@ namespace Android.Content
 
         public Intent(Context packageContext, Type type)
         {
+            component = new ComponentName(packageContext?.PackageName, type.FullName);
+        }
+
+        /// <summary>The activity class an explicit intent names (null for an action).</summary>
+        public ComponentName Component
+        {
+            get { return component; }
         }
 
         public string Action

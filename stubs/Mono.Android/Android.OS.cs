@@ -89,13 +89,40 @@ namespace Android.OS
 
     /// <summary>
     /// The queue of one looper: messages ordered by the time they are due (in milliseconds of a
-    /// monotonic clock), equal times in the order they were sent.
+    /// monotonic clock), equal times in the order they were sent. When no message is due, the idle
+    /// handlers run once (again after the next message); one returning false is removed.
     /// </summary>
-    sealed class MessageQueue
+    public sealed class MessageQueue
     {
         static readonly Stopwatch clock = Stopwatch.StartNew();
         readonly List<Message> messages = new List<Message>();
+        readonly List<IIdleHandler> idleHandlers = new List<IIdleHandler>();
         bool quitting;
+
+        internal MessageQueue()
+        {
+        }
+
+        public interface IIdleHandler
+        {
+            bool QueueIdle();
+        }
+
+        public void AddIdleHandler(IIdleHandler handler)
+        {
+            lock (messages)
+            {
+                idleHandlers.Add(handler);
+            }
+        }
+
+        public void RemoveIdleHandler(IIdleHandler handler)
+        {
+            lock (messages)
+            {
+                idleHandlers.Remove(handler);
+            }
+        }
 
         internal static long Now
         {
@@ -125,28 +152,45 @@ namespace Android.OS
         /// <summary>Blocks until a message is due; null once the queue has quit.</summary>
         internal Message Next()
         {
-            lock (messages)
+            bool idleRan = false;
+            while (true)
             {
-                while (true)
+                IIdleHandler[] idle = null;
+                lock (messages)
                 {
                     if (quitting)
                     {
                         return null;
                     }
-                    if (messages.Count > 0)
+                    long wait = messages.Count > 0 ? messages[0].When - Now : -1;
+                    if (messages.Count > 0 && wait <= 0)
                     {
-                        long wait = messages[0].When - Now;
-                        if (wait <= 0)
-                        {
-                            var msg = messages[0];
-                            messages.RemoveAt(0);
-                            return msg;
-                        }
+                        var msg = messages[0];
+                        messages.RemoveAt(0);
+                        return msg;
+                    }
+                    if (!idleRan && idleHandlers.Count > 0)
+                    {
+                        idle = idleHandlers.ToArray();
+                    }
+                    else if (wait > 0)
+                    {
                         Monitor.Wait(messages, TimeSpan.FromMilliseconds(wait));
                     }
                     else
                     {
                         Monitor.Wait(messages);
+                    }
+                }
+                if (idle != null)
+                {
+                    idleRan = true;
+                    foreach (var handler in idle)
+                    {
+                        if (!handler.QueueIdle())
+                        {
+                            RemoveIdleHandler(handler);
+                        }
                     }
                 }
             }
@@ -174,7 +218,8 @@ namespace Android.OS
 
     /// <summary>
     /// A thread's message loop. A host prepares the main thread's loop with PrepareMainLooper and
-    /// runs it with Loop, as Android does for the app's main thread.
+    /// runs it with Loop, as Android does for the app's main thread; the main thread's
+    /// SynchronizationContext posts to it (await continues on the main thread).
     /// </summary>
     public sealed class Looper : Java.Lang.Object
     {
@@ -182,10 +227,15 @@ namespace Android.OS
         static Looper current;
         static Looper main;
 
-        internal readonly MessageQueue Queue = new MessageQueue();
+        readonly MessageQueue queue = new MessageQueue();
 
         Looper()
         {
+        }
+
+        public MessageQueue Queue
+        {
+            get { return queue; }
         }
 
         public static Looper MainLooper
@@ -214,6 +264,7 @@ namespace Android.OS
             {
                 throw new InvalidOperationException("The main Looper has already been prepared.");
             }
+            SynchronizationContext.SetSynchronizationContext(new Android.App.SyncContext());
         }
 
         /// <summary>Runs the calling thread's queue until Quit.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android: the renderer base classes that 007_SharelinkDroid's
 // renderers derive from. A renderer is a native view group for one element: SetElement raises
-// OnElementChanged and forwards the element's property changes to OnElementPropertyChanged.
+// OnElementChanged and forwards the element's property changes to OnElementPropertyChanged. A host
+// makes the renderer registered for an element (IVisualElementRenderer) with the activity as context.
 using System;
 using System.ComponentModel;
 using AButton = Android.Widget.Button;
@@ -25,7 +26,12 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class VisualElementRenderer<TElement> : AViewGroup where TElement : VisualElement
+    public interface IVisualElementRenderer : IRegisterable
+    {
+        void SetElement(VisualElement element);
+    }
+
+    public class VisualElementRenderer<TElement> : AViewGroup, IVisualElementRenderer where TElement : VisualElement
     {
         public VisualElementRenderer(AContext context) : base(context)
         {
