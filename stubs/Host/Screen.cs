@@ -33,6 +33,7 @@ namespace Host
             // The platform shows the pages' alerts and action sheets (sent once a page is platform-enabled).
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Show(args));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Show(args));
+            Touch.OpenPicker = OpenPicker;
         }
 
         /// <summary>The last screen printed.</summary>
@@ -41,7 +42,7 @@ namespace Host
             get { return System.Threading.Volatile.Read(ref last); }
         }
 
-        /// <summary>The alert or action sheet on top (AlertArguments / ActionSheetArguments), if any.</summary>
+        /// <summary>The dialog on top (AlertArguments / ActionSheetArguments / Picker), if any.</summary>
         public object Dialog
         {
             get { return dialogs.LastOrDefault(); }
@@ -52,18 +53,34 @@ namespace Host
             new Handler(Looper.MainLooper).Post(() => dialogs.Add(dialog));
         }
 
-        /// <summary>Closes the top dialog with a result (true/false for an alert, the button's text for a sheet).</summary>
+        /// <summary>A picker's dialog: its items to choose from.</summary>
+        void OpenPicker(Picker picker)
+        {
+            dialogs.Add(picker);
+        }
+
+        /// <summary>
+        /// Closes the top dialog with a result: true/false for an alert, the button's text for a
+        /// sheet, the item's index for a picker (null: cancelled).
+        /// </summary>
         public void CloseDialog(object result)
         {
             var dialog = Dialog;
             dialogs.Remove(dialog);
-            if (dialog is AlertArguments alert)
+            switch (dialog)
             {
-                alert.SetResult((bool)result);
-            }
-            else if (dialog is ActionSheetArguments sheet)
-            {
-                sheet.SetResult((string)result);
+                case AlertArguments alert:
+                    alert.SetResult((bool)result);
+                    break;
+                case ActionSheetArguments sheet:
+                    sheet.SetResult((string)result);
+                    break;
+                case Picker picker:
+                    if (result != null)
+                    {
+                        ((IElementController)picker).SetValueFromRenderer(Picker.SelectedIndexProperty, (int)result);
+                    }
+                    break;
             }
         }
 
@@ -189,6 +206,10 @@ namespace Host
                     lines.Add("=== action sheet: " + sheet.Title);
                     lines.AddRange(sheet.Buttons.Where(b => b != null).Select(b => "[" + b + "]"));
                     lines.AddRange(new[] { sheet.Destruction, sheet.Cancel }.Where(b => b != null).Select(b => "[" + b + "]"));
+                    return string.Join(Environment.NewLine, lines);
+                case Picker picker:
+                    lines.Add("=== picker: " + picker.Title);
+                    lines.AddRange(picker.Items.Select((item, i) => (i == picker.SelectedIndex ? "* [" : "[") + item + "]"));
                     return string.Join(Environment.NewLine, lines);
             }
             if (page == null)

@@ -2,7 +2,8 @@
 // page down the path to that element; at each layout the children laid over it (later children of
 // a Grid cell or an AbsoluteLayout area) get it first, those under it after, and an element takes
 // the tap where Android's renderers would: a button is clicked, a tap gesture recognizer fires, a
-// list row is tapped, a collection item is selected. Input-transparent elements let it through.
+// list row is tapped, a collection item is selected, a switch toggles, a picker opens its dialog.
+// Input-transparent elements let it through.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,9 @@ namespace Host
 {
     static class Touch
     {
+        /// <summary>Opens a picker's dialog (the screen shows it).</summary>
+        public static Action<Picker> OpenPicker;
+
         /// <summary>What a tap at the element does (null: nothing takes it).</summary>
         public static Action Find(Element target)
         {
@@ -155,6 +159,12 @@ namespace Host
                     break;
                 case Cell cell:
                     return RowTap(cell);
+                case Switch toggle:
+                    action = () => ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled);
+                    break;
+                case Picker picker:
+                    action = () => OpenPicker(picker);
+                    break;
                 case InputView _:
                     // Focus only: typing is the 'type' command.
                     action = () => { };

@@ -2,7 +2,7 @@
 // main thread against what is shown now.
 //   tap <text> [#n]         tap the n-th (default first) shown text: a button, a label or image
 //                           (the tap goes where Android's touch dispatch sends it), a list row, a
-//                           context action or toolbar item, a tab, a dialog's button
+//                           context action or toolbar item, a tab, a dialog's button or item
 //   type <entry> <text>     type into an entry (by its placeholder, or its index as printed) and
 //                           press done: the text is set, then Completed is sent
 //   back                    the back key: the top popup (closed unless it keeps itself), else the
@@ -173,6 +173,19 @@ namespace Host
                     }
                     screen.CloseDialog(button);
                     break;
+                case Picker picker:
+                    int index = picker.Items.ToList().FindIndex(i => string.Equals(i, what, StringComparison.OrdinalIgnoreCase));
+                    if (index < 0)
+                    {
+                        index = picker.Items.ToList().FindIndex(i => i != null && i.Contains(what, StringComparison.OrdinalIgnoreCase));
+                    }
+                    if (index < 0)
+                    {
+                        Log.Write("tap: the picker has no item '" + what + "'");
+                        return;
+                    }
+                    screen.CloseDialog(index);
+                    break;
             }
         }
 
@@ -213,11 +226,8 @@ namespace Host
                 Log.Write("type: the entry is not editable");
                 return;
             }
-            // Focused, the text typed, then the done key: focus leaves and Completed is sent.
-            var controller = (IElementController)input;
-            controller.SetValueFromRenderer(VisualElement.IsFocusedProperty, true);
-            input.Text = text;
-            controller.SetValueFromRenderer(VisualElement.IsFocusedProperty, false);
+            // The text typed, then the done key: Completed is sent.
+            ((IElementController)input).SetValueFromRenderer(InputView.TextProperty, text);
             if (input is Entry entry)
             {
                 entry.SendCompleted();
@@ -239,6 +249,11 @@ namespace Host
             if (screen.Dialog is ActionSheetArguments sheet)
             {
                 screen.CloseDialog(sheet.Cancel);
+                return;
+            }
+            if (screen.Dialog is Picker)
+            {
+                screen.CloseDialog(null);
                 return;
             }
             var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();

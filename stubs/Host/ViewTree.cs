@@ -121,10 +121,11 @@ namespace Host
                     Add(progress, null, "(progress " + (int)(progress.Progress * 100) + "%)");
                     return;
                 case Switch toggle:
-                    Add(toggle, null, "(switch " + (toggle.IsToggled ? "on" : "off") + ")");
+                    Add(toggle, "switch", "(switch " + (toggle.IsToggled ? "on" : "off") + ")");
                     return;
                 case Picker picker:
-                    Add(picker, picker.Title, "picker \"" + picker.Title + "\" = \"" + picker.SelectedItem + "\"");
+                    var chosen = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "";
+                    Add(picker, string.IsNullOrEmpty(picker.Title) ? chosen : picker.Title, "picker \"" + picker.Title + "\" = \"" + chosen + "\"");
                     return;
                 case ListView list:
                     WalkList(list);
