@@ -2,7 +2,8 @@
 // queue goes idle it brings the screen up to date as the platform would: the pages shown (the main
 // page's current chain, or the top modal page's) appear and the ones no longer shown disappear,
 // each shown element gets the renderer the app registers for its type (made once, with the
-// current activity as context, and given the element), the root page is laid out over the screen,
+// current activity as context, and given the element) and focus requests are taken as the
+// renderers take them, the root page is laid out over the screen,
 // alerts and action sheets are shown; then
 // the screen is printed as text when it differs from the last print: the top alert, else the top
 // popup page, else the current page, with its type, title and the texts on it.
@@ -57,6 +58,16 @@ namespace Host
         void OpenPicker(Picker picker)
         {
             dialogs.Add(picker);
+        }
+
+        /// <summary>As the renderers take Focus(): a picker opens its dialog; an entry takes it (typing is the 'type' action).</summary>
+        void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            if (e.Focus && sender is Picker picker && !dialogs.Contains(picker))
+            {
+                OpenPicker(picker);
+            }
+            e.Result = true;
         }
 
         /// <summary>
@@ -280,6 +291,10 @@ namespace Host
             if (renderers.TryGetValue(element, out _))
             {
                 return;
+            }
+            if (element is Picker || element is InputView)
+            {
+                ((IVisualElementController)element).FocusChangeRequested += OnFocusChangeRequested;
             }
             var type = Registrar.Registered.GetHandlerTypeForObject(element);
             IVisualElementRenderer renderer = null;
