@@ -5,6 +5,7 @@
 //                           context action or toolbar item, a tab, a dialog's button or item
 //   type <entry> <text>     type into an entry (by its placeholder, or its index as printed) and
 //                           press done: the text is set, then Completed is sent
+//   outside                 a tap beside the top popup's content (it closes where it allows)
 //   back                    the back key: the top popup (closed unless it keeps itself), else the
 //                           activity's OnBackPressed
 //   sleep / resume          the home key / back to the app: the activity stops / restarts
@@ -79,6 +80,15 @@ namespace Host
                 case "back":
                     Back();
                     break;
+                case "outside":
+                    var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                    if (popup == null)
+                    {
+                        Log.Write("outside: no popup is shown");
+                        break;
+                    }
+                    popup.SendBackgroundClick();
+                    break;
                 case "sleep":
                     activities.ToBackground();
                     break;
@@ -90,7 +100,7 @@ namespace Host
                     Looper.MainLooper.Quit();
                     break;
                 default:
-                    Log.Write("unknown action '" + verb + "' (tap, type, back, sleep, resume, wait, quit)");
+                    Log.Write("unknown action '" + verb + "' (tap, type, back, outside, sleep, resume, wait, quit)");
                     break;
             }
         }

@@ -24,6 +24,7 @@ namespace Host
         public readonly List<VisualElement> Elements = new List<VisualElement>();
         public readonly List<InputView> Inputs = new List<InputView>();
         List<string> row;
+        int transparent;
 
         /// <summary>The page's content, then its toolbar items and the tabs of the multi-pages above it.</summary>
         public void WalkPage(Page page)
@@ -55,8 +56,13 @@ namespace Host
             }
         }
 
+        /// <summary>A text of a fully transparent element (Opacity 0) is not seen: neither printed nor tappable by its text.</summary>
         void Add(Element element, string text, string display)
         {
+            if (transparent > 0)
+            {
+                return;
+            }
             Items.Add(new Shown { Text = text, Element = element });
             if (row != null)
             {
@@ -70,6 +76,7 @@ namespace Host
 
         void Walk(Element e)
         {
+            bool clear = false;
             if (e is VisualElement visual)
             {
                 if (!visual.IsVisible)
@@ -77,7 +84,21 @@ namespace Host
                     return;
                 }
                 Elements.Add(visual);
+                clear = visual.Opacity <= 0;
             }
+            if (clear)
+            {
+                transparent++;
+            }
+            WalkVisible(e);
+            if (clear)
+            {
+                transparent--;
+            }
+        }
+
+        void WalkVisible(Element e)
+        {
             switch (e)
             {
                 case Label label:
@@ -108,8 +129,11 @@ namespace Host
                 case InputView input:
                     var kind = input is Editor ? "editor" : "entry";
                     var shownText = input is Entry entry && entry.IsPassword ? new string('*', (input.Text ?? "").Length) : input.Text;
-                    Add(input, input.Placeholder, kind + " " + Inputs.Count + ": \"" + input.Placeholder + "\" = \"" + shownText + "\"");
-                    Inputs.Add(input);
+                    if (transparent == 0)
+                    {
+                        Add(input, input.Placeholder, kind + " " + Inputs.Count + ": \"" + input.Placeholder + "\" = \"" + shownText + "\"");
+                        Inputs.Add(input);
+                    }
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -218,14 +242,16 @@ namespace Host
                     }
                     break;
             }
-            foreach (var action in cell.ContextActions)
+            if (transparent == 0)
             {
-                Items.Add(new Shown { Text = action.Text, Menu = action });
-                row.Add("[" + action.Text + "]");
+                foreach (var action in cell.ContextActions)
+                {
+                    Items.Add(new Shown { Text = action.Text, Menu = action });
+                    row.Add("[" + action.Text + "]");
+                }
+                Lines.Add(prefix + string.Join(" | ", row));
             }
-            var line = prefix + string.Join(" | ", row);
             row = null;
-            Lines.Add(line);
         }
 
         /// <summary>A collection view's items: the views of its template (kept as its logical children), else their text.</summary>
@@ -246,7 +272,10 @@ namespace Host
                 var content = ItemViews.For(view, item, template);
                 row = new List<string>();
                 Walk(content);
-                Lines.Add("  - " + string.Join(" | ", row));
+                if (transparent == 0)
+                {
+                    Lines.Add("  - " + string.Join(" | ", row));
+                }
                 row = null;
             }
         }

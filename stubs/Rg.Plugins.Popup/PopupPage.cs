@@ -1,6 +1,6 @@
 // Stand-in for Rg.Plugins.Popup: PopupPage, a Xamarin.Forms ContentPage shown above the current
-// page by PopupNavigation, with its animation, its closing on a background tap and its animation
-// hooks.
+// page by PopupNavigation, with its animation, its closing on a background tap (SendBackgroundClick,
+// called by a host) and its animation hooks.
 using Rg.Plugins.Popup.Animations;
 using Xamarin.Forms;
 
@@ -54,6 +54,15 @@ namespace Rg.Plugins.Popup.Pages
         protected override bool OnBackButtonPressed()
         {
             return false;
+        }
+
+        /// <summary>A tap beside the content (the platform's part): the page closes when OnBackgroundClicked says so.</summary>
+        public void SendBackgroundClick()
+        {
+            if (OnBackgroundClicked())
+            {
+                Services.PopupNavigation.Instance.RemovePageAsync(this);
+            }
         }
 
         internal void SendAppearingAnimationEnd()
