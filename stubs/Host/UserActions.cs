@@ -108,11 +108,16 @@ namespace Host
         void Tap(string what)
         {
             int ordinal = 1;
-            var numbered = Regex.Match(what, @"^(.*\S)\s+#(\d+)$");
+            var numbered = Regex.Match(what, @"^(.*\S)\s+#([1-9]\d{0,3})$");
             if (numbered.Success)
             {
                 what = numbered.Groups[1].Value;
                 ordinal = int.Parse(numbered.Groups[2].Value);
+            }
+            if (what.Length == 0)
+            {
+                Log.Write("tap: give the text to tap");
+                return;
             }
             if (screen.Dialog != null)
             {
@@ -206,7 +211,7 @@ namespace Host
             InputView input = null;
             string text = null;
             var quoted = Regex.Match(rest, "^\"([^\"]*)\"\\s?(.*)$");
-            var indexed = Regex.Match(rest, @"^(\d+)(\s(.*))?$");
+            var indexed = Regex.Match(rest, @"^(\d{1,4})(\s(.*))?$");
             if (quoted.Success)
             {
                 input = tree.Inputs.FirstOrDefault(i => string.Equals(i.Placeholder, quoted.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
