@@ -1,12 +1,12 @@
 // Stand-in for Android's screen and the Xamarin.Forms platform's part in it. Each time the main
 // queue goes idle it brings the screen up to date as the platform would: the pages shown (the main
-// page's current chain, or the top modal page's) appear and the ones no longer shown disappear,
-// each shown element gets the renderer the app registers for its type (made once, with the
-// current activity as context, and given the element) and focus requests are taken as the
-// renderers take them, the root page is laid out over the screen,
-// alerts and action sheets are shown; then
-// the screen is printed as text when it differs from the last print: the top alert, else the top
-// popup page, else the current page, with its type, title and the texts on it.
+// page's current chain, or the top modal page's) appear and the ones no longer shown disappear;
+// each shown element is platform-enabled and gets the renderer the app registers for its type
+// (made once, with the current activity as context, and given the element); focus requests are
+// taken as the renderers take them; the root page is laid out over the screen; alerts, action
+// sheets and picker lists are shown as dialogs. Then the screen is printed as text when it differs
+// from the last print: the top dialog, else the top popup page, else the current page, with its
+// type, title and the texts on it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
