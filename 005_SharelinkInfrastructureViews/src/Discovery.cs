@@ -260,7 +260,7 @@ namespace Sharelink.Infrastructure.Views
                     }
 
                     //remove is dependent on there being a parent device
-                    if (!_device.Relationship.HasFlag(DiscoveryRelationshipFlags.Child))
+                    if (!_device.Relationship.HasFlag(DiscoveryRelationshipFlags.Manual))
                         return;
 
 

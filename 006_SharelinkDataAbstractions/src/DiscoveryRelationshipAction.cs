@@ -39,7 +39,6 @@ namespace Sharelink.Data.Abstractions
 		SameLan = 8192,
 		SameSubnet = 16384,
 		Elements = 32768,
-		Child = 65536,
 		MinimalController = 131072
 	}
 }
