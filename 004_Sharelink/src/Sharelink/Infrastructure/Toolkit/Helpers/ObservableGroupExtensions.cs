@@ -142,12 +142,12 @@ namespace Sharelink.Infrastructure.Toolkit.Helpers
 
         public static IEnumerable<IDiscoveredDeviceViewModel> OrderByUserCountDescending(this IList<IDiscoveredDeviceViewModel> devices)
         {
-            return devices.OrderByDescending(x => x.Model.ConnectionCount);
+            return devices.OrderByDescending(x => int.TryParse(x.Model.ConnectionCount, out var n) ? n : 0);
         }
 
         public static IEnumerable<IDiscoveredDeviceViewModel> OrderByUserCountAscending(this IList<IDiscoveredDeviceViewModel> devices)
         {
-            return devices.OrderBy(x => x.Model.ConnectionCount);
+            return devices.OrderBy(x => int.TryParse(x.Model.ConnectionCount, out var n) ? n : 0);
         }
     }
 }
