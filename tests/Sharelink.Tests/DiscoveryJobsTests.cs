@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Lanterex.IOC;
+using Lanterex.Platform.Abstractions;
+using Sharelink.Data.Abstractions;
+using Sharelink.Data.Abstractions.EventArgs;
+using Sharelink.Data.Abstractions.ViewModels;
+using Sharelink.Data.Abstractions.Websocket;
+using Sharelink.Infrastructure.Model;
+using Sharelink.Infrastructure.ViewModels;
+using Sharelink.Infrastructure.Views;
+using Sharelink.Plugin.Utility;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace Sharelink.Tests
+{
+    /// <summary>
+    /// The discovery page's jobs from a started app: sort (J5), search (J6), connect from a card
+    /// (J7) and add a device by hand (J8). Runs only inside a network namespace of its own
+    /// (README): the app probes and connects to 127.0.0.1.
+    /// </summary>
+    [Collection("Forms host")]
+    public class DiscoveryJobsTests
+    {
+        static readonly object StartLock = new object();
+
+        class NoSystemResources : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        /// <summary>
+        /// As MainActivity (SetIoc, LoadApplication) on a start that is not the first and has no
+        /// default device, with no saved devices; gives the discovery page's view model.
+        /// </summary>
+        static DiscoveryViewModelBase StartApp()
+        {
+            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
+            lock (StartLock)
+            {
+                DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
+                if (Android.App.Application.Context == null)
+                    new Android.App.Application();
+                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
+                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new AppResource(new byte[0], string.Empty);
+                if (!Resolver.IsSet)
+                {
+                    var container = new SimpleContainer();
+                    container.Register<IDependencyContainer>(_ => container);
+                    Resolver.SetResolver(container.GetResolver());
+                }
+                MessageCenter.Message.SetAppResource(new Sharelink.Droid.a01(() => new byte[0]));
+            }
+
+            Settings.Current.FirstRun = false;
+            Settings.Current.DefaultDevice = string.Empty;
+            Settings.Current.AllDevices = string.Empty;
+            Settings.Current.RememberMeHistory = string.Empty;
+            if (!(Application.Current is SharelinkApp))
+                TestPlatformServices.OnMainThread(() => new SharelinkApp());
+            var discovery = (DiscoveryViewModelBase)Locator.Current.Discovery;
+            TestPlatformServices.OnMainThread(() =>
+            {
+                discovery.LoadSettings();
+                discovery.MyDiscoveredDevices.Clear();
+                discovery.CurrentPosition = 0;
+            });
+            Settle();
+            return discovery;
+        }
+
+        static void Settle()
+        {
+            for (var i = 0; i < 4; i++)
+                TestPlatformServices.OnMainThread(() => { });
+        }
+
+        /// <summary>
+        /// A device answering discovery, handed to the list as the discovery view model does.
+        /// </summary>
+        static IDiscoveredDeviceViewModel Discover(IDiscoveryViewModel discovery, string hostName, string users)
+        {
+            var mac = string.Join(":", Guid.NewGuid().ToByteArray().Take(6).Select(b => b.ToString("X2")));
+            var model = new DiscoveredDevice { MacAddress = mac, IPAddress = "127.0.0.1", HostName = hostName, ConnectionCount = users, Firmware = "1.5.0.20" };
+            var device = CrossUtility.Current.AddDeviceOnUIThread(discovery, new DiscoveredEventArgs(model));
+            Settle();
+            return device;
+        }
+
+        static IEnumerable<Element> Tree(Element root)
+        {
+            yield return root;
+            foreach (var child in ((IElementController)root).LogicalChildren)
+                foreach (var e in Tree(child))
+                    yield return e;
+        }
+
+        [Fact]
+        public void Sorting_reorders_the_cards_by_the_key_and_direction_picked()
+        {
+            var discovery = StartApp();
+            Discover(discovery, "room-a", "3");
+            Discover(discovery, "room-c", "0");
+            Discover(discovery, "room-b", "12");
+            Func<string[]> shown = () => discovery.AllDevices.Select(d => d.Model.HostName).ToArray();
+
+            // As the sort picker does when an item is picked.
+            void Pick(string item)
+            {
+                TestPlatformServices.OnMainThread(() =>
+                {
+                    discovery.SelectedSortItemAndDirection = discovery.SortItemsAndDirection.Single(i => ((Sharelink.Plugin.Abstractions.ViewModelBase)i).Title == item);
+                    discovery.SortCommandWithDirection.Execute(null);
+                });
+                Settle();
+            }
+
+            Pick("User Count (High-Low)");
+            Assert.Equal(new[] { "room-b", "room-a", "room-c" }, shown());
+            Assert.Equal("icn_toolbar_sort_desc.png", discovery.DiscoveryFilterIcon);
+
+            Pick("User Count (Low-High)");
+            Assert.Equal(new[] { "room-c", "room-a", "room-b" }, shown());
+            Assert.Equal("icn_toolbar_sort.png", discovery.DiscoveryFilterIcon);
+
+            Pick("Hostname (Z-A)");
+            Assert.Equal(new[] { "room-c", "room-b", "room-a" }, shown());
+        }
+
+        [Fact]
+        public void Search_lists_the_devices_matching_the_typed_text_and_hands_on_the_one_picked()
+        {
+            var discovery = StartApp();
+            Discover(discovery, "room-101", "0");
+            var wanted = Discover(discovery, "room-202", "1");
+            Discover(discovery, "hall-1", "0");
+            var picked = new List<object>();
+
+            TestPlatformServices.OnMainThread(() =>
+            {
+                var page = new DiscoverySearchPage((s, e) => picked.Add(e.SelectedItem));
+                var list = Tree(page).OfType<ListView>().Single();
+
+                Tree(page).OfType<Entry>().Single().Text = "ROOM";
+                Assert.Equal(new[] { "room-101", "room-202" }, list.ItemsSource.Cast<IDiscoveredDeviceViewModel>().Select(d => d.Model.HostName).OrderBy(n => n));
+
+                Tree(page).OfType<Entry>().Single().Text = "202";
+                Assert.Same(wanted, Assert.Single(list.ItemsSource.Cast<object>()));
+
+                list.SelectedItem = wanted;
+            });
+
+            Assert.Same(wanted, Assert.Single(picked));
+        }
+
+        /// <summary>
+        /// The device's https side on 127.0.0.1:443: settings.json, /api/login (token "token-7")
+        /// and /api/wipc, whose upgrade it refuses (404), so the socket never opens here: its
+        /// opening message is the table stop, which would end the test process (PLAN.md).
+        /// </summary>
+        static async Task ServeDevice(TcpListener listener, X509Certificate2 certificate, ConcurrentQueue<string> requests)
+        {
+            const string json = "{\"/avc/access\":{\"mode\":\"full_control\",\"current_mode\":\"full_control\"},\"/avc/confirm_code\":{\"mode\":\"none\"},"
+                + "\"/avc/connections/approved_count\":0,\"/network/interfaces/eth0\":{\"ip_address\":\"127.0.0.1\",\"mac_address\":\"00:05:A6:12:34:56\"},"
+                + "\"/unit/name\":\"room-7\",\"/unit/version\":{\"filesystems/running\":\"1.5.0.20\"},\"/avc/client_settings\":{\"mask_ip_addr\":false},"
+                + "\"/standby_screen\":{\"presentation_mode\":\"disabled\"}}";
+            while (true)
+            {
+                TcpClient tcp;
+                try
+                {
+                    tcp = await listener.AcceptTcpClientAsync();
+                }
+                catch (Exception)
+                {
+                    return; // stopped
+                }
+                _ = Task.Run(async () =>
+                {
+                    using (tcp)
+                    using (var tls = new SslStream(tcp.GetStream()))
+                    {
+                        try
+                        {
+                            await tls.AuthenticateAsServerAsync(certificate);
+                        }
+                        catch (Exception)
+                        {
+                            return; // the reachability probe only connects
+                        }
+                        var reader = new StreamReader(tls, Encoding.ASCII);
+                        var request = await reader.ReadLineAsync();
+                        string line;
+                        while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync()))
+                            if (line.StartsWith("Cookie:") || line.StartsWith("Sec-WebSocket-Protocol:"))
+                                request += " | " + line;
+                        requests.Enqueue(request);
+                        var body = request.Contains("settings.json") ? json : "token-7";
+                        var status = request.Contains("/api/wipc") ? "404 Not Found" : "200 OK";
+                        await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {status}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}"));
+                    }
+                });
+            }
+        }
+
+        [Fact]
+        public async Task Tapping_a_card_reads_the_settings_fetches_a_token_and_asks_for_the_websocket_whose_opening_message_is_the_table_stop()
+        {
+            var discovery = StartApp();
+            var card = Discover(discovery, "room-7", "0");
+            using var rsa = RSA.Create(2048);
+            var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var selfSigned = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            using var certificate = X509CertificateLoader.LoadPkcs12(selfSigned.Export(X509ContentType.Pfx), null);
+            var listener = new TcpListener(IPAddress.Loopback, 443);
+            listener.Start();
+            var requests = new ConcurrentQueue<string>();
+            _ = ServeDevice(listener, certificate, requests);
+            try
+            {
+                // As a card tap does for a device not flagged Reachable (Discovery.cs).
+                var connected = await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.CONNECT_WITHOUT_UDP_DATA, card);
+
+                Assert.False(connected);
+                Assert.Equal(new[]
+                {
+                    "GET /www/public/.settings/settings.json HTTP/1.1",
+                    "GET /www/public/.settings/settings.json HTTP/1.1",
+                    "POST /api/login HTTP/1.1",
+                    "GET /api/wipc HTTP/1.1 | Cookie: NortxeSession=token-7 | Sec-WebSocket-Protocol: lanterex-wipc",
+                }, requests);
+                // The message the socket sends once open (WebSocketWrapperBase.WebSocket_Opened).
+                Assert.Throws<KeyNotFoundException>(() => MessageCenter.Message.GetModel());
+            }
+            finally
+            {
+                listener.Stop();
+                Locator.Current.ConnectDeviceService.ConnectWizardVM.CancelConnectWizard();
+                Settle();
+            }
+        }
+
+        [Fact]
+        public async Task Adding_by_hand_refuses_a_bad_host_with_its_message_and_keeps_an_unanswering_address_in_the_manual_list()
+        {
+            var discovery = StartApp();
+            var service = Locator.Current.ConnectDeviceService;
+            try
+            {
+                // Manual tab "+", then CONTINUE with what was typed (AuthenticateAddView).
+                await service.AddManualDevice();
+                var device = service.ConnectWizardVM.Device;
+                device.Credentials.HostName = "room_1";
+                Assert.False(await service.Connect(ConnectWizardViewType.PAGE_ADD_DEVICE, device));
+                Assert.Equal("Invalid Hostname", service.ConnectWizardVM.Message);
+                Assert.Empty(discovery.MyManuallyAddedDevices);
+
+                // Nothing answers on 127.0.0.1: the probe fails and the device is kept.
+                device.Credentials.HostName = "127.0.0.1";
+                Assert.False(await service.Connect(ConnectWizardViewType.PAGE_ADD_DEVICE, device));
+                Settle();
+                var added = Assert.Single(discovery.MyManuallyAddedDevices);
+                Assert.Same(device, added);
+                Assert.Equal("127.0.0.1", added.Model.IPAddress);
+                Assert.True(added.IsManualDevice);
+                Assert.False(service.ConnectWizardVM.IsConnectWizardVisible);
+            }
+            finally
+            {
+                service.ConnectWizardVM.CancelConnectWizard();
+                Settle();
+            }
+        }
+    }
+}
