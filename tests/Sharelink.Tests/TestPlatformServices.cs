@@ -62,7 +62,7 @@ namespace Sharelink.Tests
 
         public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
 
-        public Ticker CreateTicker() => throw new NotSupportedException();
+        public Ticker CreateTicker() => new QueueTicker();
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
         public string GetHash(string input) => throw new NotSupportedException();
         public string GetMD5Hash(string input) => throw new NotSupportedException();
@@ -70,9 +70,26 @@ namespace Sharelink.Tests
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
         public void OpenUriAction(Uri uri) => throw new NotSupportedException();
-        public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
+        public void StartTimer(TimeSpan interval, Func<bool> callback) =>
+            Task.Delay(interval).ContinueWith(_ => BeginInvokeOnMainThread(() => { if (callback()) StartTimer(interval, callback); }));
         public void QuitApplication() => throw new NotSupportedException();
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+
+        /// <summary>
+        /// Animation ticks, sent on the main thread every 16 ms while an animation runs.
+        /// </summary>
+        class QueueTicker : Ticker
+        {
+            Timer timer;
+
+            protected override void EnableTimer() => timer = new Timer(_ => Current.BeginInvokeOnMainThread(() => SendSignals()), null, 0, 16);
+
+            protected override void DisableTimer()
+            {
+                timer?.Dispose();
+                timer = null;
+            }
+        }
     }
 
     /// <summary>

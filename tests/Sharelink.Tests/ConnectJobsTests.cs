@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Lanterex.IOC;
+using Lanterex.Platform.Abstractions;
+using Rg.Plugins.Popup.Services;
+using Sharelink.Data.Abstractions;
+using Sharelink.Data.Abstractions.Enums;
+using Sharelink.Data.Abstractions.EventArgs;
+using Sharelink.Data.Abstractions.ViewModels;
+using Sharelink.Infrastructure.Model;
+using Sharelink.Infrastructure.ViewModels;
+using Sharelink.Infrastructure.Views;
+using Sharelink.Plugin.Utility;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace Sharelink.Tests
+{
+    /// <summary>
+    /// The start with a default device (J2), the ELS PIN page (J3), the saved login settings
+    /// (J10) and the user name (J11). Runs only inside a network namespace of its own (README):
+    /// the device stands on 127.0.0.1.
+    /// </summary>
+    [Collection("Forms host")]
+    public class ConnectJobsTests
+    {
+        static readonly object StartLock = new object();
+
+        class NoSystemResources : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        /// <summary>
+        /// As Android and MainActivity.SetIoc before LoadApplication, then the app's view models as
+        /// SharelinkApp makes them; a later start finds no saved devices and no default.
+        /// </summary>
+        static IDiscoveryViewModel StartHost()
+        {
+            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
+            lock (StartLock)
+            {
+                DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
+                if (Android.App.Application.Context == null)
+                    new Android.App.Application();
+                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
+                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new AppResource(new byte[0], string.Empty);
+                if (!Resolver.IsSet)
+                {
+                    var container = new SimpleContainer();
+                    container.Register<IDependencyContainer>(_ => container);
+                    Resolver.SetResolver(container.GetResolver());
+                }
+                Locator.Current.Init();
+            }
+            Settings.Current.FirstRun = false;
+            Settings.Current.AllDevices = string.Empty;
+            Settings.Current.RememberMeHistory = string.Empty;
+            Settings.Current.DefaultDevice = string.Empty;
+            TestPlatformServices.OnMainThread(() => Locator.Current.Discovery.LoadSettings());
+            return Locator.Current.Discovery;
+        }
+
+        /// <summary>
+        /// Room-1 on 127.0.0.1 answering discovery, handed to the list as the discovery view model
+        /// does.
+        /// </summary>
+        static IDiscoveredDeviceViewModel Discover(IDiscoveryViewModel discovery)
+        {
+            var model = new DiscoveredDevice { MacAddress = "00:05:A6:12:34:56", IPAddress = "127.0.0.1", HostName = "room-1", ConnectionCount = "0", Firmware = "1.5.0.20" };
+            var device = CrossUtility.Current.AddDeviceOnUIThread(discovery, new DiscoveredEventArgs(model));
+            Settle();
+            return device;
+        }
+
+        static void Settle()
+        {
+            for (var i = 0; i < 4; i++)
+                TestPlatformServices.OnMainThread(() => { });
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!condition() && DateTime.UtcNow < deadline)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        static IEnumerable<Element> Tree(Element root)
+        {
+            yield return root;
+            foreach (var child in ((IElementController)root).LogicalChildren)
+                foreach (var e in Tree(child))
+                    yield return e;
+        }
+
+        static string[] Texts(Element root) => Tree(root).OfType<Label>().Where(l => !string.IsNullOrEmpty(l.Text)).Select(l => l.Text).ToArray();
+
+        static Page RootPage(Application app) => ((NavigationPage)app.MainPage).RootPage;
+
+        /// <summary>
+        /// An https server on 127.0.0.1 with a self-signed certificate, as the device serves:
+        /// answers each request from its path and query (null: 404) and keeps the request lines.
+        /// </summary>
+        sealed class HttpsDevice : IDisposable
+        {
+            readonly TcpListener listener;
+            readonly X509Certificate2 certificate;
+            readonly Func<string, string> answer;
+            public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+
+            public HttpsDevice(int port, Func<string, string> answer)
+            {
+                using var rsa = RSA.Create(2048);
+                var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                using var selfSigned = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+                certificate = X509CertificateLoader.LoadPkcs12(selfSigned.Export(X509ContentType.Pfx), null);
+                this.answer = answer;
+                listener = new TcpListener(IPAddress.Loopback, port);
+                listener.Start();
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        TcpClient tcp;
+                        try { tcp = await listener.AcceptTcpClientAsync(); }
+                        catch (Exception) { return; }
+                        _ = Serve(tcp);
+                    }
+                });
+            }
+
+            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+            async Task Serve(TcpClient tcp)
+            {
+                using (tcp)
+                using (var tls = new SslStream(tcp.GetStream()))
+                {
+                    try
+                    {
+                        await tls.AuthenticateAsServerAsync(certificate);
+                        var reader = new StreamReader(tls, Encoding.ASCII);
+                        var line = await reader.ReadLineAsync();
+                        while (!string.IsNullOrEmpty(await reader.ReadLineAsync()))
+                        {
+                        }
+                        Requests.Enqueue(line);
+                        var body = answer(line.Split(' ')[1]);
+                        var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
+                        await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {(body == null ? "404 Not Found" : "200 OK")}\r\nContent-Type: application/json\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n"));
+                        await tls.WriteAsync(bytes);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+
+            public void Dispose()
+            {
+                listener.Stop();
+                certificate.Dispose();
+            }
+        }
+
+        [Fact]
+        public void J2_a_start_with_a_default_device_shows_the_spinner_reads_its_settings_and_refuses_it_in_Expo_mode()
+        {
+            var discovery = StartHost();
+            // Swipe → MORE → Make as Default, as J9 sets it.
+            var device = Discover(discovery);
+            TestPlatformServices.OnMainThread(() => device.SetDefaultCommand.Execute(null));
+            var alerts = new ConcurrentQueue<string>();
+            var subscriber = new object();
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (p, a) => alerts.Enqueue(a.Title));
+            const string locked = "{\"/avc/confirm_code\":{\"mode\":\"none\"},\"/standby_screen\":{\"presentation_mode\":\"continuous\"}}";
+            using var room = new HttpsDevice(443, path => path == "/www/public/.settings/settings.json" ? locked : null);
+            try
+            {
+                Application app = null;
+                TestPlatformServices.OnMainThread(() =>
+                {
+                    app = new SharelinkApp();
+                    ((IVisualElementController)app.MainPage).IsPlatformEnabled = true;
+                });
+
+                // The spinner stands until the device's settings are read.
+                var spinner = RootPage(app);
+                Assert.Equal("DummyPage", spinner.GetType().Name);
+                Assert.True(Tree(spinner).OfType<ActivityIndicator>().Single().IsRunning);
+
+                WaitFor(() => RootPage(app) is DiscoveryPage2);
+                Assert.Equal(new[] { "GET /www/public/.settings/settings.json HTTP/1.1" }, room.Requests);
+                Assert.Equal(new[] { "Device Unavailable" }, alerts);
+            }
+            finally
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName);
+                Settings.Current.DefaultDevice = string.Empty;
+            }
+        }
+
+        [Fact]
+        public void J3_the_ELS_server_with_plus_display_gets_the_PIN_page_whose_code_finds_the_device_listed_under_it()
+        {
+            StartHost();
+            var elsHostname = Settings.Current.ElsHostname;
+            var room = (HttpsDevice)null;
+            room = new HttpsDevice(0, path =>
+            {
+                if (path == "/www/public/.settings/settings.json")
+                    return "{\"/avc/confirm_code\":{\"mode\":\"els_pin\"},\"/els/server\":{\"name\":\"127.0.0.1:" + room.Port + "\",\"client_properties\":{\"plus_display\":true}}}";
+                if (path == "/api/els/resource/els/server/devices?filter_by=code&filter_by_value=1234")
+                    return "{\"devices\":[{\"hostname\":\"room-1\",\"ip_addr_a\":\"127.0.0.1\",\"ip_addr_b\":\"0.0.0.0\",\"mac_addr_a\":\"00:05:A6:12:34:56\",\"mac_addr_b\":\"00:00:00:00:00:00\",\"lan_a_up\":true,\"lan_b_up\":false}]}";
+                return null;
+            });
+            try
+            {
+                // The settings file names the ELS server (as a PIN-confirmed device's settings set it).
+                Settings.Current.ElsHostname = "127.0.0.1:" + room.Port;
+                Application app = null;
+                TestPlatformServices.OnMainThread(() => app = new SharelinkApp());
+                TestPlatformServices.OnMainThread(() => ((IPageController)app.MainPage).SendAppearing());
+
+                WaitFor(() => RootPage(app) is ELSPinPage);
+                var pinPage = RootPage(app);
+                TestPlatformServices.OnMainThread(() =>
+                {
+                    ((IPageController)app.MainPage).SendAppearing();
+                    foreach (var digit in new[] { "1", "2", "3", "4" })
+                        ((IButtonController)Tree(pinPage).OfType<Button>().First(b => b.Text == digit)).SendClicked();
+                });
+
+                // The listed device is probed (not reachable here on the https port) and the busy
+                // popup goes again.
+                WaitFor(() => Locator.Current.ElsConnectService.GetActiveDevice()?.Model.HostName == "room-1");
+                WaitFor(() => !PopupNavigation.Instance.PopupStack.Contains(SharelinkApp.BusyPage));
+                Assert.Contains("GET /api/els/resource/els/server/devices?filter_by=code&filter_by_value=1234 HTTP/1.1", room.Requests);
+                Assert.Equal("127.0.0.1", Locator.Current.ElsConnectService.GetActiveDevice().Model.IPAddress);
+            }
+            finally
+            {
+                Settings.Current.ElsHostname = elsHostname;
+                room.Dispose();
+            }
+        }
+
+        [Fact]
+        public void J10_a_devices_login_settings_list_what_is_remembered_and_clearing_them_forgets_it_with_a_toast()
+        {
+            var discovery = StartHost();
+            var device = Discover(discovery);
+            // Remembered at a connect through the password and role pages.
+            device.Credentials.Password = "secret";
+            device.Credentials.RememberPassword = true;
+            device.Credentials.Role = Role.Moderator;
+            device.Credentials.RememberRole = true;
+            TestPlatformServices.OnMainThread(() => discovery.AddSingleDeviceToRememberMeHistoryCommand.Execute(device));
+            Settle();
+
+            // MORE → Login Settings.
+            LoginSettingsForDevicePage page = null;
+            TestPlatformServices.OnMainThread(() =>
+            {
+                if (Application.Current == null)
+                    Application.Current = new Application();
+                page = new LoginSettingsForDevicePage(device, true);
+            });
+            var rows = Tree(page).OfType<ListView>().Single().ItemsSource.Cast<CredentialsSavedValues>().Select(v => v.ParameterType + " " + v.ParameterValue);
+            Assert.Equal(new[] { "Role Moderator", "Password ****" }, rows);
+
+            TestPlatformServices.OnMainThread(() => ((IButtonController)Tree(page).OfType<Button>().Single(b => b.Text == "Clear Login Settings")).SendClicked());
+            Settle();
+
+            Assert.False(device.Credentials.ShouldRemember);
+            Assert.Empty(discovery.RememberMeHistory);
+            Assert.Equal("[]", Settings.Current.RememberMeHistory);
+            Assert.Contains("No role selection, password, or code saved for this device", Texts(page));
+            WaitFor(() => PopupNavigation.Instance.PopupStack.Any(p => Texts(p).Contains("Removed login settings for room-1")));
+        }
+
+        [Fact]
+        public void J11_the_user_name_typed_on_the_profile_page_is_cut_to_16_trimmed_and_saved_when_the_page_closes()
+        {
+            StartHost();
+            // Menu → Edit Profile → Username.
+            PopupUsernamePage page = null;
+            TestPlatformServices.OnMainThread(() =>
+            {
+                page = new PopupUsernamePage(Locator.Current.Login, true);
+                ((IPageController)page).SendAppearing();
+                Tree(page).OfType<Entry>().Single().Text = " Presenter of Room 101";
+            });
+
+            TestPlatformServices.OnMainThread(() => ((IPageController)page).SendDisappearing());
+            Settle();
+
+            Assert.Equal("Presenter of Ro", Settings.Current.UserName);
+        }
+    }
+}
