@@ -1,6 +1,9 @@
 // Stand-in for Xamarin.Essentials: Connectivity over System.Net.NetworkInformation. Network
 // access is Internet when an interface other than loopback is up, Local when only loopback is,
-// None otherwise; ConnectivityChanged is raised when the machine's addresses change.
+// None otherwise. The phone reaches its meeting-room devices over Wi-Fi; here that LAN is the
+// loopback of the run's own network namespace, so an up loopback is the WiFi profile. As on
+// Android, ConnectivityChanged is raised on the main thread when a link or an address change
+// (e.g. `ip link set lo down`) alters the access or the profiles.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +46,8 @@ namespace Xamarin.Essentials
     {
         static readonly object gate = new object();
         static EventHandler<ConnectivityChangedEventArgs> changed;
+        static NetworkAccess currentAccess;
+        static ConnectionProfile[] currentProfiles;
 
         public static NetworkAccess NetworkAccess
         {
@@ -62,7 +67,6 @@ namespace Xamarin.Essentials
             get
             {
                 return UpInterfaces()
-                    .Where(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                     .Select(n => Profile(n.NetworkInterfaceType))
                     .Distinct()
                     .ToArray();
@@ -77,7 +81,10 @@ namespace Xamarin.Essentials
                 {
                     if (changed == null)
                     {
-                        NetworkChange.NetworkAddressChanged += OnNetworkAddressChanged;
+                        currentAccess = NetworkAccess;
+                        currentProfiles = ConnectionProfiles.ToArray();
+                        NetworkChange.NetworkAddressChanged += OnNetworkChanged;
+                        NetworkChange.NetworkAvailabilityChanged += OnNetworkChanged;
                     }
                     changed += value;
                 }
@@ -89,20 +96,35 @@ namespace Xamarin.Essentials
                     changed -= value;
                     if (changed == null)
                     {
-                        NetworkChange.NetworkAddressChanged -= OnNetworkAddressChanged;
+                        NetworkChange.NetworkAddressChanged -= OnNetworkChanged;
+                        NetworkChange.NetworkAvailabilityChanged -= OnNetworkChanged;
                     }
                 }
             }
         }
 
-        static void OnNetworkAddressChanged(object sender, EventArgs e)
+        static void OnNetworkChanged(object sender, EventArgs e)
         {
-            EventHandler<ConnectivityChangedEventArgs> handler;
+            var access = NetworkAccess;
+            var profiles = ConnectionProfiles.ToArray();
             lock (gate)
             {
-                handler = changed;
+                if (changed == null || (access == currentAccess && profiles.SequenceEqual(currentProfiles)))
+                {
+                    return;
+                }
+                currentAccess = access;
+                currentProfiles = profiles;
             }
-            handler?.Invoke(null, new ConnectivityChangedEventArgs(NetworkAccess, ConnectionProfiles));
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                EventHandler<ConnectivityChangedEventArgs> handler;
+                lock (gate)
+                {
+                    handler = changed;
+                }
+                handler?.Invoke(null, new ConnectivityChangedEventArgs(access, profiles));
+            });
         }
 
         static NetworkInterface[] UpInterfaces()
@@ -114,6 +136,7 @@ namespace Xamarin.Essentials
         {
             switch (type)
             {
+                case NetworkInterfaceType.Loopback:
                 case NetworkInterfaceType.Wireless80211:
                     return ConnectionProfile.WiFi;
                 case NetworkInterfaceType.Ppp:
