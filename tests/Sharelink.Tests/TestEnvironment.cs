@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Xunit;
+
+// The tests share process-wide state (the resolver, the Locator, the discovery port), so they run
+// one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Sharelink.Tests
 {
