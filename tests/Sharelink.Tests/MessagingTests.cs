@@ -10,6 +10,8 @@ namespace Sharelink.Tests
         [Fact]
         public void A_message_reaches_the_receivers_of_its_type_and_token_only()
         {
+            // A messenger of the test's own: the app's view models listen on CrossMessaging.Current.
+            var messenger = new Messenger();
             var group = new object();
             var notified = new List<object>();
             var closed = new List<string>();
@@ -17,44 +19,45 @@ namespace Sharelink.Tests
             var page = new object();
             var card = new object();
 
-            CrossMessaging.Current.Register<NotificationMessage>(header, m => notified.Add(m.Sender));
-            CrossMessaging.Current.Register<NotificationMessage>(page, "CloseAddDevicePage", m => closed.Add(m.Notification), false);
-            CrossMessaging.Current.Register<DiscoveredDeviceModelMessage>(card, m => notified.Add(m));
+            messenger.Register<NotificationMessage>(header, m => notified.Add(m.Sender));
+            messenger.Register<NotificationMessage>(page, "CloseAddDevicePage", m => closed.Add(m.Notification), false);
+            messenger.Register<DiscoveredDeviceModelMessage>(card, m => notified.Add(m));
 
-            CrossMessaging.Current.Send(new NotificationMessage(group, "Discovered"));
-            CrossMessaging.Current.Send(new NotificationMessage("closing"), "CloseAddDevicePage");
+            messenger.Send(new NotificationMessage(group, "Discovered"));
+            messenger.Send(new NotificationMessage("closing"), "CloseAddDevicePage");
 
             Assert.Equal(new[] { group }, notified);
             Assert.Equal(new[] { "closing" }, closed);
 
-            CrossMessaging.Current.Unregister(header);
-            CrossMessaging.Current.Unregister(page);
-            CrossMessaging.Current.Unregister(card);
+            messenger.Unregister(header);
+            messenger.Unregister(page);
+            messenger.Unregister(card);
         }
 
         [Fact]
         public void Nothing_is_delivered_after_unregistering()
         {
+            var messenger = new Messenger();
             var received = new List<string>();
             var page = new object();
             var view = new object();
             void OnConnectionClosed(NotificationMessage m) => received.Add("page");
 
-            CrossMessaging.Current.Register<NotificationMessage>(page, OnConnectionClosed);
-            CrossMessaging.Current.Register<NotificationMessage>(view, m => received.Add("view"));
-            CrossMessaging.Current.Register<DiscoveredDeviceModelMessage>(view, m => received.Add("model"));
+            messenger.Register<NotificationMessage>(page, OnConnectionClosed);
+            messenger.Register<NotificationMessage>(view, m => received.Add("view"));
+            messenger.Register<DiscoveredDeviceModelMessage>(view, m => received.Add("model"));
 
-            CrossMessaging.Current.Unregister<NotificationMessage>(page, OnConnectionClosed);
-            CrossMessaging.Current.Send(new NotificationMessage("DeviceDisconnected"));
+            messenger.Unregister<NotificationMessage>(page, OnConnectionClosed);
+            messenger.Send(new NotificationMessage("DeviceDisconnected"));
             Assert.Equal(new[] { "view" }, received);
 
-            CrossMessaging.Current.Unregister<NotificationMessage>(view);
-            CrossMessaging.Current.Send(new NotificationMessage("DeviceDisconnected"));
-            CrossMessaging.Current.Send(new DiscoveredDeviceModelMessage(null));
+            messenger.Unregister<NotificationMessage>(view);
+            messenger.Send(new NotificationMessage("DeviceDisconnected"));
+            messenger.Send(new DiscoveredDeviceModelMessage(null));
             Assert.Equal(new[] { "view", "model" }, received);
 
-            CrossMessaging.Current.Unregister(view);
-            CrossMessaging.Current.Send(new DiscoveredDeviceModelMessage(null));
+            messenger.Unregister(view);
+            messenger.Send(new DiscoveredDeviceModelMessage(null));
             Assert.Equal(new[] { "view", "model" }, received);
         }
     }
