@@ -281,6 +281,9 @@ namespace Sharelink.Tests
             finally
             {
                 service.ConnectWizardVM.CancelConnectWizard();
+                // The add's main-thread work ends with a second's wait (NoConnectionButDeviceAdded)
+                // that reads the Locator, which later tests set up anew.
+                Thread.Sleep(1500);
                 Settle();
             }
         }
