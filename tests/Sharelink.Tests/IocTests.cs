@@ -17,22 +17,22 @@ namespace Sharelink.Tests
         [Fact]
         public void The_resolver_hands_out_what_was_registered_and_null_for_what_was_not()
         {
-            // As MainActivity.SetIoc does at start-up.
+            // As MainActivity.SetIoc does at start-up; the process-wide Resolver is left to the app's
+            // own start in the other tests.
             var decoder = new Decoder();
             var container = new SimpleContainer();
             container.Register<IDependencyContainer>(_ => container);
             container.Register<i_a01>(_ => decoder);
-            Resolver.SetResolver(container.GetResolver());
+            var resolver = container.GetResolver();
 
-            Assert.True(Resolver.IsSet);
-            Assert.Same(decoder, Resolver.Resolve<i_a01>());
-            Assert.Null(Resolver.Resolve<IElsService>());
+            Assert.Same(decoder, resolver.Resolve<i_a01>());
+            Assert.Null(resolver.Resolve<IElsService>());
 
             // As the Locator does, through the container it resolves: a factory runs on each resolve.
-            Resolver.Resolve<IDependencyContainer>().Register(t => new AppResource(new byte[0], "k"));
-            var first = Resolver.Resolve<AppResource>();
+            resolver.Resolve<IDependencyContainer>().Register(t => new AppResource(new byte[0], "k"));
+            var first = resolver.Resolve<AppResource>();
             Assert.Equal("k", first.k);
-            Assert.NotSame(first, Resolver.Resolve<AppResource>());
+            Assert.NotSame(first, resolver.Resolve<AppResource>());
         }
     }
 }
