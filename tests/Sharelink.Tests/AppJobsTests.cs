@@ -26,13 +26,7 @@ namespace Sharelink.Tests
     [Collection("Forms host")]
     public class AppJobsTests
     {
-        static readonly object StartLock = new object();
         static bool tickerSet;
-
-        class NoSystemResources : ISystemResourcesProvider
-        {
-            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-        }
 
         /// <summary>
         /// Animation ticks, as the platform sends them: every 16 ms on the main thread.
@@ -56,32 +50,16 @@ namespace Sharelink.Tests
         /// </summary>
         static void StartHost()
         {
-            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
-            lock (StartLock)
+            TestPlatformServices.StartAndroidHost(() =>
             {
-                DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
                 if (!tickerSet)
                 {
                     Ticker.SetDefault(new TestTicker());
                     tickerSet = true;
                 }
-                if (Android.App.Application.Context == null)
-                {
-                    new Android.App.Application();
-                }
-                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
-                {
-                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new AppResource(new byte[0], string.Empty);
-                }
-                if (!Resolver.IsSet)
-                {
-                    var container = new SimpleContainer();
-                    container.Register<IDependencyContainer>(_ => container);
-                    Resolver.SetResolver(container.GetResolver());
-                }
                 Resolver.Resolve<IDependencyContainer>().Register<i_a01>(_ => new a01(() => new byte[0]));
                 LoggingHandlerThread.Initialize();
-            }
+            });
         }
 
         [Fact]

@@ -36,35 +36,16 @@ namespace Sharelink.Tests
     [Collection("Forms host")]
     public class ConnectJobsTests
     {
-        static readonly object StartLock = new object();
-
-        class NoSystemResources : ISystemResourcesProvider
-        {
-            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-        }
-
         /// <summary>
         /// As Android and MainActivity.SetIoc before LoadApplication, then the app's view models as
         /// SharelinkApp makes them; a later start finds no saved devices and no default.
         /// </summary>
         static IDiscoveryViewModel StartHost()
         {
-            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
-            lock (StartLock)
+            TestPlatformServices.StartAndroidHost(() =>
             {
-                DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
-                if (Android.App.Application.Context == null)
-                    new Android.App.Application();
-                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
-                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new AppResource(new byte[0], string.Empty);
-                if (!Resolver.IsSet)
-                {
-                    var container = new SimpleContainer();
-                    container.Register<IDependencyContainer>(_ => container);
-                    Resolver.SetResolver(container.GetResolver());
-                }
                 Locator.Current.Init();
-            }
+            });
             Settings.Current.FirstRun = false;
             Settings.Current.AllDevices = string.Empty;
             Settings.Current.RememberMeHistory = string.Empty;

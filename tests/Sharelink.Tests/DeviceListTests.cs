@@ -23,32 +23,16 @@ namespace Sharelink.Tests
     [Collection("Forms host")]
     public class DeviceListTests
     {
-        static readonly object StartLock = new object();
-
         /// <summary>
         /// Starts the app's view models as MainActivity and SharelinkApp do (resolver, Locator.Init),
         /// once per process, and empties the saved lists and the discovery view model's groups.
         /// </summary>
         static IDiscoveryViewModel StartWithNoSavedDevices()
         {
-            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
-            lock (StartLock)
+            TestPlatformServices.StartAndroidHost(() =>
             {
-                // As MainActivity.SetIoc: the app resource (a placeholder here) and the resolver.
-                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
-                {
-                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new AppResource(new byte[0], string.Empty);
-                }
-
-                if (!Resolver.IsSet)
-                {
-                    var container = new SimpleContainer();
-                    container.Register<IDependencyContainer>(_ => container);
-                    Resolver.SetResolver(container.GetResolver());
-                }
-
                 Locator.Current.Init();
-            }
+            });
 
             Settings.Current.AllDevices = string.Empty;
             Settings.Current.RememberMeHistory = string.Empty;

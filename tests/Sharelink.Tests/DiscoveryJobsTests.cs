@@ -35,35 +35,16 @@ namespace Sharelink.Tests
     [Collection("Forms host")]
     public class DiscoveryJobsTests
     {
-        static readonly object StartLock = new object();
-
-        class NoSystemResources : ISystemResourcesProvider
-        {
-            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-        }
-
         /// <summary>
         /// As MainActivity (SetIoc, LoadApplication) on a start that is not the first and has no
         /// default device, with no saved devices; gives the discovery page's view model.
         /// </summary>
         static DiscoveryViewModelBase StartApp()
         {
-            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
-            lock (StartLock)
+            TestPlatformServices.StartAndroidHost(() =>
             {
-                DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
-                if (Android.App.Application.Context == null)
-                    new Android.App.Application();
-                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
-                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new AppResource(new byte[0], string.Empty);
-                if (!Resolver.IsSet)
-                {
-                    var container = new SimpleContainer();
-                    container.Register<IDependencyContainer>(_ => container);
-                    Resolver.SetResolver(container.GetResolver());
-                }
                 MessageCenter.Message.SetAppResource(new Sharelink.Droid.a01(() => new byte[0]));
-            }
+            });
 
             Settings.Current.FirstRun = false;
             Settings.Current.DefaultDevice = string.Empty;

@@ -37,6 +37,41 @@ namespace Sharelink.Tests
             Device.SetIdiom(idiom);
         }
 
+        static readonly object StartLock = new object();
+
+        /// <summary>
+        /// The system resources an Application reads at construction; none are needed here.
+        /// </summary>
+        class NoSystemResources : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        /// <summary>
+        /// As Android and MainActivity.SetIoc before LoadApplication: this host as an Android phone,
+        /// the application context, the app resource (a placeholder) and the resolver, once per
+        /// process. The extra setup runs under the same lock.
+        /// </summary>
+        public static void StartAndroidHost(Action then = null)
+        {
+            Use(Device.Android, TargetIdiom.Phone);
+            lock (StartLock)
+            {
+                DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
+                if (Android.App.Application.Context == null)
+                    new Android.App.Application();
+                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
+                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new Lanterex.Platform.Abstractions.AppResource(new byte[0], string.Empty);
+                if (!Lanterex.IOC.Resolver.IsSet)
+                {
+                    var container = new Lanterex.IOC.SimpleContainer();
+                    container.Register<Lanterex.IOC.IDependencyContainer>(_ => container);
+                    Lanterex.IOC.Resolver.SetResolver(container.GetResolver());
+                }
+                then?.Invoke();
+            }
+        }
+
         /// <summary>
         /// Runs the test body on the main thread, as app code runs, and hands its failure back.
         /// </summary>

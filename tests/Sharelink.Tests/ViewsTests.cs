@@ -24,44 +24,6 @@ namespace Sharelink.Tests
     [Collection("Forms host")]
     public class ViewsTests
     {
-        static readonly object StartLock = new object();
-
-        /// <summary>
-        /// The system resources an Application reads at construction; none are needed here.
-        /// </summary>
-        class NoSystemResources : ISystemResourcesProvider
-        {
-            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-        }
-
-        /// <summary>
-        /// As Android and MainActivity.SetIoc before LoadApplication: the application context, the
-        /// app resource (a placeholder) and the resolver, once per process.
-        /// </summary>
-        static void StartHost()
-        {
-            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
-            lock (StartLock)
-            {
-                DependencyService.Register<ISystemResourcesProvider, NoSystemResources>();
-                if (Android.App.Application.Context == null)
-                {
-                    new Android.App.Application();
-                }
-                if (Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc == null)
-                {
-                    Lanterex.Platform.Utility.CrossUtility.Current.AppResourceFunc = () => new AppResource(new byte[0], string.Empty);
-                }
-
-                if (!Resolver.IsSet)
-                {
-                    var container = new SimpleContainer();
-                    container.Register<IDependencyContainer>(_ => container);
-                    Resolver.SetResolver(container.GetResolver());
-                }
-            }
-        }
-
         static IEnumerable<Element> Tree(Element root)
         {
             yield return root;
@@ -75,7 +37,7 @@ namespace Sharelink.Tests
         [Fact]
         public void The_first_start_shows_the_walkthrough_and_its_DONE_saves_the_name_so_the_next_start_skips_it()
         {
-            StartHost();
+            TestPlatformServices.StartAndroidHost();
             Settings.Current.FirstRun = true;
             Settings.Current.DefaultDevice = string.Empty;
 
@@ -109,7 +71,7 @@ namespace Sharelink.Tests
         [Fact]
         public void A_licence_page_shows_its_title_over_the_text_of_its_asset()
         {
-            StartHost();
+            TestPlatformServices.StartAndroidHost();
             if (global::Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity == null)
                 global::Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = new Android.App.Activity();
 
@@ -125,7 +87,7 @@ namespace Sharelink.Tests
         [Fact]
         public void A_discovery_card_shows_its_device_and_takes_updates_for_that_device_only()
         {
-            StartHost();
+            TestPlatformServices.StartAndroidHost();
             var card = (DiscoveryCardContentView)null;
             var device = new DiscoveredDevice { MacAddress = "02:00:00:00:00:01", IPAddress = "127.0.0.1", HostName = "room-1", ConnectionCount = "0" };
             var vm = new DiscoveredDeviceViewModel(device);
