@@ -162,6 +162,7 @@ namespace Sharelink.Infrastructure.Views
             {
                 // A network error is handled the same as a wrong password.
                 case WebSocketStatus.AuthenticationRequired:
+                case WebSocketStatus.PasswordRequired:
                 case WebSocketStatus.WSC_OPEN_NET_ERROR:
                     {
                         MainThread.BeginInvokeOnMainThread(async () =>
@@ -188,6 +189,7 @@ namespace Sharelink.Infrastructure.Views
                     break;
                 // Needs moderator approval, so the wait page is pushed on the main thread.
                 case WebSocketStatus.NEEDS_LOGIN:
+                case WebSocketStatus.ModeratorApprovalRequired:
                     {
                         MainThread.BeginInvokeOnMainThread(async () =>
                         {

@@ -388,7 +388,8 @@ public class ELSRolePage : ELSWizardPage
     {
         if (e.ConnectStatus is WebSocketStatus.AuthenticationRequired
             or WebSocketStatus.RequestAccess
-            or WebSocketStatus.ServiceAccessinDenied)
+            or WebSocketStatus.ServiceAccessinDenied
+            or WebSocketStatus.ModeratorApprovalRequired)
         {
             // The event may arrive off the UI thread, so navigation is marshalled to the main
             // thread.

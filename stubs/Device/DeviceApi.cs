@@ -63,8 +63,8 @@ namespace Device
         }
 
         /// <summary>
-        /// True for a Basic authorization matching --user/--password, or any request when those
-        /// are not set.
+        /// True for a Basic authorization with the --password (under any user name: the app logs in
+        /// under its role's name), or any request when no password is set.
         /// </summary>
         bool HasCredentials(HttpRequest request)
         {
@@ -80,7 +80,7 @@ namespace Device
             try
             {
                 var pair = Encoding.Latin1.GetString(Convert.FromBase64String(header.Substring(6).Trim()));
-                return pair == options.User + ":" + options.Password;
+                return pair.Substring(pair.IndexOf(':') + 1) == options.Password;
             }
             catch (FormatException)
             {

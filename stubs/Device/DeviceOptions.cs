@@ -35,8 +35,8 @@ namespace Device
             new[] { "els-host", "127.0.0.1", "ELS server named in /els/server" },
             new[] { "plus-display", "false", "/els/server client_properties plus_display (the app then shows its PIN page)" },
             new[] { "els-pin", "1234", "the code under which the ELS device list finds this device" },
-            new[] { "user", "", "user name /api/login checks (with --password; none: any login is accepted)" },
-            new[] { "password", "", "password /api/login checks; when set the discovery reply shows an admin password" },
+            new[] { "user", "", "user name of the administrator (the app logs in under its role's name, so only the password is checked)" },
+            new[] { "password", "", "password /api/login and the websocket check (none: any login is accepted); the discovery reply masks it" },
             new[] { "https-port", "443", "port of the https server on 127.0.0.1" },
         };
 
@@ -79,14 +79,13 @@ namespace Device
         public string ElsHost => values["els-host"];
         public bool PlusDisplay => bool.Parse(values["plus-display"]);
         public string ElsPin => values["els-pin"];
-        public string User => values["user"];
         public string Password => values["password"];
         public int HttpsPort => int.Parse(values["https-port"], CultureInfo.InvariantCulture);
 
         /// <summary>
         /// True when /api/login and the websocket check credentials.
         /// </summary>
-        public bool ChecksCredentials => User.Length > 0 || Password.Length > 0;
+        public bool ChecksCredentials => Password.Length > 0;
 
         /// <summary>
         /// The six bytes of a MAC address written as hex pairs with ':' or '-'.

@@ -34,29 +34,47 @@ namespace Device
         /// <summary>
         /// The reply: part number, firmware and host name, each ended by NUL; the six bytes of the
         /// MAC address; then the answers to the queries in the order the request asks them, one a
-        /// line (CR LF between them): confirm mode, access mode, admin password, MAC A, MAC B,
-        /// IP A, IP B, connection count, presentation mode, password mask.
+        /// line (CR LF between them). A query this device doesn't know gets an empty line.
         /// </summary>
-        public byte[] Reply()
+        public byte[] Reply(byte[] request)
         {
             var reply = new List<byte>();
             reply.AddRange(Encoding.UTF8.GetBytes(options.PartNumber + "\0" + options.Firmware + "\0" + options.HostName + "\0"));
             reply.AddRange(DeviceOptions.MacBytes(options.Mac));
-            var answers = new[]
-            {
-                options.ConfirmModeCode.ToString(CultureInfo.InvariantCulture),
-                options.AccessMode,
-                options.Password.Length > 0 ? "****" : string.Empty,
-                options.Mac,
-                options.MacB,
-                options.Ip,
-                options.IpB,
-                options.UserCount.ToString(CultureInfo.InvariantCulture),
-                options.PresentationModeCode.ToString(CultureInfo.InvariantCulture),
-                options.MaskIp ? "1" : "0",
-            };
+            var answers = Queries(request).Select(query => Answer(query) ?? string.Empty);
             reply.AddRange(Encoding.UTF8.GetBytes(string.Join("\r\n", answers)));
             return reply.ToArray();
+        }
+
+        /// <summary>
+        /// The queries after the broadcast command: each is ESC, its letters, then CR.
+        /// </summary>
+        static IEnumerable<string> Queries(byte[] request)
+        {
+            var commands = Encoding.ASCII.GetString(request, Header.Length + BroadcastCommand.Length, request.Length - Header.Length - BroadcastCommand.Length);
+            return commands.Split('\r', StringSplitOptions.RemoveEmptyEntries).Select(command => command.TrimStart('\x1B'));
+        }
+
+        /// <summary>
+        /// The answer to one query, from the options; the admin password is masked, one '*' a
+        /// character.
+        /// </summary>
+        string Answer(string query)
+        {
+            switch (query)
+            {
+                case "MPINC": return options.ConfirmModeCode.ToString(CultureInfo.InvariantCulture);
+                case "MSHAR": return options.AccessMode;
+                case "CA": return new string('*', options.Password.Length);
+                case "1CH": return options.Mac;
+                case "2CH": return options.MacB;
+                case "1CiSG": return options.Ip;
+                case "2CiSG": return options.IpB;
+                case "KSHAR": return options.UserCount.ToString(CultureInfo.InvariantCulture);
+                case "PSHAR": return options.PresentationModeCode.ToString(CultureInfo.InvariantCulture);
+                case "IAPPC": return options.MaskIp ? "1" : "0";
+                default: return null;
+            }
         }
 
         static bool IsDiscoveryRequest(byte[] packet)
@@ -95,7 +113,7 @@ namespace Device
                         Console.WriteLine($"udp {packet.RemoteEndPoint}: {packet.Buffer.Length} bytes, not a discovery request, ignored");
                         continue;
                     }
-                    var reply = Reply();
+                    var reply = Reply(packet.Buffer);
                     await udp.SendAsync(reply, packet.RemoteEndPoint, cancel);
                     Console.WriteLine($"udp {packet.RemoteEndPoint}: discovery request, answered with {reply.Length} bytes");
                 }

@@ -196,7 +196,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void J3_the_ELS_server_with_plus_display_gets_the_PIN_page_whose_code_finds_the_device_listed_under_it()
+        public void J3_the_ELS_server_with_plus_display_gets_the_PIN_page_which_refuses_an_unlisted_code_and_finds_the_device_listed_under_its_code()
         {
             StartHost();
             var elsHostname = Settings.Current.ElsHostname;
@@ -219,12 +219,18 @@ namespace Sharelink.Tests
 
                 WaitFor(() => RootPage(app) is ELSPinPage);
                 var pinPage = RootPage(app);
-                TestPlatformServices.OnMainThread(() =>
+                void Type(string code) => TestPlatformServices.OnMainThread(() =>
                 {
-                    ((IPageController)app.MainPage).SendAppearing();
-                    foreach (var digit in new[] { "1", "2", "3", "4" })
+                    foreach (var digit in code.Select(c => c.ToString()))
                         ((IButtonController)Tree(pinPage).OfType<Button>().First(b => b.Text == digit)).SendClicked();
                 });
+                TestPlatformServices.OnMainThread(() => ((IPageController)app.MainPage).SendAppearing());
+
+                // No device is listed under 5678: the INVALID CODE toast, and the keypad is cleared.
+                Type("5678");
+                WaitFor(() => PopupNavigation.Instance.PopupStack.Any(p => Texts(p).Contains("INVALID CODE")));
+                WaitFor(() => !Texts(pinPage).Contains("5"));
+                Type("1234");
 
                 // The listed device is probed (not reachable here on the https port) and the busy
                 // popup goes again.

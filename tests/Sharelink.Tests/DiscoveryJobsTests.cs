@@ -150,9 +150,10 @@ namespace Sharelink.Tests
         /// <summary>
         /// The device's https side on 127.0.0.1:443: settings.json, /api/login (token "token-7")
         /// and /api/wipc, whose upgrade it refuses (404), so the socket never opens here: its
-        /// opening message is the table stop, which would end the test process (PLAN.md).
+        /// opening message is the table stop, which would end the test process (PLAN.md). With a
+        /// password, login and the websocket without a session cookie need it (else 401).
         /// </summary>
-        static async Task ServeDevice(TcpListener listener, X509Certificate2 certificate, ConcurrentQueue<string> requests)
+        static async Task ServeDevice(TcpListener listener, X509Certificate2 certificate, ConcurrentQueue<string> requests, string password = null)
         {
             const string json = "{\"/avc/access\":{\"mode\":\"full_control\",\"current_mode\":\"full_control\"},\"/avc/confirm_code\":{\"mode\":\"none\"},"
                 + "\"/avc/connections/approved_count\":0,\"/network/interfaces/eth0\":{\"ip_address\":\"127.0.0.1\",\"mac_address\":\"00:05:A6:12:34:56\"},"
@@ -184,13 +185,17 @@ namespace Sharelink.Tests
                         }
                         var reader = new StreamReader(tls, Encoding.ASCII);
                         var request = await reader.ReadLineAsync();
-                        string line;
+                        string line, login = null;
                         while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync()))
                             if (line.StartsWith("Cookie:") || line.StartsWith("Sec-WebSocket-Protocol:"))
                                 request += " | " + line;
-                        requests.Enqueue(request);
+                            else if (line.StartsWith("Authorization: Basic "))
+                                login = Encoding.UTF8.GetString(Convert.FromBase64String(line.Substring(21)));
                         var body = request.Contains("settings.json") ? json : "token-7";
                         var status = request.Contains("/api/wipc") ? "404 Not Found" : "200 OK";
+                        if (password != null && !request.Contains("settings.json") && !request.Contains("Cookie:") && login?.Split(':')[1] != password)
+                            status = "401 Unauthorized";
+                        requests.Enqueue(request + " -> " + status.Substring(0, 3));
                         await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {status}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}"));
                     }
                 });
@@ -218,10 +223,10 @@ namespace Sharelink.Tests
                 Assert.False(connected);
                 Assert.Equal(new[]
                 {
-                    "GET /www/public/.settings/settings.json HTTP/1.1",
-                    "GET /www/public/.settings/settings.json HTTP/1.1",
-                    "POST /api/login HTTP/1.1",
-                    "GET /api/wipc HTTP/1.1 | Cookie: NortxeSession=token-7 | Sec-WebSocket-Protocol: lanterex-wipc",
+                    "GET /www/public/.settings/settings.json HTTP/1.1 -> 200",
+                    "GET /www/public/.settings/settings.json HTTP/1.1 -> 200",
+                    "POST /api/login HTTP/1.1 -> 200",
+                    "GET /api/wipc HTTP/1.1 | Cookie: NortxeSession=token-7 | Sec-WebSocket-Protocol: lanterex-wipc -> 404",
                 }, requests);
                 // The message the socket sends once open (WebSocketWrapperBase.WebSocket_Opened).
                 Assert.Throws<KeyNotFoundException>(() => MessageCenter.Message.GetModel());
@@ -230,6 +235,52 @@ namespace Sharelink.Tests
             {
                 listener.Stop();
                 Locator.Current.ConnectDeviceService.ConnectWizardVM.CancelConnectWizard();
+                Settle();
+            }
+        }
+
+        [Fact]
+        public async Task A_device_refusing_the_login_gets_the_password_page_which_refuses_a_wrong_password_and_logs_in_with_the_right_one()
+        {
+            var discovery = StartApp();
+            var card = Discover(discovery, "room-8", "0");
+            var service = Locator.Current.ConnectDeviceService;
+            using var rsa = RSA.Create(2048);
+            var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var selfSigned = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            using var certificate = X509CertificateLoader.LoadPkcs12(selfSigned.Export(X509ContentType.Pfx), null);
+            var listener = new TcpListener(IPAddress.Loopback, 443);
+            listener.Start();
+            var requests = new ConcurrentQueue<string>();
+            _ = ServeDevice(listener, certificate, requests, "s3cret");
+            try
+            {
+                // A card tap: the login and the websocket are refused (401).
+                Assert.False(await service.Connect(ConnectWizardViewType.CONNECT_WITHOUT_UDP_DATA, card));
+                Assert.Equal(ConnectWizardViewType.PAGE_PASSWORD, service.ConnectWizardVM.CurrentView);
+                Assert.Equal("GET /api/wipc HTTP/1.1 | Sec-WebSocket-Protocol: lanterex-wipc -> 401", requests.Last());
+
+                // CONTINUE on the password page (AuthenticatePasswordView) with a wrong password.
+                card.Credentials.Password = "wrong";
+                Assert.False(await service.Connect(ConnectWizardViewType.PAGE_PASSWORD, card));
+                Assert.Equal(ConnectWizardViewType.PAGE_PASSWORD, service.ConnectWizardVM.CurrentView);
+                Assert.Equal("Invalid Password. Try Again.", service.ConnectWizardVM.Message);
+                Assert.Equal(1, service.ConnectWizardVM.ConnectAttempts);
+
+                // The right one is taken and the websocket asked for with the session.
+                requests.Clear();
+                card.Credentials.Password = "s3cret";
+                await service.Connect(ConnectWizardViewType.PAGE_PASSWORD, card);
+                Assert.Equal(new[]
+                {
+                    "POST /api/login HTTP/1.1 -> 200",
+                    "GET /api/wipc HTTP/1.1 | Cookie: NortxeSession=token-7 | Sec-WebSocket-Protocol: lanterex-wipc -> 404",
+                }, requests);
+            }
+            finally
+            {
+                listener.Stop();
+                service.ConnectWizardVM.CancelConnectWizard();
                 Settle();
             }
         }

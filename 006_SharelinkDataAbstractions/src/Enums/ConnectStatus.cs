@@ -40,7 +40,6 @@ namespace Sharelink.Data.Abstractions.Enums
 		InvalidCode,
 		IPTableError,
 		InvalidPort,
-		DeviceNotFound,
 		UnknownError,
 		Authenticated,
 		ModeratorApprovalInProgress,

@@ -350,6 +350,7 @@ namespace Sharelink.Infrastructure.Services
             var currentPage = ConnectWizardVM?.CurrentView ?? ConnectWizardViewType.NONE;
             switch (device.ConnectStatus)
             {
+                case ConnectStatus.PasswordRequired:
                 case ConnectStatus.InvalidPassword:
                 case ConnectStatus.ForceModerateapproval:
                     ConnectWizardVM.SetErrorMessage("Invalid Password. Try Again.");
@@ -707,6 +708,7 @@ namespace Sharelink.Infrastructure.Services
             {
                 switch (Device.ConnectStatus)
                 {
+                    case ConnectStatus.PasswordRequired:
                     case ConnectStatus.InvalidPassword:
                     case ConnectStatus.ForceModerateapproval:
                         ConnectWizardVM.IncrementConnectAttempts();
@@ -750,6 +752,7 @@ namespace Sharelink.Infrastructure.Services
             {
                 switch(Device.ConnectStatus)
                 {
+                    case ConnectStatus.PasswordRequired:
                     case ConnectStatus.InvalidPassword:
                     case ConnectStatus.ForceModerateapproval:
                         return result;

@@ -551,7 +551,7 @@ namespace Sharelink.Infrastructure.Services
 
                     this.OnAuthenticationRequired(this, new CredentialExtendedEventArgs(
                         this.activeDevice,
-                        new CredentialEventArgs() { ConnectStatus = ConnectStatus.DeviceNotFound }));
+                        new CredentialEventArgs() { ConnectStatus = ConnectStatus.InvalidAccessCode }));
 
                     return await Task.FromResult(false);
                 }
@@ -565,7 +565,7 @@ namespace Sharelink.Infrastructure.Services
 
                     this.OnAuthenticationRequired(this, new CredentialExtendedEventArgs(
                         this.activeDevice,
-                        new CredentialEventArgs() { ConnectStatus = ConnectStatus.DeviceNotFound }));
+                        new CredentialEventArgs() { ConnectStatus = ConnectStatus.InvalidAccessCode }));
 
                     return await Task.FromResult(false);
                 }
