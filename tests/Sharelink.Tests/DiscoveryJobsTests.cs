@@ -308,7 +308,8 @@ namespace Sharelink.Tests
                 Assert.Same(device, added);
                 Assert.Equal("127.0.0.1", added.Model.IPAddress);
                 Assert.True(added.IsManualDevice);
-                Assert.False(service.ConnectWizardVM.IsConnectWizardVisible);
+                // The wizard ends once the unicast list is emptied (DoneConnectWizard, async).
+                Assert.True(SpinWait.SpinUntil(() => !service.ConnectWizardVM.IsConnectWizardVisible, 5000));
             }
             finally
             {

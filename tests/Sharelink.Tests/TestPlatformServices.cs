@@ -23,7 +23,12 @@ namespace Sharelink.Tests
 
         TestPlatformServices()
         {
-            mainThread = new Thread(() => { foreach (var action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            mainThread = new Thread(() =>
+            {
+                // As on Android, awaits on the main thread continue on it.
+                SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+                foreach (var action in queue.GetConsumingEnumerable()) action();
+            }) { IsBackground = true };
             mainThread.Start();
         }
 
@@ -109,6 +114,11 @@ namespace Sharelink.Tests
             Task.Delay(interval).ContinueWith(_ => BeginInvokeOnMainThread(() => { if (callback()) StartTimer(interval, callback); }));
         public void QuitApplication() => throw new NotSupportedException();
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+
+        class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => TestPlatformServices.Current.BeginInvokeOnMainThread(() => d(state));
+        }
 
         /// <summary>
         /// Animation ticks, sent on the main thread every 16 ms while an animation runs.
