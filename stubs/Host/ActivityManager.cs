@@ -1,14 +1,20 @@
 // Stand-in for Android's activity manager: creates the app's [Application] class and its
 // MainLauncher activity as the manifest says, keeps the activities in a back stack and moves them
 // through their lifecycle (through Instrumentation) on the main thread, as Android does for
-// StartActivity, Finish, going to the background, coming back and closing.
+// StartActivity, Finish, going to the background, coming back and closing. What an activity asks
+// of the system for a result (a permission, the screen-capture consent, a photo from the camera
+// or the gallery) is shown as the system's screen over it, one at a time, until the user answers;
+// the answer goes back through OnRequestPermissionsResult / OnActivityResult before it resumes.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.OS;
+using Android.Provider;
 using Android.Runtime;
 
 namespace Host
@@ -30,6 +36,19 @@ namespace Host
         readonly List<Activity> stack = new List<Activity>();
         readonly Dictionary<Activity, State> states = new Dictionary<Activity, State>();
         int pendingStarts;
+        SystemRequest request;
+
+        /// <summary>A request for the system's screen: a permission request, or an intent started for a result.</summary>
+        sealed class SystemRequest
+        {
+            public Activity Caller;
+            public int RequestCode;
+            public string[] Permissions;
+            public Intent Intent;
+            public string Text;
+        }
+
+        const string ScreenCapture = "android.media.projection.action.SCREEN_CAPTURE";
 
         public ActivityManager(Assembly app, Handler main)
         {
@@ -53,6 +72,18 @@ namespace Host
         public bool InForeground
         {
             get { return Current != null && states[Current] == State.Resumed; }
+        }
+
+        /// <summary>What the system's screen shown over the app asks, with the answers it takes (null when none is shown).</summary>
+        public string SystemScreen
+        {
+            get { return request?.Text; }
+        }
+
+        /// <summary>The app's name as the system shows it: its launcher activity's label.</summary>
+        string Label
+        {
+            get { return Launcher?.GetCustomAttribute<ActivityAttribute>()?.Label; }
         }
 
         IEnumerable<Type> AppTypes()
@@ -102,6 +133,144 @@ namespace Host
                 pendingStarts--;
                 StartNow(type);
             });
+        }
+
+        /// <summary>The system's screens answer the screen-capture consent, the camera and the gallery.</summary>
+        string Asked(Intent intent)
+        {
+            switch (intent.Action)
+            {
+                case ScreenCapture:
+                    return "screen capture: " + Label + " will capture everything shown on the screen" + System.Environment.NewLine + "allow / deny";
+                case MediaStore.ActionImageCapture:
+                    return "camera: take a photo" + System.Environment.NewLine + "pick <file path> / back";
+                case Intent.ActionPick:
+                    return "gallery: choose " + intent.Type + System.Environment.NewLine + "pick <file path> / back";
+                default:
+                    return null;
+            }
+        }
+
+        public override ComponentName ResolveActivity(Intent intent)
+        {
+            var name = intent.Component?.ClassName;
+            if (name != null)
+            {
+                return AppTypes().Any(t => t.FullName == name && typeof(Activity).IsAssignableFrom(t)) ? intent.Component : null;
+            }
+            return Asked(intent) == null ? null : new ComponentName("android", intent.Action);
+        }
+
+        /// <summary>The camera is the 'pick' answer to the camera's screen.</summary>
+        public override bool HasSystemFeature(string name)
+        {
+            return name == PackageManager.FeatureCameraAny;
+        }
+
+        public override void ExecStartActivityForResult(Activity who, Intent intent, int requestCode)
+        {
+            var asked = Asked(intent);
+            if (asked == null)
+            {
+                throw new ActivityNotFoundException("No activity answers " + (intent.Action ?? intent.Component?.ClassName) + ".");
+            }
+            Show(new SystemRequest { Caller = who, RequestCode = requestCode, Intent = intent, Text = asked }, intent.Action == ScreenCapture);
+        }
+
+        public override void ExecRequestPermissions(Activity who, string[] permissions, int requestCode)
+        {
+            var text = "permission: allow " + Label + " to use " + string.Join(", ", permissions) + "?" + System.Environment.NewLine + "allow / deny";
+            Show(new SystemRequest { Caller = who, RequestCode = requestCode, Permissions = permissions, Text = text }, true);
+        }
+
+        /// <summary>
+        /// A dialog (a permission, the consent) pauses the caller, another app's screen (camera,
+        /// gallery) stops it, after its current work. While one is shown another request is
+        /// answered at once as cancelled, as Android answers a second permission request.
+        /// </summary>
+        void Show(SystemRequest asked, bool dialog)
+        {
+            if (request != null)
+            {
+                Log.Write("a system screen is shown already: the request is cancelled");
+                main.Post(() => Cancel(asked));
+                return;
+            }
+            request = asked;
+            main.Post(() =>
+            {
+                if (states[asked.Caller] == State.Resumed)
+                {
+                    Move(asked.Caller, dialog ? State.Paused : State.Stopped);
+                }
+            });
+        }
+
+        void Cancel(SystemRequest asked)
+        {
+            if (asked.Permissions != null)
+            {
+                CallActivityOnRequestPermissionsResult(asked.Caller, asked.RequestCode, new string[0], new Permission[0]);
+            }
+            else
+            {
+                CallActivityOnActivityResult(asked.Caller, asked.RequestCode, Result.Canceled, null);
+            }
+        }
+
+        /// <summary>
+        /// The user's answer to the system's screen: allow / deny for a permission or the consent,
+        /// pick a file for the camera (written to the output its intent names) or the gallery, back
+        /// to cancel. False when no system screen is shown.
+        /// </summary>
+        public bool Answer(string verb, string rest)
+        {
+            var asked = request;
+            if (asked == null)
+            {
+                return false;
+            }
+            Action answer;
+            if (verb == "back")
+            {
+                answer = () => Cancel(asked);
+            }
+            else if (asked.Permissions != null && (verb == "allow" || verb == "deny"))
+            {
+                var granted = verb == "allow" ? Permission.Granted : Permission.Denied;
+                answer = () => CallActivityOnRequestPermissionsResult(asked.Caller, asked.RequestCode, asked.Permissions, asked.Permissions.Select(p => granted).ToArray());
+            }
+            else if (asked.Intent?.Action == ScreenCapture && (verb == "allow" || verb == "deny"))
+            {
+                answer = () => CallActivityOnActivityResult(asked.Caller, asked.RequestCode, verb == "allow" ? Result.Ok : Result.Canceled, verb == "allow" ? new Intent() : null);
+            }
+            else if (asked.Intent != null && asked.Intent.Action != ScreenCapture && verb == "pick" && File.Exists(rest))
+            {
+                var file = new Java.IO.File(Path.GetFullPath(rest));
+                var output = asked.Intent.GetParcelableExtra(MediaStore.ExtraOutput) as Android.Net.Uri;
+                if (output != null)
+                {
+                    File.Copy(file.Path, output.Path, true);
+                }
+                answer = () => CallActivityOnActivityResult(asked.Caller, asked.RequestCode, Result.Ok, output != null ? null : new Intent().SetData(Android.Net.Uri.FromFile(file)));
+            }
+            else
+            {
+                Log.Write(verb + ": the system's screen takes " + asked.Text.Split(System.Environment.NewLine).Last() + (verb == "pick" && !File.Exists(rest) ? " (no file '" + rest + "')" : ""));
+                return true;
+            }
+            request = null;
+            // As Android: a stopped caller restarts and starts, hears the answer, then resumes.
+            if (states[asked.Caller] == State.Stopped)
+            {
+                Move(asked.Caller, State.Started);
+            }
+            answer();
+            if (asked.Caller == Current && states[asked.Caller] != State.Destroyed)
+            {
+                Move(asked.Caller, State.Resumed);
+            }
+            return true;
         }
 
         public override void ExecFinishActivity(Activity activity)

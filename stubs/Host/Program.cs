@@ -59,7 +59,7 @@ namespace Host
             Looper.Loop();
             Console.Out.Flush();
             // Android ends the app's process with its last activity; threads the app left running end too.
-            Environment.Exit(0);
+            System.Environment.Exit(0);
             return 0;
         }
 

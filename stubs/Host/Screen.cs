@@ -5,8 +5,8 @@
 // (made once, with the current activity as context, and given the element); focus requests are
 // taken as the renderers take them; the root page is laid out over the screen; alerts, action
 // sheets and picker lists are shown as dialogs. Then the screen is printed as text when it differs
-// from the last print: the top dialog, else the top popup page, else the current page, with its
-// type, title and the texts on it.
+// from the last print: the system's screen the app asked for, else the top dialog, else the top
+// popup page, else the current page, with its type, title and the texts on it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -170,6 +170,11 @@ namespace Host
         void Refresh()
         {
             var activity = activities.Current;
+            if (activities.SystemScreen != null)
+            {
+                Print("=== system: " + activities.SystemScreen);
+                return;
+            }
             if (!activities.InForeground)
             {
                 Print("=== (home screen: the app is not in the foreground)");
@@ -212,16 +217,16 @@ namespace Host
                         lines.Add(alert.Message);
                     }
                     lines.Add(string.Join(" ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null).Select(b => "[" + b + "]")));
-                    return string.Join(Environment.NewLine, lines);
+                    return string.Join(System.Environment.NewLine, lines);
                 case ActionSheetArguments sheet:
                     lines.Add("=== action sheet: " + sheet.Title);
                     lines.AddRange(sheet.Buttons.Where(b => b != null).Select(b => "[" + b + "]"));
                     lines.AddRange(new[] { sheet.Destruction, sheet.Cancel }.Where(b => b != null).Select(b => "[" + b + "]"));
-                    return string.Join(Environment.NewLine, lines);
+                    return string.Join(System.Environment.NewLine, lines);
                 case Picker picker:
                     lines.Add("=== picker: " + picker.Title);
                     lines.AddRange(picker.Items.Select((item, i) => (i == picker.SelectedIndex ? "* [" : "[") + item + "]"));
-                    return string.Join(Environment.NewLine, lines);
+                    return string.Join(System.Environment.NewLine, lines);
             }
             if (page == null)
             {
@@ -230,7 +235,7 @@ namespace Host
             var kind = page is Rg.Plugins.Popup.Pages.PopupPage ? " (popup)" : Xamarin.Forms.Application.Current.NavigationProxy.ModalStack.Count > 0 ? " (modal)" : "";
             lines.Add("=== " + page.GetType().Name + kind + ": " + page.Title + (page.IsBusy ? " (busy)" : ""));
             lines.AddRange(tree.Lines);
-            return string.Join(Environment.NewLine, lines);
+            return string.Join(System.Environment.NewLine, lines);
         }
 
         void Print(string text)

@@ -6,8 +6,11 @@
 //   type <entry> <text>     type into an entry (by its placeholder, or its index as printed) and
 //                           press done: the text is set, then Completed is sent
 //   outside                 a tap beside the top popup's content (it closes where it allows)
-//   back                    the back key: the top popup (closed unless it keeps itself), else the
-//                           activity's OnBackPressed
+//   back                    the back key: a system screen is cancelled, else the top popup (closed
+//                           unless it keeps itself), else the activity's OnBackPressed
+//   allow / deny            on a system screen: grant or refuse the permissions, give or refuse the
+//                           screen-capture consent
+//   pick <file path>        on the camera's or the gallery's screen: the file taken or chosen
 //   sleep / resume          the home key / back to the app: the activity stops / restarts
 //   wait <ms> | wait <text> let time pass / wait (at most 30 s) until the screen shows the text
 //   quit                    close the app: every activity pauses, stops and is destroyed
@@ -69,8 +72,21 @@ namespace Host
         public void Run(string line)
         {
             var (verb, rest) = Split(line);
+            if (activities.SystemScreen != null && (verb == "tap" || verb == "type" || verb == "outside"))
+            {
+                Log.Write(verb + ": the system's screen is over the app; answer it first");
+                return;
+            }
             switch (verb)
             {
+                case "allow":
+                case "deny":
+                case "pick":
+                    if (!activities.Answer(verb, rest))
+                    {
+                        Log.Write(verb + ": no system screen is shown");
+                    }
+                    break;
                 case "tap":
                     Tap(rest);
                     break;
@@ -78,7 +94,10 @@ namespace Host
                     Type(rest);
                     break;
                 case "back":
-                    Back();
+                    if (!activities.Answer(verb, rest))
+                    {
+                        Back();
+                    }
                     break;
                 case "outside":
                     var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
@@ -100,7 +119,7 @@ namespace Host
                     Looper.MainLooper.Quit();
                     break;
                 default:
-                    Log.Write("unknown action '" + verb + "' (tap, type, back, outside, sleep, resume, wait, quit)");
+                    Log.Write("unknown action '" + verb + "' (tap, type, back, outside, allow, deny, pick, sleep, resume, wait, quit)");
                     break;
             }
         }

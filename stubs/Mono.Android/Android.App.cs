@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android: Android.App (Activity, Application with its lifecycle callbacks, the
-// manifest attributes, Result, notifications and PendingIntent, Instrumentation, the main thread's
-// SyncContext).
+// manifest attributes, Result, notifications and PendingIntent, Instrumentation with the requests
+// an activity hands the system and the answers it gets back, the main thread's SyncContext).
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -194,6 +194,8 @@ namespace Android.App
 
         internal void PerformDestroy() => OnDestroy();
 
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+
         /// <summary>Asks the system (Instrumentation.ExecFinishActivity) to close this activity.</summary>
         public virtual void Finish()
         {
@@ -241,9 +243,16 @@ namespace Android.App
             }
         }
 
-        /// <summary>No activity is started by the stand-in itself.</summary>
+        /// <summary>Handed to the system (Instrumentation.ExecStartActivityForResult): a host answers through OnActivityResult.</summary>
         public void StartActivityForResult(Intent intent, int requestCode)
         {
+            Instrumentation.Current?.ExecStartActivityForResult(this, intent, requestCode);
+        }
+
+        /// <summary>Handed to the system (Instrumentation.ExecRequestPermissions): a host answers through OnRequestPermissionsResult.</summary>
+        public void RequestPermissions(string[] permissions, int requestCode)
+        {
+            Instrumentation.Current?.ExecRequestPermissions(this, permissions, requestCode);
         }
     }
 
@@ -307,8 +316,10 @@ namespace Android.App
 
     /// <summary>
     /// The system's side of the app's components. A host calls the Call* methods as Android's
-    /// ActivityThread does; StartActivity and Finish reach the host through ExecStartActivity and
-    /// ExecFinishActivity of the first Instrumentation made (Android: the activity manager).
+    /// ActivityThread does; StartActivity, StartActivityForResult, RequestPermissions and Finish
+    /// reach the host through the Exec* methods of the first Instrumentation made (Android: the
+    /// activity manager), which also tells which activity answers an intent and which features
+    /// the device has.
     /// </summary>
     public class Instrumentation : Java.Lang.Object
     {
@@ -340,9 +351,40 @@ namespace Android.App
 
         public void CallActivityOnDestroy(Activity activity) => activity.PerformDestroy();
 
+        public void CallActivityOnActivityResult(Activity activity, int requestCode, Result resultCode, Intent data) => activity.PerformActivityResult(requestCode, resultCode, data);
+
+        /// <summary>The user's answer: the permissions granted stay the app's (Context.CheckSelfPermission), then the activity hears it.</summary>
+        public void CallActivityOnRequestPermissionsResult(Activity activity, int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
+            activity.PackageManager.Grant(permissions, grantResults);
+            activity.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+        }
+
         /// <summary>Context.StartActivity: nothing is started unless a host handles it.</summary>
         public virtual void ExecStartActivity(Context who, Intent intent)
         {
+        }
+
+        /// <summary>Activity.StartActivityForResult: nothing is started unless a host handles it.</summary>
+        public virtual void ExecStartActivityForResult(Activity who, Intent intent, int requestCode)
+        {
+        }
+
+        /// <summary>Activity.RequestPermissions: nobody is asked unless a host handles it.</summary>
+        public virtual void ExecRequestPermissions(Activity who, string[] permissions, int requestCode)
+        {
+        }
+
+        /// <summary>Intent.ResolveActivity: the activity that answers the intent; none unless a host has one.</summary>
+        public virtual ComponentName ResolveActivity(Intent intent)
+        {
+            return null;
+        }
+
+        /// <summary>PackageManager.HasSystemFeature: the device's features are the host's.</summary>
+        public virtual bool HasSystemFeature(string name)
+        {
+            return false;
         }
 
         /// <summary>Activity.Finish: nothing is closed unless a host handles it.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android: Android.Content (Context, Intent, ComponentName, BroadcastReceiver,
-// ActivityFlags, TrimMemory).
+// ActivityFlags, TrimMemory, ActivityNotFoundException), Android.Content.PM (the package manager
+// with the runtime permissions granted) and Android.Content.Res.
 using System;
 using System.IO;
 using Android.Content.PM;
@@ -60,10 +61,21 @@ namespace Android.Content
         {
             get
             {
-                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), PackageName, "files");
+                var path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), PackageName, "files");
                 Directory.CreateDirectory(path);
                 return new Java.IO.File(path);
             }
+        }
+
+        /// <summary>The app's storage folder of the given kind on the shared storage (Android/data/package/files/kind).</summary>
+        public Java.IO.File GetExternalFilesDir(string type)
+        {
+            return new Java.IO.File(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.Path, "Android", "data", PackageName, "files", type ?? ""));
+        }
+
+        public Permission CheckSelfPermission(string permission)
+        {
+            return PackageManager.CheckPermission(permission, PackageName);
         }
 
         public Java.Lang.Object GetSystemService(string name)
@@ -118,6 +130,14 @@ namespace Android.Content
         public abstract void OnReceive(Context context, Intent intent);
     }
 
+    /// <summary>No activity answers the intent started.</summary>
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+        public ActivityNotFoundException(string message) : base(message)
+        {
+        }
+    }
+
     [Flags]
     public enum ActivityFlags
     {
@@ -139,6 +159,7 @@ namespace Android.Content
     {
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ActionPick = "android.intent.action.PICK";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraStream = "android.intent.extra.STREAM";
@@ -151,6 +172,11 @@ namespace Android.Content
         string type;
         ActivityFlags flags;
         ComponentName component;
+        Android.Net.Uri data;
+
+        public Intent()
+        {
+        }
 
         public Intent(string action)
         {
@@ -186,6 +212,28 @@ namespace Android.Content
         public Bundle Extras
         {
             get { return extras; }
+        }
+
+        public Android.Net.Uri Data
+        {
+            get { return data; }
+        }
+
+        public Intent SetData(Android.Net.Uri data)
+        {
+            this.data = data;
+            return this;
+        }
+
+        public Java.Lang.Object GetParcelableExtra(string name)
+        {
+            return extras?.GetParcelable(name);
+        }
+
+        /// <summary>The activity that would answer this intent (the system, a host, tells), null if none.</summary>
+        public ComponentName ResolveActivity(PackageManager pm)
+        {
+            return Android.App.Instrumentation.Current?.ResolveActivity(this);
         }
 
         Bundle EnsureExtras()
@@ -284,9 +332,16 @@ namespace Android.Content.PM
         public int VersionCode { get; set; }
     }
 
-    /// <summary>The app's package is the assembly of its Application class (else the entry assembly).</summary>
+    /// <summary>
+    /// The app's package is the assembly of its Application class (else the entry assembly). The
+    /// runtime permissions the user granted stay granted while the process runs.
+    /// </summary>
     public class PackageManager : Java.Lang.Object
     {
+        public const string FeatureCameraAny = "android.hardware.camera.any";
+
+        readonly System.Collections.Generic.HashSet<string> granted = new System.Collections.Generic.HashSet<string>();
+
         internal static System.Reflection.Assembly AppAssembly
         {
             get
@@ -305,6 +360,33 @@ namespace Android.Content.PM
                 VersionName = version.Major + "." + version.Minor + "." + Math.Max(0, version.Build),
                 VersionCode = Math.Max(0, version.Revision),
             };
+        }
+
+        public bool HasSystemFeature(string name)
+        {
+            return Android.App.Instrumentation.Current?.HasSystemFeature(name) == true;
+        }
+
+        public Permission CheckPermission(string permName, string pkgName)
+        {
+            lock (granted)
+            {
+                return granted.Contains(permName) ? Permission.Granted : Permission.Denied;
+            }
+        }
+
+        internal void Grant(string[] permissions, Permission[] grantResults)
+        {
+            lock (granted)
+            {
+                for (int i = 0; i < permissions.Length && i < grantResults.Length; i++)
+                {
+                    if (grantResults[i] == Permission.Granted)
+                    {
+                        granted.Add(permissions[i]);
+                    }
+                }
+            }
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Android.Media.Projection
 
     public class MediaProjectionManager : Java.Lang.Object
     {
-        /// <summary>The intent that asks the user for screen capture; nothing answers it here.</summary>
+        /// <summary>The intent that asks the user for screen capture, started for a result (a host shows the consent).</summary>
         public Intent CreateScreenCaptureIntent()
         {
             return new Intent("android.media.projection.action.SCREEN_CAPTURE");

@@ -14,6 +14,27 @@ namespace Android.Net
             this.uriString = uriString;
         }
 
+        public static Uri FromFile(Java.IO.File file)
+        {
+            return new Uri("file://" + file.Path);
+        }
+
+        public static Uri Parse(string uriString)
+        {
+            return new Uri(uriString);
+        }
+
+        /// <summary>What follows the authority of a hierarchical uri (scheme://authority/path); null for others.</summary>
+        public string Path
+        {
+            get
+            {
+                int authority = uriString.IndexOf("://");
+                int path = authority < 0 ? -1 : uriString.IndexOf('/', authority + 3);
+                return path < 0 ? null : uriString.Substring(path);
+            }
+        }
+
         public override string ToString()
         {
             return uriString;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.OS (Bundle, Build, IParcelable, and
+// Stand-in for Mono.Android: Android.OS (Bundle, Build, IParcelable, Environment, and
 // Looper/Handler/HandlerThread/Message with a real message queue run on a real thread).
 using System;
 using System.Collections.Generic;
@@ -25,6 +25,12 @@ namespace Android.OS
         {
             object value;
             return values.TryGetValue(key, out value) ? value as string : null;
+        }
+
+        public Java.Lang.Object GetParcelable(string key)
+        {
+            object value;
+            return values.TryGetValue(key, out value) ? value as Java.Lang.Object : null;
         }
 
         internal void Put(string key, object value)
@@ -60,6 +66,22 @@ namespace Android.OS
             {
                 get { return BuildVersionCodes.P; }
             }
+        }
+    }
+
+    /// <summary>The phone's shared storage is the user's home folder.</summary>
+    public static class Environment
+    {
+        public const string DirectoryPictures = "Pictures";
+
+        public static Java.IO.File ExternalStorageDirectory
+        {
+            get { return new Java.IO.File(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile)); }
+        }
+
+        public static Java.IO.File GetExternalStoragePublicDirectory(string type)
+        {
+            return new Java.IO.File(ExternalStorageDirectory, type);
         }
     }
 

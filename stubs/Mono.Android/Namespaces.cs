@@ -1,23 +1,9 @@
 // Stand-in for Mono.Android and its support bindings: namespaces that 007_SharelinkDroid and
 // 008_Sharelink import without using a type from them. Each holds one empty type of the real
 // namespace so that the using directives resolve.
-namespace Android
-{
-    public static class Manifest
-    {
-    }
-}
-
 namespace Android.Graphics.Drawables
 {
     public abstract class Drawable : Java.Lang.Object
-    {
-    }
-}
-
-namespace Android.Provider
-{
-    public static class MediaStore
     {
     }
 }
