@@ -1,12 +1,19 @@
 // Stand-in for Org.Webrtc, a plain stand-in of the WebRTC media engine: PeerConnection, its
-// observer, ICE servers and states, session descriptions and ICE candidates. No media flows and
-// no observer is ever called; the connection only keeps the descriptions it is given.
+// observer, ICE servers and states, session descriptions and ICE candidates. No media flows; the
+// connection keeps the streams and descriptions it is given, answers CreateOffer with an offer
+// built from its streams and the constraints, and reports each description set, calling the
+// observers on a thread of its own as the engine's signalling thread does.
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
 
 namespace Org.Webrtc
 {
     public class PeerConnection : Java.Lang.Object
     {
+        readonly List<MediaStream> streams = new List<MediaStream>();
+
         internal PeerConnection()
         {
         }
@@ -15,27 +22,52 @@ namespace Org.Webrtc
 
         public SessionDescription RemoteDescription { get; private set; }
 
+        /// <summary>
+        /// The offer has a video section for each track of the streams added, sending only unless
+        /// the constraints ask to receive video (OfferToReceiveVideo), and a receive-only audio
+        /// section when they ask to receive audio.
+        /// </summary>
         public void CreateOffer(ISdpObserver observer, MediaConstraints constraints)
         {
+            var asked = constraints.Mandatory.Concat(constraints.Optional).Where(c => c.Value == "true").Select(c => c.Key).ToList();
+            var sdp = new StringBuilder("v=0\r\ns=-\r\nt=0 0\r\n");
+            int mid = 0;
+            foreach (var stream in streams)
+            {
+                foreach (var track in stream.VideoTracks)
+                {
+                    sdp.Append("m=video 9 UDP/TLS/RTP/SAVPF 96\r\na=mid:" + mid++ + "\r\na=" + (asked.Contains("OfferToReceiveVideo") ? "sendrecv" : "sendonly") + "\r\na=rtpmap:96 VP8/90000\r\na=msid:" + stream.Label + " " + track.Id + "\r\n");
+                }
+            }
+            if (asked.Contains("OfferToReceiveAudio"))
+            {
+                sdp.Append("m=audio 9 UDP/TLS/RTP/SAVPF 111\r\na=mid:" + mid++ + "\r\na=recvonly\r\na=rtpmap:111 opus/48000/2\r\n");
+            }
+            var offer = new SessionDescription(SessionDescription.Type.Offer, sdp.ToString());
+            Task.Run(() => observer.OnCreateSuccess(offer));
         }
 
         public void SetLocalDescription(ISdpObserver observer, SessionDescription sdp)
         {
             LocalDescription = sdp;
+            Task.Run(() => observer.OnSetSuccess());
         }
 
         public void SetRemoteDescription(ISdpObserver observer, SessionDescription sdp)
         {
             RemoteDescription = sdp;
+            Task.Run(() => observer.OnSetSuccess());
         }
 
         public bool AddStream(MediaStream stream)
         {
+            streams.Add(stream);
             return true;
         }
 
         public void RemoveStream(MediaStream stream)
         {
+            streams.Remove(stream);
         }
 
         public bool AddIceCandidate(IceCandidate candidate)

@@ -38,7 +38,7 @@ namespace Org.Webrtc
 
         public MediaStream CreateLocalMediaStream(string label)
         {
-            return new MediaStream();
+            return new MediaStream(label);
         }
 
         public VideoSource CreateVideoSource(IVideoCapturer capturer)
@@ -48,7 +48,7 @@ namespace Org.Webrtc
 
         public VideoTrack CreateVideoTrack(string id, VideoSource source)
         {
-            return new VideoTrack();
+            return new VideoTrack(id);
         }
 
         public class Options : Java.Lang.Object
@@ -82,8 +82,16 @@ namespace Org.Webrtc
     {
         readonly List<VideoTrack> videoTracks = new List<VideoTrack>();
 
-        internal MediaStream()
+        internal MediaStream(string label)
         {
+            Label = label;
+        }
+
+        internal string Label { get; }
+
+        internal IList<VideoTrack> VideoTracks
+        {
+            get { return videoTracks; }
         }
 
         public bool AddTrack(VideoTrack track)
@@ -107,9 +115,12 @@ namespace Org.Webrtc
 
     public class VideoTrack : Java.Lang.Object
     {
-        internal VideoTrack()
+        internal VideoTrack(string id)
         {
+            Id = id;
         }
+
+        internal string Id { get; }
 
         public bool Enabled { get; private set; }
 
