@@ -19,7 +19,7 @@ namespace Sharelink.Infrastructure.ViewModels
     /// Shares one taken or picked photo with the device of a share option: asks the device for its
     /// free space, then hands the file to the socket's upload, reporting progress on the way.
     /// A stream added to the session while subscribed is reported as StreamConnected, a closed
-    /// socket as StreamDisconnected.
+    /// socket as StreamDisconnected, a file larger than the free space as NotEnoughSpace.
     /// </summary>
     public class TakePhotoViewModel : ViewModelBase, ITakePhotoViewModel
     {
@@ -109,16 +109,19 @@ namespace Sharelink.Infrastructure.ViewModels
 
         /// <summary>
         /// Shows the progress dialog while the upload runs and hides it at the end, cancelled or
-        /// not; UploadFileCompleted carries the bytes sent.
+        /// not; UploadFileCompleted carries the bytes the device acknowledged. A file it took whole
+        /// marks the share option as sharing.
         /// </summary>
         public async Task UploadFileAsync()
         {
             if (LastImageFile == null || _socket == null)
                 return;
 
+            SubscribeToSocketEvents();
             _cancel = new CancellationTokenSource();
             FileName = Path.GetFileName(LastImageFile.Path);
             TotalBytesToSend = LastImageFile.Size;
+            ChunkSize = WebSocketWrapperBase.UPLOAD_CHUNK_SIZE;
             BytesSent = 0;
             Progress = 0;
             IsUploadProgressDialogVisible = true;
@@ -131,11 +134,8 @@ namespace Sharelink.Infrastructure.ViewModels
             }
 
             var cancelled = _cancel.IsCancellationRequested;
-            if (!cancelled)
-            {
-                BytesSent = TotalBytesToSend;
-                Progress = 1;
-            }
+            if (!cancelled && BytesSent == TotalBytesToSend)
+                Shareable.IncrementCount();
             UploadFileCompleted?.Invoke(this, new UploadFileCompletedEventArgs<long>(BytesSent, null, cancelled, null));
             IsUploadProgressDialogVisible = false;
         }
@@ -151,6 +151,30 @@ namespace Sharelink.Infrastructure.ViewModels
             {
                 _socket.Closed -= Socket_Closed;
                 _socket.Closed += Socket_Closed;
+                _socket.MessageReceived -= Socket_MessageReceived;
+                _socket.MessageReceived += Socket_MessageReceived;
+            }
+        }
+
+        /// <summary>
+        /// The GetAvailableSpace reply is what the device can receive; a larger file is cancelled.
+        /// Each write_file reply acknowledges one chunk of the upload.
+        /// </summary>
+        private void Socket_MessageReceived(object sender, IMessageEventArgs e)
+        {
+            if (e.MessageType == MessageType.available_space)
+            {
+                TotalBytesToReceive = e.GetValue<long>("id");
+                if (TotalBytesToSend > TotalBytesToReceive)
+                {
+                    _cancel?.Cancel();
+                    StreamChanged?.Invoke(this, new StreamChangedEventArg(0, StreamAction.NotEnoughSpace));
+                }
+            }
+            else if (e.MessageType == MessageType.write_file && TotalBytesToSend > 0)
+            {
+                BytesSent = Math.Min(BytesSent + ChunkSize, TotalBytesToSend);
+                Progress = (double)BytesSent / TotalBytesToSend;
             }
         }
 
@@ -173,7 +197,10 @@ namespace Sharelink.Infrastructure.ViewModels
             _cancel?.Cancel();
             Locator.Current.SessionParent.StreamChanged -= SessionParent_StreamChanged;
             if (_socket != null)
+            {
                 _socket.Closed -= Socket_Closed;
+                _socket.MessageReceived -= Socket_MessageReceived;
+            }
             LastImageFile?.Dispose();
             return Task.CompletedTask;
         }

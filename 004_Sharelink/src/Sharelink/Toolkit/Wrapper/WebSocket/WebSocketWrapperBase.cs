@@ -40,6 +40,8 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 		#region Fileds
 
 		internal const int TEMPORARY_TIMEOUT = 7500;
+		// The web client's chunk size by default (IWebClient.UploadFormDataAsChunksAsync).
+		internal const int UPLOAD_CHUNK_SIZE = 16384;
 		private const string SUB_PROTOCOL = "lanterex-wipc";
 
 		private const string PROTOCOL_SECURE_PREFIX = "https://";
@@ -1062,8 +1064,49 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 			QueueMessage(MessageDirection.DataSent, json);
 		}
 
+		/// <summary>
+		/// Sends the stream to the device's upload path in chunks of UPLOAD_CHUNK_SIZE bytes, each a
+		/// form upload of the web client under the file's unique name. The next chunk goes only
+		/// after the device's write_file reply releases SendChunkWaitHandle, so the task ends once the
+		/// last chunk is acknowledged. The caller's token or a closed socket (CancelFileUpload) stops
+		/// it; a failed chunk ends it.
+		/// </summary>
 		public async Task UploadFileAsync(Stream mediaStream, string fileName, long size, CancellationToken cancellationToken)
 		{
+			tokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+			var chunkAcknowledged = SendChunkWaitHandle = new AsyncAutoResetEvent();
+			var config = new UploadConfig
+			{
+				Address = new Uri(PROTOCOL_SECURE_PREFIX + Hostname + UploadPath),
+				RemotePath = UploadPath,
+				Filename = GetUniqueFileName(fileName),
+				FileLength = size,
+				ChunkSizeRequest = UPLOAD_CHUNK_SIZE,
+				ChunkMethod = UploadChunkMethod.ChunkedWebClient
+			};
+			var chunk = new byte[config.ChunkSizeRequest];
+			TaskCompletionSource<IUploadDataCompletedEventArgs> chunkSent = null;
+
+			using (var client = CrossNet.WebClient.Create(Username, Password, AuthenticationToken, Resource, 10000))
+			using (tokenSource.Token.Register(() => { client.CancelUploadFormDataAsync(); chunkAcknowledged.Set(); }))
+			{
+				client.UploadDataCompleted += (s, e) => chunkSent.TrySetResult(e);
+				for (long sent = 0; sent < size && !tokenSource.IsCancellationRequested;)
+				{
+					int read = await mediaStream.ReadAsync(chunk, 0, (int)Math.Min(chunk.Length, size - sent));
+					if (read == 0)
+						break;
+
+					chunkSent = new TaskCompletionSource<IUploadDataCompletedEventArgs>();
+					client.UploadFormDataAsync(config, new MemoryStream(chunk, 0, read));
+					var result = await chunkSent.Task;
+					if (result.Error != null || result.Cancelled)
+						break;
+
+					sent += read;
+					await chunkAcknowledged.WaitAsync();
+				}
+			}
 		}
 
 		protected virtual void MessagingEventThreadProc(CancellationToken ct)
