@@ -234,8 +234,8 @@ namespace Sharelink.Infrastructure.Views
                 // The visibility rule is checked again when the row is tapped, using the device
                 // state at that moment. If the access mode changed after the menu was built, the
                 // tap only closes the popup.
-                var viewMode = Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.View ||
-                               Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.DisplayPowerOnly;
+                var viewMode = Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.Moderated ||
+                               Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.RuntimeModerated;
                 // A moderator role overrides a view-only access mode for display power.
                 var isDisplayAccess = Locator.Current.ConnectDeviceService.Device.Credentials.Role ==
                                       Role.Moderator;
@@ -272,17 +272,18 @@ namespace Sharelink.Infrastructure.Views
                 var i = 0;
                 if (_isConnected)
                 {
-                    // DisplayPowerOnly counts both as user access and as view mode. In that mode
+                    // The Moderate row is for the runtime modes, whose current mode can change.
+                    // RuntimeModerated counts both as user access and as view mode. In that mode
                     // the Moderate row appears, but display power needs the moderator role.
-                    var userAccess = Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.Presenter ||
+                    var userAccess = Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.RuntimeOpen ||
                                      Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum ==
-                                     AccessMode.DisplayPowerOnly;
+                                     AccessMode.RuntimeModerated;
                     var viewMode = Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum ==
-                                   AccessMode.View ||
-                                   Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.DisplayPowerOnly;
+                                   AccessMode.Moderated ||
+                                   Locator.Current.ConnectDeviceService.Device.Model.AccessModeEnum == AccessMode.RuntimeModerated;
                     var moderatorMode = Locator.Current.ConnectDeviceService.Device.Credentials.Role ==
                                         Role.Moderator;
-                    // Example: with AccessMode.View and a non-moderator, the Moderate, Display
+                    // Example: with AccessMode.Moderated and a non-moderator, the Moderate, Display
                     // Power and Web View rows are all omitted. That leaves five rows: Edit
                     // Profile, About, Walkthrough, the separator and Disconnect. With every
                     // condition true there are eight rows.

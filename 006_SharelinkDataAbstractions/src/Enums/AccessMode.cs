@@ -20,11 +20,7 @@ namespace Sharelink.Data.Abstractions.Enums
 		UnauthenticatedUser = 128,
 		Admin = 256,
 		Network = 512,
-		View = 1024,
-		DisplayPowerOnly = 2048,
-		Presenter = 4096,
 		View_and_Remote = 8192,
-		Moderated_minus_No_Access = 16384,
 	}
 
 	// for displaying strings in the UI

@@ -224,7 +224,7 @@ namespace Sharelink.Infrastructure.ViewModels
             // Only a connected STPUser is warned. Moderators and other roles never see the dialog.
             if (this.MayLakeDevice.IsConnected && this.MayLakeDevice.Credentials.Role == Role.STPUser)
             {
-                if (this.MayLakeDevice.Model.AccessModeEnum == Data.Abstractions.Enums.AccessMode.Moderated_minus_No_Access)
+                if (this.MayLakeDevice.Model.AccessModeEnum == Data.Abstractions.Enums.AccessMode.Moderated)
                 {
                     string moderatorName = Get1stModerator();
 
