@@ -10,8 +10,6 @@ namespace Sharelink.Data.Abstractions.EventArgs
         Remove,
         CoordinateChanged,
         Muted,
-        UnMuted,
-        STARTED,
-        STOPPED
+        UnMuted
     }
 }

@@ -154,7 +154,6 @@ namespace Sharelink.Infrastructure.ViewModels
                     }
                     break;
                 case StreamChangedStatus.Add:
-                case StreamChangedStatus.STARTED:
                     content = AllContents.Find(c => c.StreamId == e.Stream.Id);
                     if (content == null)
                     {
@@ -187,7 +186,6 @@ namespace Sharelink.Infrastructure.ViewModels
                     }
                     break;
                 case StreamChangedStatus.Remove:
-                case StreamChangedStatus.STOPPED:
                     content = AllContents.Find(c => c.StreamId == e.Stream.Id);
                     if (content != null)
                     {
