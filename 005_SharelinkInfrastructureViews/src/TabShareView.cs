@@ -1,4 +1,5 @@
 using Sharelink.Data.Abstractions.Websocket;
+using Sharelink.Infrastructure.Messages;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.Views.Controls;
@@ -78,7 +79,7 @@ namespace Sharelink.Infrastructure.Views
 
             // This registration is removed in OnConnectionStatus, so a closed connection is
             // handled only once per InitializeView.
-            CrossMessaging.Current.Register<ConnectionClosedIdentity>(this, OnConnectionStatus);
+            CrossMessaging.Current.Register<ConnectionClosedMessage>(this, m => OnConnectionStatus(m.ConnectStatus));
 
             // Runs after MainContents has built the HDMI layouts. Passing false gives a 1 ms fade,
             // so the HDMI section opens in its correct opacity without an animation on first show.

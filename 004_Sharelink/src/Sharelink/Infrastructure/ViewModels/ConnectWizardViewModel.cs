@@ -3,6 +3,7 @@ using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.Services;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
+using Sharelink.Infrastructure.Messages;
 using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
 using Sharelink.Plugin.Abstractions;
 using Sharelink.Plugin.Utility;
@@ -32,7 +33,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             // Listens for connection-closed notifications for the whole lifetime of this view
             // model, so a session ending while the wizard is open can dismiss it.
-            CrossMessaging.Current.Register<ConnectionClosedIdentity>(this, OnConnectionStatus, false);
+            CrossMessaging.Current.Register<ConnectionClosedMessage>(this, m => OnConnectionStatus(m.ConnectStatus), false);
         }
 
         private void OnConnectionStatus(ConnectionClosedIdentity status)

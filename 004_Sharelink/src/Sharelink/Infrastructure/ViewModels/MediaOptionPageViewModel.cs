@@ -20,6 +20,7 @@ namespace Sharelink.Infrastructure.ViewModels
     using Sharelink.Data.Abstractions.Websocket;
     using static Sharelink.Data.Abstractions.Websocket.MessageCenter;
     using Message = Sharelink.Data.Abstractions.Websocket.MessageCenter.Message;
+    using Sharelink.Infrastructure.Messages;
     using Sharelink.Infrastructure.Model;
     using Sharelink.Infrastructure.Services;
     using Sharelink.Plugin.Abstractions;
@@ -73,10 +74,10 @@ namespace Sharelink.Infrastructure.ViewModels
             this._sessionParent.WebShareConfigChangedEventHandler += this.SessionParent_WebShareConfigChangedEventHandler;
 
             // This must stay after SubscribeSocket, because the Dispose(false) call inside it
-            // unregisters this same ConnectionClosedIdentity registration.
-            CrossMessaging.Current.Register<ConnectionClosedIdentity>(
+            // unregisters this same ConnectionClosedMessage registration.
+            CrossMessaging.Current.Register<ConnectionClosedMessage>(
                 this,
-                this.OnConnectionStatus, false);
+                m => this.OnConnectionStatus(m.ConnectStatus), false);
             try
             {
                 // LTS-10156
@@ -497,8 +498,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
         private void Dispose(bool isDisconnecting)
         {
-            CrossMessaging.Current.Unregister<ConnectionClosedIdentity>(this,
-                this.OnConnectionStatus);
+            CrossMessaging.Current.Unregister<ConnectionClosedMessage>(this);
 
             if (this.ContentSharingManager != null)
             {
