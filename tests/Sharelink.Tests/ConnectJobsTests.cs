@@ -72,7 +72,7 @@ namespace Sharelink.Tests
                 TestPlatformServices.OnMainThread(() => { });
         }
 
-        static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             var deadline = DateTime.UtcNow.AddSeconds(30);
             while (!condition() && DateTime.UtcNow < deadline)
@@ -88,20 +88,22 @@ namespace Sharelink.Tests
                     yield return e;
         }
 
-        static string[] Texts(Element root) => Tree(root).OfType<Label>().Where(l => !string.IsNullOrEmpty(l.Text)).Select(l => l.Text).ToArray();
+        internal static string[] Texts(Element root) => Tree(root).OfType<Label>().Where(l => !string.IsNullOrEmpty(l.Text)).Select(l => l.Text).ToArray();
 
         static Page RootPage(Application app) => ((NavigationPage)app.MainPage).RootPage;
 
         /// <summary>
         /// An https server on 127.0.0.1 with a self-signed certificate, as the device serves:
-        /// answers each request from its path and query (null: 404) and keeps the request lines.
+        /// answers each request from its path and query (null: 404) and keeps the request lines,
+        /// and with them the session cookie and the body of each.
         /// </summary>
-        sealed class HttpsDevice : IDisposable
+        internal sealed class HttpsDevice : IDisposable
         {
             readonly TcpListener listener;
             readonly X509Certificate2 certificate;
             readonly Func<string, string> answer;
             public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+            public readonly ConcurrentQueue<(string Line, string Cookie, string Body)> Received = new ConcurrentQueue<(string, string, string)>();
 
             public HttpsDevice(int port, Func<string, string> answer)
             {
@@ -136,10 +138,20 @@ namespace Sharelink.Tests
                         await tls.AuthenticateAsServerAsync(certificate);
                         var reader = new StreamReader(tls, Encoding.ASCII);
                         var line = await reader.ReadLineAsync();
-                        while (!string.IsNullOrEmpty(await reader.ReadLineAsync()))
+                        string header, cookie = null;
+                        var length = 0;
+                        while (!string.IsNullOrEmpty(header = await reader.ReadLineAsync()))
                         {
+                            if (header.StartsWith("Cookie: "))
+                                cookie = header.Substring(8);
+                            if (header.StartsWith("Content-Length: "))
+                                length = int.Parse(header.Substring(16));
                         }
+                        var content = new char[length];
+                        if (length > 0)
+                            await reader.ReadBlockAsync(content, 0, length);
                         Requests.Enqueue(line);
+                        Received.Enqueue((line, cookie, new string(content)));
                         var body = answer(line.Split(' ')[1]);
                         var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
                         await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {(body == null ? "404 Not Found" : "200 OK")}\r\nContent-Type: application/json\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n"));

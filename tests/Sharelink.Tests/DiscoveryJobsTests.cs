@@ -39,7 +39,7 @@ namespace Sharelink.Tests
         /// As MainActivity (SetIoc, LoadApplication) on a start that is not the first and has no
         /// default device, with no saved devices; gives the discovery page's view model.
         /// </summary>
-        static DiscoveryViewModelBase StartApp()
+        internal static DiscoveryViewModelBase StartApp()
         {
             TestPlatformServices.StartAndroidHost(() =>
             {
@@ -63,7 +63,7 @@ namespace Sharelink.Tests
             return discovery;
         }
 
-        static void Settle()
+        internal static void Settle()
         {
             for (var i = 0; i < 4; i++)
                 TestPlatformServices.OnMainThread(() => { });
@@ -72,7 +72,7 @@ namespace Sharelink.Tests
         /// <summary>
         /// A device answering discovery, handed to the list as the discovery view model does.
         /// </summary>
-        static IDiscoveredDeviceViewModel Discover(IDiscoveryViewModel discovery, string hostName, string users)
+        internal static IDiscoveredDeviceViewModel Discover(IDiscoveryViewModel discovery, string hostName, string users)
         {
             var mac = string.Join(":", Guid.NewGuid().ToByteArray().Take(6).Select(b => b.ToString("X2")));
             var model = new DiscoveredDevice { MacAddress = mac, IPAddress = "127.0.0.1", HostName = hostName, ConnectionCount = users, Firmware = "1.5.0.20" };
