@@ -153,7 +153,19 @@ namespace Sharelink.Tests
         /// opening message is the table stop, which would end the test process (PLAN.md). With a
         /// password, login and the websocket without a session cookie need it (else 401).
         /// </summary>
-        static async Task ServeDevice(TcpListener listener, X509Certificate2 certificate, ConcurrentQueue<string> requests, string password = null)
+        static TcpListener ServeDevice(ConcurrentQueue<string> requests, string password = null)
+        {
+            using var rsa = RSA.Create(2048);
+            var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var selfSigned = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            var certificate = X509CertificateLoader.LoadPkcs12(selfSigned.Export(X509ContentType.Pfx), null);
+            var listener = new TcpListener(IPAddress.Loopback, 443);
+            listener.Start();
+            _ = Serve(listener, certificate, requests, password);
+            return listener;
+        }
+
+        static async Task Serve(TcpListener listener, X509Certificate2 certificate, ConcurrentQueue<string> requests, string password)
         {
             const string json = "{\"/avc/access\":{\"mode\":\"full_control\",\"current_mode\":\"full_control\"},\"/avc/confirm_code\":{\"mode\":\"none\"},"
                 + "\"/avc/connections/approved_count\":0,\"/network/interfaces/eth0\":{\"ip_address\":\"127.0.0.1\",\"mac_address\":\"00:05:A6:12:34:56\"},"
@@ -168,6 +180,7 @@ namespace Sharelink.Tests
                 }
                 catch (Exception)
                 {
+                    certificate.Dispose();
                     return; // stopped
                 }
                 _ = Task.Run(async () =>
@@ -207,14 +220,8 @@ namespace Sharelink.Tests
         {
             var discovery = StartApp();
             var card = Discover(discovery, "room-7", "0");
-            using var rsa = RSA.Create(2048);
-            var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            using var selfSigned = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
-            using var certificate = X509CertificateLoader.LoadPkcs12(selfSigned.Export(X509ContentType.Pfx), null);
-            var listener = new TcpListener(IPAddress.Loopback, 443);
-            listener.Start();
             var requests = new ConcurrentQueue<string>();
-            _ = ServeDevice(listener, certificate, requests);
+            var listener = ServeDevice(requests);
             try
             {
                 // As a card tap does for a device not flagged Reachable (Discovery.cs).
@@ -245,14 +252,8 @@ namespace Sharelink.Tests
             var discovery = StartApp();
             var card = Discover(discovery, "room-8", "0");
             var service = Locator.Current.ConnectDeviceService;
-            using var rsa = RSA.Create(2048);
-            var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            using var selfSigned = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
-            using var certificate = X509CertificateLoader.LoadPkcs12(selfSigned.Export(X509ContentType.Pfx), null);
-            var listener = new TcpListener(IPAddress.Loopback, 443);
-            listener.Start();
             var requests = new ConcurrentQueue<string>();
-            _ = ServeDevice(listener, certificate, requests, "s3cret");
+            var listener = ServeDevice(requests, "s3cret");
             try
             {
                 // A card tap: the login and the websocket are refused (401).
