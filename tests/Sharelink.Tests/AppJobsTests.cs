@@ -131,7 +131,7 @@ namespace Sharelink.Tests
 
             // Started and shown as the platform does: the loading page routes to discovery, which starts.
             Application app = null;
-            TestPlatformServices.OnMainThread(() => { app = new SharelinkApp(); app.SendStart(); app.MainPage.SendAppearing(); });
+            TestPlatformServices.OnMainThread(() => { app = TestPlatformServices.NewApp(); app.SendStart(); app.MainPage.SendAppearing(); });
             WaitFor(() => ((NavigationPage)app.MainPage).CurrentPage is DiscoveryPage2);
             TestPlatformServices.OnMainThread(() => app.MainPage.SendAppearing());
             try

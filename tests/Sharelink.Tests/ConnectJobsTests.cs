@@ -187,7 +187,7 @@ namespace Sharelink.Tests
                 Application app = null;
                 TestPlatformServices.OnMainThread(() =>
                 {
-                    app = new SharelinkApp();
+                    app = TestPlatformServices.NewApp();
                     ((IVisualElementController)app.MainPage).IsPlatformEnabled = true;
                 });
 
@@ -226,7 +226,7 @@ namespace Sharelink.Tests
                 // The settings file names the ELS server (as a PIN-confirmed device's settings set it).
                 Settings.Current.ElsHostname = "127.0.0.1:" + room.Port;
                 Application app = null;
-                TestPlatformServices.OnMainThread(() => app = new SharelinkApp());
+                TestPlatformServices.OnMainThread(() => app = TestPlatformServices.NewApp());
                 TestPlatformServices.OnMainThread(() => ((IPageController)app.MainPage).SendAppearing());
 
                 WaitFor(() => RootPage(app) is ELSPinPage);

@@ -51,7 +51,7 @@ namespace Sharelink.Tests
             Settings.Current.AllDevices = string.Empty;
             Settings.Current.RememberMeHistory = string.Empty;
             if (!(Application.Current is SharelinkApp))
-                TestPlatformServices.OnMainThread(() => new SharelinkApp());
+                TestPlatformServices.OnMainThread(() => TestPlatformServices.NewApp());
             var discovery = (DiscoveryViewModelBase)Locator.Current.Discovery;
             TestPlatformServices.OnMainThread(() =>
             {
@@ -67,6 +67,18 @@ namespace Sharelink.Tests
         {
             for (var i = 0; i < 4; i++)
                 TestPlatformServices.OnMainThread(() => { });
+        }
+
+        /// <summary>
+        /// Cancels the connect wizard and waits until it has ended and its modal page has gone (both
+        /// async, on the main thread), so that the next test opens it anew.
+        /// </summary>
+        static void EndWizard()
+        {
+            var wizard = Locator.Current.ConnectDeviceService.ConnectWizardVM;
+            wizard.CancelConnectWizard();
+            SpinWait.SpinUntil(() => !wizard.IsConnectWizardVisible && Application.Current.MainPage.Navigation.ModalStack.Count == 0, 5000);
+            Settle();
         }
 
         /// <summary>
@@ -241,8 +253,7 @@ namespace Sharelink.Tests
             finally
             {
                 listener.Stop();
-                Locator.Current.ConnectDeviceService.ConnectWizardVM.CancelConnectWizard();
-                Settle();
+                EndWizard();
             }
         }
 
@@ -281,8 +292,7 @@ namespace Sharelink.Tests
             finally
             {
                 listener.Stop();
-                service.ConnectWizardVM.CancelConnectWizard();
-                Settle();
+                EndWizard();
             }
         }
 
@@ -314,7 +324,7 @@ namespace Sharelink.Tests
             }
             finally
             {
-                service.ConnectWizardVM.CancelConnectWizard();
+                EndWizard();
                 // The add's main-thread work ends with a second's wait (NoConnectionButDeviceAdded)
                 // that reads the Locator, which later tests set up anew.
                 Thread.Sleep(1500);

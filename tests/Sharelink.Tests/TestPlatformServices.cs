@@ -4,6 +4,8 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Sharelink.Infrastructure.Services;
+using Sharelink.Infrastructure.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
@@ -75,6 +77,29 @@ namespace Sharelink.Tests
                 }
                 then?.Invoke();
             }
+        }
+
+        /// <summary>
+        /// The app, as LoadApplication is handed it at a start. A start on Android is a new process:
+        /// the handlers that an earlier test's app attached to the process-wide connect wizard and
+        /// connect service go first, so only this app opens its wizard page.
+        /// </summary>
+        public static SharelinkApp NewApp()
+        {
+            var service = (ConnectDeviceService)Locator.Current.ConnectDeviceService;
+            DropAppHandlers(service.ConnectWizardVM, "dialogChangeRequest");
+            DropAppHandlers(service, "_successfullyConnected");
+            return new SharelinkApp();
+        }
+
+        static void DropAppHandlers(object owner, string eventField)
+        {
+            var field = owner.GetType().GetField(eventField, BindingFlags.NonPublic | BindingFlags.Instance);
+            var handlers = (Delegate)field.GetValue(owner);
+            foreach (var handler in handlers?.GetInvocationList() ?? new Delegate[0])
+                if (handler.Target is SharelinkApp)
+                    handlers = Delegate.Remove(handlers, handler);
+            field.SetValue(owner, handlers);
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Sharelink.Tests
             Settings.Current.DefaultDevice = string.Empty;
 
             Application first = null;
-            TestPlatformServices.OnMainThread(() => first = new SharelinkApp());
+            TestPlatformServices.OnMainThread(() => first = TestPlatformServices.NewApp());
             var onboarding = Assert.IsType<OnboardingPage>(RootPage(first));
 
             TestPlatformServices.OnMainThread(() =>
@@ -64,7 +64,7 @@ namespace Sharelink.Tests
             Assert.IsType<DiscoveryPage2>(RootPage(first));
 
             Application second = null;
-            TestPlatformServices.OnMainThread(() => second = new SharelinkApp());
+            TestPlatformServices.OnMainThread(() => second = TestPlatformServices.NewApp());
             Assert.IsNotType<OnboardingPage>(RootPage(second));
         }
 
