@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -94,18 +95,24 @@ namespace Sharelink.Tests
 
         /// <summary>
         /// An https server on 127.0.0.1 with a self-signed certificate, as the device serves:
-        /// answers each request from its path and query (null: 404) and keeps the request lines,
-        /// and with them the session cookie and the body of each.
+        /// answers each request from its path and query (null: 404), or from its request line and
+        /// headers with a status, and keeps the request lines, and with them the session cookie
+        /// and the body of each.
         /// </summary>
         internal sealed class HttpsDevice : IDisposable
         {
             readonly TcpListener listener;
             readonly X509Certificate2 certificate;
-            readonly Func<string, string> answer;
+            readonly Func<string, Dictionary<string, string>, (HttpStatusCode Status, string Body)> answer;
             public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
             public readonly ConcurrentQueue<(string Line, string Cookie, string Body)> Received = new ConcurrentQueue<(string, string, string)>();
 
             public HttpsDevice(int port, Func<string, string> answer)
+                : this(port, (line, headers) => answer(line.Split(' ')[1]) is string body ? (HttpStatusCode.OK, body) : (HttpStatusCode.NotFound, null))
+            {
+            }
+
+            public HttpsDevice(int port, Func<string, Dictionary<string, string>, (HttpStatusCode Status, string Body)> answer)
             {
                 using var rsa = RSA.Create(2048);
                 var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
@@ -138,23 +145,20 @@ namespace Sharelink.Tests
                         await tls.AuthenticateAsServerAsync(certificate);
                         var reader = new StreamReader(tls, Encoding.ASCII);
                         var line = await reader.ReadLineAsync();
-                        string header, cookie = null;
-                        var length = 0;
+                        var headers = new Dictionary<string, string>();
+                        string header;
                         while (!string.IsNullOrEmpty(header = await reader.ReadLineAsync()))
-                        {
-                            if (header.StartsWith("Cookie: "))
-                                cookie = header.Substring(8);
-                            if (header.StartsWith("Content-Length: "))
-                                length = int.Parse(header.Substring(16));
-                        }
+                            headers[header.Substring(0, header.IndexOf(':'))] = header.Substring(header.IndexOf(':') + 2);
+                        var length = headers.TryGetValue("Content-Length", out var value) ? int.Parse(value) : 0;
                         var content = new char[length];
                         if (length > 0)
                             await reader.ReadBlockAsync(content, 0, length);
                         Requests.Enqueue(line);
-                        Received.Enqueue((line, cookie, new string(content)));
-                        var body = answer(line.Split(' ')[1]);
+                        Received.Enqueue((line, headers.GetValueOrDefault("Cookie"), new string(content)));
+                        var (status, body) = answer(line, headers);
                         var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
-                        await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {(body == null ? "404 Not Found" : "200 OK")}\r\nContent-Type: application/json\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n"));
+                        var reason = new HttpResponseMessage(status).ReasonPhrase;
+                        await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {(int)status} {reason}\r\nContent-Type: application/json\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n"));
                         await tls.WriteAsync(bytes);
                     }
                     catch (Exception)

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Security;
-using System.Net.Sockets;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -24,6 +19,7 @@ using Sharelink.Plugin.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Sharelink.Tests.ConnectJobsTests;
 
 namespace Sharelink.Tests
 {
@@ -165,66 +161,23 @@ namespace Sharelink.Tests
         /// opening message is the table stop, which would end the test process (PLAN.md). With a
         /// password, login and the websocket without a session cookie need it (else 401).
         /// </summary>
-        static TcpListener ServeDevice(ConcurrentQueue<string> requests, string password = null)
-        {
-            using var rsa = RSA.Create(2048);
-            var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            using var selfSigned = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
-            var certificate = X509CertificateLoader.LoadPkcs12(selfSigned.Export(X509ContentType.Pfx), null);
-            var listener = new TcpListener(IPAddress.Loopback, 443);
-            listener.Start();
-            _ = Serve(listener, certificate, requests, password);
-            return listener;
-        }
-
-        static async Task Serve(TcpListener listener, X509Certificate2 certificate, ConcurrentQueue<string> requests, string password)
+        static HttpsDevice ServeDevice(ConcurrentQueue<string> requests, string password = null)
         {
             const string json = "{\"/avc/access\":{\"mode\":\"full_control\",\"current_mode\":\"full_control\"},\"/avc/confirm_code\":{\"mode\":\"none\"},"
                 + "\"/avc/connections/approved_count\":0,\"/network/interfaces/eth0\":{\"ip_address\":\"127.0.0.1\",\"mac_address\":\"00:05:A6:12:34:56\"},"
                 + "\"/unit/name\":\"room-7\",\"/unit/version\":{\"filesystems/running\":\"1.5.0.20\"},\"/avc/client_settings\":{\"mask_ip_addr\":false},"
                 + "\"/standby_screen\":{\"presentation_mode\":\"disabled\"}}";
-            while (true)
+            return new HttpsDevice(443, (line, headers) =>
             {
-                TcpClient tcp;
-                try
-                {
-                    tcp = await listener.AcceptTcpClientAsync();
-                }
-                catch (Exception)
-                {
-                    certificate.Dispose();
-                    return; // stopped
-                }
-                _ = Task.Run(async () =>
-                {
-                    using (tcp)
-                    using (var tls = new SslStream(tcp.GetStream()))
-                    {
-                        try
-                        {
-                            await tls.AuthenticateAsServerAsync(certificate);
-                        }
-                        catch (Exception)
-                        {
-                            return; // the reachability probe only connects
-                        }
-                        var reader = new StreamReader(tls, Encoding.ASCII);
-                        var request = await reader.ReadLineAsync();
-                        string line, login = null;
-                        while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync()))
-                            if (line.StartsWith("Cookie:") || line.StartsWith("Sec-WebSocket-Protocol:"))
-                                request += " | " + line;
-                            else if (line.StartsWith("Authorization: Basic "))
-                                login = Encoding.UTF8.GetString(Convert.FromBase64String(line.Substring(21)));
-                        var body = request.Contains("settings.json") ? json : "token-7";
-                        var status = request.Contains("/api/wipc") ? "404 Not Found" : "200 OK";
-                        if (password != null && !request.Contains("settings.json") && !request.Contains("Cookie:") && login?.Split(':')[1] != password)
-                            status = "401 Unauthorized";
-                        requests.Enqueue(request + " -> " + status.Substring(0, 3));
-                        await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {status}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}"));
-                    }
-                });
-            }
+                var request = line + string.Concat(new[] { "Cookie", "Sec-WebSocket-Protocol" }.Where(headers.ContainsKey).Select(h => $" | {h}: {headers[h]}"));
+                var body = request.Contains("settings.json") ? json : "token-7";
+                var status = request.Contains("/api/wipc") ? HttpStatusCode.NotFound : HttpStatusCode.OK;
+                var login = headers.TryGetValue("Authorization", out var basic) ? Encoding.UTF8.GetString(Convert.FromBase64String(basic.Substring(6))) : null;
+                if (password != null && !request.Contains("settings.json") && !request.Contains("Cookie:") && login?.Split(':')[1] != password)
+                    status = HttpStatusCode.Unauthorized;
+                requests.Enqueue(request + " -> " + (int)status);
+                return (status, body);
+            });
         }
 
         [Fact]
@@ -233,7 +186,7 @@ namespace Sharelink.Tests
             var discovery = StartApp();
             var card = Discover(discovery, "room-7", "0");
             var requests = new ConcurrentQueue<string>();
-            var listener = ServeDevice(requests);
+            using var room = ServeDevice(requests);
             try
             {
                 // As a card tap does for a device not flagged Reachable (Discovery.cs).
@@ -252,7 +205,7 @@ namespace Sharelink.Tests
             }
             finally
             {
-                listener.Stop();
+                room.Dispose();
                 EndWizard();
             }
         }
@@ -264,7 +217,7 @@ namespace Sharelink.Tests
             var card = Discover(discovery, "room-8", "0");
             var service = Locator.Current.ConnectDeviceService;
             var requests = new ConcurrentQueue<string>();
-            var listener = ServeDevice(requests, "s3cret");
+            using var room = ServeDevice(requests, "s3cret");
             try
             {
                 // A card tap: the login and the websocket are refused (401).
@@ -291,7 +244,7 @@ namespace Sharelink.Tests
             }
             finally
             {
-                listener.Stop();
+                room.Dispose();
                 EndWizard();
             }
         }
