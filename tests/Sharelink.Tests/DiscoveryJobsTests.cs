@@ -66,14 +66,17 @@ namespace Sharelink.Tests
         }
 
         /// <summary>
-        /// Cancels the connect wizard and waits until it has ended and its modal page has gone (both
-        /// async, on the main thread), so that the next test opens it anew.
+        /// Cancels the connect wizard as a user does, once its modal page is up, and waits until the
+        /// wizard has ended and its page has gone (all async, on the main thread), so that the next
+        /// test opens it anew.
         /// </summary>
         static void EndWizard()
         {
             var wizard = Locator.Current.ConnectDeviceService.ConnectWizardVM;
+            var navigation = Application.Current.MainPage.Navigation;
+            SpinWait.SpinUntil(() => !wizard.IsConnectWizardVisible || navigation.ModalStack.Count > 0, 5000);
             wizard.CancelConnectWizard();
-            SpinWait.SpinUntil(() => !wizard.IsConnectWizardVisible && Application.Current.MainPage.Navigation.ModalStack.Count == 0, 5000);
+            SpinWait.SpinUntil(() => !wizard.IsConnectWizardVisible && navigation.ModalStack.Count == 0, 5000);
             Settle();
         }
 
