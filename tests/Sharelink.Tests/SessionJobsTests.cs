@@ -40,13 +40,13 @@ namespace Sharelink.Tests
         /// a socket on the service's device, the share tab's HDMI option asks it for the
         /// full-screen state, a table stop.
         /// </summary>
-        static async Task<T> SessionPage<T>(Func<IDiscoveredDeviceViewModel, T> make)
+        internal static async Task<T> SessionPage<T>(Func<IDiscoveredDeviceViewModel, T> make, IWebSocketWrapper socket = null)
         {
             var discovery = StartApp();
             var device = Discover(discovery, "room-1", "0");
             var service = Locator.Current.ConnectDeviceService;
             await service.Connect(ConnectWizardViewType.NONE, Discover(discovery, "room-2", "0"));
-            device.Socket = new WebSocketWrapper();
+            device.Socket = socket ?? new WebSocketWrapper();
             var made = default(T);
             TestPlatformServices.OnMainThread(() => made = make(device));
             await service.Connect(ConnectWizardViewType.NONE, device);

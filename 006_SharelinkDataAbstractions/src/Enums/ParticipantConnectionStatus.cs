@@ -11,9 +11,6 @@ namespace Sharelink.Data.Abstractions.Enums
         Approved,
         UnApproved,
         ParticipantNameChanged,
-        Disconnected,
-        Connected,
-        Logged,
-        JOIN_SESSION_ROOM
+        Disconnected
     }
 }

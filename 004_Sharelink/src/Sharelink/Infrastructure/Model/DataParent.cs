@@ -662,8 +662,8 @@ namespace Sharelink.Infrastructure.Model
                         }
                     }
                     break;
-                case MessageType.FullScreenMode:
-                case MessageType.FullScreenModeRequestoModerator:
+                case MessageType.play_full_screen_hdmi:
+                case MessageType.full_screen_hdmi_details:
                     if (message.TryGetValue("value", out valueToken))
                     {
                         OnFullScreenUpdate(this, valueToken.Value<bool>());
@@ -951,7 +951,7 @@ namespace Sharelink.Infrastructure.Model
                     }
 
                 case MessageType.stream_count:
-                case MessageType.StreamCountIfFullScreenActive:
+                case MessageType.global_streams_count:
                     Int32 stream_update;
                     // A non-numeric count is ignored without raising anything.
                     if (Int32.TryParse(message.Value<string>("value"), out stream_update))
@@ -1000,7 +1000,7 @@ namespace Sharelink.Infrastructure.Model
                         OnCurrentModeChanged(this, modeChanged);
                     }
                     break;
-                case MessageType.FullScreenModeRequested:
+                case MessageType.connection_changed_to_moderator:
                     {
                         IDiscoveredDeviceViewModel device = Locator.Current.ConnectDeviceService.Device;
                         // Requests are ignored unless the device is in MODERATE_ON mode. The

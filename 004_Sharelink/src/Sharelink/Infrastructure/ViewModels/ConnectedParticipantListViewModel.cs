@@ -56,7 +56,7 @@ namespace Sharelink.Infrastructure.ViewModels
         private void InitConnectedParticipantsList()
         {
             // The ID check skips participants already listed, so calling this again on every
-            // Connected event adds only new ones.
+            // ConnectionDataInitiated event adds only new ones.
             foreach (ISessionConnection item in Locator.Current.SessionParent.GetConnectedParticipantList())
             {
 
@@ -89,7 +89,7 @@ namespace Sharelink.Infrastructure.ViewModels
             var participant = ConnectedParticipants.Where(p => p.ParticipantConnectionID == e.ConnectionID).FirstOrDefault();
             CrossUtility.Current.ExecuteOnUIThread(() =>
             {
-                if (e.ConnectionStatus == ParticipantConnectionStatus.Connected)
+                if (e.ConnectionStatus == ParticipantConnectionStatus.ConnectionDataInitiated)
                 {
                     InitConnectedParticipantsList();
                 }
@@ -100,7 +100,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     // nothing.
                     this.RemoveConnectedParticipant(participant);
                 }
-                else if (e.ConnectionStatus == ParticipantConnectionStatus.Logged)
+                else if (e.ConnectionStatus == ParticipantConnectionStatus.Approved)
                 {
                     // If not in list, add it
                     if (participant == null)

@@ -55,7 +55,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             switch (e.ConnectionStatus)
             {
-                case ParticipantConnectionStatus.JOIN_SESSION_ROOM:
+                case ParticipantConnectionStatus.ParticipantNameChanged:
                     foreach (var item in AllContents.Where(c => c.ConnectionId == e.ConnectionID))
                     {
                         item.UserName = e.ParticipantName;

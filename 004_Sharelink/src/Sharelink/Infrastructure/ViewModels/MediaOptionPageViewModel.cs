@@ -551,15 +551,15 @@ namespace Sharelink.Infrastructure.ViewModels
 
         private void Socket_MessageReceived(object sender, IMessageEventArgs e)
         {
-            if (e.MessageType == MessageType.SharedFileName)
+            if (e.MessageType == MessageType.play_stream)
             {
                 this.ContentSharingManager.AddSharedFileNameToStream(e.ParsedJson);
             }
-            else if (e.MessageType == MessageType.SharedFile)
+            else if (e.MessageType == MessageType.DidRequestStreams)
             {
                 this.ContentSharingManager.AddSharedFileStream(e.ParsedJson);
             }
-            else if (e.MessageType == MessageType.WebRtcShared)
+            else if (e.MessageType == MessageType.join)
             {
                 this.ContentSharingManager.AddSharedWebRtcStream(e.ParsedJson);
                 this.CheckIsAllAudioMutedState();

@@ -444,14 +444,15 @@ namespace Sharelink.Toolkit.Wrapper
             {
                 // The fourth segment of the uri, split on '/', is the connection id. ElementAt
                 // throws if there are fewer than four segments. A match with our own ConnectionID
-                // means this client was removed; any other id is another participant's approval.
+                // is the moderator's approval of this client; any other id is another
+                // participant's approval.
                 var id = tokenValue.Split('/')?.ElementAt(3);
                 int res;
                 if (id != null && int.TryParse(id, out res))
                 {
                     if (res == ConnectionID)
                     {
-                        return MessageType.KickedForDeletingConnection;
+                        return MessageType.SetAddrConfirm;
                     }
                     else
                     {

@@ -341,7 +341,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 						await Close(false);
 					}
 				}
-				else if (args.MessageType == MessageType.DisconnectConnectionEvent)
+				else if (args.MessageType == MessageType.deleted_by_moderator_bye)
 				{
 					args.ParsedJobject.TryGetValue("value", out JToken jToken);
 

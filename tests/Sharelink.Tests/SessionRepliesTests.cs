@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Sharelink.Data.Abstractions;
+using Sharelink.Data.Abstractions.Enums;
+using Sharelink.Data.Abstractions.Websocket;
+using Sharelink.Infrastructure.ViewModels;
+using Sharelink.Toolkit.Wrapper;
+using Sharelink.Toolkit.Wrapper.WebSocket;
+using Xunit;
+using static Sharelink.Tests.DiscoveryJobsTests;
+using static Sharelink.Tests.SessionJobsTests;
+
+namespace Sharelink.Tests
+{
+    /// <summary>
+    /// The device's session replies reaching their handlers under the names that the parser gives
+    /// (J16, J17, J19, J21). The parser itself stops at the hidden uri table, so a reply is raised
+    /// here already classified, as WebSocketWrapperBase raises it once MessageEventArgs has read it.
+    /// </summary>
+    [Collection("Forms host")]
+    public class SessionRepliesTests
+    {
+        /// <summary>
+        /// The session's socket; Reply raises a device reply of the given class on it.
+        /// </summary>
+        internal class SessionSocket : WebSocketWrapper
+        {
+            public void Reply(MessageType type, string json)
+            {
+                var reply = (MessageEventArgs)RuntimeHelpers.GetUninitializedObject(typeof(MessageEventArgs));
+                var parsed = JObject.Parse(json);
+                typeof(MessageEventArgs).GetProperty(nameof(reply.MessageType)).SetValue(reply, type);
+                typeof(MessageEventArgs).GetProperty(nameof(reply.ParsedJobject)).SetValue(reply, parsed);
+                typeof(MessageEventArgs).GetProperty(nameof(reply.ParsedJson)).SetValue(reply, parsed.ToString());
+                OnMessageReceived(this, reply);
+                Settle();
+            }
+        }
+
+        /// <summary>
+        /// A new session with the connect service's device, as SharelinkApp starts it with the
+        /// connected socket.
+        /// </summary>
+        static async Task<SessionSocket> Session()
+        {
+            var socket = new SessionSocket();
+            await SessionPage(d => d, socket);
+            Locator.Current.SessionParent.Dispose();
+            Locator.Current.SessionParent.Initialize(socket);
+            return socket;
+        }
+
+        const string Connections = "{'uri':'/ml/connections','value':[" +
+            "{'id':7,'type':'ml_app','approved':true,'profile':{'user_name':'Ann'}}," +
+            "{'id':8,'type':'ml_app','approved':false,'profile':{'user_name':'Bob'}}]}";
+
+        [Fact]
+        public async Task J19_the_connected_list_fills_when_the_session_details_arrive_and_takes_a_participant_once_approved()
+        {
+            var socket = await Session();
+            ConnectedParticipantListViewModel list = null;
+            TestPlatformServices.OnMainThread(() => list = new ConnectedParticipantListViewModel());
+            Assert.Empty(list.ConnectedParticipants);
+
+            socket.Reply(MessageType.session_connections_details, Connections);
+            Assert.Equal(new[] { "Ann" }, list.ConnectedParticipants.Select(p => p.ParticipantName));
+
+            socket.Reply(MessageType.connection_approved_notification, "{'uri':'/ml/connections/8/approved','value':true}");
+            Assert.Equal(new[] { "Ann", "Bob" }, list.ConnectedParticipants.Select(p => p.ParticipantName));
+        }
+
+        [Fact]
+        public async Task J17_J21_the_full_screen_state_the_stream_count_and_a_new_moderator_reach_the_session()
+        {
+            var socket = await Session();
+            var session = Locator.Current.SessionParent;
+            var fullScreen = new List<bool>();
+            var streams = new List<int>();
+            session.FullScreenUpdated += (s, on) => fullScreen.Add(on);
+            session.GlobalStreamCountUpdated += (s, count) => streams.Add(count);
+            socket.Reply(MessageType.session_connections_details, Connections);
+
+            socket.Reply(MessageType.full_screen_hdmi_details, "{'uri':'/hdmi/full_screen','value':true}");
+            socket.Reply(MessageType.play_full_screen_hdmi, "{'uri':'/hdmi/full_screen','value':false}");
+            Assert.Equal(new[] { true, false }, fullScreen);
+
+            socket.Reply(MessageType.global_streams_count, "{'uri':'/streams/count','value':3}");
+            Assert.Equal(new[] { 3 }, streams);
+
+            // Moderators are marked only while the device is moderated.
+            var device = Locator.Current.ConnectDeviceService.Device;
+            var mode = device.Model.AccessMode;
+            try
+            {
+                socket.Reply(MessageType.connection_changed_to_moderator, "{'uri':'/ml/connections/7/moderator','value':true}");
+                Assert.Empty(session.GetConnectedModeratorList());
+                device.Model.AccessMode = AccessMode.Moderated.ToString();
+                socket.Reply(MessageType.connection_changed_to_moderator, "{'uri':'/ml/connections/7/moderator','value':true}");
+                Assert.Equal(new[] { 7 }, session.GetConnectedModeratorList().Select(c => c.Id));
+            }
+            finally
+            {
+                device.Model.AccessMode = mode;
+            }
+        }
+
+        [Fact]
+        public async Task J16_STOP_PRESENTING_stops_the_streams_that_the_devices_stream_and_join_replies_gave()
+        {
+            var socket = new SessionSocket();
+            var vm = await SessionPage(d => new MediaOptionPageViewModel(d), socket);
+            var shared = vm.ContentSharingManager;
+            var stop = vm.TabCollection.OfType<ShareContentTabViewModel>().Single().ShareOptions.OfType<StopPresentingViewModel>().First();
+
+            // With nothing shared there is nothing to stop, and no message is built.
+            await stop.Stop();
+
+            // The reply to RequestStream for an uploaded file, PlayStream's reply naming the file on
+            // the box, and the reply to a mirror's Join.
+            socket.Reply(MessageType.DidRequestStreams, "{'uri':'/ml/request_stream','value':{'id':4,'connection_id':3,'approved':true,'type':'audio_video','async_uri_template':'/am/4/'}}");
+            socket.Reply(MessageType.play_stream, "{'uri':'/ml/am/4/play/9','value':'file:///up/IMG_1.JPG'}");
+            socket.Reply(MessageType.join, "{'uri':'/ml/connections/3/join','value':{'id':5,'connection_id':3,'approved':true,'type':'audio_video','async_uri_template':'/am/5/'}}");
+            Assert.Equal(new[] { (4, "file:///up/IMG_1.JPG") }, shared.SharedFileStreamList.Select(f => (f.StreamId, f.FileNameOnBox)));
+            Assert.Equal(new[] { 5 }, shared.SharedWebRtcStreamList.Select(w => w.StreamId));
+
+            // Now the first stop message is built: a table stop.
+            await Assert.ThrowsAsync<KeyNotFoundException>(() => stop.Stop());
+        }
+    }
+}
