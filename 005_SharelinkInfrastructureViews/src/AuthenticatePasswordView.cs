@@ -149,7 +149,7 @@ namespace Sharelink.Infrastructure.Views
                     // The notice is shown only for the first attempts (count 0, 1 or 2); from 3 on
                     // the field is cleared and the busy popup removed without a toast.
                     if (connectAttempts < 3)
-                        await NavigationService.PushPopupAsync(new PopupToastPage2("Please try again", "INVALID PASSWORD", dismissOnTap: false));
+                        await NavigationService.PushPopupAsync(new PopupToastPage2("Please try again", "INVALID PASSWORD", allowClickOff: false));
                     // Runs after the toast is awaited, so the busy popup stays under the toast
                     // until it is closed.
                     await NavigationService.RemovePopupPageAsync(SharelinkApp.BusyPage);

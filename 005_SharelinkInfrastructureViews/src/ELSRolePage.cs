@@ -412,7 +412,7 @@ public class ELSRolePage : ELSWizardPage
                     await Toolkit.Services.NavigationService.PushPopupAsync(new PopupToastPage2(
                         text: "Configuration has changed. Please re-enter credentials.",
                         title: "Configuration Changed".ToUpper(),
-                        dismissOnTap: false), true);
+                        allowClickOff: false), true);
                 }
             });
         }

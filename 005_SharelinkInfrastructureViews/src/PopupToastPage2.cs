@@ -20,10 +20,10 @@ namespace Sharelink.Infrastructure.Views
         bool shouldAutoRemove = false;
         /// <summary>
         /// size holds four height values matching the four size entries used elsewhere; when null, the
-        /// default is (90, 90, 75, 90). dismissOnTap false keeps the banner when the background is
+        /// default is (90, 90, 75, 90). allowClickOff false keeps the banner when the background is
         /// tapped.
         /// </summary>
-        public PopupToastPage2(string text, string title, bool autoRemove = false, Tuple<double, double, double, double> size = null, bool dismissOnTap = true)
+        public PopupToastPage2(string text, string title, bool autoRemove = false, Tuple<double, double, double, double> size = null, bool allowClickOff = true)
         {
             if (size == null)
             {
@@ -39,7 +39,7 @@ namespace Sharelink.Infrastructure.Views
 
 
             BackgroundColor = Color.Transparent;
-            CloseWhenBackgroundIsClicked = dismissOnTap;
+            CloseWhenBackgroundIsClicked = allowClickOff;
             Animation = new MoveAnimation(MoveAnimationOptions.Top, MoveAnimationOptions.Top);
 
             // ContentFrame reads height, Message and TitleText, so they must all be assigned

@@ -190,6 +190,21 @@ namespace Sharelink.Infrastructure.Views
 
             };
 
+            // A tap selects the shared item under it and draws the box over that item; a tap beside
+            // every item hides the box.
+            noFlickerImage.Tapped += (s, point) =>
+            {
+                Vm.UpdateSelectedMediaItemIndex(point.X, point.Y);
+                if (Vm.SelectedMediaItemIdex > 0)
+                {
+                    HighlightSelectedContent();
+                }
+                else
+                {
+                    HideHighlightBox();
+                }
+            };
+
             // The proportional flags with bounds (0, 0, 1, 1) make the image fill its parent at
             // full width and height.
             AbsoluteLayout.SetLayoutFlags(noFlickerImage, AbsoluteLayoutFlags.All);        

@@ -202,16 +202,32 @@ namespace Android.Views
 
     public sealed class MotionEvent : Java.Lang.Object
     {
-        MotionEvent(MotionEventActions action)
+        readonly float x;
+        readonly float y;
+
+        MotionEvent(MotionEventActions action, float x, float y)
         {
             Action = action;
+            this.x = x;
+            this.y = y;
         }
 
         public MotionEventActions Action { get; }
 
+        /// <summary>The point of the event in the view's own pixels.</summary>
+        public float GetX()
+        {
+            return x;
+        }
+
+        public float GetY()
+        {
+            return y;
+        }
+
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
         {
-            return new MotionEvent(action);
+            return new MotionEvent(action, x, y);
         }
     }
 

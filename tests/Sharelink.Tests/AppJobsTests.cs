@@ -17,6 +17,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Sharelink.Tests.ConnectJobsTests;
 
 namespace Sharelink.Tests
 {
@@ -93,14 +94,6 @@ namespace Sharelink.Tests
         {
             var socket = (IUdpClient)Locator.Current.DiscoveryService.GetType().GetProperty("Socket", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Locator.Current.DiscoveryService);
             return socket != null && socket.IsBroadcasting;
-        }
-
-        static System.Collections.Generic.IEnumerable<Element> Tree(Element root)
-        {
-            yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren)
-                foreach (var e in Tree(child))
-                    yield return e;
         }
 
         static void WaitFor(Func<bool> condition)

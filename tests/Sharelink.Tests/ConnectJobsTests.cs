@@ -81,7 +81,7 @@ namespace Sharelink.Tests
             Assert.True(condition());
         }
 
-        static IEnumerable<Element> Tree(Element root)
+        internal static IEnumerable<Element> Tree(Element root)
         {
             yield return root;
             foreach (var child in ((IElementController)root).LogicalChildren)

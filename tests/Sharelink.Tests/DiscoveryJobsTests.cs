@@ -92,14 +92,6 @@ namespace Sharelink.Tests
             return device;
         }
 
-        static IEnumerable<Element> Tree(Element root)
-        {
-            yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren)
-                foreach (var e in Tree(child))
-                    yield return e;
-        }
-
         [Fact]
         public void Sorting_reorders_the_cards_by_the_key_and_direction_picked()
         {

@@ -69,7 +69,10 @@ namespace Sharelink.Tests
                 var uploads = room.Received.Where(r => r.Line.StartsWith("POST / "));
                 var file = new string('#', 16384) + new string('$', 16384) + new string('%', 7232);
 
-                var upload = socket.UploadFileAsync(new MemoryStream(file.Select(c => (byte)c).ToArray()), "photo.jpg", file.Length, CancellationToken.None);
+                // The name on the device, as TakePhotoViewModel gives it.
+                var photo = socket.GetUniqueFileName("photo.jpg");
+                Assert.Matches("^IMG_[0-9_]+\\.JPG$", photo);
+                var upload = socket.UploadFileAsync(new MemoryStream(file.Select(c => (byte)c).ToArray()), photo, file.Length, CancellationToken.None);
                 for (var chunk = 1; chunk <= 3; chunk++)
                 {
                     WaitFor(() => uploads.Count() == chunk);
@@ -81,19 +84,21 @@ namespace Sharelink.Tests
                 await upload.WaitAsync(TimeSpan.FromSeconds(10));
 
                 Assert.All(uploads, r => Assert.Equal("NortxeSession=token-5", r.Cookie));
-                Assert.All(uploads, r => Assert.Matches("filename=IMG_[0-9_]+\\.JPG", r.Body));
+                Assert.All(uploads, r => Assert.Contains("filename=" + photo, r.Body));
                 Assert.Equal(new[] { (16384, '#'), (16384, '$'), (7232, '%') }, uploads.Select(r => FilePart(r.Body)));
 
                 // A second file, cancelled while its first chunk waits for the reply.
                 var cancel = new CancellationTokenSource();
-                var cancelled = socket.UploadFileAsync(new MemoryStream(new byte[40000]), "clip.mp4", 40000, cancel.Token);
+                var clip = socket.GetUniqueFileName("clip.mp4");
+                var cancelled = socket.UploadFileAsync(new MemoryStream(new byte[40000]), clip, 40000, cancel.Token);
                 WaitFor(() => uploads.Count() == 4);
                 cancel.Cancel();
                 await cancelled.WaitAsync(TimeSpan.FromSeconds(10));
                 bridge.RaiseMessage(WriteFileReply);
                 Thread.Sleep(300);
                 Assert.Equal(4, uploads.Count());
-                Assert.Matches("filename=VID_[0-9_]+\\.MP4", uploads.Last().Body);
+                Assert.Matches("^VID_[0-9_]+\\.MP4$", clip);
+                Assert.Contains("filename=" + clip, uploads.Last().Body);
             }
             finally
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -5,11 +6,17 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
+using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
 using Sharelink.Infrastructure.ViewModels;
+using Sharelink.Infrastructure.Views;
+using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Toolkit.Wrapper;
 using Sharelink.Toolkit.Wrapper.WebSocket;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
+using static Sharelink.Tests.ConnectJobsTests;
 using static Sharelink.Tests.DiscoveryJobsTests;
 using static Sharelink.Tests.SessionJobsTests;
 
@@ -17,7 +24,7 @@ namespace Sharelink.Tests
 {
     /// <summary>
     /// The device's session replies reaching their handlers under the names that the parser gives
-    /// (J16, J17, J19, J21). The parser itself stops at the hidden uri table, so a reply is raised
+    /// (J16, J17, J19, J21), and stopping one item from the View tab (J18). The parser itself stops at the hidden uri table, so a reply is raised
     /// here already classified, as WebSocketWrapperBase raises it once MessageEventArgs has read it.
     /// </summary>
     [Collection("Forms host")]
@@ -44,10 +51,10 @@ namespace Sharelink.Tests
         /// A new session with the connect service's device, as SharelinkApp starts it with the
         /// connected socket.
         /// </summary>
-        static async Task<SessionSocket> Session()
+        static async Task<SessionSocket> Session(Func<IDiscoveredDeviceViewModel, object> make = null)
         {
             var socket = new SessionSocket();
-            await SessionPage(d => d, socket);
+            await SessionPage(make ?? (d => d), socket);
             Locator.Current.SessionParent.Dispose();
             Locator.Current.SessionParent.Initialize(socket);
             return socket;
@@ -128,6 +135,58 @@ namespace Sharelink.Tests
 
             // Now the first stop message is built: a table stop.
             await Assert.ThrowsAsync<KeyNotFoundException>(() => stop.Stop());
+        }
+
+        [Fact]
+        public async Task J18_a_tap_on_the_thumbnail_boxes_the_item_under_it_and_the_boxs_Yes_stops_that_item()
+        {
+            MediaOptionPage page = null;
+            var socket = await Session(d => page = new MediaOptionPage(d));
+            // Two items shown side by side; the second is this client's (connection 0).
+            socket.Reply(MessageType.session_streams_details, "{'uri':'/ml/streams','value':[" +
+                "{'id':11,'connection_id':7,'async_uri_template':'/am/11/'},{'id':12,'connection_id':0,'async_uri_template':'/am/12/'}]}");
+            socket.Reply(MessageType.session_video_port_details, "{'uri':'/ml/video_ports','value':[{'id':21},{'id':22}]}");
+            socket.Reply(MessageType.global_streams_count, "{'uri':'/streams/count','value':2}");
+
+            // The View tab.
+            var tab = Tree(page).OfType<BadgeImageButtonRelativeLayout>().Single(t => t.Index == 1);
+            TestPlatformServices.OnMainThread(() => tab.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(tab));
+            var thumbnail = Tree(page).OfType<NoFlickerImageView>().Single();
+            var view = thumbnail.Parent.Parent.Parent.Parent;
+            var renderer = new Sharelink.Droid.Renderers.NoFlickerImageViewRenderer(Android.App.Application.Context);
+            void Tap(float x, float y) => TestPlatformServices.OnMainThread(() =>
+                renderer.Control.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Up, x, y, 0)));
+            TestPlatformServices.OnMainThread(() =>
+            {
+                renderer.SetElement(thumbnail);
+                renderer.Control.Layout(0, 0, 400, 300);
+            });
+
+            // The right half, mid-height: the second item.
+            Tap(300, 150);
+            var box = Tree(page).OfType<ContentSelectorView>().Single();
+            Assert.True(box.IsVisible);
+            Assert.Equal(new Rectangle(1, 0.5, 0.5, 0.5), AbsoluteLayout.GetLayoutBounds(box));
+
+            // Above the two items: none, and the box goes.
+            Tap(100, 20);
+            Assert.False(box.IsVisible);
+
+            // The box's click asks first; Yes stops the item: its stop message is a table stop.
+            Tap(300, 150);
+            TestPlatformServices.OnMainThread(() => ((IVisualElementController)Application.Current.MainPage).IsPlatformEnabled = true);
+            var subscriber = new object();
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (p, a) => a.SetResult(a.Title == "Stop Sharing Media Item"));
+            try
+            {
+                var click = view.GetType().GetMethod("OnHighlightBoxClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                var stop = await Assert.ThrowsAsync<KeyNotFoundException>(() => Device.InvokeOnMainThreadAsync(() => (Task)click.Invoke(view, new object[] { box, EventArgs.Empty })).WaitAsync(TimeSpan.FromSeconds(10)));
+                Assert.Contains("StopStreamByURI", stop.Message);
+            }
+            finally
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName);
+            }
         }
     }
 }

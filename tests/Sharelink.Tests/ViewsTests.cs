@@ -14,6 +14,7 @@ using Sharelink.Infrastructure.Views.Onboarding;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Sharelink.Tests.ConnectJobsTests;
 
 namespace Sharelink.Tests
 {
@@ -24,14 +25,6 @@ namespace Sharelink.Tests
     [Collection("Forms host")]
     public class ViewsTests
     {
-        static IEnumerable<Element> Tree(Element root)
-        {
-            yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren)
-                foreach (var e in Tree(child))
-                    yield return e;
-        }
-
         static Page RootPage(Application app) => ((NavigationPage)app.MainPage).RootPage;
 
         [Fact]

@@ -38,6 +38,25 @@ namespace Sharelink.Droid.Renderers
                     await TryUpdateBitmap();
                 }
             }
+
+            if (Control != null)
+            {
+                Control.Touch -= OnTouched;
+                Control.Touch += OnTouched;
+            }
+        }
+
+        /// <summary>
+        /// Forms' tap recognizer gives no point, so the tap is read here: where the finger lifts,
+        /// as fractions of the image view's size.
+        /// </summary>
+        private void OnTouched(object sender, Android.Views.View.TouchEventArgs args)
+        {
+            if (args.Event.Action == Android.Views.MotionEventActions.Up && Control.Width > 0 && Control.Height > 0)
+            {
+                (Element as Sharelink.Infrastructure.Views.Controls.NoFlickerImageView)?.OnTapped(
+                    (double)args.Event.GetX() / Control.Width, (double)args.Event.GetY() / Control.Height);
+            }
         }
 
         protected override async void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

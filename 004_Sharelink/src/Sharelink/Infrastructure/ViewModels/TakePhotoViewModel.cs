@@ -17,7 +17,8 @@ namespace Sharelink.Infrastructure.ViewModels
 {
     /// <summary>
     /// Shares one taken or picked photo with the device of a share option: asks the device for its
-    /// free space, then hands the file to the socket's upload, reporting progress on the way.
+    /// free space, hands the file to the socket's upload, reporting progress on the way, then asks
+    /// for a stream for the file and has the device play it in that stream.
     /// A stream added to the session while subscribed is reported as StreamConnected, a closed
     /// socket as StreamDisconnected, a file larger than the free space as NotEnoughSpace.
     /// </summary>
@@ -33,6 +34,7 @@ namespace Sharelink.Infrastructure.ViewModels
         private long _totalBytesToSend;
         private long _chunkSize;
         private string _fileName = string.Empty;
+        private bool _streamRequested;
         private ICommand _sharePhotoCommand;
         private ICommand _cancelUploadCommand;
 
@@ -119,7 +121,9 @@ namespace Sharelink.Infrastructure.ViewModels
 
             SubscribeToSocketEvents();
             _cancel = new CancellationTokenSource();
-            FileName = Path.GetFileName(LastImageFile.Path);
+            // The name the file gets on the device, which the stream request and the play name.
+            var name = Path.GetFileName(LastImageFile.Path);
+            FileName = (_socket as WebSocketWrapperBase)?.GetUniqueFileName(name) ?? name;
             TotalBytesToSend = LastImageFile.Size;
             ChunkSize = WebSocketWrapperBase.UPLOAD_CHUNK_SIZE;
             BytesSent = 0;
@@ -134,10 +138,17 @@ namespace Sharelink.Infrastructure.ViewModels
             }
 
             var cancelled = _cancel.IsCancellationRequested;
-            if (!cancelled && BytesSent == TotalBytesToSend)
+            var sent = !cancelled && BytesSent == TotalBytesToSend;
+            if (sent)
                 Shareable.IncrementCount();
             UploadFileCompleted?.Invoke(this, new UploadFileCompletedEventArgs<long>(BytesSent, null, cancelled, null));
             IsUploadProgressDialogVisible = false;
+
+            if (sent)
+            {
+                _streamRequested = true;
+                await _socket.SendMessage(MessageCenter.Message.RequestStream(_socket.ConnectionID, FileName));
+            }
         }
 
         /// <summary>
@@ -158,9 +169,10 @@ namespace Sharelink.Infrastructure.ViewModels
 
         /// <summary>
         /// The GetAvailableSpace reply is what the device can receive; a larger file is cancelled.
-        /// Each write_file reply acknowledges one chunk of the upload.
+        /// Each write_file reply acknowledges one chunk of the upload. The reply to the stream
+        /// request carries the stream in which the device plays the uploaded file.
         /// </summary>
-        private void Socket_MessageReceived(object sender, IMessageEventArgs e)
+        private async void Socket_MessageReceived(object sender, IMessageEventArgs e)
         {
             if (e.MessageType == MessageType.available_space)
             {
@@ -175,6 +187,11 @@ namespace Sharelink.Infrastructure.ViewModels
             {
                 BytesSent = Math.Min(BytesSent + ChunkSize, TotalBytesToSend);
                 Progress = (double)BytesSent / TotalBytesToSend;
+            }
+            else if (e.MessageType == MessageType.DidRequestStreams && _streamRequested)
+            {
+                _streamRequested = false;
+                await _socket.SendMessage(MessageCenter.Message.PlayStream(_socket.UploadPath, FileName, e.GetValue<int>("id")));
             }
         }
 

@@ -1066,7 +1066,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 
 		/// <summary>
 		/// Sends the stream to the device's upload path in chunks of UPLOAD_CHUNK_SIZE bytes, each a
-		/// form upload of the web client under the file's unique name. The next chunk goes only
+		/// form upload of the web client under the given file name. The next chunk goes only
 		/// after the device's write_file reply releases SendChunkWaitHandle, so the task ends once the
 		/// last chunk is acknowledged. The caller's token or a closed socket (CancelFileUpload) stops
 		/// it; a failed chunk ends it.
@@ -1079,7 +1079,7 @@ namespace Sharelink.Toolkit.Wrapper.WebSocket
 			{
 				Address = new Uri(PROTOCOL_SECURE_PREFIX + Hostname + UploadPath),
 				RemotePath = UploadPath,
-				Filename = GetUniqueFileName(fileName),
+				Filename = fileName,
 				FileLength = size,
 				ChunkSizeRequest = UPLOAD_CHUNK_SIZE,
 				ChunkMethod = UploadChunkMethod.ChunkedWebClient
