@@ -121,7 +121,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
             SubscribeToSocketEvents();
             _cancel = new CancellationTokenSource();
-            // The name the file gets on the device, which the stream request and the play name.
+            // The name the file gets on the device; the stream request and the play message name it.
             var name = Path.GetFileName(LastImageFile.Path);
             FileName = (_socket as WebSocketWrapperBase)?.GetUniqueFileName(name) ?? name;
             TotalBytesToSend = LastImageFile.Size;
