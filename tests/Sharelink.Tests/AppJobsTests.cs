@@ -96,14 +96,6 @@ namespace Sharelink.Tests
             return socket != null && socket.IsBroadcasting;
         }
 
-        static void WaitFor(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!condition() && DateTime.UtcNow < deadline)
-                Thread.Sleep(50);
-            Assert.True(condition());
-        }
-
         /// <summary>
         /// The connectivity change the Essentials stand-in raises on the main thread, handed to
         /// whoever is subscribed now.

@@ -26,6 +26,7 @@ using Sharelink.Plugin.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Sharelink.Tests.DiscoveryJobsTests;
 
 namespace Sharelink.Tests
 {
@@ -65,12 +66,6 @@ namespace Sharelink.Tests
             var device = CrossUtility.Current.AddDeviceOnUIThread(discovery, new DiscoveredEventArgs(model));
             Settle();
             return device;
-        }
-
-        static void Settle()
-        {
-            for (var i = 0; i < 4; i++)
-                TestPlatformServices.OnMainThread(() => { });
         }
 
         internal static void WaitFor(Func<bool> condition)

@@ -13,6 +13,7 @@ using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Plugin.Utility;
 using Xamarin.Forms;
 using Xunit;
+using static Sharelink.Tests.DiscoveryJobsTests;
 
 namespace Sharelink.Tests
 {
@@ -57,14 +58,6 @@ namespace Sharelink.Tests
         /// <summary>
         /// Lets the main thread run what the list queued on it (and what that queued in turn).
         /// </summary>
-        static void Settle()
-        {
-            for (var i = 0; i < 4; i++)
-            {
-                TestPlatformServices.OnMainThread(() => { });
-            }
-        }
-
         /// <summary>
         /// A device answering discovery, handed to the list as the discovery view model does.
         /// </summary>
