@@ -712,9 +712,9 @@ namespace Sharelink.Infrastructure.Views
 
                 case WebSocketStatus.AuthorizationRequired:
                 case WebSocketStatus.PasswordRequired:
-                    // A moderated device where the credentials carry the Presenter role goes to
-                    // role selection. Every other case asks for a password.
-                    if (e.ActiveDevice.IsModerated && e.ActiveDevice.Credentials.Role == Role.Presenter)
+                    // A moderated device where the credentials carry the Moderator role (the role a
+                    // PIN connect starts with) goes to role selection. Every other case asks for a password.
+                    if (e.ActiveDevice.IsModerated && e.ActiveDevice.Credentials.Role == Role.Moderator)
                     {
                         MainThread.BeginInvokeOnMainThread(async () => { await Navigation.PushAsync(new ELSRolePage()); });
                     }

@@ -207,23 +207,26 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void J3_the_ELS_server_with_plus_display_gets_the_PIN_page_which_refuses_an_unlisted_code_and_finds_the_device_listed_under_its_code()
+        public void J3_the_ELS_server_with_plus_display_gets_the_PIN_page_which_refuses_an_unlisted_code_and_offers_the_role_page_of_the_moderated_device_listed_under_its_code()
         {
             StartHost();
             var elsHostname = Settings.Current.ElsHostname;
-            var room = (HttpsDevice)null;
-            room = new HttpsDevice(0, path =>
+            // The ELS server and the moderated device it lists are one https server here; the
+            // device refuses a login without its password.
+            using var room = new HttpsDevice(443, (line, headers) =>
             {
+                var path = line.Split(' ')[1];
                 if (path == "/www/public/.settings/settings.json")
-                    return "{\"/avc/confirm_code\":{\"mode\":\"els_pin\"},\"/els/server\":{\"name\":\"127.0.0.1:" + room.Port + "\",\"client_properties\":{\"plus_display\":true}}}";
+                    return (HttpStatusCode.OK, "{\"/avc/confirm_code\":{\"mode\":\"els_pin\"},\"/els/server\":{\"name\":\"127.0.0.1\",\"client_properties\":{\"plus_display\":true}},\"/avc/access\":{\"mode\":\"moderated\",\"current_mode\":\"moderated\"},"
+                        + "\"/network/interfaces/eth0\":{\"ip_address\":\"127.0.0.1\",\"mac_address\":\"00:05:A6:12:34:56\"},\"/unit/name\":\"room-1\",\"/unit/version\":{\"filesystems/running\":\"1.5.0.20\"},\"/standby_screen\":{\"presentation_mode\":\"disabled\"}}");
                 if (path == "/api/els/resource/els/server/devices?filter_by=code&filter_by_value=1234")
-                    return "{\"devices\":[{\"hostname\":\"room-1\",\"ip_addr_a\":\"127.0.0.1\",\"ip_addr_b\":\"0.0.0.0\",\"mac_addr_a\":\"00:05:A6:12:34:56\",\"mac_addr_b\":\"00:00:00:00:00:00\",\"lan_a_up\":true,\"lan_b_up\":false}]}";
-                return null;
+                    return (HttpStatusCode.OK, "{\"devices\":[{\"hostname\":\"room-1\",\"ip_addr_a\":\"127.0.0.1\",\"ip_addr_b\":\"0.0.0.0\",\"mac_addr_a\":\"00:05:A6:12:34:56\",\"mac_addr_b\":\"00:00:00:00:00:00\",\"lan_a_up\":true,\"lan_b_up\":false}]}");
+                return (path.StartsWith("/api/els") ? HttpStatusCode.NotFound : HttpStatusCode.Unauthorized, null);
             });
             try
             {
                 // The settings file names the ELS server (as a PIN-confirmed device's settings set it).
-                Settings.Current.ElsHostname = "127.0.0.1:" + room.Port;
+                Settings.Current.ElsHostname = "127.0.0.1";
                 Application app = null;
                 TestPlatformServices.OnMainThread(() => app = TestPlatformServices.NewApp());
                 TestPlatformServices.OnMainThread(() => ((IPageController)app.MainPage).SendAppearing());
@@ -243,17 +246,14 @@ namespace Sharelink.Tests
                 WaitFor(() => !Texts(pinPage).Contains("5"));
                 Type("1234");
 
-                // The listed device is probed (not reachable here on the https port) and the busy
-                // popup goes again.
-                WaitFor(() => Locator.Current.ElsConnectService.GetActiveDevice()?.Model.HostName == "room-1");
-                WaitFor(() => !PopupNavigation.Instance.PopupStack.Contains(SharelinkApp.BusyPage));
+                // The listed device is found and, being moderated, asks for credentials: the role page.
+                WaitFor(() => app.MainPage.Navigation.NavigationStack.Last() is ELSRolePage);
                 Assert.Contains("GET /api/els/resource/els/server/devices?filter_by=code&filter_by_value=1234 HTTP/1.1", room.Requests);
-                Assert.Equal("127.0.0.1", Locator.Current.ElsConnectService.GetActiveDevice().Model.IPAddress);
+                Assert.Equal("room-1", Locator.Current.ElsConnectService.GetActiveDevice().Model.HostName);
             }
             finally
             {
                 Settings.Current.ElsHostname = elsHostname;
-                room.Dispose();
             }
         }
 

@@ -117,8 +117,9 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task J21_the_menu_has_the_Moderate_row_in_the_runtime_modes_and_Display_Power_where_the_session_is_open_or_for_a_moderator()
+        public async Task J21_J23_the_menu_has_the_Moderate_row_in_the_runtime_modes_and_Display_Power_and_Web_View_where_the_session_is_open_or_for_a_moderator()
         {
+            // The device reports the default web share settings, so no change of them is raised.
             var vm = await SessionPage(d => new MediaOptionPageViewModel(d));
             var device = vm.MayLakeDevice;
             try
@@ -130,15 +131,22 @@ namespace Sharelink.Tests
                     device.Credentials.Role = role;
                     PopupMenuOptionsPage menu = null;
                     TestPlatformServices.OnMainThread(() => menu = new PopupMenuOptionsPage(vm));
-                    return Texts(menu).Where(t => t == "Moderate" || t == "Display Power").ToArray();
+                    return Texts(menu).Where(t => t == "Moderate" || t == "Display Power" || t == "Web View").ToArray();
                 }
 
-                Assert.Equal(new[] { "Display Power" }, Rows(AccessMode.Open, Role.Participant));
-                Assert.Equal(new[] { "Moderate", "Display Power" }, Rows(AccessMode.RuntimeOpen, Role.Participant));
+                Assert.Equal(new[] { "Display Power", "Web View" }, Rows(AccessMode.Open, Role.Participant));
+                Assert.Equal(new[] { "Moderate", "Display Power", "Web View" }, Rows(AccessMode.RuntimeOpen, Role.Participant));
                 Assert.Equal(new[] { "Moderate" }, Rows(AccessMode.RuntimeModerated, Role.Participant));
-                Assert.Equal(new[] { "Moderate", "Display Power" }, Rows(AccessMode.RuntimeModerated, Role.Moderator));
+                Assert.Equal(new[] { "Moderate", "Display Power", "Web View" }, Rows(AccessMode.RuntimeModerated, Role.Moderator));
                 Assert.Empty(Rows(AccessMode.Moderated, Role.Participant));
-                Assert.Equal(new[] { "Display Power" }, Rows(AccessMode.Moderated, Role.Moderator));
+                Assert.Equal(new[] { "Display Power", "Web View" }, Rows(AccessMode.Moderated, Role.Moderator));
+
+                // The Manage tab (the third) has a width for a moderator or a participant only.
+                MediaOptionBottomViewGrid tabs = null;
+                TestPlatformServices.OnMainThread(() => tabs = new MediaOptionBottomViewGrid(vm.TabCollection, vm));
+                Assert.True(tabs.ColumnDefinitions[2].Width.IsStar);
+                TestPlatformServices.OnMainThread(() => device.Credentials.Role = Role.None);
+                Assert.Equal(0, tabs.ColumnDefinitions[2].Width.Value);
             }
             finally
             {

@@ -65,7 +65,7 @@ namespace Sharelink.Tests
             "{'id':8,'type':'ml_app','approved':false,'profile':{'user_name':'Bob'}}]}";
 
         [Fact]
-        public async Task J19_the_connected_list_fills_when_the_session_details_arrive_and_takes_a_participant_once_approved()
+        public async Task J19_the_connected_list_fills_when_the_session_details_arrive_and_takes_a_participant_once_approved_who_leaves_the_pending_list()
         {
             var socket = await Session();
             ConnectedParticipantListViewModel list = null;
@@ -74,16 +74,25 @@ namespace Sharelink.Tests
 
             socket.Reply(MessageType.session_connections_details, Connections);
             Assert.Equal(new[] { "Ann" }, list.ConnectedParticipants.Select(p => p.ParticipantName));
+            PendingParticipantListViewModel pending = null;
+            TestPlatformServices.OnMainThread(() => pending = new PendingParticipantListViewModel());
+            Assert.Equal(new[] { "Bob" }, pending.PendingParticipants.Select(p => p.ParticipantName));
 
             socket.Reply(MessageType.connection_approved_notification, "{'uri':'/ml/connections/8/approved','value':true}");
             Assert.Equal(new[] { "Ann", "Bob" }, list.ConnectedParticipants.Select(p => p.ParticipantName));
+            Assert.Empty(pending.PendingParticipants);
         }
 
         [Fact]
-        public async Task J17_J21_the_full_screen_state_the_stream_count_and_a_new_moderator_reach_the_session()
+        public async Task J16_J17_J21_the_full_screen_state_which_enables_STOP_PRESENTING_the_stream_count_and_a_new_moderator_reach_the_session()
         {
-            var socket = await Session();
+            MediaOptionPageViewModel vm = null;
+            var socket = await Session(d => vm = new MediaOptionPageViewModel(d));
             var session = Locator.Current.SessionParent;
+            // STOP PRESENTING as the share tab binds it.
+            var stop = new Button { BindingContext = vm.TabCollection.OfType<ShareContentTabViewModel>().Single().ShareOptions.OfType<StopPresentingViewModel>().First() };
+            stop.SetBinding(Button.IsEnabledProperty, "Parent.IsSharing");
+            Assert.False(stop.IsEnabled);
             var fullScreen = new List<bool>();
             var streams = new List<int>();
             session.FullScreenUpdated += (s, on) => fullScreen.Add(on);
@@ -91,6 +100,7 @@ namespace Sharelink.Tests
             socket.Reply(MessageType.session_connections_details, Connections);
 
             socket.Reply(MessageType.full_screen_hdmi_details, "{'uri':'/hdmi/full_screen','value':true}");
+            Assert.True(stop.IsEnabled);
             socket.Reply(MessageType.play_full_screen_hdmi, "{'uri':'/hdmi/full_screen','value':false}");
             Assert.Equal(new[] { true, false }, fullScreen);
 

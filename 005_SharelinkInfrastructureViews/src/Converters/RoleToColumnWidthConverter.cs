@@ -6,15 +6,15 @@ namespace Sharelink.Infrastructure.Views.Converters
     using Xamarin.Forms;
 
     /// <summary>
-    /// Sharee rows get a star-sized column, and every other role collapses the column to zero
-    /// width.
+    /// Moderators and participants get a star-sized column, and every other role collapses the
+    /// column to zero width.
     /// </summary>
     public class RoleToColumnWidthConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The cast throws if value is null or not a Role.
-            if ((Role)value == Role.Sharee)
+            if ((Role)value == Role.Moderator || (Role)value == Role.Participant)
             {
                 return new GridLength(1, GridUnitType.Star);
             }

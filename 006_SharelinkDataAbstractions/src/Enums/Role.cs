@@ -11,10 +11,8 @@ namespace Sharelink.Data.Abstractions.Enums
 		Moderator,
 		Attendee,
 		Presenter,
-		STPUser,
 		Basic,
 		MobileMirroring,
-		Sharee,
 		Tablet
 	};
 }

@@ -207,12 +207,12 @@ namespace Sharelink.Infrastructure.ViewModels
         public override bool IsSharing
         {
             get => _isSharing;
-            // Raises the derived on/off and full-screen-enabled properties, but not IsSharing
-            // itself.
+            // Raises IsSharing itself and the derived on/off and full-screen-enabled properties.
             protected set
             {
                 _isSharing = value;
 
+                RaisePropertyChanged(() => IsSharing);
                 RaisePropertyChanged(() => IsHdmiOnActive);
                 RaisePropertyChanged(() => IsHdmiOffActive);
                 RaisePropertyChanged(() => IsHdmiFullscreenEnabled);

@@ -72,6 +72,7 @@ namespace Sharelink.Infrastructure.ViewModels
             this._sessionParent.LocalStreamCountUpdated += this.OnTotalLocalSharedCountChanged;
             // Unlike the three events above, this one is not removed first.
             this._sessionParent.WebShareConfigChangedEventHandler += this.SessionParent_WebShareConfigChangedEventHandler;
+            this.SessionParent_WebShareConfigChangedEventHandler(this._sessionParent, EventArgs.Empty);
 
             // This must stay after SubscribeSocket, because the Dispose(false) call inside it
             // unregisters this same ConnectionClosedMessage registration.
@@ -222,8 +223,8 @@ namespace Sharelink.Infrastructure.ViewModels
 
         private void ShowStartingModeratedModeDialog()
         {
-            // Only a connected STPUser is warned. Moderators and other roles never see the dialog.
-            if (this.MayLakeDevice.IsConnected && this.MayLakeDevice.Credentials.Role == Role.STPUser)
+            // Only a connected Participant is warned. Moderators and other roles never see the dialog.
+            if (this.MayLakeDevice.IsConnected && this.MayLakeDevice.Credentials.Role == Role.Participant)
             {
                 if (this.MayLakeDevice.Model.AccessModeEnum == Data.Abstractions.Enums.AccessMode.Moderated)
                 {
@@ -271,7 +272,7 @@ namespace Sharelink.Infrastructure.ViewModels
         // Adjust visibility based on user type
         private void UpdateSpecialUiElementsVisibility()
         {
-            // When the session is moderated and the role is neither Moderator nor STPUser, the
+            // When the session is moderated and the role is neither Moderator nor Participant, the
             // previous visibility value is kept.
             if (this.MayLakeDevice.Model.IsModerated)
             {
@@ -279,7 +280,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 {
                     IsSpecialUiElementsVisible = true;
                 }
-                else if (this.MayLakeDevice.Credentials.Role == Role.STPUser)
+                else if (this.MayLakeDevice.Credentials.Role == Role.Participant)
                 {
                     IsSpecialUiElementsVisible = false;
                 }
@@ -379,7 +380,7 @@ namespace Sharelink.Infrastructure.ViewModels
             get
             {
                 // Both conditions must hold. For example, web share enabled while the special UI
-                // elements are hidden for an STPUser still gives false.
+                // elements are hidden for a Participant still gives false.
                 return this._isWebShareEnabled && this.IsSpecialUiElementsVisible;
             }
         }

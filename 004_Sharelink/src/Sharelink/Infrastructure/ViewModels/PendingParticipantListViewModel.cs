@@ -81,7 +81,7 @@ namespace Sharelink.Infrastructure.ViewModels
 
         /// <summary>
         /// Adds only connections not already in the list, keyed by connection ID, so it can be
-        /// re-run on every Active update without creating duplicates. Entries are visited oldest
+        /// re-run without creating duplicates. Entries are visited oldest
         /// first, so the longest-waiting appear at the top.
         /// </summary>
         private void InitPendingParticipantsList()
@@ -150,9 +150,9 @@ namespace Sharelink.Infrastructure.ViewModels
             {
                 if (e.ConnectionStatus == ParticipantConnectionStatus.Approved)
                 {
-                    // A connection that became active has left the waiting state, but it is not
-                    // removed here. The list is reloaded, and that only adds new entries.
-                    InitPendingParticipantsList();
+                    // A connection that was approved has left the waiting state, so its row is
+                    // removed.
+                    RemovePendingParticipant(participant);
                 }
                 else if (e.ConnectionStatus == ParticipantConnectionStatus.UnApproved || e.ConnectionStatus == ParticipantConnectionStatus.Disconnected)
                 {
