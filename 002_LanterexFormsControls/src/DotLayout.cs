@@ -108,7 +108,7 @@ namespace Lanterex.Forms.Controls
                 WidthRequest = DotSize.Width,
                 Index =  Children.Count,
             };
-            if (itemsSourceCount - Children.Count != 1)
+            if (itemsSourceCount - Children.Count > 0)
             {
                 Children.Add(dot);
             }
