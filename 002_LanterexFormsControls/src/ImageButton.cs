@@ -1051,6 +1051,9 @@ namespace Lanterex.Forms.Controls
         /// </summary>
         protected override void OnParentSet()
         {
+            base.OnParentSet();
+            if (Children.Contains(FacadButton))
+                return;
             // Children are added in z-order, so FacadButton is drawn last and sits above
             // everything else. On Android it is input-transparent, so touches pass through to
             // ButtonControl. On other platforms it is the control that receives the touches.

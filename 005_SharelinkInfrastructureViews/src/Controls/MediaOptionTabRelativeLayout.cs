@@ -150,12 +150,14 @@ namespace Sharelink.Infrastructure.Views.Controls
 
         #region Override functions
         /// <summary>
-        /// Children are added on every parent change, so re-parenting the same control adds the
-        /// button and badge again.
+        /// Children are added on the first parent change only, so re-parenting the same control
+        /// keeps one button and one badge.
         /// </summary>
         protected override void OnParentSet()
         {
             base.OnParentSet();
+            if (Children.Contains(_tabButton))
+                return;
             // Both children ignore touches so a tap anywhere reaches the layout's own recognizer.
             _tabButton.InputTransparent = true;
             BadgeLabel.InputTransparent = true;
