@@ -452,6 +452,7 @@ namespace Lanterex.Communication.Udp.Portable
 			catch (Exception e)
 			{
 				CrossUtility.Current.DebugLogger.Error(e, "Initialize");
+				return false;
 			}
 			Start();
 			return true;
