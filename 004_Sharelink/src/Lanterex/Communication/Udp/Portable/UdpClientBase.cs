@@ -434,7 +434,7 @@ namespace Lanterex.Communication.Udp.Portable
 
         public void Disconnect()
         {
-            this.Dispose(false);
+            this.Dispose(true);
         }
 
 		private void Dispose(bool disposing)
@@ -448,7 +448,7 @@ namespace Lanterex.Communication.Udp.Portable
 
 		public virtual void Dispose()
 		{
-			Dispose(false);
+			Dispose(true);
 		}
 
 		public virtual void UpdateFilter(IEnumerable<string> partNumbers)
