@@ -199,7 +199,7 @@ namespace Sharelink.App.Infrastructure
                             }
                             fver4 = sb.ToString();
                         }
-                        retFirmware = fver1 + "." + fver2 + "." + fver3 + "." + fver4;
+                        retFirmware = fver1 + "." + fver2 + "." + fver3 + (string.IsNullOrEmpty(fver4) ? string.Empty : "." + fver4);
                     }
                 }
             }
