@@ -38,8 +38,7 @@ namespace Device
         }
 
         /// <summary>
-        /// The keys the app's FirmwareSettings reads. The default encoder writes '+' and anything
-        /// outside ASCII as \u escapes, which the app's UTF-7 decoding leaves alone.
+        /// The keys the app's FirmwareSettings reads.
         /// </summary>
         JsonObject Settings()
         {

@@ -96,8 +96,8 @@ namespace Sharelink.App.Infrastructure
                 webClient.Timeout = _timeout;
                 uri = ResolveUri(hostNameOrIpAddresss);
                 byte[] bytes = await webClient.DownloadDataTaskAsync(uri);
-                // The body is decoded as UTF-7, not UTF-8.
-                string s1 = System.Text.Encoding.UTF7.GetString(bytes);
+                // The body is decoded as UTF-8.
+                string s1 = System.Text.Encoding.UTF8.GetString(bytes);
                 result = JsonConvert.DeserializeObject<FirmwareSettings>(s1);
                 // A null FWConfirmationModeSettings or ElsServer throws here and is swallowed, so
                 // the whole result is lost, not just the ELS host name.

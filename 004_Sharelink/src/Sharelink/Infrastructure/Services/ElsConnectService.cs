@@ -234,7 +234,7 @@ namespace Sharelink.Infrastructure.Services
             try
             {
                 results = await client.DownloadDataTaskAsync(url);
-                var result = Encoding.UTF7.GetString(results);
+                var result = Encoding.UTF8.GetString(results);
                 serverName = result;
             }
             catch (Exception)
@@ -264,7 +264,7 @@ namespace Sharelink.Infrastructure.Services
             try
             {
                 results = await client.DownloadDataTaskAsync(url);
-                var result = Encoding.UTF7.GetString(results);
+                var result = Encoding.UTF8.GetString(results);
                 data = ElsData.FromJson(result);
             }
             catch (Exception)
