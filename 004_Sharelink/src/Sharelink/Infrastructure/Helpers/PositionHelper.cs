@@ -74,7 +74,7 @@ namespace Sharelink.Infrastructure.Helpers
         }
         /// <summary>
         /// Coordinates below 5000 count as the top or left half, so (6000, 100) gives index 1,
-        /// TopRight.
+        /// TopRight, or Right when count is two.
         /// </summary>
         public static KeyValuePair<int,QuadrantPosition> GetStreamPosition(int x, int y, int count)
         {
@@ -86,12 +86,20 @@ namespace Sharelink.Infrastructure.Helpers
                 {
                     return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.FullScreen);
                 }
+                if (count == 2)
+                {
+                    return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.Left);
+                }
                 return new KeyValuePair<int, QuadrantPosition>(0, QuadrantPosition.TopLeft);
             }
             //Top right
             else if (x > 0 && y < 5000)
             {
                 // Reached only when x is 5000 or more, because smaller x was caught above.
+                if (count == 2)
+                {
+                    return new KeyValuePair<int, QuadrantPosition>(1, QuadrantPosition.Right);
+                }
                 return new KeyValuePair<int, QuadrantPosition>(1, QuadrantPosition.TopRight);
             }
             //Bottom left
