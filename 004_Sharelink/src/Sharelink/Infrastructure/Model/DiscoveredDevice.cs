@@ -779,7 +779,7 @@ namespace Sharelink.Infrastructure.Model
                         // once disposed.
                         StopTimer();
 
-                        DiscoveryTimer.Dispose();
+                        DiscoveryTimer?.Dispose();
                         DiscoveryTimer = null;
                     }
                 }
