@@ -308,8 +308,7 @@ namespace Sharelink.Infrastructure.Model
         public event PropertyChangedEventHandler ShouldRememberChanged;
 
         /// <summary>
-        /// The setter raises ShouldRememberChanged only when the value is unchanged, not when it
-        /// changes.
+        /// The setter raises ShouldRememberChanged only when the value changes.
         /// </summary>
         public bool ShouldRemember
         {
@@ -320,7 +319,7 @@ namespace Sharelink.Infrastructure.Model
                 shouldRemember = value;
                 RaisePropertyChanged(() => ShouldRemember);
 
-                if (valuebeforeupdate == value)
+                if (valuebeforeupdate != value)
                 {
                     ShouldRememberChanged?.Invoke(this, null);
                 }
