@@ -848,6 +848,7 @@ namespace Sharelink.Infrastructure.Services
 				#if DEBUG
 				 System.Diagnostics.Debug.Assert(false, ex.Message);
 				#endif
+				return await Task.FromResult(false);
 			}
             return await IsManuallyDeviceTaskCompletionSource.Task;
         }
@@ -901,6 +902,7 @@ namespace Sharelink.Infrastructure.Services
 			if (Device == null)
             {
                 NoConnectionButDeviceAdded(); 
+                return;
             }
             if(Device.ConnectProperty == ConnectProperty.IPAddress && e.Model.IPAddress != Device.Credentials.HostName)
                 return;
