@@ -277,7 +277,10 @@ namespace Sharelink.Infrastructure.Services
             e.DeviceTimeout -= Device_Timeout;
             // Removal is keyed by the device's own MacAddress, and the handler is detached first
             // so a repeated timeout is not handled again.
-            DeviceResponses.Remove(e.MacAddress);
+            lock (DeviceResponses)
+            {
+                DeviceResponses.Remove(e.MacAddress);
+            }
             OnDeviceTimeout(this, e);
         }
         #endregion // Event Listeners
