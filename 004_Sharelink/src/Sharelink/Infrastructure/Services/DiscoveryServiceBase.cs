@@ -114,8 +114,8 @@ namespace Sharelink.Infrastructure.Services
 
         public IList<IUnicastAddress> GetUnicastAddresses()
         {
-            // Throws NullReferenceException when the socket is null, for example after a stop.
-            return Socket.GetUnicastAddresses();
+            // Returns an empty list when the socket is null, for example after a stop.
+            return Socket?.GetUnicastAddresses() ?? new List<IUnicastAddress>();
         }
 
         protected virtual void OnDiscovered(object sender, IDiscoveredEventArgs e)
