@@ -79,7 +79,7 @@ namespace Sharelink.Infrastructure.Services
 
             var results = await client.DownloadDataTaskAsync(url);
 
-            return ElsData.FromJson(Encoding.UTF7.GetString(results));
+            return ElsData.FromJson(Encoding.UTF8.GetString(results));
         }
 
         public List<IDiscoveredDeviceViewModel> FromElsData(ElsData data)
@@ -101,15 +101,15 @@ namespace Sharelink.Infrastructure.Services
 
             var enumerable = new List<IDiscoveredDeviceViewModel>();
 
-            // With both links up the device gets two entries, both built with the same data with
-            // the first address as primary.
+            // With both links up the device gets two entries, one with each link's address as
+            // primary.
             if (client.IsLANaUp && client.IsLANbUp)
             {
                 vm = new DiscoveredDeviceViewModel(this.createDiscoveredDevice(client));
                 vm.Relationship = DiscoveryRelationshipFlags.Elements;
                 enumerable.Add(vm);
 
-                vm = new DiscoveredDeviceViewModel(this.createDiscoveredDevice(client));
+                vm = new DiscoveredDeviceViewModel(this.createDiscoveredDeviceOnLinkB(client));
                 vm.Relationship = DiscoveryRelationshipFlags.Elements;
                 enumerable.Add(vm);
             }
@@ -121,7 +121,7 @@ namespace Sharelink.Infrastructure.Services
             }
             else if (client.IsLANbUp)
             {
-                vm = new DiscoveredDeviceViewModel(this.createDiscoveredDevice(client));
+                vm = new DiscoveredDeviceViewModel(this.createDiscoveredDeviceOnLinkB(client));
                 vm.Relationship = DiscoveryRelationshipFlags.Elements;
                 enumerable.Add(vm);
             }
@@ -137,6 +137,20 @@ namespace Sharelink.Infrastructure.Services
                 MacAddressA = client.MacAddrA,
                 MacAddressB = client.MacAddrB,
                 IPAddress = client.IpAddrA,
+                IPAddressA = client.IpAddrA,
+                IPAddressB = client.IpAddrB,
+                HostName = client.Hostname
+            };
+        }
+
+        private IDiscoveredDevice createDiscoveredDeviceOnLinkB(ElsClient client)
+        {
+            return new DiscoveredDevice()
+            {
+                MacAddress = client.MacAddrB,
+                MacAddressA = client.MacAddrA,
+                MacAddressB = client.MacAddrB,
+                IPAddress = client.IpAddrB,
                 IPAddressA = client.IpAddrA,
                 IPAddressB = client.IpAddrB,
                 HostName = client.Hostname
