@@ -35,6 +35,7 @@ namespace Sharelink.Infrastructure.Services
             DomainName serviceType1 = airplay_tcp.Type.Replace("local.", "");
             DomainName serviceType2 = airplay_raop.Type.Replace("local.", "");
             ushort servicePort1 = Convert.ToUInt16(airplay_tcp.Port);
+            ushort servicePort2 = Convert.ToUInt16(airplay_raop.Port);
             DomainName serviceName2 = airplay_raop.Name.Replace("local.", "");
 
             _ip = ipaddress;
@@ -90,7 +91,7 @@ namespace Sharelink.Infrastructure.Services
                 service2 = new ServiceProfile(
                 serviceName2,
                 serviceType2,
-                servicePort1,
+                servicePort2,
                 ad);
                 service2.AddProperty("am", airplay_raop_list.am);
                 service2.AddProperty("ch", airplay_raop_list.ch);
