@@ -41,9 +41,15 @@ namespace Sharelink.Plugin.Utility
         {
             result = string.Empty;
 
-            //::1 for example shouldn't invokate this method
             if ( IsValid ( address ) )
             {
+                // An IPv6 address such as ::1 has no octets to sanitise and is returned as given.
+                if ( IPAddress.Parse ( address ).AddressFamily == global::System.Net.Sockets.AddressFamily.InterNetworkV6 )
+                {
+                    result = address;
+                    return true;
+                }
+
                 var source = address.Split ( new string[1] { "." } , StringSplitOptions.RemoveEmptyEntries );
                 var sb = new StringBuilder ();
                 for ( var i = 0; i <= source.Length - 1; i++ )

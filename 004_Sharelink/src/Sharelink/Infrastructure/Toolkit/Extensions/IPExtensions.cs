@@ -35,6 +35,12 @@ namespace Sharelink.Infrastructure.Toolkit.Extensions
 
             if (IsValidIP(ipString))
             {
+                if (IPAddress.Parse(ipString).AddressFamily == AddressFamily.InterNetworkV6)
+                {
+                    ip = ipString;
+                    return true;
+                }
+
                 var octets = ipString.Split(new[] { "." },
                                             System.StringSplitOptions.RemoveEmptyEntries);
 
