@@ -36,7 +36,7 @@ namespace Sharelink.Infrastructure.Toolkit.Helpers
             List<bool> checklist = new List<bool>(3);
             checklist.Add(devices.Any(d => string.Compare(d.Model.IPAddress, ip) == 0));
             checklist.Add(devices.Any(d => string.Compare(d.Model.HostName, hostName) == 0));
-            checklist.Add(devices.Any(d => string.Compare(d.Model.MacAddress, macAddress) == 0));
+            checklist.Add(devices.Any(d => !string.IsNullOrWhiteSpace(macAddress) && string.Compare(d.Model.MacAddress, macAddress) == 0));
             // When the ip argument is not an address it may be a typed host name, so it is also
             // compared against host names, ignoring case.
             if (!CrossUtility.Current.Network.IP.LooksLikeAnIPv4orIPv6Address(ip))
@@ -100,7 +100,7 @@ namespace Sharelink.Infrastructure.Toolkit.Helpers
             string macAddress = device.MacAddress;
             string ipAddress = device.IPAddress;
             string hostName = device.HostName;
-            IDiscoveredDeviceViewModel existing = devices.Where(d => string.Compare(d.Model.MacAddress, macAddress, true) == 0).FirstOrDefault();
+            IDiscoveredDeviceViewModel existing = devices.Where(d => !string.IsNullOrWhiteSpace(macAddress) && string.Compare(d.Model.MacAddress, macAddress, true) == 0).FirstOrDefault();
             if (existing != null)
                 return existing;
             IDiscoveredDeviceViewModel existingIP = devices.Where(d => string.Compare(d.Model.IPAddress, ipAddress) == 0).FirstOrDefault();
