@@ -42,9 +42,9 @@ namespace Sharelink.Infrastructure.ViewModels
         }
 
         /// <summary>
-        /// This is true only on WPFxUWP, whatever the name says.
+        /// This is true on the desktop platforms, WindowsClassic and WPFxUWP.
         /// </summary>
-        private bool IsWindowsClassic => CrossDeviceInfo.Current.Platform == Platform.WPFxUWP;
+        private bool IsWindowsClassic => CrossDeviceInfo.Current.Platform == Platform.WPFxUWP || CrossDeviceInfo.Current.Platform == Platform.WindowsClassic;
 
         public int Index
         {
