@@ -1939,8 +1939,6 @@ namespace Sharelink.Infrastructure.ViewModels
             }
 
             this.MyDiscoveredDevices.ReplaceRange(disco_results);
-            this.MyFavoriteDevices.ReplaceRange(fav_results);
-            this.MyManuallyAddedDevices.ReplaceRange(man_results);
 
             this.NoDevicesDetected.Invalidate();
             await Task.Delay(3);
