@@ -24,19 +24,11 @@ namespace Sharelink.Infrastructure.ViewModels
         }
 
         /// <summary>
-        /// The event's value is ignored: each window update flips IsSharing, so a missed or
-        /// repeated event leaves it inverted.
+        /// Each window update sets IsSharing from the event's value.
         /// </summary>
         void SessionParent_HdmiUpdated(object sender, bool e)
         {
-            if (IsSharing)
-            {
-                IsSharing = false;
-            }
-            else
-            {
-                IsSharing = true;
-            }
+            IsSharing = e;
             IsBusy = false;
         }
 
@@ -58,23 +50,12 @@ namespace Sharelink.Infrastructure.ViewModels
             IsBusy = false;
         }
 
-        public override void OnMessageReceived(Data.Abstractions.Websocket.IMessageEventArgs e)
-        {
-            base.OnMessageReceived(e);
-
-            // On SayHello, the session event handlers are removed, so later window and full-screen
-            // updates no longer reach this instance.
-            if (e.MessageType == Data.Abstractions.Websocket.MessageType.register)
-            {
-                Locator.Current.SessionParent.HdmiWindowUpdated -= SessionParent_HdmiUpdated;
-                Locator.Current.SessionParent.FullScreenUpdated -= Data_OnFullScreenUpdate;
-            }
-        }
-
         public override void Dispose()
         {
             IsSharing = false;
             IsFullScreen = false;
+            Locator.Current.SessionParent.HdmiWindowUpdated -= SessionParent_HdmiUpdated;
+            Locator.Current.SessionParent.FullScreenUpdated -= Data_OnFullScreenUpdate;
         }
     }
 }
