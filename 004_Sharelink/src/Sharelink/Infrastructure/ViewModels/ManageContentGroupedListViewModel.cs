@@ -291,10 +291,10 @@ namespace Sharelink.Infrastructure.ViewModels
 
         private void RemoveContent(IManageContentViewModel content)
         {
-            // The group is found by the connection of its first item, not by key, so a renamed
-            // group is still found. If no group holds this connection, the content is also left in
+            // The group is found by the content it holds, not by key, so a renamed
+            // group is still found. If no group holds this content, the content is also left in
             // AllContents.
-            var item = ContentsGrouped.Where(g => g.Count > 0 && g.FirstOrDefault().ConnectionId == content.ConnectionId)?.FirstOrDefault();
+            var item = ContentsGrouped.Where(g => g.Count > 0 && g.Contains(content))?.FirstOrDefault();
             if (item == null) return;
             CrossUtility.Current.ExecuteOnUIThread(() =>
             {
