@@ -21,6 +21,7 @@ namespace Sharelink.Infrastructure.ViewModels
     public class ManageContentListViewModel : ViewModelBase, IManageContentListViewModel, IDisposable
     {
         private ICommand _stopAllCommand;
+        private readonly List<IManageContentGroupViewModel> _pendingGroups = new List<IManageContentGroupViewModel>();
 
         public ManageContentListViewModel()
         {
@@ -80,31 +81,38 @@ namespace Sharelink.Infrastructure.ViewModels
                         AsyncUriTemplate = item.Item3.AsyncUriTemplate,
                         StreamId = item.Item3.Id
                     };
-                    CrossUtility.Current.ExecuteOnUIThread(() =>
-                    {
-                        AddContent(content);
-                    });
+                    AddContent(content);
                 }
             }
-            // AddContent already increments the count once per item, so this assignment sets it
-            // back to the tuple count; non-null items queued to the UI thread may still increment
-            // it afterwards.
-            AllContentsCount = count;
+            // AddContent already increments the count once per item, so this assignment only
+            // restates the number of items actually added.
+            AllContentsCount = AllContents.Count;
         }
 
         private void AddContent(IManageContentViewModel content)
         {
             // Streams are grouped by exact UserName match; a null or empty name is stored as
             // "Unknown" by ManageContentViewModel, so such streams share one group.
-            IManageContentGroupViewModel group = ContentGroups.Where(c => c.UserName == content.UserName).FirstOrDefault();
-            if (group == null)
+            IManageContentGroupViewModel group;
+            lock (_pendingGroups)
             {
-                group = new ManageContentGroupViewModel(content.UserName);
-                CrossUtility.Current.ExecuteOnUIThread(() =>
+                group = ContentGroups.Where(c => c.UserName == content.UserName).FirstOrDefault()
+                    ?? _pendingGroups.Find(g => g.UserName == content.UserName);
+                if (group == null)
                 {
-                    ContentGroups.Add(group);
-                    RaisePropertyChanged(() => ContentGroups);
-                });
+                    group = new ManageContentGroupViewModel(content.UserName);
+                    _pendingGroups.Add(group);
+                    IManageContentGroupViewModel newGroup = group;
+                    CrossUtility.Current.ExecuteOnUIThread(() =>
+                    {
+                        lock (_pendingGroups)
+                        {
+                            ContentGroups.Add(newGroup);
+                            _pendingGroups.Remove(newGroup);
+                        }
+                        RaisePropertyChanged(() => ContentGroups);
+                    });
+                }
             }
             group.AddContent(content);
             AllContents.Add(content);
