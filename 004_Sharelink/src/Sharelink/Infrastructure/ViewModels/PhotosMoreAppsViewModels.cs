@@ -134,16 +134,18 @@ namespace Sharelink.Infrastructure.ViewModels
         public override async Task<bool> Start()
         {
             IsSharing = true;
+            var started = true;
             foreach (var ap in ApplicationsList)
             {
                 if (!ap.IsSharing)
                 {
                     // Once one start fails, the && short-circuits and the remaining windows are
                     // not started.
-                    IsSharing = IsSharing && await ap.Start();
+                    started = started && await ap.Start();
                 }
             }
-            return IsSharing;
+            IsSharing = started;
+            return started;
         }
         public override async Task Stop()
         {
