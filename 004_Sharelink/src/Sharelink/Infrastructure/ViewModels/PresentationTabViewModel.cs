@@ -92,6 +92,8 @@ namespace Sharelink.Infrastructure.ViewModels
             {
                 // A subscriber's exception is logged so it cannot stop the pending flag from being
                 // cleared.
+                UnifiedThumbnailError = e.Error;
+                UnifiedThumbnailData = e.Error == null ? e.Result : null;
                 DownloadUnifiedThumbnailCompleted?.Invoke(this, e);
             }
             catch (Exception ex)
@@ -114,10 +116,13 @@ namespace Sharelink.Infrastructure.ViewModels
             if (client == null)
                 return;
 
+            // A relative or empty address is ignored, so pending_transaction never stays set
+            // and later downloads are not blocked.
+            if (!Uri.TryCreate(address, UriKind.Absolute, out Uri uri))
+                return;
+
             pending_transaction = true;
-            // Throws UriFormatException on a relative or empty address, and pending_transaction
-            // then stays true, blocking later downloads.
-            client.DownloadDataAsync(new Uri(address, UriKind.Absolute));
+            client.DownloadDataAsync(uri);
         }
 
         public string UnifiedUri
