@@ -260,12 +260,12 @@ namespace Sharelink.Infrastructure.Views
             ML.Credentials.AccessCode = string.Empty;
             ML.Credentials.Role = Role.None;
 
-            // Loops once for each view in the wizard page. The body uses this view's TextView and
-            // CheckBox, not the loop variable, so it clears the same controls on every pass.
+            // Loops once for each view in the wizard page and clears that view's TextView and
+            // CheckBox.
             foreach (var page in Page.Views)
             {
-                TextView.Text = string.Empty;
-                CheckBox.Checked = false;
+                page.Value.TextView.Text = string.Empty;
+                page.Value.CheckBox.Checked = false;
             }
         }
 

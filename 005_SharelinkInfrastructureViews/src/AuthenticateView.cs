@@ -190,7 +190,7 @@ namespace Sharelink.Infrastructure.Views
             }
         }
 
-        protected Controls.RememberMeCheckbox CheckBox
+        protected internal Controls.RememberMeCheckbox CheckBox
         {
             get
             {
@@ -400,7 +400,7 @@ namespace Sharelink.Infrastructure.Views
         }
 
 
-        protected Controls.BorderlessEntry TextView
+        protected internal Controls.BorderlessEntry TextView
         {
             get
             {
