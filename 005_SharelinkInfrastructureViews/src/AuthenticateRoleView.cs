@@ -379,7 +379,6 @@ namespace Sharelink.Infrastructure.Views
 			// Wait for the fade animation to finish first before allowing the user to continue
 			if (IsSubmitButtonClicked || IsCancelButtonClicked || IsFadeAnimationRunning())
 			{
-				IsCancelButtonClicked = false;
 				return;
 			}
 
@@ -401,7 +400,6 @@ namespace Sharelink.Infrastructure.Views
 			// Wait for the fade animation to finish first before allowing the user to continue
 			if (IsSubmitButtonClicked || IsCancelButtonClicked || IsFadeAnimationRunning())
 			{
-				IsSubmitButtonClicked = false;
 				return;
 			}
 
@@ -413,8 +411,13 @@ namespace Sharelink.Infrastructure.Views
 			await PushPopupAsync(SharelinkApp.BusyPage);
 
 			// Connecting continues the wizard at the virtual keyboard step, carrying the current
-			// view model.
-			await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.PAGE_ROLE, ML);
+			// view model. A failed connect removes the busy popup and unblocks Submit for another
+			// try.
+			if (!await Locator.Current.ConnectDeviceService.Connect(ConnectWizardViewType.PAGE_ROLE, ML))
+			{
+				IsSubmitButtonClicked = false;
+				await Toolkit.Services.NavigationService.RemovePopupPageAsync(SharelinkApp.BusyPage);
+			}
 		}
 
         internal override async Task OnDisappearing()
