@@ -278,6 +278,9 @@ namespace Sharelink.Infrastructure.Views
                 {                       
                     return;
                 }
+                // Set before the alert and the pop so that handlers queued during the awaits find
+                // it already true.
+                Settings.Current.HasSessionEndedEventHandledByUI = true;
 
                 // Only these reasons show a dialog; any other reason still pops the modal and
                 // resets state, but silently.
@@ -296,9 +299,6 @@ namespace Sharelink.Infrastructure.Views
 
                 try
                 {
-                    // Set before the first await so that handlers queued during the pop find it
-                    // already true.
-                    Settings.Current.HasSessionEndedEventHandledByUI = true;
                     await Sharelink.Infrastructure.Toolkit.Services.NavigationService.PopModalAsync(Navigation, true);
                     ViewModels.Locator.Current.DisposeDataParent();
                     // If the main page is not an AppNavigationPage, or already shows

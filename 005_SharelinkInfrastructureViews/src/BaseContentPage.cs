@@ -124,6 +124,9 @@ namespace Sharelink.Infrastructure.Views
             {                       
                 return;
             }
+            // Set before the alert, CleanUp and navigation so that re-entrant calls during the
+            // awaits return early.
+            Settings.Current.HasSessionEndedEventHandledByUI = true;
 
             if ( (status == ConnectionClosedIdentity.CloseDuringAuthWizard)
                 || (status == ConnectionClosedIdentity.ExpoMode)
@@ -135,10 +138,6 @@ namespace Sharelink.Infrastructure.Views
                 var title = GetConnectionStatusDialogTitle(status);
                 await DisplayAlert(title, DialogMessage, "OK");
             }
-
-            // Set before CleanUp and navigation so that re-entrant calls during the awaits return
-            // early.
-            Settings.Current.HasSessionEndedEventHandledByUI = true;
 
             CleanUp();
 
