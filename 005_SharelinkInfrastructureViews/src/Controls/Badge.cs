@@ -19,7 +19,10 @@ namespace Sharelink.Infrastructure.Views.Controls
 		public Badge(double width, double height, double fs)
 		{
 			// Box & Text
-			Box = new RoundedBox { CornerRadius = this.HeightRequest / 2 };
+			Box = new RoundedBox { CornerRadius = height / 2 };
+			this.HeightRequest = height;
+			this.WidthRequest = width;
+			this.FontSize = fs;
 			// The background colour follows this badge's BoxColor.
 			Box.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BoxColor", BindingMode.Default, null, null, null, this));
 
@@ -41,7 +44,7 @@ namespace Sharelink.Infrastructure.Views.Controls
 			Children.Add(Label, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
 
 			// Binding
-			this.SetBinding(VisualElement.WidthRequestProperty, new Binding("Text", BindingMode.OneWay, new BadgeWidthConverter(this.WidthRequest), null, null, this));
+			this.SetBinding(VisualElement.WidthRequestProperty, new Binding("Text", BindingMode.OneWay, new BadgeWidthConverter(width), null, null, this));
 			// The badge is hidden whenever Text is null or empty.
 			this.SetBinding(VisualElement.IsVisibleProperty, new Binding("Text", BindingMode.OneWay, new BadgeVisibleValueConverter(), null, null, this));
 		}
