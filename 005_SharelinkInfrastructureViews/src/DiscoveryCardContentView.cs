@@ -108,9 +108,8 @@ namespace Sharelink.Infrastructure.Views
         public void OnDeviceUpdated(DiscoveredDeviceMessage x)
         {
             // Only a message whose model has the same MAC address as this card's view model is
-            // applied. This runs before any null check on Vm, so a message that arrives before a
-            // binding context has been set will fail here.
-            if (string.Compare(Vm.Model.MacAddress, x.Model.MacAddress) == 0)
+            // applied. A message that arrives before a binding context has been set is ignored.
+            if (Vm != null && string.Compare(Vm.Model.MacAddress, x.Model.MacAddress) == 0)
             {
                 // Incoming device messages can arrive on any thread, so every label and image
                 // change is marshalled onto the UI thread. The comparison above runs on the
