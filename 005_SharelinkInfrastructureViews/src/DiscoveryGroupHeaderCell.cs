@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using Lanterex.Platform;
 using Lanterex.Platform.Messaging;
 using Sharelink.Data.Abstractions.Collections;
@@ -29,29 +31,50 @@ namespace Sharelink.Infrastructure.Views
         DiscoveryHeaderView ActualView => View as DiscoveryHeaderView;
 
         /// <summary>
+        /// The groups this cell is currently subscribed to.
+        /// </summary>
+        private readonly List<ObservableGroup<string, IDiscoveredDeviceViewModel>> subscribedGroups = new List<ObservableGroup<string, IDiscoveredDeviceViewModel>>();
+
+        /// <summary>
+        /// The handler attached to the subscribed groups.
+        /// </summary>
+        private NotifyCollectionChangedEventHandler groupsChangedHandler;
+
+        /// <summary>
         /// Subscribes to the device groups of the parent's discovery view model when the parent is set.
         /// </summary>
         protected override void OnParentSet()
         {
             base.OnParentSet();
 
+            foreach (ObservableGroup<string, IDiscoveredDeviceViewModel> subscribed in subscribedGroups)
+            {
+                subscribed.CollectionChanged -= groupsChangedHandler;
+            }
+
+            subscribedGroups.Clear();
+            groupsChangedHandler = null;
+
             // Subscribes only when the parent's binding context is a discovery view model; other
             // parents leave the header static.
             if (Parent != null && Parent.BindingContext is IDiscoveryViewModel viewModel)
             {
-                // Each time the parent is set, more handlers are added to every group, and none
-                // are ever removed.
-                foreach (ObservableGroup<string, IDiscoveredDeviceViewModel> devices in viewModel.DevicesGrouped)
+                // Each time the parent is set, the previous handlers are removed before new ones
+                // are added to every group.
+                groupsChangedHandler = (s, e) =>
                 {
-                    devices.CollectionChanged += (s, e) =>
-                    {
                         // A change in any one group refreshes this header against every group;
                         // Update ignores the groups whose key differs from the label text.
                         foreach (ObservableGroup<string, IDiscoveredDeviceViewModel> devicesGroup in viewModel.DevicesGrouped)
                         {
                             ActualView.Update(devicesGroup);
                         }
-                    };
+                };
+
+                foreach (ObservableGroup<string, IDiscoveredDeviceViewModel> devices in viewModel.DevicesGrouped)
+                {
+                    devices.CollectionChanged += groupsChangedHandler;
+                    subscribedGroups.Add(devices);
                 }
             }
         }
