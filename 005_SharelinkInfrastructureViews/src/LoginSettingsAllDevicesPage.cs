@@ -23,6 +23,11 @@ namespace Sharelink.Infrastructure.Views
 			// Each change to a remembered setting re-runs RefreshUI, so the empty-state label can
 			// replace the list once the history is empty.
 			viewModel.ShouldRememberChanged += (s, e) => { RefreshUI(); };
+			var history = viewModel.RememberMeHistory as System.Collections.Specialized.INotifyCollectionChanged;
+			if (history != null)
+			{
+				history.CollectionChanged += (s, e) => { RefreshUI(); };
+			}
 		}
 
 		protected override void SetVmTitle()
@@ -499,6 +504,10 @@ namespace Sharelink.Infrastructure.Views
 		/// </summary>
 		private void RefreshUI()
 		{
+			if (_loginSettingsListView != null)
+			{
+				_loginSettingsListView.ItemsSource = Vm.RememberMeHistory.Where(d => d.Credentials.ShouldRemember).ToList();
+			}
 			if (Vm.RememberMeHistory.Count == 0)
 			{
 				try
