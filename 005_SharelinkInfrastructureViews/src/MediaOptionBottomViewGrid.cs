@@ -59,11 +59,14 @@ namespace Sharelink.Infrastructure.Views
             foreach (var vm in items)
                 cd.Add(new ColumnDefinition { Width = GridLength.Star });
             ColumnDefinitions = cd;
-            // Requires at least three tabs; with fewer items ColumnDefinitions[2] throws. The
-            // third column is treated as the Manage tab, whose width follows the credentials' Role
-            // through the converter, so a role can collapse it.
-            _manageTabColumnDefinition = this.ColumnDefinitions[2];
-            _manageTabColumnDefinition.SetBinding(ColumnDefinition.WidthProperty, new Binding("Role", converter: new Converters.RoleToColumnWidthConverter(), source: Vm.MayLakeDevice.Credentials));
+            // The column of the Manage tab, wherever it sits, has its width follow the credentials'
+            // Role through the converter, so a role can collapse it.
+            var manageIndex = items.ToList().FindIndex(t => t.MediaTabOptionId == MediaTabOptionType.Manage);
+            if (manageIndex >= 0)
+            {
+                _manageTabColumnDefinition = this.ColumnDefinitions[manageIndex];
+                _manageTabColumnDefinition.SetBinding(ColumnDefinition.WidthProperty, new Binding("Role", converter: new Converters.RoleToColumnWidthConverter(), source: Vm.MayLakeDevice.Credentials));
+            }
 
 
             var rd = new RowDefinitionCollection();

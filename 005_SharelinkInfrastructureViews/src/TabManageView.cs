@@ -5,6 +5,7 @@ using Sharelink.Infrastructure.Views.Controls;
 using Sharelink.Plugin;
 using Sharelink.Plugin.Utility;
 using System;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace Sharelink.Infrastructure.Views
@@ -42,9 +43,9 @@ namespace Sharelink.Infrastructure.Views
             _btnPendingParticipants.BadgeLabel.BackgroundColor = SharelinkApp.GetColor("Red");
             _btnPendingParticipants.BadgeTextColor = Color.White;
             _btnPendingParticipants.CircleShape = CircleLabelShape.Lower;
-            // Assumes the manage tab's view model sits at index 2 of TabCollection; if it is
-            // missing or of another type this is null and the badge binding has no source.
-            _manageTabViewModel = _mediaOptionPageViewModel.TabCollection[2] as ManageTabViewModel;
+            // The manage tab's view model is looked up by its tab type; if it is missing or of
+            // another type this is null and the badge binding has no source.
+            _manageTabViewModel = _mediaOptionPageViewModel.TabCollection.FirstOrDefault(t => t.MediaTabOptionId == Data.Abstractions.MediaTabOptionType.Manage) as ManageTabViewModel;
             // The badge shows WaitingListLength, so the count follows the manage tab view model as
             // it changes.
             _btnPendingParticipants.SetBinding(BadgeImageButtonRelativeLayout.BadgeTextProperty, new Binding { Path = "WaitingListLength", Source = _manageTabViewModel, Mode = BindingMode.Default });
