@@ -151,15 +151,15 @@ namespace Sharelink.Infrastructure.Views.Onboarding
                 Grid grid = null;
                 if (index == 1)
                 {
-                    // Absolute row heights total 100 units: 10, 16, 47, 20 and 7.
+                    // Star row heights total 100 parts: 10, 16, 47, 20 and 7.
                     grid = new Grid
                     {
                         RowDefinitions = {
-                                    new RowDefinition { Height = new GridLength(10, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(16, GridUnitType.Absolute) },  
-                                    new RowDefinition { Height = new GridLength(47, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(20, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(7, GridUnitType.Absolute) },
+                                    new RowDefinition { Height = new GridLength(10, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(16, GridUnitType.Star) },  
+                                    new RowDefinition { Height = new GridLength(47, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(20, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(7, GridUnitType.Star) },
                                 }
                     };
                     ShowGridRowBorder(grid, 0);
@@ -174,16 +174,16 @@ namespace Sharelink.Infrastructure.Views.Onboarding
                 }
                 else if (index == 6)
                 {
-                    // Absolute row heights total 100 units: 6, 60, 15, 12 and 7; the button sits
-                    // in the 12-unit row.
+                    // Star row heights total 100 parts: 6, 60, 15, 12 and 7; the button sits
+                    // in the 12-part row.
                     grid = new Grid
                     {
                         RowDefinitions = {
-                                    new RowDefinition { Height = new GridLength(6, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(60, GridUnitType.Absolute) },  
-                                    new RowDefinition { Height = new GridLength(15, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(12, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(7, GridUnitType.Absolute) },
+                                    new RowDefinition { Height = new GridLength(6, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(60, GridUnitType.Star) },  
+                                    new RowDefinition { Height = new GridLength(15, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(12, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(7, GridUnitType.Star) },
                                 }
                     };
                     ShowGridRowBorder(grid, 0);
@@ -204,14 +204,14 @@ namespace Sharelink.Infrastructure.Views.Onboarding
                 }
                 else
                 {
-                    // Absolute row heights total 100 units: 10, 63, 20 and 7.
+                    // Star row heights total 100 parts: 10, 63, 20 and 7.
                     grid = new Grid
                     {
                         RowDefinitions = {
-                                    new RowDefinition { Height = new GridLength(10, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(63, GridUnitType.Absolute) },  
-                                    new RowDefinition { Height = new GridLength(20, GridUnitType.Absolute) },
-                                    new RowDefinition { Height = new GridLength(7, GridUnitType.Absolute) },
+                                    new RowDefinition { Height = new GridLength(10, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(63, GridUnitType.Star) },  
+                                    new RowDefinition { Height = new GridLength(20, GridUnitType.Star) },
+                                    new RowDefinition { Height = new GridLength(7, GridUnitType.Star) },
                                 }
                     };
                     ShowGridRowBorder(grid, 0);
