@@ -96,7 +96,7 @@ namespace Sharelink.Infrastructure.Views
         protected override bool OnBackButtonPressed()
         {
             //Return true if you don't want to close this popup page when a back button is pressed
-            return false;
+            return true;
         }
 
         // Invoked when background is clicked
