@@ -35,9 +35,9 @@ namespace Sharelink.Infrastructure.Views
         #region Protected Methods
 
         /// <summary>
-        /// The properties dictionary is required here. It must contain the "FileName" and
-        /// "Progress" keys, or the lookups throw KeyNotFoundException, and a null dictionary throws
-        /// as well. The constructor overload without properties therefore cannot build this page.
+        /// A given properties dictionary must contain the "FileName" and "Progress" keys, or the
+        /// lookups throw KeyNotFoundException. Without a dictionary, the label's Text and the
+        /// bar's Progress are bound instead.
         /// </summary>
         protected override void Initialize(IViewModelBase viewModel, ProgressBusyMessage busyMessage = null, string isRunningProperty = "", string isEnabledProperty = "", IDictionary<string, BindableProperty> properties = null)
         {
@@ -65,7 +65,7 @@ namespace Sharelink.Infrastructure.Views
 			};
 			// The target property comes from the caller, so the file name can be bound to any
 			// bindable property of the label, not only its Text.
-			fileLabel.SetBinding(properties["FileName"], "FileName");
+			fileLabel.SetBinding(properties != null ? properties["FileName"] : Label.TextProperty, "FileName");
 			
 			var progressBar = InitializeProgressBar(properties);
                 
@@ -105,7 +105,7 @@ namespace Sharelink.Infrastructure.Views
 		}
 
 		/// <summary>
-		/// The bar's target property comes from properties["Progress"] and is bound to the
+		/// The bar's target property comes from properties["Progress"] (Progress when no dictionary is given) and is bound to the
 		/// view-model's "Progress". Xamarin's ProgressBar expects values from 0 to 1.
 		/// </summary>
 		private Xamarin.Forms.ProgressBar InitializeProgressBar(IDictionary<string, BindableProperty> properties)
@@ -118,7 +118,7 @@ namespace Sharelink.Infrastructure.Views
 				BackgroundColor = Color.Transparent,
 				HeightRequest = 10
 			};
-			progressBar.SetBinding(properties["Progress"], "Progress");
+			progressBar.SetBinding(properties != null ? properties["Progress"] : Xamarin.Forms.ProgressBar.ProgressProperty, "Progress");
 
             return progressBar;
 		}
