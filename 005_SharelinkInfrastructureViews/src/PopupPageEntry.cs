@@ -86,7 +86,7 @@ namespace Sharelink.Infrastructure.Views
                         // to an empty string disables it again.
                         entry.TextChanged +=
                             (object s, TextChangedEventArgs e) =>
-                                SubmitButton.IsEnabled = entry.Text.Length > 0;
+                                SubmitButton.IsEnabled = !string.IsNullOrEmpty(entry.Text);
 
                         // On iOS the typed text is centred; other platforms keep the default
                         // alignment.
