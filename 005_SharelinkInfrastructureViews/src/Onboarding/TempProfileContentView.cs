@@ -149,7 +149,7 @@ namespace Sharelink.Infrastructure.Views.Onboarding
                 if (settings != null)
                 {
                     // if the host name is okay
-                    if (settings.ElsServer.ClientProperties.PlusDisplay)
+                    if (settings.ElsServer?.ClientProperties?.PlusDisplay == true)
                     {
                         // if plus display for ELS (PIN Page)
                         SharelinkApp.DidLoadElsFeatures = true;
@@ -176,7 +176,7 @@ namespace Sharelink.Infrastructure.Views.Onboarding
                             await Toolkit.Services.NavigationService.SetMainPage(Navigation, new Infrastructure.Views.Controls.AppNavigationPage(new DiscoveryPage2()));
                             return;
                         }
-                        else if (settings.ElsServer.ClientProperties.PlusDisplay)
+                        else if (settings.ElsServer?.ClientProperties?.PlusDisplay == true)
                         {
                             // if plus display for ELS (PIN Page)
                             SharelinkApp.DidLoadElsFeatures = true;

@@ -603,7 +603,7 @@ namespace Sharelink
                 var result = await fw.GetJsonSettings(hostname);
                 if (result != null)
                 {
-                    if(result.ElsServer.ClientProperties.PlusDisplay)
+                    if(result.ElsServer?.ClientProperties?.PlusDisplay == true)
                     {
                         // Set before navigating, so the PIN page and later pages can read the flag
                         // as soon as they appear.
@@ -623,7 +623,7 @@ namespace Sharelink
 						result = await fw.GetJsonSettings(canResolve.Item2);
 						if (result != null)
 						{
-							if (result.ElsServer.ClientProperties.PlusDisplay)
+							if (result.ElsServer?.ClientProperties?.PlusDisplay == true)
 							{
 								DidLoadElsFeatures = true;
 								await NavigationService.SetMainPage(Navigation, new AppNavigationPage(new ELSPinPage()), true, true);
