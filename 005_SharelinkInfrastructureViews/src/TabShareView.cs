@@ -230,8 +230,8 @@ namespace Sharelink.Infrastructure.Views
             {
                 // Cached after the first lookup. The Hdmi option is matched by ShareableType, and
                 // a missing option or one that is not an IHdmiViewModel leaves this null, so every
-                // later access searches again. The HDMI section members read HdmiVM without
-                // checking for null.
+                // later access searches again. The HDMI section members check HdmiVM for null
+                // before reading it.
                 return hdmiVm ?? (hdmiVm = Vm.ShareOptions
                     .Where(s => s.ShareableType == ShareActionType.HdmiWindow).FirstOrDefault() as IHdmiViewModel);
             }
@@ -246,8 +246,11 @@ namespace Sharelink.Infrastructure.Views
                     // These subscriptions are added only once, because they sit inside the null
                     // check on the cached layout. If the layout were rebuilt, each dialog and
                     // visibility change would raise the handlers twice.
-                    this.HdmiVM.ShowHdmiDialog += HdmiVM_ShowHdmiDialog;
-                    this.HdmiVM.IsHdmiButtonsVisibleChanged += HdmiVM_IsHdmiButtonsVisibleChanged;
+                    if (this.HdmiVM != null)
+                    {
+                        this.HdmiVM.ShowHdmiDialog += HdmiVM_ShowHdmiDialog;
+                        this.HdmiVM.IsHdmiButtonsVisibleChanged += HdmiVM_IsHdmiButtonsVisibleChanged;
+                    }
 
                     _hdmiInstructionsLayout = new Grid
                     {
@@ -297,7 +300,7 @@ namespace Sharelink.Infrastructure.Views
             // change effectively immediate. It is never 0.
             var dur = (uint)(bAnimate ? 1000 : 1);
 
-            if (HdmiVM.IsHdmiButtonsVisible)
+            if (HdmiVM != null && HdmiVM.IsHdmiButtonsVisible)
             {
                 HdmiInstructionsLayout.FadeTo(1, dur, Easing.Linear);
                 HdmiButtonsLayout.FadeTo(1, dur, Easing.Linear);
@@ -460,9 +463,9 @@ namespace Sharelink.Infrastructure.Views
                 {
                     var screenViewModel = Vm.ShareOptions
                         .Where(s => s.ShareableType == ShareActionType.Screen).FirstOrDefault() as IScreenViewModel;
-                    // Subscribed before the null check below, so a missing Screen option raises a
-                    // NullReferenceException here.
-                    screenViewModel.SharingStatusChanged += OnSharingStatusChanged;
+                    // Subscribed only when a Screen option exists.
+                    if (screenViewModel != null)
+                        screenViewModel.SharingStatusChanged += OnSharingStatusChanged;
 
                     // The square badge is wider (85 against the default 44 on large tiers) to fit
                     // the "ACTIVE" text that OnSharingStatusChanged puts in it.
@@ -622,6 +625,7 @@ namespace Sharelink.Infrastructure.Views
                         _hdmiOnButton2.SetBinding(ImageButton.CommandProperty, "HdmiOnCommand");
                     }
 
+                    if (hdmiVm != null)
                     (hdmiVm as ViewModelBase).PropertyChanged += (s, e) =>
                     {
                         var hdmi = s as IHdmiViewModel;
@@ -685,6 +689,7 @@ namespace Sharelink.Infrastructure.Views
                         _hdmiOffButton2.SetBinding(ImageButton.CommandProperty, "HdmiOffCommand");
                     }
 
+                    if (hdmiVm != null)
                     (hdmiVm as ViewModelBase).PropertyChanged += (s, e) =>
                     {
                         var hdmi = s as IHdmiViewModel;
@@ -801,7 +806,7 @@ namespace Sharelink.Infrastructure.Views
             Vm.IsBusy = true;
             var button = (sender as ImageButton);
             var screenViewModel = (button.BindingContext as IScreenViewModel);
-            if (screenViewModel.IsSharing)
+            if (screenViewModel == null || screenViewModel.IsSharing)
             {
                 Vm.IsBusy = false;
                 return;
@@ -837,6 +842,12 @@ namespace Sharelink.Infrastructure.Views
 
             var button = (sender as ImageButton);
             var filesVm = (button.BindingContext as IFilesViewModel);
+
+            if (filesVm == null)
+            {
+                Vm.IsBusy = false;
+                return;
+            }
 
             if (!await filesVm.CanShareStream())
             {
