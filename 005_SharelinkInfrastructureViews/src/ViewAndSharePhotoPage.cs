@@ -128,7 +128,7 @@ namespace Sharelink.Infrastructure.Views
                         // The upload is cancelled before the message is shown so no more chunks
                         // are sent after the stream drops.
                         Vm?.CancelUploadCommand.Execute(null);
-                        CrossUtility.Current.ShowMessageBox("Space Available Exceeded", "The file you are attempting to share exceeds the space available on ShareLink Pro.", "", "");
+                        CrossUtility.Current.ShowMessageBox(Data.Abstractions.Message.LostConnectionTitle, Data.Abstractions.Message.YouHaveBeenDisconnected, "", "");
                     });
                     await Task.Delay(CONNECTION_CHECKING_WAITING_TIME_MILLISECONDS);
                     CrossUtility.Current.ExecuteOnUIThread(async () =>
