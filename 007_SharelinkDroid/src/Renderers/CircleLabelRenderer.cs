@@ -46,8 +46,8 @@ namespace Sharelink.Droid.Renderers
         protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-            // These changes only trigger a redraw. The cached paints, OriginalRect and the density
-            // ratio keep the values captured on first use.
+            // These changes clear the cached paints, OriginalRect and the density ratio so they
+            // are rebuilt on the next draw, then trigger a redraw.
             if (e.PropertyName == Xamarin.Forms.VisualElement.BackgroundColorProperty.PropertyName
              || e.PropertyName == CircleLabel.CornerRadiusProperty.PropertyName
              || e.PropertyName == Xamarin.Forms.VisualElement.HeightRequestProperty.PropertyName
@@ -58,6 +58,11 @@ namespace Sharelink.Droid.Renderers
              || e.PropertyName == CircleLabel.HasDropShadowProperty.PropertyName
              || e.PropertyName == CircleLabel.BorderWidthProperty.PropertyName)
             {
+                _gradientPainter = null;
+                _borderPainter = null;
+                _shadowPainter = null;
+                _originalRect = null;
+                _canvasDensityRatio = -1;
                 UpdateLabel();
             }
         }
@@ -144,11 +149,12 @@ namespace Sharelink.Droid.Renderers
         private void DrawText(Canvas canvas)
         {
             // The native Text is emptied so the TextView does not draw the text a second time.
-            // Label.Text must not be null, because its Length is read below.
+            // A null Label.Text is treated as empty, because its Length is read below.
             Control.Text = String.Empty;
+            var text = Label.Text ?? String.Empty;
             var rect = new Rect(OriginalRect);
             var textRect = new Rect();
-            Control.Paint.GetTextBounds(Label.Text, 0, Label.Text.Length, textRect);
+            Control.Paint.GetTextBounds(text, 0, text.Length, textRect);
             var textheight = textRect.Height();
             var scaledDensity = base.Context.Resources.DisplayMetrics.ScaledDensity;
             // Scaled density is pinned to 2, so moveDown is half the text height. Example: text
@@ -171,7 +177,7 @@ namespace Sharelink.Droid.Renderers
             paint.TextSize = DpToPixels((float)Label.FontSize); 
             paint.TextAlign = Paint.Align.Center;
             canvas.DrawText(
-              Label.Text,
+              text,
               rect.CenterX(), 
               rect.CenterY() + moveDown,
               paint);
@@ -202,7 +208,7 @@ namespace Sharelink.Droid.Renderers
         
 
         /// <summary>
-        /// The rect is captured on first access only. Later size changes do not update it.
+        /// The rect is captured on first access and kept until a watched property changes.
         /// </summary>
         private Rect OriginalRect
         {
