@@ -40,24 +40,26 @@ namespace Sharelink.Droid.Renderers
                     DrawOutline2(canvas, width, height);
                 }
             }
-            // This handler gives press feedback. While the finger is down the button shows
-            // translucent grey (alpha 50 of 255), and lifting it sets the background back to
-            // transparent.
-            this.Droid_Button.Touch += (sender, args) =>
+            this.Droid_Button.Touch -= OnMenuTouched;
+            if (e.NewElement != null)
+                this.Droid_Button.Touch += OnMenuTouched;
+        }
+        // This handler gives press feedback. While the finger is down the button shows
+        // translucent grey (alpha 50 of 255), and lifting it or cancelling the gesture sets
+        // the background back to transparent.
+        private void OnMenuTouched(object sender, Android.Views.View.TouchEventArgs args)
+        {
+            if(args.Event.Action == MotionEventActions.Down)
             {
-                if(args.Event.Action == MotionEventActions.Down)
-                {
-                    this.Droid_Button.SetBackgroundColor(Xamarin.Forms.Color.FromRgba(120, 120, 120, 50).ToAndroid());
-                }
-                else if(args.Event.Action == MotionEventActions.Up)
-                {
-                    this.Droid_Button.SetBackgroundColor(Xamarin.Forms.Color.Transparent.ToAndroid());
-                }
-                // Handled stays false, so the base OnTouched handler and the native click
-                // detection still receive the event.
-                args.Handled = false;
-                
-            };
+                this.Droid_Button.SetBackgroundColor(Xamarin.Forms.Color.FromRgba(120, 120, 120, 50).ToAndroid());
+            }
+            else if(args.Event.Action == MotionEventActions.Up || args.Event.Action == MotionEventActions.Cancel)
+            {
+                this.Droid_Button.SetBackgroundColor(Xamarin.Forms.Color.Transparent.ToAndroid());
+            }
+            // Handled stays false, so the base OnTouched handler and the native click
+            // detection still receive the event.
+            args.Handled = false;
         }
         private void DrawBackground(Canvas canvas, int width, int height, bool pressed)
         {
