@@ -22,6 +22,8 @@ namespace Sharelink.Droid.Renderers
     [Preserve(AllMembers = true)]
     public class NoFlickerImageViewRenderer : ImageRenderer
     {
+        private int _loadVersion;
+
         public NoFlickerImageViewRenderer(Context context) : base(context)
         {
         }
@@ -92,11 +94,18 @@ namespace Sharelink.Droid.Renderers
         /// </summary>
         private async Task TryUpdateBitmap()
         {
+            var version = ++_loadVersion;
             try
             {
                 ((IImageController)Element)?.SetIsLoading(true);
                 
                 var clone = await AndroidImageHelper.GetBitmapFromImageSourceAsync(Element.Source, Context);
+
+                // A newer load has started; its result takes precedence.
+                if (version != _loadVersion)
+                {
+                    return;
+                }
 
                 // The control may be gone by the time the load finishes.
                 if (Control != null)
@@ -113,7 +122,10 @@ namespace Sharelink.Droid.Renderers
             }
             finally
             {
-                ((IImageController)Element)?.SetIsLoading(false);
+                if (version == _loadVersion)
+                {
+                    ((IImageController)Element)?.SetIsLoading(false);
+                }
             }
            
         }
