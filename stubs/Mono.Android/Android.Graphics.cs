@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android: Android.Graphics (Canvas, Paint, Color, Rect, RectF, Path, Bitmap,
-// Shader, LinearGradient, Typeface). Nothing is drawn: canvases and bitmaps hold no pixels, and
-// text metrics are estimated from the text size.
+// Shader, LinearGradient, Typeface) and Android.Graphics.Drawables (Drawable, BitmapDrawable).
+// Nothing is drawn: canvases and bitmaps hold no pixels, and text metrics are estimated from the
+// text size.
 using System;
 using System.IO;
 using Android.Content.Res;
@@ -318,5 +319,22 @@ namespace Android.Graphics
             }
             return new Typeface(path);
         }
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    public abstract class Drawable : Java.Lang.Object
+    {
+    }
+
+    public class BitmapDrawable : Drawable
+    {
+        public BitmapDrawable(Resources res, Bitmap bitmap)
+        {
+            Bitmap = bitmap;
+        }
+
+        public Bitmap Bitmap { get; }
     }
 }

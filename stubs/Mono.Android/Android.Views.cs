@@ -120,6 +120,8 @@ namespace Android.Views
             outRect.Bottom = Height;
         }
 
+        public Android.Graphics.Drawables.Drawable Background { get; set; }
+
         public void SetBackgroundColor(Color color)
         {
         }

@@ -1,13 +1,6 @@
 // Stand-in for Mono.Android and its support bindings: namespaces that 007_SharelinkDroid and
 // 008_Sharelink import without using a type from them. Each holds one empty type of the real
 // namespace so that the using directives resolve.
-namespace Android.Graphics.Drawables
-{
-    public abstract class Drawable : Java.Lang.Object
-    {
-    }
-}
-
 namespace Android.Renderscripts
 {
     public class RenderScript : Java.Lang.Object

@@ -45,7 +45,9 @@ namespace Sharelink.Droid.Renderers
             if (XF_Button.IsUpperCase && !String.IsNullOrEmpty(XF_Button.Text))
                 this.Droid_Button.SetAllCaps(true);
 
-            this.Droid_Button.Touch += OnTouched;
+            this.Droid_Button.Touch -= OnTouched;
+            if (e.NewElement != null)
+                this.Droid_Button.Touch += OnTouched;
 
             if (XF_Button.LongClickable)
             {
@@ -58,13 +60,11 @@ namespace Sharelink.Droid.Renderers
             width = (int)XF_Button.WidthRequest; //width of Control
             height = (int)XF_Button.HeightRequest; //height of Control
 
-            // Xamarin.Forms leaves WidthRequest and HeightRequest at -1 when unset. Returning here
-            // also skips the font family and font size setup below.
-            if (width <= 0 || height <= 0)
-                return;
-
-            using (bitmap = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888))
+            // Xamarin.Forms leaves WidthRequest and HeightRequest at -1 when unset. The shape is
+            // then not drawn, but the font family and font size setup below still run.
+            if (width > 0 && height > 0)
             {
+                bitmap = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
                 using (Canvas canvas = new Canvas(bitmap))
                 {
                     // When the button is toggled, ToggledColor takes precedence over
@@ -74,6 +74,7 @@ namespace Sharelink.Droid.Renderers
                     DrawBackground(canvas, width, height, backgroundColor);
                     DrawOutline(canvas, width, height);
                 }
+                this.Droid_Button.Background = new Android.Graphics.Drawables.BitmapDrawable(Resources, bitmap);
             }
             // FontFamily is given without an extension. The lookup tries an asset
             // "<FontFamily>.ttf" first, then a file at that path, and finally falls back to the
@@ -107,8 +108,7 @@ namespace Sharelink.Droid.Renderers
             XF_Button.OnLongPressed();
         }
         /// <summary>
-        /// Down calls OnDown and Up calls OnUp. Move, Cancel and other actions call neither, so a
-        /// cancelled gesture can produce OnDown without a matching OnUp.
+        /// Down calls OnDown, and Up and Cancel call OnUp. Move and other actions call neither.
         /// </summary>
         private void OnTouched(object sender, Android.Views.View.TouchEventArgs args)
         {
@@ -147,6 +147,7 @@ namespace Sharelink.Droid.Renderers
                 case MotionEventActions.Move:
                     break;
 
+                case MotionEventActions.Cancel:
                 case MotionEventActions.Up:
                     XF_Button.OnUp();
                     width = (int)XF_Button.WidthRequest; //width of Control
@@ -215,17 +216,15 @@ namespace Sharelink.Droid.Renderers
                 int height = (int)XF_Button.HeightRequest; //height of Control
                 if (width <= 0 || height <= 0)
                     return;
-                Bitmap bitmap = null;
-                using (bitmap = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888))
+                Bitmap bitmap = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
+                using (Canvas canvas = new Canvas(bitmap))
                 {
-                    using (Canvas canvas = new Canvas(bitmap))
-                    {
-                        Android.Graphics.Color backgroundColor = XF_Button.IsToggled
-                                                    ? XF_Button.ToggledColor.ToAndroid() : XF_Button.BackgroundColor.ToAndroid();
-                        DrawBackground(canvas, width, height, backgroundColor);
-                        DrawOutline(canvas, width, height);
-                    }
+                    Android.Graphics.Color backgroundColor = XF_Button.IsToggled
+                                                ? XF_Button.ToggledColor.ToAndroid() : XF_Button.BackgroundColor.ToAndroid();
+                    DrawBackground(canvas, width, height, backgroundColor);
+                    DrawOutline(canvas, width, height);
                 }
+                this.Droid_Button.Background = new Android.Graphics.Drawables.BitmapDrawable(Resources, bitmap);
             }
             else if (e.PropertyName == Xamarin.Forms.Button.TextColorProperty.PropertyName)
             {
