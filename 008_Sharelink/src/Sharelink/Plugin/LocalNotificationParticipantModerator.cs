@@ -59,7 +59,7 @@ namespace Sharelink.Plugin
 			Locator.Current.ConnectDeviceService.Device.SendMessage(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.ParticipantConnectionApproved(notification.ConnectIdentity));
 
 			//close nitification
-			Android.Support.V4.App.NotificationManagerCompat manager = Android.Support.V4.App.NotificationManagerCompat.From(Activity);
+			Android.Support.V4.App.NotificationManagerCompat manager = Android.Support.V4.App.NotificationManagerCompat.From(context);
 			// The notification is ongoing, so it is removed here after the approval message is
 			// sent.
 			manager.Cancel(notification.ConnectIdentity);
@@ -93,7 +93,7 @@ namespace Sharelink.Plugin
 			//decline
 			Locator.Current.ConnectDeviceService.Device.SendMessage(Sharelink.Data.Abstractions.Websocket.MessageCenter.Message.DeleteConnection(notification.ConnectIdentity));
 			//close nitification
-			Android.Support.V4.App.NotificationManagerCompat manager = Android.Support.V4.App.NotificationManagerCompat.From(Activity);
+			Android.Support.V4.App.NotificationManagerCompat manager = Android.Support.V4.App.NotificationManagerCompat.From(context);
 			// The id cancelled is the payload's ConnectIdentity, not the id the notification was
 			// posted under.
 			manager.Cancel(notification.ConnectIdentity);
