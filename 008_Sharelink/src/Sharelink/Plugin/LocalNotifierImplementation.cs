@@ -134,7 +134,6 @@ namespace Sharelink.Plugin
 			if (error != null)
 			{
 				taskSold.SetResult(false);
-				taskSold.SetException(error);
 			}
 			else
 			{
@@ -176,7 +175,6 @@ namespace Sharelink.Plugin
 			if (error != null)
 			{
 				taskSold.SetResult(false);
-				taskSold.SetException(error);
 			}
 			else
 			{
