@@ -51,6 +51,7 @@ namespace Sharelink.Plugin.Utility
         public class TextUtilityImpl : ITextUtility
         {
             private Typeface textTypeface;
+            private string textTypefaceName;
 
             /// <summary>
             /// Returns (width, height) in pixels. The width is padded by 30 percent, so a 100 px
@@ -86,10 +87,13 @@ namespace Sharelink.Plugin.Utility
                 if (fontName == null)
                     return Typeface.Default;
 
-                // The first non-null font name is cached. Later calls get that typeface even if
-                // they pass a different name.
-                if ( textTypeface == null )
+                // The last non-null font name is cached. A call with a different name creates and
+                // caches that typeface instead.
+                if ( textTypeface == null || textTypefaceName != fontName )
+                {
                     textTypeface = Typeface.Create ( fontName , TypefaceStyle.Normal );
+                    textTypefaceName = fontName;
+                }
 
                 return textTypeface;
             }
