@@ -165,9 +165,8 @@ namespace Sharelink.Plugin.WebRTC
             await Task.Delay(1);
         }
         /// <summary>
-        /// Returns false with the reason when permission is refused. Later failures dispose the
-        /// instance but still return true, so callers cannot tell a failed setup from a working
-        /// one.
+        /// Returns false with the reason when permission is refused. A failure while building the
+        /// factory, connection, stream or track disposes the instance and returns false.
         /// </summary>
         public async Task<Tuple<bool, WebRtcPermissionResult>> Connect(StreamType? streamType = null, IntPtr? windowHandle = null)
         {
@@ -205,6 +204,7 @@ namespace Sharelink.Plugin.WebRTC
                 System.Console.WriteLine(" InitializeMediaconstraints Error" + e.Message);
                 CrossUtility.Current.DebugLogger.Error(e.Message);
                 Dispose();
+                return new Tuple<bool, WebRtcPermissionResult>(false, WebRtcPermissionResult.None);
             }
 
             if (!IsPeerConnectFactory)
@@ -221,6 +221,7 @@ namespace Sharelink.Plugin.WebRTC
                     Dispose();
                     System.Console.WriteLine(" Error with Libjingle" + e.Message);
                     CrossUtility.Current.DebugLogger.Error(e.Message);
+                    return new Tuple<bool, WebRtcPermissionResult>(false, WebRtcPermissionResult.None);
                 }
             }
 
@@ -249,6 +250,7 @@ namespace Sharelink.Plugin.WebRTC
 
                 System.Console.WriteLine(" AddStream Error" + e.Message);
                 CrossUtility.Current.DebugLogger.Error(e.Message);
+                return new Tuple<bool, WebRtcPermissionResult>(false, WebRtcPermissionResult.None);
             }
 
 
