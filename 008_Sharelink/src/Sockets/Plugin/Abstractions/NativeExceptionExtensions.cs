@@ -28,7 +28,7 @@ namespace Sockets.Plugin.Abstractions
 					throw new SocketException(exception);
 				else
 					throw exception;
-			});
+			}).Unwrap();
 		}
 
 		public static Task<T> WrapNativeSocketExceptions<T>(this Task<T> task)
@@ -36,7 +36,7 @@ namespace Sockets.Plugin.Abstractions
 			return task.ContinueWith((t) =>
 			{
 				if (t.IsFaulted == false)
-					return t.Result;
+					return t;
 
 				Exception exception = (t.Exception?.InnerException ?? t.Exception);
 
@@ -44,7 +44,7 @@ namespace Sockets.Plugin.Abstractions
 					throw new SocketException(exception);
 				else
 					throw exception;
-			});
+			}).Unwrap();
 		}
 	}
 }
