@@ -258,6 +258,19 @@ namespace Sharelink.Tests
         }
 
         [Fact]
+        public void The_ELS_device_list_gives_an_entry_for_each_link_that_is_up_under_that_links_address()
+        {
+            StartHost();
+            var data = Sharelink.Data.Abstractions.Model.ElsData.FromJson("{\"devices\":["
+                + "{\"hostname\":\"room-1\",\"ip_addr_a\":\"127.0.0.1\",\"ip_addr_b\":\"127.0.1.1\",\"mac_addr_a\":\"00:05:A6:00:00:01\",\"mac_addr_b\":\"00:05:A6:00:00:02\",\"lan_a_up\":true,\"lan_b_up\":true},"
+                + "{\"hostname\":\"room-2\",\"ip_addr_a\":\"127.0.0.2\",\"ip_addr_b\":\"127.0.1.2\",\"mac_addr_a\":\"00:05:A6:00:00:03\",\"mac_addr_b\":\"00:05:A6:00:00:04\",\"lan_a_up\":false,\"lan_b_up\":true}]}");
+
+            var listed = Locator.Current.ElsService.FromElsData(data).Select(d => $"{d.Model.HostName} {d.Model.IPAddress} {d.Model.MacAddress}");
+
+            Assert.Equal(new[] { "room-1 127.0.0.1 00:05:A6:00:00:01", "room-1 127.0.1.1 00:05:A6:00:00:02", "room-2 127.0.1.2 00:05:A6:00:00:04" }, listed);
+        }
+
+        [Fact]
         public void J10_a_devices_login_settings_list_what_is_remembered_and_clearing_them_forgets_it_with_a_toast()
         {
             var discovery = StartHost();

@@ -101,7 +101,7 @@ namespace Sharelink.Tests
             const string json = "{\"/avc/access\":{\"mode\":\"runtime\",\"current_mode\":\"moderated\"},"
                 + "\"/avc/confirm_code\":{\"mode\":\"els_pin\"},\"/avc/connections/approved_count\":3,"
                 + "\"/network/interfaces/eth0\":{\"ip_address\":\"127.0.0.1\",\"mac_address\":\"00:05:A6:12:34:56\"},"
-                + "\"/unit/name\":\"ROOM-1\",\"/unit/version\":{\"filesystems/running\":\"1.5.0.20\"},"
+                + "\"/unit/name\":\"ROOM+1\",\"/unit/version\":{\"filesystems/running\":\"1.5.0.20\"},"
                 + "\"/els/server\":{\"enable\":true,\"name\":\"els-host-1\"}}";
             var served = Task.Run(async () =>
             {
@@ -126,12 +126,15 @@ namespace Sharelink.Tests
 
                 Assert.Equal("GET /www/public/.settings/settings.json HTTP/1.1", await served);
                 Assert.NotNull(settings);
-                Assert.Equal("ROOM-1", settings.UnitName);
+                // The body is UTF-8: a plus sign stays as it is.
+                Assert.Equal("ROOM+1", settings.UnitName);
                 Assert.Equal(3, settings.ApprovedCount);
                 Assert.Equal("runtime", settings.FWAccessModeSettings.Mode);
                 Assert.Equal("moderated", settings.FWAccessModeSettings.CurrentMode);
                 Assert.Equal("00:05:A6:12:34:56", settings.NetworkInterface0.MacAddress);
                 Assert.Equal(new Version(1, 5, 0, 20), settings.UnitVersion.FirmwareVersion);
+                // A version of three groups is read as it is.
+                Assert.Equal(new Version(1, 6, 0), new UnitVersion { FileSystemsRunning = "1.6.0" }.FirmwareVersion);
                 // A PIN-confirmed (ELS) device names its ELS server, which the app keeps.
                 Assert.Equal("els-host-1", Settings.Current.ElsHostname);
             }
