@@ -155,7 +155,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     await Device.Disconnect(false);
                     Response.DeviceAlreadyExists = true;
                     Response.Success = false;
-                    Response.Error = $"Device '{BUG_FIX_1117}' already exists";
+                    Response.Error = $"Device '{ExistingDeviceAddress}' already exists";
                     return await Task.FromResult(false);
                 }
                 return await AddManualDevice();
@@ -228,7 +228,7 @@ namespace Sharelink.Infrastructure.ViewModels
         /// entered text, or the model IP if nothing was entered, looks like an IP; otherwise the
         /// model hostname.
         /// </summary>
-        protected string BUG_FIX_1117
+        protected string ExistingDeviceAddress
         {
             get
             {
