@@ -153,7 +153,7 @@ namespace Sharelink.Infrastructure.Views
         protected override BorderlessEntry InitializeTextEntry() => new BorderlessEntry(FontAttributes.None)
         {
             IsPassword = false,
-            MaxLength = 63
+            MaxLength = LoginViewModel.MAX_HOSTNAME_LENGTH
         };
 
         protected override void OnTextEntryChanged(string text)

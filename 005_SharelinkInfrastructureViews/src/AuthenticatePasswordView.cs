@@ -84,7 +84,7 @@ namespace Sharelink.Infrastructure.Views
             return new Views.Controls.BorderlessPasswordEntry
             {
                 IsPassword = true,
-                MaxLength = 64
+                MaxLength = LoginViewModel.MAX_PASSWORD_LENGTH
             };
         }
 

@@ -114,7 +114,7 @@ namespace Sharelink.Infrastructure.Views
             return new BorderlessPasswordEntry()
             {
                 IsPassword = true,
-                MaxLength = 64
+                MaxLength = LoginViewModel.MAX_PASSWORD_LENGTH
             };
         }
 

@@ -176,9 +176,8 @@ namespace Sharelink.Infrastructure.ViewModels
         public Task<bool> CanShareStream()
         {
             bool bVal = true;
-            // Literal 4 matches MaxGlobalShareCount; the count is the parent tab's parent total
-            // across all share types.
-            if (Parent.Parent.GlobalShareCount >= 4)
+            // The count is the parent tab's parent total across all share types.
+            if (Parent.Parent.GlobalShareCount >= MaxGlobalShareCount)
             {
                 CrossUtility.Current.ShowMessageBox("Cannot Share Content",
                     "Only 4 contents are allowed to be shared concurrently in a presentation.\n\nStop a shared content first before starting a new one.");
