@@ -305,7 +305,7 @@ namespace Sharelink.Infrastructure.Services
             this.ConnectQueue.Enqueue(new QueuedConnectAttempt(QueueType.IPAddressA, d));
 
             //  Conditionally add the secondary IP
-            if (string.Compare(d.Model.PartNumber, "60-1679-01") == 0)
+            if (string.Compare(d.Model.PartNumber, Supported.PartNumbers.ShareLinkPro_1000) == 0)
             {
                 this.ConnectQueue.Enqueue(new QueuedConnectAttempt(QueueType.IPAddressB, d));
             }

@@ -275,37 +275,37 @@ namespace Lanterex.Communication.Udp.Portable
 				UdpResponse response = new UdpResponse(null);
 				response.IPAddress = ip;
 				response.MacAddress = m;
-				response.PartNumber = vals[0];
-				response.Firmware = vals[1];
-				response.HostName = vals[2];
+				response.PartNumber = vals[UdpResponse.Index.PartNumber];
+				response.Firmware = vals[UdpResponse.Index.Firmware];
+				response.HostName = vals[UdpResponse.Index.HostName];
 				for (int i = 0; i < controlVals.Length; i++)
 				{
 					switch (i)
 					{
-						case 9:
-							if (int.TryParse(controlVals[9], out passwordMode))
+						case UdpResponse.Index.PasswordMask:
+							if (int.TryParse(controlVals[UdpResponse.Index.PasswordMask], out passwordMode))
 							{
 								response.PasswordMaskMode = passwordMode == 1 ? true : false;
 							}
 							break;
-						case 0:
+						case UdpResponse.Index.ConfirmMode:
 							//Confirm Mode
-							if (int.TryParse(controlVals[0], out confirmMode))
+							if (int.TryParse(controlVals[UdpResponse.Index.ConfirmMode], out confirmMode))
 							{
 								response.ConfirmMode = confirmMode.ToString();
 							}
 							break;
-						case 1:
-							var lockModeString = controlVals[1];
+						case UdpResponse.Index.AccessMode:
+							var lockModeString = controlVals[UdpResponse.Index.AccessMode];
 							if (lockModeString.ToLower().Contains("e"))
 							{
 								continue;
 							}
 							response.AccessMode = lockModeString;
 							break;
-						case 8:
+						case UdpResponse.Index.PresentationMode:
 							int pm = -1;
-							int.TryParse(controlVals[8], out pm);
+							int.TryParse(controlVals[UdpResponse.Index.PresentationMode], out pm);
 							switch (pm)
 							{
 								case (int)PresentationMode.ALL:
@@ -322,33 +322,33 @@ namespace Lanterex.Communication.Udp.Portable
 									break;
 							}
 							break;
-						case 2:
-							response.HasAdminPassword = controlVals[2].IndexOf("****") >= 0 ? "Y" : "N";
+						case UdpResponse.Index.Password:
+							response.HasAdminPassword = controlVals[UdpResponse.Index.Password].IndexOf("****") >= 0 ? "Y" : "N";
 							break;
-						case 7:
+						case UdpResponse.Index.ConnectionCount:
 							//Connection count
-							if (int.TryParse(controlVals[7], out connCount))
+							if (int.TryParse(controlVals[UdpResponse.Index.ConnectionCount], out connCount))
 							{
 								response.ConnectionCount = connCount.ToString();
 							}
 							break;
-						case 6:
-							if ((!string.IsNullOrEmpty(controlVals[5])) && (!string.IsNullOrEmpty(controlVals[6])))
+						case UdpResponse.Index.IP_B:
+							if ((!string.IsNullOrEmpty(controlVals[UdpResponse.Index.IP_A])) && (!string.IsNullOrEmpty(controlVals[UdpResponse.Index.IP_B])))
 							{
-								string ipa = controlVals[5].Split('/').FirstOrDefault();
-								string ipb = controlVals[6].Split('/').FirstOrDefault();
+								string ipa = controlVals[UdpResponse.Index.IP_A].Split('/').FirstOrDefault();
+								string ipb = controlVals[UdpResponse.Index.IP_B].Split('/').FirstOrDefault();
 
-								if (string.Compare(response.PartNumber, "60-1679-01") == 0)
+								if (string.Compare(response.PartNumber, Sharelink.Data.Abstractions.Supported.PartNumbers.ShareLinkPro_1000) == 0)
 								{
 									response.IPAddressA = ipa;
-									response.MacAddressA = controlVals[3];
+									response.MacAddressA = controlVals[UdpResponse.Index.MAC_A];
 									response.IPAddressB = ipb;
-									response.MacAddressB = controlVals[4];
+									response.MacAddressB = controlVals[UdpResponse.Index.MAC_B];
 								}
-								else if (string.Compare(response.PartNumber, "60-1877-01") == 0)
+								else if (string.Compare(response.PartNumber, Sharelink.Data.Abstractions.Supported.PartNumbers.ShareLinkPro_500) == 0)
 								{
 									response.IPAddressA = ipa;
-									response.MacAddressA = controlVals[3];
+									response.MacAddressA = controlVals[UdpResponse.Index.MAC_A];
 									response.IPAddressB = string.Empty;
 									response.MacAddressB = string.Empty;
 								}
@@ -361,14 +361,14 @@ namespace Lanterex.Communication.Udp.Portable
 									{
 										ip = ipa;
 										response.IPAddress = ip;
-										m = controlVals[3];
+										m = controlVals[UdpResponse.Index.MAC_A];
 										response.MacAddress = m;
 									}
 									else if ((ipb == ip) && (!ipb.Equals("0.0.0.0")))
 									{
 										ip = ipb;
 										response.IPAddress = ip;
-										m = controlVals[4];
+										m = controlVals[UdpResponse.Index.MAC_B];
 										response.MacAddress = m;
 									}
 								}

@@ -145,7 +145,7 @@ namespace Lanterex.Communication.Udp.Portable.Sisc
         /// packets. The header is the ASCII text "UDPC", then four 0xFF bytes, then thirteen
         /// spaces, 21 bytes in all.
         /// </summary>
-        static byte[] UDPC_HEADER { get { return new byte[] { 0x55, 0x44, 0x50, 0x43, 0xFF, 0xFF, 0xFF, 0xFF, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP }; } }
+        static byte[] UDPC_HEADER { get { return new byte[] { U, D, P, C, FF, FF, FF, FF, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP, SP }; } }
         static byte[] BroadcastCommand { get { return new byte[] { ESC, B, C, CR }; } }
 
         static byte[] MAC_A { get { return new byte[] { ESC, One, C, H, CR }; } }
