@@ -89,7 +89,7 @@ namespace Sharelink.Infrastructure.Views
                         // is the visible page.
                         if (SharelinkApp.BusyPage is not null)
                         {
-                            await Toolkit.Services.NavigationService.RemovePopupPageAsync(SharelinkApp.BusyPage as Rg.Plugins.Popup.Pages.PopupPage);
+                            await Toolkit.Services.NavigationService.RemovePopupPageAsync(SharelinkApp.BusyPage);
                         }
 
                         if (TextView != null)

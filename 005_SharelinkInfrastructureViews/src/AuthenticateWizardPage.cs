@@ -417,9 +417,9 @@ namespace Sharelink.Infrastructure.Views
                         v.IsCurrentView = false;
                     }
 
-                    if ( ( Vm as IConnectWizardViewModel ).Device != null )
+                    if ( Vm.Device != null )
                     {
-                        SetBindingContext(( Vm as IConnectWizardViewModel ).Device);
+                        SetBindingContext(Vm.Device);
                     }
 
                     int i = (int)e;

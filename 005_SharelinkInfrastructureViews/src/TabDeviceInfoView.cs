@@ -330,7 +330,7 @@ namespace Sharelink.Infrastructure.Views
                 ((Sharelink.Plugin.Abstractions.ViewModelBase)Vm).IsBusy = true;
                 // The busy popup goes up before the disconnect so the user cannot act while
                 // awaiting it.
-                BusyPage = new PopupBusyIndicatorPage((IViewModelBase)(Vm as Sharelink.Plugin.Abstractions.ViewModelBase), new ProgressBusyMessage() { Text = "Disconnecting..." });
+                BusyPage = new PopupBusyIndicatorPage(Vm as Sharelink.Plugin.Abstractions.ViewModelBase, new ProgressBusyMessage() { Text = "Disconnecting..." });
                 await NavigationService.PushPopupAsync(BusyPage, true);
 
                 // Everyone is disconnected before the data parent is disposed, because the
@@ -368,7 +368,7 @@ namespace Sharelink.Infrastructure.Views
         protected async void OnDisconnectFromDeviceHandler(object sender, EventArgs e)
         {
             ((Sharelink.Plugin.Abstractions.ViewModelBase)Vm).IsBusy = true;
-            BusyPage = new PopupBusyIndicatorPage((IViewModelBase)(Vm as Sharelink.Plugin.Abstractions.ViewModelBase), new ProgressBusyMessage() { Text = "Disconnecting..." });
+            BusyPage = new PopupBusyIndicatorPage(Vm as Sharelink.Plugin.Abstractions.ViewModelBase, new ProgressBusyMessage() { Text = "Disconnecting..." });
             await NavigationService.PushPopupAsync(BusyPage, true);
 
             // The discovery list is re-sorted before the old session data is disposed, so the

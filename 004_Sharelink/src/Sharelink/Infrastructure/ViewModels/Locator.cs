@@ -97,7 +97,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             if (this._dataParent != null)
             {
-                ((IDisposable)this._dataParent).Dispose();
+                this._dataParent.Dispose();
                 this._dataParent = null;
             }
         }

@@ -368,7 +368,7 @@ namespace Sharelink.Toolkit.Wrapper
             {
                 // Only the exact nested value "Deleted by moderator" marks a moderator kick; any
                 // other text is a plain local drop.
-                if ((string)((JToken)this.ParsedJobject.SelectToken("value"))?.SelectToken("value") == "Deleted by moderator")
+                if ((string)this.ParsedJobject.SelectToken("value")?.SelectToken("value") == "Deleted by moderator")
                 {
                     return MessageType.deleted_by_moderator_bye;
                 }
@@ -418,7 +418,7 @@ namespace Sharelink.Toolkit.Wrapper
                 // Takes the first run of digits and dots in the uri as the participant id and adds
                 // it to Params. If the uri holds no digits, FirstOrDefault returns null and the
                 // ToString call throws. Example: ".../audio_ports/12/mute" gives "12".
-                string text3 = Regex.Split(((JToken)this.ParsedJobject.SelectTokens("uri").FirstOrDefault()).ToString(), "[^0-9\\.]+").Where((string c) => c != "." && c.Trim() != "").FirstOrDefault().ToString();
+                string text3 = Regex.Split(this.ParsedJobject.SelectTokens("uri").FirstOrDefault().ToString(), "[^0-9\\.]+").Where((string c) => c != "." && c.Trim() != "").FirstOrDefault().ToString();
                 this.Params.Add(text3);
                 return MessageType.audio_port_mute_notification;
             }

@@ -107,7 +107,7 @@ namespace Sharelink.Toolkit.Wrapper.WebRTC
         {
             // Only the deletion of this share's own stream counts, and only while the share timer
             // is still running, so a deletion after success or timeout raises no event.
-            if (((ISessionIdentity)e.Stream).Id == SID && e.Status == StreamChangedStatus.Remove)
+            if (e.Stream.Id == SID && e.Status == StreamChangedStatus.Remove)
             {
                 if (Timer?.Enabled == true)
                 {
