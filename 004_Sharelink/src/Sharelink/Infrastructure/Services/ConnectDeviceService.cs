@@ -635,7 +635,7 @@ namespace Sharelink.Infrastructure.Services
         {
             if (!await IsConnectable(Device?.Model.IPAddress??""))
             {
-            CrossUtility.Current.ExecuteOnUIThreadSpecial(() => 
+            CrossUtility.Current.ExecuteOnCallingThread(() => 
             {
                 var errorDescription = string.Empty;
                 if (Device.Model.PasswordMaskMode)
@@ -667,7 +667,7 @@ namespace Sharelink.Infrastructure.Services
             });
             if (!await IsConnectable( Device?.Model.IPAddress??""))
             {
-                CrossUtility.Current.ExecuteOnUIThreadSpecial(() => 
+                CrossUtility.Current.ExecuteOnCallingThread(() => 
                 {
                     CrossUtility.Current.ShowMessageBox("Connection Unsuccessful", Message.NoConnectionFor(Device?.Model.HostName + "\r\n" + Device?.Model.AddressField), "");
                     return;

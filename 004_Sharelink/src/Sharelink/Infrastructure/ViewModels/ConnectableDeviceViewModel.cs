@@ -215,7 +215,7 @@ namespace Sharelink.Infrastructure.ViewModels
         {
             // The discovery list is updated on the UI thread, since it is presumably bound to the
             // view.
-            CrossUtility.Current.ExecuteOnUIThreadSpecial(() =>
+            CrossUtility.Current.ExecuteOnCallingThread(() =>
             {
                 Device.Relationship = Device.Relationship.Add(DiscoveryRelationshipFlags.CreatedManuallyNotAdded);
                 Discovery.Add("ManuallyAdded", Device);

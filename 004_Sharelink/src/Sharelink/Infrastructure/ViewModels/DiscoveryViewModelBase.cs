@@ -847,7 +847,7 @@ namespace Sharelink.Infrastructure.ViewModels
                 found = this.DeviceCollection.Exists(mac);
                 if (!found)
                 {
-                    CrossUtility.Current.ExecuteOnUIThreadSpecial(() =>
+                    CrossUtility.Current.ExecuteOnCallingThread(() =>
                     {
                         this.DeviceCollection.Add(device);
                     });
@@ -1367,7 +1367,7 @@ namespace Sharelink.Infrastructure.ViewModels
                     var l = collection.Where(d => d.Model.MacAddress == device.Model.MacAddress).ToList();
                     foreach (var item in l)
                     {
-                        CrossUtility.Current.ExecuteOnUIThreadSpecial(() =>
+                        CrossUtility.Current.ExecuteOnCallingThread(() =>
                         {
                             collection.Remove(item);
                         });

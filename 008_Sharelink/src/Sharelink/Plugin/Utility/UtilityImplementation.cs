@@ -209,7 +209,7 @@ namespace Sharelink.Plugin.Utility
         /// Runs the action right away on the caller's thread with no marshalling. A null action
         /// throws.
         /// </summary>
-        public void ExecuteOnUIThreadSpecial ( Action action )
+        public void ExecuteOnCallingThread ( Action action )
         {
             action.Invoke ();
         }

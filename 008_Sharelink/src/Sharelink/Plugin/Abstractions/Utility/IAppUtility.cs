@@ -38,7 +38,7 @@ namespace Sharelink.Plugin.Abstractions.Utility
         /// <summary>
         /// Runs the action right away on the caller's thread.
         /// </summary>
-        void ExecuteOnUIThreadSpecial(Action action);
+        void ExecuteOnCallingThread(Action action);
 
         /// <summary>
         /// Queues the action for the UI thread and returns before it runs.

@@ -7,7 +7,7 @@ namespace Lanterex.Communication.Udp.Portable
 	/// <summary>
 	/// Extension class for byte array data
 	/// </summary>
-    public static class ByteArrayRocks
+    public static class ByteArrayExtensions
     {
 		private static readonly int[] Empty = new int[0];
 
