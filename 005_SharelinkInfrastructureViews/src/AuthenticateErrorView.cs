@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 
-using ML = Sharelink.Infrastructure.ViewModels.Locator;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.ViewModels;
