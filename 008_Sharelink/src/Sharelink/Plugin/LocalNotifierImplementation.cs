@@ -76,7 +76,7 @@ namespace Sharelink.Plugin
 		public Task<bool> ShowPendingUserNotification(int cnnectionId, double timeInterval, LocalNotification notification)
 		{
 			Exception error = null;
-			var taskSold = new TaskCompletionSource<bool>();
+			var completion = new TaskCompletionSource<bool>();
 
 			int connectId = cnnectionId;
 			// Zero or a negative id falls back to the participant's own ConnectIdentity.
@@ -133,20 +133,20 @@ namespace Sharelink.Plugin
 
 			if (error != null)
 			{
-				taskSold.SetResult(false);
+				completion.SetResult(false);
 			}
 			else
 			{
-				taskSold.SetResult(true);
+				completion.SetResult(true);
 			}
 
-			taskSold.Task.Wait();
-			return taskSold.Task;
+			completion.Task.Wait();
+			return completion.Task;
 		}
 
 		public Task<bool> ShowSimpleNotification(int id, double timeInterval, string title, string body)
 		{
-			var taskSold = new TaskCompletionSource<bool>();
+			var completion = new TaskCompletionSource<bool>();
 			int notificationId = id;
 			Exception error = null;
 
@@ -174,15 +174,15 @@ namespace Sharelink.Plugin
 
 			if (error != null)
 			{
-				taskSold.SetResult(false);
+				completion.SetResult(false);
 			}
 			else
 			{
-				taskSold.SetResult(true);
+				completion.SetResult(true);
 			}
 
-			taskSold.Task.Wait();
-			return taskSold.Task;
+			completion.Task.Wait();
+			return completion.Task;
 		}
 
 		public void Cancel(string id)

@@ -97,8 +97,8 @@ namespace Sharelink.App.Infrastructure
                 uri = ResolveUri(hostNameOrIpAddresss);
                 byte[] bytes = await webClient.DownloadDataTaskAsync(uri);
                 // The body is decoded as UTF-8.
-                string s1 = System.Text.Encoding.UTF8.GetString(bytes);
-                result = JsonConvert.DeserializeObject<FirmwareSettings>(s1);
+                string json = System.Text.Encoding.UTF8.GetString(bytes);
+                result = JsonConvert.DeserializeObject<FirmwareSettings>(json);
                 // A null FWConfirmationModeSettings or ElsServer throws here and is swallowed, so
                 // the whole result is lost, not just the ELS host name.
                 if (result != null && result.FWConfirmationModeSettings.Mode == "els_pin")

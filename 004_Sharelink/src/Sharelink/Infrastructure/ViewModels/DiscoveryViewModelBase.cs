@@ -1538,9 +1538,9 @@ namespace Sharelink.Infrastructure.ViewModels
             }
         }
 
-        private bool IsDeviceFavorited(IDiscoveredDeviceViewModel discode)
+        private bool IsDeviceFavorited(IDiscoveredDeviceViewModel device)
         {
-            var found = MyFavoriteDevices.Where(d => String.Compare(d.Model.MacAddress, discode.Model.MacAddress) == 0).FirstOrDefault();
+            var found = MyFavoriteDevices.Where(d => String.Compare(d.Model.MacAddress, device.Model.MacAddress) == 0).FirstOrDefault();
             if (found != null)
             {
                 return true;

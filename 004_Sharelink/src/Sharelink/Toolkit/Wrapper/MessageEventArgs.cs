@@ -418,8 +418,8 @@ namespace Sharelink.Toolkit.Wrapper
                 // Takes the first run of digits and dots in the uri as the participant id and adds
                 // it to Params. If the uri holds no digits, FirstOrDefault returns null and the
                 // ToString call throws. Example: ".../audio_ports/12/mute" gives "12".
-                string text3 = Regex.Split(this.ParsedJobject.SelectTokens("uri").FirstOrDefault().ToString(), "[^0-9\\.]+").Where((string c) => c != "." && c.Trim() != "").FirstOrDefault().ToString();
-                this.Params.Add(text3);
+                string participantId = Regex.Split(this.ParsedJobject.SelectTokens("uri").FirstOrDefault().ToString(), "[^0-9\\.]+").Where((string c) => c != "." && c.Trim() != "").FirstOrDefault().ToString();
+                this.Params.Add(participantId);
                 return MessageType.audio_port_mute_notification;
             }
 
