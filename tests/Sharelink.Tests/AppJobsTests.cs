@@ -22,7 +22,7 @@ using static Sharelink.Tests.ConnectJobsTests;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// The About page's log sharing (J27) and the app's answer to Wi-Fi loss, sleep and resume (J28).
+    /// The About page's log sharing and the app's answer to Wi-Fi loss, sleep and resume.
     /// </summary>
     [Collection("Forms host")]
     public class AppJobsTests

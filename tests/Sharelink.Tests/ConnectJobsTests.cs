@@ -31,8 +31,8 @@ using static Sharelink.Tests.DiscoveryJobsTests;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// The start with a default device (J2), the ELS PIN page (J3), the saved login settings
-    /// (J10) and the user name (J11). Runs only inside a network namespace of its own (README):
+    /// The start with a default device, the ELS PIN page, the saved login settings
+    /// and the user name. Runs only inside a network namespace of its own (README):
     /// the device stands on 127.0.0.1.
     /// </summary>
     [Collection("Forms host")]
@@ -170,10 +170,10 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void J2_a_start_with_a_default_device_shows_the_spinner_reads_its_settings_and_refuses_it_in_Expo_mode()
+        public void A_start_with_a_default_device_shows_the_spinner_reads_its_settings_and_refuses_it_in_Expo_mode()
         {
             var discovery = StartHost();
-            // Swipe → MORE → Make as Default, as J9 sets it.
+            // Swipe → MORE → Make as Default.
             var device = Discover(discovery);
             TestPlatformServices.OnMainThread(() => device.SetDefaultCommand.Execute(null));
             var alerts = new ConcurrentQueue<string>();
@@ -207,7 +207,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void J3_the_ELS_server_with_plus_display_gets_the_PIN_page_which_refuses_an_unlisted_code_and_offers_the_role_page_of_the_moderated_device_listed_under_its_code()
+        public void The_ELS_server_with_plus_display_gets_the_PIN_page_which_refuses_an_unlisted_code_and_offers_the_role_page_of_the_moderated_device_listed_under_its_code()
         {
             StartHost();
             var elsHostname = Settings.Current.ElsHostname;
@@ -271,7 +271,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void J10_a_devices_login_settings_list_what_is_remembered_and_clearing_them_forgets_it_with_a_toast()
+        public void A_devices_login_settings_list_what_is_remembered_and_clearing_them_forgets_it_with_a_toast()
         {
             var discovery = StartHost();
             var device = Discover(discovery);
@@ -305,7 +305,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void J11_the_user_name_typed_on_the_profile_page_is_cut_to_16_trimmed_and_saved_when_the_page_closes()
+        public void The_user_name_typed_on_the_profile_page_is_cut_to_16_trimmed_and_saved_when_the_page_closes()
         {
             StartHost();
             // Menu → Edit Profile → Username.

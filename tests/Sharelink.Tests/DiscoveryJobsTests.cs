@@ -24,8 +24,8 @@ using static Sharelink.Tests.ConnectJobsTests;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// The discovery page's jobs from a started app: sort (J5), search (J6), connect from a card
-    /// (J7) and add a device by hand (J8). Runs only inside a network namespace of its own
+    /// The discovery page's jobs from a started app: sort, search, connect from a card
+    /// and add a device by hand. Runs only inside a network namespace of its own
     /// (README): the app probes and connects to 127.0.0.1.
     /// </summary>
     [Collection("Forms host")]

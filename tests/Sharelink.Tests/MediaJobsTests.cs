@@ -12,7 +12,7 @@ using AndroidPermission = Android.Content.PM.Permission;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// The permissions and the media requests of the share tab (J13, J14) through the Android
+    /// The permissions and the media requests of the share tab through the Android
     /// implementations: the request goes to the activity, the user's answer comes back as
     /// MainActivity hands it on.
     /// </summary>

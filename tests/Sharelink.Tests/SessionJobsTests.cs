@@ -20,9 +20,9 @@ using static Sharelink.Tests.DiscoveryJobsTests;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// The session jobs as far as they run without the hidden table: the upload of a shared photo
-    /// (J13, J14), the menu's moderation rows (J21) and the end of a session (J25). Runs only inside
-    /// a network namespace of its own (README): the device stands on 127.0.0.1.
+    /// The session jobs as far as they run without the hidden table: the upload of a shared photo,
+    /// the menu's moderation rows and the end of a session. Runs only inside a network namespace
+    /// of its own (README): the device stands on 127.0.0.1.
     /// </summary>
     [Collection("Forms host")]
     public class SessionJobsTests
@@ -55,7 +55,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task J13_J14_the_file_goes_up_in_chunks_each_after_the_devices_write_file_reply_and_a_cancel_stops_it()
+        public async Task The_file_goes_up_in_chunks_each_after_the_devices_write_file_reply_and_a_cancel_stops_it()
         {
             TestPlatformServices.StartAndroidHost();
             using var room = new HttpsDevice(0, path => path == "/api/login" ? "token-5" : path == "/api/wipc" ? null : string.Empty);
@@ -117,7 +117,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task J21_J23_the_menu_has_the_Moderate_row_in_the_runtime_modes_and_Display_Power_and_Web_View_where_the_session_is_open_or_for_a_moderator()
+        public async Task The_menu_has_the_Moderate_row_in_the_runtime_modes_and_Display_Power_and_Web_View_where_the_session_is_open_or_for_a_moderator()
         {
             // The device reports the default web share settings, so no change of them is raised.
             var vm = await SessionPage(d => new MediaOptionPageViewModel(d));
@@ -155,7 +155,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task J25_the_close_message_the_socket_sends_reaches_the_share_tab_of_the_session_page()
+        public async Task The_close_message_the_socket_sends_reaches_the_share_tab_of_the_session_page()
         {
             await SessionPage(d => new MediaOptionPage(d));
             Settings.Current.IsConnectedToDevice = true;

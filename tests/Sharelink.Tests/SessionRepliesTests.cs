@@ -23,9 +23,10 @@ using static Sharelink.Tests.SessionJobsTests;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// The device's session replies reaching their handlers under the names that the parser gives
-    /// (J16, J17, J19, J21), and stopping one item from the View tab (J18). The parser itself stops at the hidden uri table, so a reply is raised
-    /// here already classified, as WebSocketWrapperBase raises it once MessageEventArgs has read it.
+    /// The device's session replies reaching their handlers under the names that the parser gives,
+    /// and stopping one item from the View tab. The parser itself stops at the hidden uri table, so
+    /// a reply is raised here already classified, as WebSocketWrapperBase raises it once
+    /// MessageEventArgs has read it.
     /// </summary>
     [Collection("Forms host")]
     public class SessionRepliesTests
@@ -65,7 +66,7 @@ namespace Sharelink.Tests
             "{'id':8,'type':'ml_app','approved':false,'profile':{'user_name':'Bob'}}]}";
 
         [Fact]
-        public async Task J19_the_connected_list_fills_when_the_session_details_arrive_and_takes_a_participant_once_approved_who_leaves_the_pending_list()
+        public async Task The_connected_list_fills_when_the_session_details_arrive_and_takes_a_participant_once_approved_who_leaves_the_pending_list()
         {
             var socket = await Session();
             ConnectedParticipantListViewModel list = null;
@@ -84,7 +85,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task J16_J17_J21_the_full_screen_state_which_enables_STOP_PRESENTING_the_stream_count_and_a_new_moderator_reach_the_session()
+        public async Task The_full_screen_state_which_enables_STOP_PRESENTING_the_stream_count_and_a_new_moderator_reach_the_session()
         {
             MediaOptionPageViewModel vm = null;
             var socket = await Session(d => vm = new MediaOptionPageViewModel(d));
@@ -125,7 +126,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task J16_STOP_PRESENTING_stops_the_streams_that_the_devices_stream_and_join_replies_gave()
+        public async Task STOP_PRESENTING_stops_the_streams_that_the_devices_stream_and_join_replies_gave()
         {
             var socket = new SessionSocket();
             var vm = await SessionPage(d => new MediaOptionPageViewModel(d), socket);
@@ -148,7 +149,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task J18_a_tap_on_the_thumbnail_boxes_the_item_under_it_and_the_boxs_Yes_stops_that_item()
+        public async Task A_tap_on_the_thumbnail_boxes_the_item_under_it_and_the_boxs_Yes_stops_that_item()
         {
             MediaOptionPage page = null;
             var socket = await Session(d => page = new MediaOptionPage(d));

@@ -19,8 +19,8 @@ using static Sharelink.Tests.ConnectJobsTests;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// Part 005 as the jobs run it: SharelinkApp's first page and the first-run walkthrough (J1), a
-    /// licence page with its asset (J26), a discovery card taking its device's answers (J4).
+    /// Part 005 as the jobs run it: SharelinkApp's first page and the first-run walkthrough, a
+    /// licence page with its asset, a discovery card taking its device's answers.
     /// </summary>
     [Collection("Forms host")]
     public class ViewsTests
