@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android and its support bindings: namespaces that 007_SharelinkDroid and
-// 008_Sharelink import without using a type from them. Each holds one empty type of the real
+// Stand-in for Mono.Android and its support bindings: namespaces that the app's Android head and
+// platform plugins import without using a type from them. Each holds one empty type of the real
 // namespace so that the using directives resolve.
 namespace Android.Renderscripts
 {

@@ -1,4 +1,4 @@
-// Stand-in for the okhttp3 binding: the classes that the Okhttp3 interfaces of 008_Sharelink name.
+// Stand-in for the okhttp3 binding: the classes that the app's Okhttp3 interfaces name.
 namespace Okhttp3
 {
     public class Cookie : Java.Lang.Object

@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Forms.Platform.Android: the extension methods that 007_SharelinkDroid
-// uses (Color.ToAndroid, Context.ToPixels, Font.ToScaledPixel).
+// Stand-in for Xamarin.Forms.Platform.Android: the extension methods that the app's renderers
+// use (Color.ToAndroid, Context.ToPixels, Font.ToScaledPixel).
 using System;
 using AColor = Android.Graphics.Color;
 using AContext = Android.Content.Context;

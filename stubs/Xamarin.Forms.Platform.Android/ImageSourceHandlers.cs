@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android: the image source handlers that
-// 007_SharelinkDroid uses. A handler gives a bitmap when the image's bytes are found (the
+// the app's renderers use. A handler gives a bitmap when the image's bytes are found (the
 // stand-in bitmap holds no pixels), null otherwise.
 using System;
 using System.IO;

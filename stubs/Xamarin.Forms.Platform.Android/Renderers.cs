@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android: the renderer base classes that 007_SharelinkDroid's
+// Stand-in for Xamarin.Forms.Platform.Android: the renderer base classes that the app's
 // renderers derive from. A renderer is a native view group for one element: SetElement raises
 // OnElementChanged and forwards the element's property changes to OnElementPropertyChanged. A host
 // makes the renderer registered for an element (IVisualElementRenderer) with the activity as context.

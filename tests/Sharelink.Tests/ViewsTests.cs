@@ -19,7 +19,7 @@ using static Sharelink.Tests.ConnectJobsTests;
 namespace Sharelink.Tests
 {
     /// <summary>
-    /// Part 005 as the jobs run it: SharelinkApp's first page and the first-run walkthrough, a
+    /// The views as the jobs run them: SharelinkApp's first page and the first-run walkthrough, a
     /// licence page with its asset, a discovery card taking its device's answers.
     /// </summary>
     [Collection("Forms host")]
