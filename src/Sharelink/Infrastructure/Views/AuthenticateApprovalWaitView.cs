@@ -200,7 +200,6 @@ namespace Sharelink.Infrastructure.Views
         internal override void SetBindingContext(IDiscoveredDeviceViewModel d)
         {
             base.SetBindingContext(d);
-            var z = Content;
             InstructionTitleLabelLine1.Text = "Attempting to Join";
             InstructionTitleLabelLine2.Text = Vm.Device.Model.HostName;
 

@@ -140,7 +140,6 @@ namespace Sharelink.Infrastructure.Views
             // The handler relies on the button's BindingContext being an IFilesViewModel;
             // otherwise swb is null and this call throws.
             var swb = b.BindingContext as IFilesViewModel;
-            var navigation = Application.Current.MainPage.Navigation;
             // Stops before any picker opens when the view model reports the stream cannot be
             // shared.
             if (!(await swb.CanShareStream()))
@@ -167,7 +166,6 @@ namespace Sharelink.Infrastructure.Views
 
             var b = sender as ImageButton;
             var swb = b.BindingContext as IFilesViewModel;
-            var navigation = Application.Current.MainPage.Navigation;
             if (!(await swb.CanShareStream()))
             {
                 return;

@@ -349,9 +349,6 @@ namespace Sharelink.Plugin.WebRTC
             windowManager.DefaultDisplay.GetMetrics(displayMetrics);
             var deviceHeight = displayMetrics.HeightPixels;
             var deviceWidth = displayMetrics.WidthPixels;
-            var xdpi = displayMetrics.Xdpi;
-            var ydpi = displayMetrics.Ydpi;
-            var density = displayMetrics.Density;
 
             // Only screens taller than 1980 pixels are capped at 1920x1080; shorter ones capture
             // at their own resolution, for example 1080x1920 in portrait is captured as is.

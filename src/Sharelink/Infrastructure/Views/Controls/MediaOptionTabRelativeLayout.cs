@@ -315,7 +315,6 @@ namespace Sharelink.Infrastructure.Views.Controls
             {
                 return;
             }
-            var oldShape = (CircleLabelShape)oldValue;
             var newShape = (CircleLabelShape)newValue;
             if (newShape == CircleLabelShape.Squircle)
             {
