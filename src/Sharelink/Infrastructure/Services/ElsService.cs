@@ -145,16 +145,10 @@ namespace Sharelink.Infrastructure.Services
 
         private IDiscoveredDevice createDiscoveredDeviceOnLinkB(ElsClient client)
         {
-            return new DiscoveredDevice()
-            {
-                MacAddress = client.MacAddrB,
-                MacAddressA = client.MacAddrA,
-                MacAddressB = client.MacAddrB,
-                IPAddress = client.IpAddrB,
-                IPAddressA = client.IpAddrA,
-                IPAddressB = client.IpAddrB,
-                HostName = client.Hostname
-            };
+            var device = this.createDiscoveredDevice(client);
+            device.MacAddress = client.MacAddrB;
+            device.IPAddress = client.IpAddrB;
+            return device;
         }
     }
 }
