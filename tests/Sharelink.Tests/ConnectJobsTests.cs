@@ -14,11 +14,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lanterex.IOC;
 using Lanterex.Platform.Abstractions;
+using Lanterex.Platform.Messaging;
 using Rg.Plugins.Popup.Services;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Enums;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.ViewModels;
+using Sharelink.Data.Abstractions.Websocket;
+using Sharelink.Infrastructure.Messages;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views;
@@ -207,7 +210,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void The_ELS_server_with_plus_display_gets_the_PIN_page_which_refuses_an_unlisted_code_and_offers_the_role_page_of_the_moderated_device_listed_under_its_code()
+        public void The_ELS_server_with_plus_display_gets_the_PIN_page_which_refuses_an_unlisted_code_and_offers_the_role_page_of_the_moderated_device_listed_under_its_code_which_says_why_when_the_connection_is_lost()
         {
             StartHost();
             var elsHostname = Settings.Current.ElsHostname;
@@ -250,6 +253,24 @@ namespace Sharelink.Tests
                 WaitFor(() => app.MainPage.Navigation.NavigationStack.Last() is ELSRolePage);
                 Assert.Contains("GET /api/els/resource/els/server/devices?filter_by=code&filter_by_value=1234 HTTP/1.1", room.Requests);
                 Assert.Equal("room-1", Locator.Current.ElsConnectService.GetActiveDevice().Model.HostName);
+
+                // The connection is lost there: the page says so, and a new start screen follows.
+                var rolePage = app.MainPage.Navigation.NavigationStack.Last();
+                var alerts = new ConcurrentQueue<string>();
+                MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (p, a) =>
+                {
+                    alerts.Enqueue(a.Title + ": " + a.Message);
+                    a.SetResult(true);
+                });
+                TestPlatformServices.OnMainThread(() =>
+                {
+                    ((IVisualElementController)rolePage).IsPlatformEnabled = true;
+                    ((IPageController)rolePage).SendAppearing();
+                    CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
+                });
+                WaitFor(() => RootPage(app) != pinPage);
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
+                Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, alerts);
             }
             finally
             {

@@ -168,6 +168,20 @@ namespace Sharelink.Tests
             Assert.DoesNotContain(discovery.MyFavoriteDevices, d => d.Model.MacAddress == mac);
             Assert.Contains(discovery.MyFavoriteDevices, d => d.Model.MacAddress == other);
             Assert.Null(discovery.DefaultDevice);
+
+            // A card offers REMOVE for a device added by hand only, also in a cell reused for
+            // another device.
+            var manual = Discover(discovery, NewMac(), "room-203");
+            manual.Relationship |= DiscoveryRelationshipFlags.Manual;
+            TestPlatformServices.OnMainThread(() =>
+            {
+                if (Application.Current == null)
+                    Application.Current = new Application();
+                var cell = new Sharelink.Infrastructure.Views.DiscoveryCardViewCell { BindingContext = manual };
+                Assert.Equal(new[] { "MORE", "REMOVE" }, cell.ContextActions.Select(a => a.Text));
+                cell.BindingContext = discovery.AllDevices.Single(d => d.Model.MacAddress == other);
+                Assert.Equal(new[] { "MORE" }, cell.ContextActions.Select(a => a.Text));
+            });
         }
     }
 }

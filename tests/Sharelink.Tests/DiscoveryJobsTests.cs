@@ -8,10 +8,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lanterex.IOC;
 using Lanterex.Platform.Abstractions;
+using Lanterex.Platform.Messaging;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
+using Sharelink.Infrastructure.Messages;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views;
@@ -206,7 +208,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task A_device_refusing_the_login_gets_the_password_page_which_refuses_a_wrong_password_and_logs_in_with_the_right_one()
+        public async Task A_device_refusing_the_login_gets_the_password_page_which_refuses_a_wrong_password_logs_in_with_the_right_one_and_says_why_when_the_connection_is_lost()
         {
             var discovery = StartApp();
             var card = Discover(discovery, "room-8", "0");
@@ -236,6 +238,26 @@ namespace Sharelink.Tests
                     "POST /api/login HTTP/1.1 -> 200",
                     "GET /api/wipc HTTP/1.1 | Cookie: NortxeSession=token-7 | Sec-WebSocket-Protocol: lanterex-wipc -> 404",
                 }, requests);
+
+                // The connection is lost while the wizard is up: it says so.
+                var navigation = Application.Current.MainPage.Navigation;
+                WaitFor(() => navigation.ModalStack.Count > 0);
+                var wizard = navigation.ModalStack.Last();
+                var alerts = new ConcurrentQueue<string>();
+                MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (p, a) =>
+                {
+                    alerts.Enqueue(a.Title + ": " + a.Message);
+                    a.SetResult(true);
+                });
+                TestPlatformServices.OnMainThread(() =>
+                {
+                    ((IVisualElementController)wizard).IsPlatformEnabled = true;
+                    ((IPageController)wizard).SendAppearing();
+                });
+                CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
+                WaitFor(() => !alerts.IsEmpty);
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
+                Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, alerts);
             }
             finally
             {

@@ -146,7 +146,7 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public void A_manually_added_device_must_be_an_IPv4_or_IPv6_address_or_a_host_name()
+        public async Task A_manually_added_device_must_be_an_IPv4_or_IPv6_address_or_a_host_name_whose_lookup_gives_its_address()
         {
             var rule = new IPv4OrIPv6OrHostnameRule();
             foreach (var good in new[] { "127.0.0.1", "192.168.1.254", "fe80::1", "2001:db8::5", "ROOM-1", "sharelink" })
@@ -157,6 +157,11 @@ namespace Sharelink.Tests
             {
                 Assert.False(rule.Validate(bad, CultureInfo.InvariantCulture), bad);
             }
+
+            // The address probed (ConnectDeviceService.IsConnectable): IPv4 form only for an IPv4 one.
+            var network = Sharelink.Plugin.Utility.CrossUtility.Current.Network;
+            Assert.Equal("127.0.0.1", await network.GetHostAddressAsync("::ffff:127.0.0.1"));
+            Assert.Equal("::1", await network.GetHostAddressAsync("::1"));
         }
     }
 }

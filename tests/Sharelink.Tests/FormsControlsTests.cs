@@ -81,6 +81,24 @@ namespace Sharelink.Tests
         }
 
         [Fact]
+        public void An_image_set_after_the_image_was_cleared_is_shown_again_beside_the_text()
+        {
+            TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);
+            TestPlatformServices.OnMainThread(() =>
+            {
+                var button = new ImageButton { Text = "PHOTOS", Image = "icn_photos.png" };
+                new ContentView { Content = button };
+                var content = (Layout<View>)button.Children[1];
+
+                button.Image = null;
+                Assert.Single(content.Children);
+                button.Image = "icn_photos.png";
+                Assert.Equal(2, content.Children.Count);
+                Assert.IsAssignableFrom<Image>(content.Children[0]);
+            });
+        }
+
+        [Fact]
         public void A_disabled_image_button_dims_its_button_and_content_but_not_its_badge()
         {
             TestPlatformServices.Use(Device.Android, TargetIdiom.Phone);

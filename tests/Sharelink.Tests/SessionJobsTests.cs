@@ -155,15 +155,40 @@ namespace Sharelink.Tests
         }
 
         [Fact]
-        public async Task The_close_message_the_socket_sends_reaches_the_share_tab_of_the_session_page()
+        public async Task The_close_message_the_socket_sends_reaches_the_share_tab_and_the_page_over_the_session_which_says_why()
         {
-            await SessionPage(d => new MediaOptionPage(d));
+            var session = await SessionPage(d => new MediaOptionPage(d));
             Settings.Current.IsConnectedToDevice = true;
+            Settings.Current.HasSessionEndedEventHandledByUI = false;
+            // The share tab's page for a picked file, shown over the session.
+            var share = ((MediaOptionPageViewModel)session.BindingContext).TabCollection.OfType<ShareContentTabViewModel>().Single();
+            MediaStorageDestinationChoicePage page = null;
+            TestPlatformServices.OnMainThread(() =>
+            {
+                page = new MediaStorageDestinationChoicePage(share.DiscoveredDevice, share);
+                ((Xamarin.Forms.IVisualElementController)page).IsPlatformEnabled = true;
+                page.SendAppearing();
+            });
+            var alerts = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            var subscriber = new object();
+            Xamarin.Forms.MessagingCenter.Subscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.AlertArguments>(subscriber, Xamarin.Forms.Page.AlertSignalName, (p, a) =>
+            {
+                alerts.Enqueue(a.Title + ": " + a.Message);
+                a.SetResult(true);
+            });
+            try
+            {
+                // What WebSocketWrapperBase.NotifyLosingConnection sends when the keep-alive stops.
+                CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
+                Settle();
 
-            // What WebSocketWrapperBase.NotifyLosingConnection sends when the keep-alive stops.
-            CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
-
-            Assert.False(Settings.Current.IsConnectedToDevice);
+                Assert.False(Settings.Current.IsConnectedToDevice);
+                Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, alerts);
+            }
+            finally
+            {
+                Xamarin.Forms.MessagingCenter.Unsubscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.AlertArguments>(subscriber, Xamarin.Forms.Page.AlertSignalName);
+            }
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Sharelink.Tests
         /// </summary>
         internal class SessionSocket : WebSocketWrapper
         {
-            public void Reply(MessageType type, string json)
+            public void Reply(MessageType type, string json, bool settle = true)
             {
                 var reply = (MessageEventArgs)RuntimeHelpers.GetUninitializedObject(typeof(MessageEventArgs));
                 var parsed = JObject.Parse(json);
@@ -44,7 +44,8 @@ namespace Sharelink.Tests
                 typeof(MessageEventArgs).GetProperty(nameof(reply.ParsedJobject)).SetValue(reply, parsed);
                 typeof(MessageEventArgs).GetProperty(nameof(reply.ParsedJson)).SetValue(reply, parsed.ToString());
                 OnMessageReceived(this, reply);
-                Settle();
+                if (settle)
+                    Settle();
             }
         }
 
@@ -80,6 +81,18 @@ namespace Sharelink.Tests
             Assert.Equal(new[] { "Bob" }, pending.PendingParticipants.Select(p => p.ParticipantName));
 
             socket.Reply(MessageType.connection_approved_notification, "{'uri':'/ml/connections/8/approved','value':true}");
+            Assert.Equal(new[] { "Ann", "Bob" }, list.ConnectedParticipants.Select(p => p.ParticipantName));
+            Assert.Empty(pending.PendingParticipants);
+
+            // Replies that come while the main thread is busy: Cid asks to join, is approved and
+            // leaves. Each list takes them in order, so he is in neither once the main thread is free.
+            var busy = new System.Threading.ManualResetEventSlim();
+            TestPlatformServices.Current.BeginInvokeOnMainThread(() => busy.Wait());
+            socket.Reply(MessageType.connection_changed, "{'uri':'/ml/connections/9','value':{'id':9,'type':'ml_app','approved':false,'profile':{'user_name':'Cid'}}}", settle: false);
+            socket.Reply(MessageType.connection_approved_notification, "{'uri':'/ml/connections/9/approved','value':true}", settle: false);
+            socket.Reply(MessageType.connection_changed, "{'uri':'/ml/connections/9','value':{}}", settle: false);
+            busy.Set();
+            Settle();
             Assert.Equal(new[] { "Ann", "Bob" }, list.ConnectedParticipants.Select(p => p.ParticipantName));
             Assert.Empty(pending.PendingParticipants);
         }

@@ -8,6 +8,7 @@ using Lanterex.Platform.Abstractions;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.Model;
 using Sharelink.Infrastructure.Model;
+using Sharelink.Infrastructure.Toolkit.Services;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views;
 using Sharelink.Infrastructure.Views.Onboarding;
@@ -75,6 +76,22 @@ namespace Sharelink.Tests
 
                 Assert.Equal(new[] { "Newtonsoft.Json Copyright (MIT License) (c) 2007 Chris Poe\n\n", "MIT License\nSPDX-License-Identifier: MIT\n" }, texts);
             });
+        }
+
+        [Fact]
+        public void A_push_that_fails_does_not_hold_back_the_next_one()
+        {
+            TestPlatformServices.StartAndroidHost();
+            var page = new ContentPage();
+            var navigation = new NavigationPage(new ContentPage()).Navigation;
+            Device.InvokeOnMainThreadAsync(async () =>
+            {
+                await NavigationService.PushAsync(navigation, page);
+                // The page is already in the stack.
+                await Assert.ThrowsAsync<InvalidOperationException>(() => NavigationService.PushAsync(navigation, page));
+                await NavigationService.PushAsync(navigation, new ContentPage());
+            }).GetAwaiter().GetResult();
+            Assert.Equal(3, navigation.NavigationStack.Count);
         }
 
         [Fact]

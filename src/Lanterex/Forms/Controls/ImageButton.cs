@@ -640,18 +640,16 @@ namespace Lanterex.Forms.Controls
                                 {
                                     var button = bindable as ImageButton;
                                     if (button == null) return;
-                                    // A null image forces ImagePosition to None before the content
-                                    // is rearranged. The layout then falls back to text only, and
-                                    // it stays None once a new image is set later.
+                                    // A null image lays the content out as None, text only,
+                                    // while ImagePosition keeps its value for a new image set
+                                    // later.
+                                    var imagePosition = button.ImagePosition;
                                     if (newValue == null)
                                     {
-                                        button.ImagePosition = ButtonContentStackLayout.ImagePosition.None;
+                                        imagePosition = ButtonContentStackLayout.ImagePosition.None;
                                     }
                                     button.ImageControl.Source = (newValue as ImageSource);
-                                    // UpdateButtonContentLayout is given the current
-                                    // ImagePosition, which the step above may just have changed to
-                                    // None.
-                                    button.UpdateButtonContentLayout(button.ImagePosition);
+                                    button.UpdateButtonContentLayout(imagePosition);
                                     button.UpdateLayoutFlags();
                                 });
         public ImageSource Image

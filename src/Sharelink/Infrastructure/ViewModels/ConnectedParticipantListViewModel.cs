@@ -84,11 +84,11 @@ namespace Sharelink.Infrastructure.ViewModels
         }
         private void SessionParent_ConnectionUpdated(object sender, IConnectionUpdateEventArgs e)
         {
-            // The participant is looked up before the UI-thread hop, so the handlers below act on
-            // the entry found at event time.
-            var participant = ConnectedParticipants.Where(p => p.ParticipantConnectionID == e.ConnectionID).FirstOrDefault();
+            // The participant is looked up on the UI thread, after the changes queued before this
+            // update, so an entry added just before is found.
             CrossUtility.Current.ExecuteOnUIThread(() =>
             {
+                var participant = ConnectedParticipants.Where(p => p.ParticipantConnectionID == e.ConnectionID).FirstOrDefault();
                 if (e.ConnectionStatus == ParticipantConnectionStatus.ConnectionDataInitiated)
                 {
                     InitConnectedParticipantsList();

@@ -142,12 +142,11 @@ namespace Sharelink.Infrastructure.ViewModels
 
         private void SessionParent_ConnectionUpdated(object sender, IConnectionUpdateEventArgs e)
         {
-            // The lookup happens on the calling thread, but the list is then changed on the UI
-            // thread.
-            var participant = PendingParticipants.Where(p => p.ParticipantConnectionID == e.ConnectionID).FirstOrDefault();
-
+            // The lookup and the change both happen on the UI thread, so an entry added just before
+            // is found.
             CrossUtility.Current.ExecuteOnUIThread(() =>
             {
+                var participant = PendingParticipants.Where(p => p.ParticipantConnectionID == e.ConnectionID).FirstOrDefault();
                 if (e.ConnectionStatus == ParticipantConnectionStatus.Approved)
                 {
                     // A connection that was approved has left the waiting state, so its row is

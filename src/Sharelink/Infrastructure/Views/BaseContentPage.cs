@@ -60,6 +60,7 @@ namespace Sharelink.Infrastructure.Views
                     break;
                 case ConnectionClosedIdentity.LostConnection:
                     title = "Lost Connection";
+                    _dialogMessage = Message.YouHaveBeenDisconnected;
                     break;
                 case ConnectionClosedIdentity.ExpoMode:
                     title = "Session Ended";

@@ -259,6 +259,12 @@ namespace Sharelink.Infrastructure.Views
                         CrossUtility.Current.DebugLogger.Error(ex);
                     }
 
+                    // A REMOVE item left from an earlier binding of this reused cell is taken away;
+                    // it is added again below only when this device may be removed.
+                    var staleRemove = ContextActions.FirstOrDefault(m => String.Compare(m.Text, "REMOVE", true) == 0);
+                    if (staleRemove != null)
+                        ContextActions.Remove(staleRemove);
+
                     //remove is dependent on there being a parent device
                     if (!_device.Relationship.HasFlag(DiscoveryRelationshipFlags.Manual))
                         return;
@@ -283,8 +289,7 @@ namespace Sharelink.Infrastructure.Views
                     };
 
                     // As with MORE, the check by text prevents duplicate REMOVE items on reused
-                    // cells; an item added for an earlier binding is not taken away when the new
-                    // device does not qualify.
+                    // cells.
                     hascontextactions = (ContextActions.Any(m => String.Compare(m.Text, "REMOVE", true) == 0));
 
                     try

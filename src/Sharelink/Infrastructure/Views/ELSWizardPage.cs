@@ -571,9 +571,9 @@ namespace Sharelink.Infrastructure.Views
                     else
                         _dialogMessage = Message.YouHaveBeenDisconnectedByModeratorFromActiveSession(Mod_Username);
                     break;
-                // This case sets only the title and leaves _dialogMessage as it is.
                 case ConnectionClosedIdentity.LostConnection:
                     title = "Lost Connection";
+                    _dialogMessage = Message.YouHaveBeenDisconnected;
                     break;
                 case ConnectionClosedIdentity.ExpoMode:
                     title = "Session Ended";

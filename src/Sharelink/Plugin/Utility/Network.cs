@@ -53,13 +53,13 @@ namespace Sharelink.Plugin.Utility
 
             try
             {
-                // Takes the first resolved address and maps it to IPv4 form. A pure IPv6 result
-                // comes back as its mapped form.
+                // Takes the first resolved address. An IPv4-mapped IPv6 result comes back in its
+                // IPv4 form, any other address as it is.
                 var first =
                 ( await Dns.GetHostAddressesAsync ( hostName ) ).FirstOrDefault ();
 
                 if ( first != null)
-                    return await Task.FromResult ( first.MapToIPv4 ().ToString () );
+                    return await Task.FromResult ( ( first.IsIPv4MappedToIPv6 ? first.MapToIPv4 () : first ).ToString () );
 
                 return await Task.FromResult ( hostName );
             }

@@ -19,8 +19,8 @@ namespace Sharelink.Infrastructure.Toolkit.Services
     public static class NavigationService
     {
         /// <summary>
-        /// Not reset if an awaited navigation throws (except the swallowed PopToRootAsync), which
-        /// would leave every later guarded call returning immediately.
+        /// Reset also when an awaited navigation throws, so a failed change does not block later
+        /// guarded calls.
         /// </summary>
         static bool navigating;
 
@@ -32,8 +32,14 @@ namespace Sharelink.Infrastructure.Toolkit.Services
                 return;
 
             navigating = true;
-            await navigation.PushAsync(page, animated);
-            navigating = false;
+            try
+            {
+                await navigation.PushAsync(page, animated);
+            }
+            finally
+            {
+                navigating = false;
+            }
         }
 
         public static async Task PushModalAsync(INavigation navigation, Page page, bool animate = true)
@@ -42,8 +48,14 @@ namespace Sharelink.Infrastructure.Toolkit.Services
                 return;
 
             navigating = true;
-            await navigation.PushModalAsync(page, animate);
-            navigating = false;
+            try
+            {
+                await navigation.PushModalAsync(page, animate);
+            }
+            finally
+            {
+                navigating = false;
+            }
         }
 
         public async static Task PushModalAsync(Page page, bool animate = true)
@@ -52,8 +64,14 @@ namespace Sharelink.Infrastructure.Toolkit.Services
                 return;
 
             navigating = true;
-            await Application.Current.MainPage.Navigation.PushModalAsync(page, animate);
-            navigating = false;
+            try
+            {
+                await Application.Current.MainPage.Navigation.PushModalAsync(page, animate);
+            }
+            finally
+            {
+                navigating = false;
+            }
         }
 
         public static async Task PopModalAsync(INavigation navigation, bool animate = true)
@@ -73,29 +91,33 @@ namespace Sharelink.Infrastructure.Toolkit.Services
                 return;
 
             navigating = true;
-
-            Application.Current.MainPage = newPage;
-
-            // Only a navigation page whose current page is DiscoveryPage2 triggers clearing; any
-            // other page leaves stored credentials as they are.
-            if ((newPage as AppNavigationPage)?.CurrentPage is DiscoveryPage2)
-                NavigationService.ClearNonRemeberedCredentials();
-
-            if (pop2Root)
+            try
             {
-                // Failures from popping to root are ignored so the guard flag is still reset.
-                try
-                {
-                    await navigation.PopToRootAsync(animate);
-                }
-                catch (Exception)
-                {
-                }
-            }
-            else
-                await navigation.PopAsync(animate);
+                Application.Current.MainPage = newPage;
 
-            navigating = false;
+                // Only a navigation page whose current page is DiscoveryPage2 triggers clearing; any
+                // other page leaves stored credentials as they are.
+                if ((newPage as AppNavigationPage)?.CurrentPage is DiscoveryPage2)
+                    NavigationService.ClearNonRemeberedCredentials();
+
+                if (pop2Root)
+                {
+                    // Failures from popping to root are ignored.
+                    try
+                    {
+                        await navigation.PopToRootAsync(animate);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                else
+                    await navigation.PopAsync(animate);
+            }
+            finally
+            {
+                navigating = false;
+            }
         }
 
         private static void ClearNonRemeberedCredentials()
