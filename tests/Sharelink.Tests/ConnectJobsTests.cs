@@ -79,6 +79,37 @@ namespace Sharelink.Tests
             Assert.True(condition());
         }
 
+        /// <summary>
+        /// Shows the page and loses the connection while it is up; gives the alerts the page shows
+        /// ("title: message"), each answered OK.
+        /// </summary>
+        internal static string[] LostConnectionAlerts(Page page)
+        {
+            var alerts = new ConcurrentQueue<string>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (p, a) =>
+            {
+                alerts.Enqueue(a.Title + ": " + a.Message);
+                a.SetResult(true);
+            });
+            try
+            {
+                TestPlatformServices.OnMainThread(() =>
+                {
+                    ((IVisualElementController)page).IsPlatformEnabled = true;
+                    ((IPageController)page).SendAppearing();
+                    // What WebSocketWrapperBase.NotifyLosingConnection sends when the keep-alive stops.
+                    CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
+                });
+                WaitFor(() => !alerts.IsEmpty);
+                Settle();
+                return alerts.ToArray();
+            }
+            finally
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
+            }
+        }
+
         internal static IEnumerable<Element> Tree(Element root)
         {
             yield return root;
@@ -255,22 +286,9 @@ namespace Sharelink.Tests
                 Assert.Equal("room-1", Locator.Current.ElsConnectService.GetActiveDevice().Model.HostName);
 
                 // The connection is lost there: the page says so, and a new start screen follows.
-                var rolePage = app.MainPage.Navigation.NavigationStack.Last();
-                var alerts = new ConcurrentQueue<string>();
-                MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (p, a) =>
-                {
-                    alerts.Enqueue(a.Title + ": " + a.Message);
-                    a.SetResult(true);
-                });
-                TestPlatformServices.OnMainThread(() =>
-                {
-                    ((IVisualElementController)rolePage).IsPlatformEnabled = true;
-                    ((IPageController)rolePage).SendAppearing();
-                    CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
-                });
-                WaitFor(() => RootPage(app) != pinPage);
-                MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
+                var alerts = LostConnectionAlerts(app.MainPage.Navigation.NavigationStack.Last());
                 Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, alerts);
+                WaitFor(() => RootPage(app) != pinPage);
             }
             finally
             {

@@ -8,12 +8,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lanterex.IOC;
 using Lanterex.Platform.Abstractions;
-using Lanterex.Platform.Messaging;
 using Sharelink.Data.Abstractions;
 using Sharelink.Data.Abstractions.EventArgs;
 using Sharelink.Data.Abstractions.ViewModels;
 using Sharelink.Data.Abstractions.Websocket;
-using Sharelink.Infrastructure.Messages;
 using Sharelink.Infrastructure.Model;
 using Sharelink.Infrastructure.ViewModels;
 using Sharelink.Infrastructure.Views;
@@ -242,22 +240,7 @@ namespace Sharelink.Tests
                 // The connection is lost while the wizard is up: it says so.
                 var navigation = Application.Current.MainPage.Navigation;
                 WaitFor(() => navigation.ModalStack.Count > 0);
-                var wizard = navigation.ModalStack.Last();
-                var alerts = new ConcurrentQueue<string>();
-                MessagingCenter.Subscribe<Page, AlertArguments>(alerts, Page.AlertSignalName, (p, a) =>
-                {
-                    alerts.Enqueue(a.Title + ": " + a.Message);
-                    a.SetResult(true);
-                });
-                TestPlatformServices.OnMainThread(() =>
-                {
-                    ((IVisualElementController)wizard).IsPlatformEnabled = true;
-                    ((IPageController)wizard).SendAppearing();
-                });
-                CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
-                WaitFor(() => !alerts.IsEmpty);
-                MessagingCenter.Unsubscribe<Page, AlertArguments>(alerts, Page.AlertSignalName);
-                Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, alerts);
+                Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, LostConnectionAlerts(navigation.ModalStack.Last()));
             }
             finally
             {

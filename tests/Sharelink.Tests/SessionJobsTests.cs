@@ -163,32 +163,12 @@ namespace Sharelink.Tests
             // The share tab's page for a picked file, shown over the session.
             var share = ((MediaOptionPageViewModel)session.BindingContext).TabCollection.OfType<ShareContentTabViewModel>().Single();
             MediaStorageDestinationChoicePage page = null;
-            TestPlatformServices.OnMainThread(() =>
-            {
-                page = new MediaStorageDestinationChoicePage(share.DiscoveredDevice, share);
-                ((Xamarin.Forms.IVisualElementController)page).IsPlatformEnabled = true;
-                page.SendAppearing();
-            });
-            var alerts = new System.Collections.Concurrent.ConcurrentQueue<string>();
-            var subscriber = new object();
-            Xamarin.Forms.MessagingCenter.Subscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.AlertArguments>(subscriber, Xamarin.Forms.Page.AlertSignalName, (p, a) =>
-            {
-                alerts.Enqueue(a.Title + ": " + a.Message);
-                a.SetResult(true);
-            });
-            try
-            {
-                // What WebSocketWrapperBase.NotifyLosingConnection sends when the keep-alive stops.
-                CrossMessaging.Current.Send(new ConnectionClosedMessage { ConnectStatus = ConnectionClosedIdentity.LostConnection });
-                Settle();
+            TestPlatformServices.OnMainThread(() => page = new MediaStorageDestinationChoicePage(share.DiscoveredDevice, share));
 
-                Assert.False(Settings.Current.IsConnectedToDevice);
-                Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, alerts);
-            }
-            finally
-            {
-                Xamarin.Forms.MessagingCenter.Unsubscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.AlertArguments>(subscriber, Xamarin.Forms.Page.AlertSignalName);
-            }
+            var alerts = LostConnectionAlerts(page);
+
+            Assert.False(Settings.Current.IsConnectedToDevice);
+            Assert.Equal(new[] { "Lost Connection: You have been disconnected from the ShareLink Pro device." }, alerts);
         }
     }
 }
